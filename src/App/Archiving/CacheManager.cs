@@ -1,0 +1,1168 @@
+namespace App.Archiving {
+    using a;
+    using App.Filtering;
+    using DriveSnap;
+    using DriveSnap.Providers;
+    using Licensing;
+    using System;
+    using System.Collections.Generic;
+    using System.Diagnostics;
+    using System.Globalization;
+    using System.IO;
+    using System.Linq;
+    using System.Text;
+    using System.Text.RegularExpressions;
+    using System.Windows.Forms;
+
+    /// <summary>
+    /// Static hub for the catalogue: folder layout, journal log, settings file, the list of sources
+    /// with their snapshot groups, network shortcuts, search history and schedule timing.
+    /// Initialize must run before any other member, because the folder fields and the journal
+    /// writer are only set there.
+    /// </summary>
+    internal static class CacheManager {
+        internal static string DataFolder;
+        private static string userFolder;
+        private static string stateFolder;
+        private static string filesFolder;
+        private static string journalFolder;
+        private static string tempFolder;
+        internal const string QueryExtension = ".qry";
+        private static string snapshotFolder;
+        internal static string JournalPath;
+        internal static StreamWriter JournalWriter;
+        private static event EventHandler<LogEventArgs> messagePublished;
+        private static event EventHandler<LogEventArgs> lineLogged;
+        private const string FileVersionKey = "FileVersion:";
+        private const string SplashScreenKey = "SplashScreen:";
+        private const string ProgramSettingsKey = "ProgramSettings:";
+        private const string ViewManagerKey = "ViewManager:";
+        internal const string DriveLabel = "Drive:";
+        internal const string NetworkShareLabel = "NetworkShare:";
+        internal const string OpticalDiskLabel = "OpticalDisk:";
+        private const string ResourceCredentialKey = "ResourceCredential:";
+        private const string ExplorerSearchKey = "ExplorerSearch:";
+        private const char HistorySeparator = '§';
+        private const int MaxHistoryItems = 16;
+        private static event EventHandler<EventArgs> changed;
+
+        /// <summary>
+        /// Returns a copy from the helper, so callers can enumerate it without holding a lock on
+        /// Sources.
+        /// </summary>
+        internal static List<LocationBase> GetSources() { return global::Core.CollectionHelper<LocationBase>.efx(Sources); }
+
+        /// <summary>
+        /// Calls to this method are removed from release builds by the Conditional attribute, so
+        /// debug mode can only be switched on in a DEBUG build.
+        /// </summary>
+        [Conditional("DEBUG")]
+        internal static void EnableDebugMode() {
+            SetDebugMode(true);
+        }
+
+        internal static bool IsDebugMode() {
+            return debugMode;
+        }
+
+        private static void SetDebugMode(bool e) {
+            debugMode = e;
+        }
+
+        internal static string GetUserFolder() {
+            return userFolder;
+        }
+
+        private static void SetUserFolder(string e) {
+            userFolder = e;
+        }
+
+        private static string GetSettingsPath() {
+            return GetUserFolder() + UiText.fal() + settingsFileName;
+        }
+
+        internal static string GetLogPath() {
+            return Path.Combine(stateFolder, UiText.ftk());
+        }
+
+        /// <summary>
+        /// Counts snapshot groups that are running now, across all sources. It is zero when there
+        /// are no sources.
+        /// </summary>
+        internal static int CountActiveItems() {
+            int result = 0;
+
+            foreach(LocationBase elem in Sources) {
+                foreach(SnapGroup driver in elem.SnapGroups) {
+                    if(driver.IsRunning) {
+                        result++;
+                    }
+                }
+            }
+
+            return result;
+        }
+
+        internal static string GetFilesFolder() {
+            return filesFolder;
+        }
+
+        internal static string GetJournalFolder() {
+            return journalFolder;
+        }
+
+        internal static string GetTempFolder() {
+            return tempFolder;
+        }
+
+        internal static string GetSnapshotFolder() {
+            return snapshotFolder;
+        }
+
+        /// <summary>
+        /// The format string follows string.Format rules, so literal braces in it must be doubled
+        /// or the call throws a FormatException.
+        /// </summary>
+        internal static void LogFormatted(string e, params object[] args) {
+            LogMessage(string.Format(e, args), false);
+        }
+
+        /// <summary>
+        /// Writes one line to the journal and, when m is true, also raises the message event for
+        /// the UI. The event gets the cleaned text without the timestamp.
+        /// </summary>
+        internal static void LogMessage(string e, bool m = false) {
+            // Normalises the text before it is stamped, so the duplicate check further down
+            // compares cleaned text.
+            e = e.Replace(UiText.ftl(), UiText.epi()).Replace(UiText.ept(), UiText.epi()).Replace(UiText.ftm(), UiText.epi());
+            e = Regex.Replace(e, UiText.ftn(), UiText.fto());
+            if(m) {
+                OnMessagePublished(new LogEventArgs(e));
+            }
+
+            // The timestamp is part of the compared line, so the same message repeated in a later
+            // timestamp unit is written again. Only a repeat that produces an identical line is
+            // dropped.
+            var line = global::Core.DateTimeFormatter.FormatDate(DateTime.Now) + UiText.ftp() + e;
+
+            // lastLogLine is checked and set outside the lock, so two threads logging at once can
+            // both pass this check.
+            if(line == lastLogLine) {
+                return;
+            }
+
+            lastLogLine = line;
+
+            // A failing write, for example after the writer has been closed during shutdown, is
+            // swallowed, so logging never throws to the caller.
+            try {
+                if(JournalEnabled && JournalWriter != null) {
+                    // The lock keeps JournalLines and the file in the same order. The line-logged
+                    // event is raised outside the lock, so handlers cannot block other writers.
+                    lock(JournalWriter) {
+                        JournalLines.Add(line);
+                        JournalWriter.WriteLine(line);
+                        JournalWriter.Flush();
+                    }
+
+                    OnLineLogged(new LogEventArgs(line));
+                }
+            }
+            catch(Exception) {
+            }
+        }
+
+        internal static void PublishMessage(string e) {
+            OnMessagePublished(new LogEventArgs(e));
+        }
+
+        /// <summary>
+        /// Despite its name this subscribes to the message event, which is raised by PublishMessage
+        /// and by LogMessage with m set to true.
+        /// </summary>
+        internal static void AddChangedListener(EventHandler<LogEventArgs> e) {
+            messagePublished += e;
+        }
+
+        internal static void RemoveChangedListener(EventHandler<LogEventArgs> e) {
+            messagePublished -= e;
+        }
+
+        private static void OnMessagePublished(LogEventArgs e) {
+            messagePublished?.Invoke(null, e);
+        }
+
+        /// <summary>
+        /// Despite its name this subscribes to the event that is raised for every line actually
+        /// written to the journal.
+        /// </summary>
+        internal static void AddWarningListener(EventHandler<LogEventArgs> e) {
+            lineLogged += e;
+        }
+
+        internal static void RemoveWarningListener(EventHandler<LogEventArgs> e) {
+            lineLogged -= e;
+        }
+
+        private static void OnLineLogged(LogEventArgs e) {
+            lineLogged?.Invoke(null, e);
+        }
+
+        /// <summary>
+        /// Checks the licence in a fixed order: presence, text validity, expiry, revocation. Each
+        /// failure is logged and then thrown as an ApplicationException, so the caller sees the
+        /// first failing check.
+        /// </summary>
+        internal static License LoadLicense() {
+            if(!LicenseValidator.pr()) {
+                LogAndThrow(UiText.ftq());
+            }
+
+            string licenseText = LicenseValidator.pp();
+
+            if(!LicenseValidator.pm(licenseText)) {
+                LogAndThrow(UiText.ftr());
+            }
+
+            License license = new License(licenseText);
+
+            // The expiry is compared with local time, and the comparison is strictly less than, so
+            // a licence expiring right now still passes.
+            if(license.nh() < DateTime.Now) {
+                LogAndThrow(UiText.fts() + license.nh().ToShortDateString() + UiText.ezp());
+            }
+
+            if(license.nd == License.Validation.Revoked) {
+                LogAndThrow(UiText.ftt());
+            }
+
+            return license;
+        }
+
+        private static void LogAndThrow(string e) {
+            LogMessage(e, false);
+            throw new ApplicationException(e);
+        }
+
+        /// <summary>
+        /// Runs the same checks as LoadLicense, but ends the process at once without logging and
+        /// without saving settings.
+        /// </summary>
+        internal static void EnforceLicense() {
+            if(!LicenseValidator.pr()) {
+                Process.GetCurrentProcess().Kill();
+            }
+
+            string licenseText = LicenseValidator.pp();
+
+            if(!LicenseValidator.pm(licenseText)) {
+                Process.GetCurrentProcess().Kill();
+            }
+
+            License license = new License(licenseText);
+
+            if(license.nh() < DateTime.Now) {
+                Process.GetCurrentProcess().Kill();
+            }
+
+            if(license.nd == License.Validation.Revoked) {
+                Process.GetCurrentProcess().Kill();
+            }
+        }
+
+        internal static void LogLicenseInfo(License license) {
+            LogMessage(UiText.ftu() + license.mv + UiText.ftv() + (!string.IsNullOrEmpty(license.mz) ? license.mz : UiText.ftw()) + UiText.ftx() + license.ni().ToString() + UiText.fty() + (license.nf() ? UiText.ftz() : license.nh().ToShortDateString()) + UiText.eqf() + (!string.IsNullOrEmpty(license.na) ? UiText.fua() + license.na : UiText.epi()), false);
+        }
+
+        /// <summary>
+        /// Plays only when forced, or when sound is on in settings and the Messages check returns
+        /// false. Since &amp;&amp; binds tighter than ||, the force flag alone is enough.
+        /// </summary>
+        internal static void PlaySuccessBeep(bool e = false) {
+            if(e || Settings.ddf && !Messages.cwb()) {
+                Console.Beep(800, 200);
+                Console.Beep(1000, 200);
+            }
+        }
+
+        internal static void PlayWarningBeep(bool e = false) {
+            if(e || Settings.ddf && !Messages.cwb()) {
+                Console.Beep(700, 200);
+            }
+        }
+
+        /// <summary>
+        /// e selects the success tone pair or the single warning tone. m forces the sound past the
+        /// settings check.
+        /// </summary>
+        internal static void PlayBeep(bool e, bool m = false) {
+            if(e) {
+                PlaySuccessBeep(m);
+
+                return;
+            }
+
+            PlayWarningBeep(m);
+        }
+
+        /// <summary>
+        /// Sets the field passed by ref to DataFolder plus the subfolder, and creates it. Creating
+        /// a folder that already exists does nothing.
+        /// </summary>
+        private static void CreateSubfolder(ref string e, string m) {
+            e = Path.Combine(DataFolder, m);
+            Directory.CreateDirectory(e);
+        }
+
+        /// <summary>
+        /// The steps must run in this order. The folders must exist before temp cleanup and before
+        /// the journal opens. The journal must be open before the settings are read, because parse
+        /// errors are logged. Sources must be loaded before missing snapshots are pruned.
+        /// </summary>
+        internal static void Initialize() {
+            Bootstrapper.ql();
+            VolumeLookup.dfn();
+            DataFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), UiText.eul());
+            Directory.CreateDirectory(DataFolder);
+            // Relative paths used later resolve against the data folder.
+            Directory.SetCurrentDirectory(DataFolder);
+            CreateSubfolder(ref journalFolder, UiText.fub());
+            CreateSubfolder(ref userFolder, UiText.fuc());
+            CreateSubfolder(ref stateFolder, UiText.fud());
+            // The log path was just created with CreateDirectory, so it names a folder, and it is
+            // handed to SettingsFile further down.
+            Directory.CreateDirectory(GetLogPath());
+            CreateSubfolder(ref filesFolder, UiText.fue());
+            CreateSubfolder(ref tempFolder, UiText.fuf());
+            CreateSubfolder(ref snapshotFolder, UiText.fug());
+            DeleteTemporaryFiles();
+            JournalPath = Path.Combine(GetJournalFolder(), UiText.fuh() + global::Core.FileUtil.ecw() + UiText.fui());
+            // Opens the journal in append mode, so a file that already exists is extended rather
+            // than replaced.
+            JournalWriter = new StreamWriter(JournalPath, true);
+            JournalEnabled = true;
+            settingsFile = new SettingsFile(GetSettingsPath(), 10, GetLogPath());
+            LoadSettingsFile();
+
+            // No settings line was found, or the file was empty, so defaults are used. Every later
+            // read of Settings relies on it not being null.
+            if(Settings == null) {
+                Settings = new AppEvents();
+            }
+
+            SessionStart = DateTime.Now;
+            LogMessage(UiText.fuj() + string.Format(UiText.fuk(), global::Core.FileUtil.ecx(), IsDebugMode() ? UiText.ful() : string.Empty) + UiText.fum() + global::Core.DateTimeFormatter.FormatDateOrEmpty(Timestamp.BuildAt) + UiText.fun(), false);
+            LogMessage(UiText.fuo() + SystemInfo.dbd(), false);
+            // Registers the volume-change handler. Shutdown removes the same handler, so the two
+            // calls must stay in pairs.
+            VolumeLookup.dfn(new EventHandler<EventArgs>(OnVolumesChanged));
+
+            if(Settings.ddg) {
+                SplashScreen.ShowSplash(Settings.ddb.eiy);
+            }
+
+            SplashScreen.SetStatus(UiText.fup());
+            global::Core.ScheduleService.duw();
+            // Runs after the schedule service starts and before shortcuts refresh, so the
+            // catalogue and the folder agree before any UI use.
+            RemoveMissingSnapshots();
+            RefreshShortcuts(true);
+        }
+
+        /// <summary>
+        /// Removes leftover temporary snapshot files. Only names that parse as a GUID in the given
+        /// format are deleted, so other files in the folder are kept.
+        /// </summary>
+        private static void DeleteTemporaryFiles() {
+            if(DataFolder == string.Empty) {
+                return;
+            }
+
+            var files = Directory.EnumerateFiles(snapshotFolder, UiText.fuq(), SearchOption.TopDirectoryOnly);
+
+            foreach(var file in files) {
+                Guid guid;
+
+                if(!Guid.TryParseExact(Path.GetFileNameWithoutExtension(file), UiText.eqv(), out guid)) {
+                    continue;
+                }
+
+                global::Core.FileUtil.ecu(file, true);
+            }
+        }
+
+        /// <summary>
+        /// Keeps the catalogue and the files folder in step, in two passes. The first pass drops
+        /// entries whose file is gone. The second pass deletes files that no entry refers to.
+        /// </summary>
+        private static void RemoveMissingSnapshots() {
+            List<Snapshot> tempList;
+
+
+            foreach(LocationBase stationElem in Sources) {
+                foreach(SnapGroup elem in stationElem.SnapGroups) {
+                    tempList = elem.Snapshots;
+                    lock(tempList) {
+                        // Loops over a copy of the list so that removing from the real list does
+                        // not break the loop.
+                        foreach(Snapshot fileElem in new List<Snapshot>(elem.Snapshots)) {
+                            if(!File.Exists(Path.Combine(GetFilesFolder(), fileElem.FileName()))) {
+                                elem.Snapshots.Remove(fileElem);
+                            }
+                        }
+                    }
+                }
+            }
+
+            // The break only leaves the innermost loop, so the scan goes on through the other
+            // groups even after a match. The result is still correct, only slower.
+            foreach(var file in Directory.GetFiles(GetFilesFolder())) {
+                bool found = false;
+
+                foreach(LocationBase stationElem in Sources) {
+                    foreach(SnapGroup elem in stationElem.SnapGroups) {
+                        tempList = elem.Snapshots;
+                        lock(tempList) {
+                            foreach(Snapshot fileElem in elem.Snapshots) {
+                                if(fileElem.FileName() == Path.GetFileName(file)) {
+                                    found = true;
+
+                                    break;
+                                }
+                            }
+                        }
+                    }
+                }
+
+                // An orphan file is logged before it is deleted, so every removal can be traced in
+                // the journal.
+                if(!found) {
+                    LogMessage(UiText.fur() + file + UiText.ezp(), false);
+                    global::Core.FileUtil.ecu(file, true);
+                }
+            }
+        }
+
+        private static void OnVolumesChanged(object e, EventArgs m) {
+            ReconnectVolumes();
+        }
+
+        /// <summary>
+        /// Retries the connection of every volume source after a volume change. It walks a copy so
+        /// the list may change during the loop.
+        /// </summary>
+        private static void ReconnectVolumes() {
+            foreach(LocationBase elem in GetSources()) {
+                if(elem is VolumeLocation volume) {
+                    volume.TryConnect(false);
+                }
+            }
+        }
+
+        internal static void LogStatistics() {
+            int t = 0;
+            int st = 0;
+            int dt = 0;
+
+            foreach(LocationBase elem in Sources) {
+                t++;
+
+                foreach(SnapGroup group in elem.SnapGroups) {
+                    st++;
+
+                    foreach(Snapshot ds in group.Snapshots) {
+                        dt++;
+                    }
+                }
+            }
+
+            LogMessage(UiText.fus() + global::Core.TextFormatter.efd(UiText.fut(), t) + UiText.eqf() + global::Core.TextFormatter.efd(UiText.fuu(), st) + UiText.eqf() + global::Core.TextFormatter.efd(UiText.flb(), dt) + UiText.ezp(), false);
+        }
+
+        /// <summary>
+        /// Each line is matched by its prefix, and the first matching branch wins. A line that
+        /// throws is logged and skipped, so one bad line does not stop the rest of the load.
+        /// </summary>
+        private static void LoadSettingsFile() {
+            String[] lines = settingsFile.dgy();
+
+            if(lines.Length == 0) {
+                return;
+            }
+
+            foreach(var l in lines) {
+                try {
+                    if(l.StartsWith(UiText.fuv())) {
+                        string storedVersion = global::Core.PairParser.een(l, UiText.fuv());
+
+                        // versionChanged starts true and is cleared only when the stored version
+                        // equals the running one.
+                        if(storedVersion == global::Core.FileUtil.ecx().ToString()) {
+                            versionChanged = false;
+                        }
+
+                        continue;
+                    }
+                    else if(l.StartsWith(UiText.fuw())) {
+                        SplashScreen.LoadSettings(global::Core.PairParser.een(l, UiText.fuw()));
+
+                        continue;
+                    }
+                    else if(l.StartsWith(UiText.fux())) {
+                        // If the file holds several settings lines, the last one wins.
+                        Settings = new AppEvents(global::Core.PairParser.een(l, UiText.fux()));
+
+                        continue;
+                    }
+                    else if(l.StartsWith(UiText.fuy())) {
+                        global::Core.PreferenceStore.ehc(global::Core.PairParser.een(l, UiText.fuy()));
+
+                        continue;
+                    }
+                    else if(l.StartsWith(UiText.fdm())) {
+                        RemovableVolume station = new RemovableVolume(global::Core.PairParser.een(l, UiText.fdm()));
+                        Sources.Add(station);
+
+                        continue;
+                    }
+                    else if(l.StartsWith(UiText.fdn())) {
+                        FolderLocation station = new FolderLocation(global::Core.PairParser.een(l, UiText.fdn()));
+                        Sources.Add(station);
+
+                        continue;
+                    }
+                    else if(l.StartsWith(UiText.fdo())) {
+                        FixedVolume station = new FixedVolume(global::Core.PairParser.een(l, UiText.fdo()));
+                        Sources.Add(station);
+
+                        continue;
+                    }
+                    else if(l.StartsWith(UiText.fuz())) {
+                        NetworkConnection item = new NetworkConnection(global::Core.PairParser.een(l, UiText.fuz()));
+                        Shortcuts.Add(item);
+
+                        continue;
+                    }
+                    else if(l.StartsWith(UiText.fva())) {
+                        // Search history format: a type index, then the entries, all split by the
+                        // separator. An index outside 0 to 15 skips the line. An index from 3 to
+                        // 15 passes this check but would index past the three collections; that
+                        // throws and is logged by the catch.
+                        string e1 = global::Core.PairParser.een(l, UiText.fva());
+                        string[] items = e1.Split(HistorySeparator);
+
+                        if(items.Length == 0) {
+                            continue;
+                        }
+
+                        int firstInt = -1;
+
+                        if(!int.TryParse(items[0], out firstInt) || firstInt < 0 || firstInt >= MaxHistoryItems) {
+                            continue;
+                        }
+
+                        AutoCompleteStringCollection a1 = SearchHistories[firstInt];
+
+                        for(int i = 1; i < items.Length; i++) {
+                            string item = items[i];
+
+                            if(string.IsNullOrWhiteSpace(item)) {
+                                continue;
+                            }
+
+                            a1.Add(item);
+                        }
+                    }
+                }
+                catch(Exception e2) {
+                    LogMessage(UiText.fvb() + l + UiText.fvc() + e2.Message + UiText.fqt(), false);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Writes lines in the form the loader reads. The version comes first, and one history line
+        /// is written per search type, even when it is empty.
+        /// </summary>
+        private static string BuildSettingsText() {
+            StringBuilder elems = new StringBuilder();
+
+            elems.Append(UiText.fvd() + global::Core.FileUtil.ecx().ToString());
+            elems.Append(Environment.NewLine + UiText.fve() + Settings.dfg());
+            elems.Append(Environment.NewLine + UiText.fvf() + SplashScreen.SerializeSettings());
+            elems.Append(Environment.NewLine + UiText.fvg() + global::Core.PreferenceStore.ehc());
+
+            foreach (LocationBase elem0 in Sources) {
+                elems.Append(Environment.NewLine);
+
+                // A source of any other type is written with no prefix, so the loader would not
+                // read it back.
+                if(elem0 is RemovableVolume) {
+                    elems.Append(UiText.fvh());
+                }
+                else if(elem0 is FolderLocation) {
+                    elems.Append(UiText.fvi());
+                }
+                else if(elem0 is FixedVolume) {
+                    elems.Append(UiText.fvj());
+                }
+
+                elems.Append(elem0.Serialize(true));
+            }
+
+            foreach (NetworkConnection elem0 in Shortcuts) {
+                elems.Append(Environment.NewLine + UiText.fvk() + elem0.bsu());
+            }
+
+            for (int n0 = 0; n0 < SearchHistories.Length; n0++) {
+                elems.Append(Environment.NewLine + UiText.fvl() + n0.ToString());
+
+                foreach (string elem0 in SearchHistories[n0]) {
+                    // Entries that contain the separator are left out, because they would split
+                    // into extra entries on load.
+                    if(!elem0.Contains(HistorySeparator)) {
+                        elems.Append(UiText.fvm() + elem0);
+                    }
+                }
+            }
+
+            return elems.ToString();
+        }
+
+        internal static void SaveDiagnostics() {
+            settingsFile.dha(BuildSettingsText());
+        }
+
+        /// <summary>
+        /// Only the innermost loop stops at a match, so if several snapshots share the timestamp,
+        /// the last one found is returned.
+        /// </summary>
+        internal static Snapshot FindEntryByTime(DateTime e) {
+            Snapshot m = null;
+
+            foreach(LocationBase elem0 in Sources) {
+                foreach(SnapGroup elem1 in elem0.SnapGroups) {
+                    foreach(Snapshot elem2 in elem1.GetSnapshots()) {
+                        if(elem2.Timestamp == e) {
+                            m = elem2;
+
+                            break;
+                        }
+                    }
+                }
+            }
+
+            return m;
+        }
+
+        /// <summary>
+        /// A fixed volume matches on label and volume serial. A removable volume must also match
+        /// its own serial number. The first match in list order wins.
+        /// </summary>
+        internal static LocationBase FindSource(VolumeIdentity e) {
+            if(e == null) {
+                return null;
+            }
+
+            lock(Sources) {
+                foreach(var elem in Sources) {
+                    var t01 = elem as FixedVolume;
+
+                    if(t01 != null && t01.VolumeLabel == e.dfu && t01.VolumeSerial == e.dfv) {
+                        return elem;
+                    }
+
+                    var t02 = elem as RemovableVolume;
+
+                    if(t02 != null && t02.SerialNumber == e.dft && t02.VolumeLabel == e.dfu && t02.VolumeSerial == e.dfv) {
+                        return elem;
+                    }
+                }
+            }
+
+            return null;
+        }
+
+        internal static FixedVolume FindOpticalDiskSource(VolumeIdentity e) {
+            if(e == null) {
+                return null;
+            }
+
+            lock(Sources) {
+                foreach(var t1 in Sources) {
+                    var t00 = t1 as FixedVolume;
+
+                    if(t00 != null && t00.VolumeLabel == e.dfu && t00.VolumeSerial == e.dfv) {
+                        return t00;
+                    }
+                }
+            }
+
+            return null;
+        }
+
+        internal static RemovableVolume FindShareSource(VolumeIdentity e) {
+            if(e == null) {
+                return null;
+            }
+
+            lock(Sources) {
+                foreach(var t1 in Sources) {
+                    var t01 = t1 as RemovableVolume;
+
+                    if(t01 != null && t01.SerialNumber == e.dft && t01.VolumeLabel == e.dfu && t01.VolumeSerial == e.dfv) {
+                        return t01;
+                    }
+                }
+            }
+
+            return null;
+        }
+
+        /// <summary>
+        /// Matching ignores a trailing backslash on the input and is case-insensitive. The stored
+        /// path is not trimmed, so a stored trailing backslash never matches.
+        /// </summary>
+        internal static FolderLocation FindDriveByPath(string e) {
+            if(string.IsNullOrWhiteSpace(e)) {
+                return null;
+            }
+
+            string s = e.TrimEnd('\\').ToLower();
+
+            lock(Sources) {
+                foreach(LocationBase elem in Sources) {
+                    FolderLocation station = elem as FolderLocation;
+
+                    if(station == null || station.FolderPath.ToLower() != s) {
+                        continue;
+                    }
+
+                    return station;
+                }
+            }
+
+            return null;
+        }
+
+        /// <summary>
+        /// e is passed to the schedule service, and when it is set the settings are not saved. The
+        /// shutdown line is logged before JournalEnabled is cleared, so it is the last line in the
+        /// journal.
+        /// </summary>
+        internal static void Shutdown(bool e) {
+            VolumeLookup.dfo(new EventHandler<EventArgs>(OnVolumesChanged));
+            ShuttingDown = true;
+            global::Core.TimerService.env();
+            global::Core.ScheduleService.duu(e);
+
+            if(!e) {
+                SaveDiagnostics();
+            }
+
+            if(JournalWriter != null && JournalEnabled) {
+                LogMessage(UiText.fvn(), false);
+                JournalEnabled = false;
+                JournalWriter.Close();
+                JournalWriter = null;
+            }
+        }
+
+        internal static void ActivateDriveSources() {
+            foreach(var elem in GetSources()) {
+                if(elem is FolderLocation nr) {
+                    nr.TryConnect(true);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Returns the shortcut with the longest name that is a case-insensitive prefix of the
+        /// text. For example, with "\\srv" and "\\srv\data", the text "\\srv\data\x" picks the
+        /// second. Returns null when none match.
+        /// </summary>
+        internal static NetworkConnection FindShortcutForText(string e) {
+            NetworkConnection ret = null;
+            int temp = 0;
+
+            foreach(NetworkConnection item in Shortcuts) {
+                string value = item.bso;
+
+                if(e.StartsWith(value, true, CultureInfo.CurrentCulture) && temp < value.Length) {
+                    temp = value.Length;
+                    ret = item;
+                }
+            }
+
+            return ret;
+        }
+
+        internal static NetworkConnection FindShortcutByName(string e) {
+            foreach(NetworkConnection item in Shortcuts) {
+                if(string.Compare(item.bso, e, true) == 0) {
+                    return item;
+                }
+            }
+
+            return null;
+        }
+
+        /// <summary>
+        /// Refuses a shortcut whose name already exists, compared without case. Returns true only
+        /// when it was added.
+        /// </summary>
+        internal static bool AddShortcut(NetworkConnection e) {
+            bool m = false;
+
+            if(FindShortcutByName(e.bso) == null) {
+                Shortcuts.Add(e);
+                m = true;
+            }
+
+            return m;
+        }
+
+        internal static bool RemoveShortcut(string e) {
+            bool m = false;
+            NetworkConnection item = FindShortcutByName(e);
+
+            if(item != null) {
+                Shortcuts.Remove(item);
+                m = true;
+            }
+
+            return m;
+        }
+
+        internal static void RefreshShortcuts(bool e = false) {
+            foreach(NetworkConnection item in Shortcuts) {
+                item.bsv(false);
+
+                if(e) {
+                    SplashScreen.SetStatus(UiText.fvo() + item.bso + UiText.fvp());
+                }
+            }
+        }
+
+        /// <summary>
+        /// Adds the text unless it is blank or already present with the same case. Shorter stored
+        /// entries that are prefixes of the text are replaced by it. For example, "ab" is removed
+        /// when "abc" is added.
+        /// </summary>
+        internal static void AddSearchHistory(string e, SnapSearchType m) {
+            AutoCompleteStringCollection s = SearchHistories[(int)m];
+
+            if(!string.IsNullOrWhiteSpace(e) && !ContainsSearchHistory(e, m, false)) {
+                List<string> ls = new List<string>();
+
+                bool exists = false;
+
+                foreach(string item in s) {
+                    if(e != item && e.StartsWith(item, false, CultureInfo.CurrentCulture)) {
+                        ls.Add(item);
+                    }
+
+                    // A stored item that already starts with the text makes it redundant, so the
+                    // text is not added. For example, "ab" is not added when "abc" is stored.
+                    if(item.StartsWith(e, false, CultureInfo.CurrentCulture)) {
+                        exists = true;
+                    }
+                }
+
+                foreach(string item in ls) {
+                    s.Remove(item);
+                }
+
+                if(!exists) {
+                    // The oldest entry is removed only when the count is over 16, so the list can
+                    // hold 17 entries after the add.
+                    if(s.Count > MaxHistoryItems) {
+                        s.RemoveAt(0);
+                    }
+
+                    s.Add(e);
+                }
+            }
+        }
+
+        private static bool ContainsSearchHistory(string e, SnapSearchType m, bool s) {
+            bool exact = false;
+
+            if(!string.IsNullOrWhiteSpace(e)) {
+                e = e.Trim();
+
+                foreach(var value in SearchHistories[(int)m]) {
+                    if(string.Compare((string)value, e, s) == 0) {
+                        exact = true;
+
+                        break;
+                    }
+                }
+            }
+
+            return exact;
+        }
+
+        /// <summary>
+        /// Sums the estimated size of loaded snapshot trees under nested locks. If the total is
+        /// over the limit, it unloads trees from the least recently used first until the total
+        /// fits. For example, a setting of 200 gives a limit of 209,715,200 bytes.
+        /// </summary>
+        internal static void TrimMemoryCache() {
+            var noSpace = false;
+            var totalSize = 0L;
+            List<Snapshot> files = new List<Snapshot>();
+
+            lock(Sources) {
+                foreach(var station in Sources) {
+                    lock(station.SnapGroups) {
+                        foreach(var driver in station.SnapGroups) {
+                            lock(driver.Snapshots) {
+                                foreach(Snapshot file in driver.Snapshots) {
+                                    if(file.IsTreeLoaded()) {
+                                        totalSize += file.EstimatedMemorySize();
+                                    }
+
+                                    files.Add(file);
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+
+            var NoSpaceThresholdBytes = Settings.ddm * 1024L * 1024L;
+
+            if(totalSize > NoSpaceThresholdBytes) {
+                foreach (Snapshot snapshot in files.OrderBy(s => s.LastAccess())) {
+                    // Trees that are still referenced stay loaded, even when that leaves the total
+                    // over the limit.
+                    if(snapshot.IsTreeLoaded() && !snapshot.IsReferenced()) {
+                        snapshot.UnloadTree(false);
+                        noSpace = true;
+                        // The size is read after the unload, so this assumes the estimate still
+                        // returns the loaded size.
+                        totalSize -= snapshot.EstimatedMemorySize();
+
+                        if(totalSize <= NoSpaceThresholdBytes) {
+                            break;
+                        }
+                    }
+                }
+            }
+
+            // A full collection runs only when something was unloaded, so the freed trees are
+            // actually released.
+            if(noSpace) {
+                GC.Collect();
+            }
+        }
+
+        /// <summary>
+        /// Picks the enabled rule with the earliest next run after e, together with its group. Ties
+        /// keep the first found. It returns false when no rule is enabled.
+        /// </summary>
+        internal static bool TryGetNextDueItem(DateTime e, out ScheduleRule m, out SnapGroup s) {
+            m = null;
+            s = null;
+
+            foreach(LocationBase stElem in Sources) {
+                foreach(SnapGroup drElem in stElem.SnapGroups) {
+                    foreach(ScheduleRule scElem in drElem.Schedules) {
+                        if(!scElem.enabled) { continue; }
+
+                        DateTime forSched = scElem.NextRunAfter(e);
+
+                        if(m == null || forSched < m.NextRunAfter(e)) {
+                            m = scElem;
+                            s = drElem;
+                        }
+                    }
+                }
+            }
+
+            return m != null;
+        }
+
+        /// <summary>
+        /// Updates NextDueTime and logs the change, then starts every group that came due in the
+        /// last two minutes. The returned value is always false.
+        /// </summary>
+        internal static bool UpdateNextDueTime() {
+            bool tmBkup = false;
+            DateTime now = DateTime.Now;
+            ScheduleRule skTmp;
+            SnapGroup seTmp;
+            DateTime nextBackup = DateTime.MinValue;
+
+            if(TryGetNextDueItem(now, out skTmp, out seTmp)) {
+                nextBackup = skTmp.NextRunAfter(now);
+            }
+
+            if(nextBackup != NextDueTime) {
+                NextDueTime = nextBackup;
+                RaiseChanged();
+
+                // When NextDueTime changes to MinValue, no rule was found, so seTmp is null. This
+                // branch is the only one that dereferences seTmp.
+                if(NextDueTime != DateTime.MinValue && NextDueTime != DateTime.MaxValue) {
+                    LogMessage(UiText.fvq() + global::Core.DateTimeFormatter.FormatDate(NextDueTime) + UiText.fvr() + seTmp.Location.EscapedDisplayName() + UiText.fal() + seTmp.BasePath + UiText.ezp(), false);
+                }
+                else {
+                    LogMessage(UiText.fvs(), false);
+                }
+            }
+
+            foreach (SnapGroup elem in CollectDueItems(now)) {
+                global::Core.ScheduleService.duv(elem);
+            }
+
+            return tmBkup;
+        }
+
+        internal static void AddChangedListener(EventHandler<EventArgs> e) {
+            changed += e;
+        }
+
+        internal static void RemoveChangedListener(EventHandler<EventArgs> e) {
+            changed -= e;
+        }
+
+        internal static void RaiseChanged() {
+            changed?.Invoke(null, new EventArgs());
+        }
+
+        /// <summary>
+        /// Looks for runs due inside the last two minutes, strictly after now minus 2 and before
+        /// now. LastRun records the slot that was started, so the same slot never starts twice.
+        /// Each group is added at most once.
+        /// </summary>
+        private static List<SnapGroup> CollectDueItems(DateTime e) {
+            List<SnapGroup> items = new List<SnapGroup>();
+            DateTime elapsed = e.AddMinutes(-2);
+
+            foreach(LocationBase stElem in Sources) {
+                foreach(SnapGroup elem in stElem.SnapGroups) {
+                    if(elem.IsRunning) {
+                        continue;
+                    }
+
+                    foreach(ScheduleRule schedule in elem.Schedules) {
+                        if(!schedule.enabled) {
+                            continue;
+                        }
+
+                        DateTime dt = schedule.NextRunAfter(elapsed);
+
+                        if(dt >= e || elapsed >= dt || elem.LastRun == dt) {
+                            continue;
+                        }
+
+                        elem.LastRun = dt;
+                        elem.IsManual = true;
+                        RaiseChanged();
+                        items.Add(elem);
+
+                        break;
+                    }
+                }
+            }
+
+            return items;
+        }
+
+        internal static DateTime GetNextDueTime(DateTime e) {
+            DateTime dt = DateTime.MinValue;
+            ScheduleRule schedule;
+            SnapGroup drive;
+
+            if(TryGetNextDueItem(e, out schedule, out drive)) {
+                dt = schedule.NextRunAfter(e);
+            }
+
+            return dt;
+        }
+
+        /// <summary>
+        /// Sets the wake timer only for a rule with wakeToRun that is at least one minute away. For
+        /// a sooner time it warns once per time value. Without such a rule it clears the timer.
+        /// </summary>
+        internal static void ScheduleNextRefresh(DateTime e) {
+            DateTime t11 = DateTime.MaxValue;
+            ScheduleRule sched;
+            SnapGroup drive;
+
+            if(TryGetNextDueItem(e, out sched, out drive)) {
+                t11 = sched.NextRunAfter(e);
+            }
+
+            if(t11 < DateTime.MaxValue && sched.wakeToRun) {
+                if(global::Core.TimerService.enu() != t11) {
+                    if(t11 >= DateTime.Now.AddMinutes(1)) {
+                        if(global::Core.TimerService.env(t11)) {
+                            LogMessage(UiText.fvt() + global::Core.DateTimeFormatter.FormatDate(t11) + UiText.ezp(), false);
+                        }
+                    }
+                    else {
+                        if(t11 != lastWakeWarning) {
+                            LogMessage(UiText.fvu() + global::Core.DateTimeFormatter.FormatDate(t11) + UiText.fvv(), false);
+                            lastWakeWarning = t11;
+                        }
+                    }
+                }
+            }
+            else {
+                if(global::Core.TimerService.env()) {
+                    LogMessage(UiText.fvw(), false);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Despite its name, this returns the newest snapshot timestamp, or MinValue when there are
+        /// no snapshots.
+        /// </summary>
+        internal static DateTime GetLastAccessTime() {
+            DateTime t01 = DateTime.MinValue;
+
+            lock(Sources) {
+                foreach(var t0 in Sources) {
+                    lock(t0.SnapGroups) {
+                        foreach(var t1 in t0.SnapGroups) {
+                            lock(t1.Snapshots) {
+                                foreach(var t2 in t1.Snapshots) {
+                                    if(t2.Timestamp > t01) {
+                                        t01 = t2.Timestamp;
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+
+            return t01;
+        }
+
+        internal static DateTime SessionStart = DateTime.Now;
+        internal static AppEvents Settings = null;
+        internal static ImageCache ImageStore = new ImageCache ();
+        internal static List<LocationBase> Sources = new List<LocationBase>();
+        internal static List<NetworkConnection> Shortcuts = new List<NetworkConnection>();
+        private static bool debugMode = false;
+        private static readonly string settingsFileName = UiText.fvx();
+        private static SettingsFile settingsFile = null;
+        internal static List<string> JournalLines = new List<string>();
+        internal static bool JournalEnabled = false;
+        private static string lastLogLine = string.Empty;
+        private static bool versionChanged = true;
+        internal static bool ShuttingDown = false;
+        /// <summary>
+        /// One autocomplete collection for each search type, indexed by the enum value, three in
+        /// all.
+        /// </summary>
+        internal static AutoCompleteStringCollection[] SearchHistories = global::Core.ArrayFactory.efw<AutoCompleteStringCollection>(3);
+        internal static DateTime NextDueTime = DateTime.MinValue;
+        private static DateTime lastWakeWarning = DateTime.MinValue;
+    }
+}

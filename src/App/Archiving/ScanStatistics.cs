@@ -1,0 +1,100 @@
+using a;
+using Core;
+using System;
+
+namespace App.Archiving
+{
+	/// <summary>
+	/// A snapshot profile.
+	/// </summary>
+	internal class ScanStatistics
+	{
+		/// <summary>
+		/// Total files recorded.
+		/// </summary>
+		internal Int32 FileCount;
+
+		/// <summary>
+		/// Total folders recorded.
+		/// </summary>
+		internal Int32 FolderCount;
+
+		/// <summary>
+		/// Total space used by recorded files (BYTES).
+		/// </summary>
+		internal Int64 TotalLength;
+
+		/// <summary>
+		/// Total elapsed time while taking this snapshot.
+		/// </summary>
+		internal TimeSpan ElapsedTime = TimeSpan.MinValue;
+
+		/// <summary>
+		/// Constructor.
+		/// </summary>
+		internal ScanStatistics()
+		{
+		}
+
+		/// <summary>
+		/// Constructor.
+		/// </summary>
+		internal ScanStatistics(string profile)
+		{
+			// The profile is a list of key/value pairs separated by '$'; parts that fail to parse
+			// and unknown keys are skipped.
+			string[] parts = profile.Split('$');
+			int index = 0;
+			string key;
+			string value;
+			while (index < parts.Length)
+			{
+				string part = parts[index];
+				if (PairParser.eel(part, out key, out value))
+				{
+					if (key == UiText.fyn())
+					{
+						// Int32.Parse throws on a malformed or out-of-range number for a known
+						// key.
+						FileCount = Int32.Parse(value);
+					}
+					else if (key == UiText.fyo())
+					{
+						FolderCount = Int32.Parse(value);
+					}
+					else if (key == UiText.fyp())
+					{
+						TotalLength = Int64.Parse(value);
+					}
+					else if (key == UiText.fyq())
+					{
+						ElapsedTime = PairParser.eeo(value);
+					}
+				}
+				index++;
+			}
+		}
+
+		/// <summary>
+		/// Converts the contents of this object to a profile string.
+		/// </summary>
+		internal string Serialize()
+		{
+			// This must produce the keys the string constructor looks for, so both sides have to
+			// change together.
+			string result = string.Concat(new string[]
+			{
+				string.Empty,
+				UiText.fyr(),
+				FileCount.ToString(),
+				UiText.fys(),
+				FolderCount.ToString(),
+				UiText.fyt(),
+				TotalLength.ToString(),
+				UiText.fyu(),
+				PairParser.een(ElapsedTime)
+			});
+			return result;
+		}
+	}
+}

@@ -1,0 +1,788 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using System.IO;
+using Core;
+using System.Globalization;
+using System.IO.Compression;
+
+namespace App.Archiving
+{
+    #region INTERNAL
+
+    #region CLASSES
+
+    internal class ArchiveFile
+    {
+        #region ENUMERATIONS
+
+        internal enum ArchiveMode
+        {
+            None = 0,
+            Read = 1,
+            Create = 2,
+            Update = 3
+        }
+
+        internal enum ExtractResult
+        {
+            Pending = 0,
+            Started = 1,
+            Opened = 2,
+            Reading = 3,
+            NotFound = 4,
+            Skipped = 5,
+            Queued = 6,
+            Failed = 7,
+            Succeeded = 8
+        }
+
+        #endregion ENUMERATIONS
+
+        #region CONSTRUCTORS
+
+        internal ArchiveFile(string path, ArchiveMode snapAccess)
+        {
+            Mode = snapAccess;
+            archivePath = path;
+            if (snapAccess == ArchiveMode.Create)
+            {
+                stream = File.Create(path);
+                index = new ArchiveIndex();
+            }
+            else if (snapAccess == ArchiveMode.Read)
+            {
+                stream = File.OpenRead(path);
+                LoadIndex();
+            }
+            else if (snapAccess == ArchiveMode.Update)
+            {
+                stream = File.Open(path, FileMode.Open, FileAccess.ReadWrite, FileShare.None);
+                LoadIndex();
+            }
+        }
+
+        #endregion CONSTRUCTORS
+
+        #region METHODS
+
+        private void LoadIndex()
+        {
+            var trailerLength = 16 + Trailer.Length;
+            var bytesTmp = new byte[trailerLength];
+            stream.Seek(-trailerLength, SeekOrigin.End);
+            stream.Read(bytesTmp, 0, trailerLength);
+            var stringTmp = Encoding.UTF8.GetString(bytesTmp);
+            if (stringTmp.EndsWith(Trailer))
+            {
+                var sizeInfo = stringTmp.Substring(0, trailerLength - Trailer.Length);
+                var lengthSizeInfo = long.Parse(sizeInfo, NumberStyles.HexNumber, CultureInfo.InvariantCulture);
+                var bytesInfoTmp = new byte[lengthSizeInfo];
+                stream.Seek(-lengthSizeInfo - trailerLength, SeekOrigin.End);
+                stream.Read(bytesInfoTmp, 0, (int) lengthSizeInfo);
+                stream.Seek(-lengthSizeInfo - trailerLength, SeekOrigin.End);
+                var infoTmp = Encoding.UTF8.GetString(bytesInfoTmp);
+                index = new ArchiveIndex(infoTmp);
+                if (Mode == ArchiveMode.Update)
+                {
+                    SaveIndexBackup();
+                }
+            }
+            else
+            {
+                if (LoadIndexBackup())
+                {
+                    stream.Seek(0, SeekOrigin.End);
+                    RaiseFormatted(UiText.flw(), ArchivePath());
+                }
+                else
+                {
+                    throw new ApplicationException(string.Format(UiText.flx(), ArchivePath()));
+                }
+            }
+        }
+
+        internal void Close()
+        {
+            if (stream != null)
+            {
+                if (Mode == ArchiveMode.Read)
+                {
+                    stream.Dispose();
+                }
+                else if (Mode == ArchiveMode.Create || Mode == ArchiveMode.Update)
+                {
+                    var stringInfo = index.Serialize();
+                    using (var sw = new StreamWriter(stream, Encoding.UTF8))
+                    {
+                        var sizeInfo = Encoding.UTF8.GetByteCount(stringInfo);
+                        sw.Write(stringInfo);
+                        var hexInfo = sizeInfo.ToString(UiText.fly(), CultureInfo.InvariantCulture);
+                        sw.Write(hexInfo);
+                        sw.Write(Trailer);
+                        if (Mode == ArchiveMode.Update)
+                        {
+                            sw.Flush();
+                            stream.SetLength(stream.Position);
+                        }
+                    }
+                }
+                if (Mode == ArchiveMode.Update)
+                {
+                    RemoveIndexBackup();
+                }
+                stream = null;
+                index = null;
+            }
+        }
+
+        internal void AddFile(string shortPath, string longPath, bool compressed)
+        {
+            if (stream == null)
+            {
+                throw new ApplicationException(string.Format(UiText.flz(), ArchivePath(), longPath));
+            }
+            if (Mode != ArchiveMode.Create && Mode != ArchiveMode.Update)
+            {
+                throw new ApplicationException(string.Format(UiText.fma(), ArchivePath()));
+            }
+            if (index.FindEntry(shortPath, longPath) != null)
+            {
+                throw new ApplicationException(string.Format(UiText.fmb(), longPath, ArchivePath()));
+            }
+            var start = stream.Position;
+            using (var fs = new FileStream(longPath, FileMode.Open, FileAccess.Read, FileShare.Read))
+            {
+                if (compressed)
+                {
+                    using (var cs = new DeflateStream(stream, CompressionMode.Compress, true))
+                    {
+                        fs.CopyTo(cs);
+                    }
+                }
+                else fs.CopyTo(stream);
+            }
+            var length = stream.Position - start;
+            var myLongPath = longPath;
+            if (rootPath != string.Empty)
+            {
+                myLongPath = myLongPath.Substring(rootPath.Length + 1);
+            }
+            index.CreateFileEntry(shortPath, longPath, myLongPath, length, start, compressed);
+        }
+
+        internal bool ExtractFile(string shortPath, string longPath, string fullPath)
+        {
+            var result = false;
+            if (FileUtil.ecy(fullPath, 500))
+            {
+                RaiseFormatted(UiText.fmc(), longPath, shortPath, ArchivePath(), fullPath);
+            }
+            else
+            {
+                var nodeDir = index.FindEntry(shortPath, longPath);
+                if (nodeDir != null)
+                {
+                    using (var fs = new FileStream(fullPath, FileMode.CreateNew, FileAccess.Write))
+                    {
+                        stream.Seek(nodeDir.DataOffset, SeekOrigin.Begin);
+                        if (nodeDir.Compressed)
+                        {
+                            using (var ds = new DeflateStream(stream, CompressionMode.Decompress, true))
+                            {
+                                FileUtil.ecu(ds, fs, nodeDir.Size);
+                            }
+                        }
+                        else FileUtil.ecu(stream, fs, nodeDir.Size);
+                    }
+                    File.SetCreationTime(fullPath, nodeDir.CreationTime);
+                    File.SetLastWriteTime(fullPath, nodeDir.LastWriteTime);
+                    File.SetAttributes(fullPath, nodeDir.Attributes);
+                    result = true;
+                }
+                else
+                {
+                    RaiseFormatted(UiText.fmd(), longPath, shortPath, ArchivePath(), fullPath);
+                }
+            }
+            return result;
+        }
+
+        internal void AddBytes(string date, byte[] bytes, string fullPath, bool compressed)
+        {
+            if (stream == null)
+            {
+                throw new ApplicationException(string.Format(UiText.fme(), ArchivePath(), fullPath));
+            }
+            if (Mode != ArchiveMode.Create && Mode != ArchiveMode.Update)
+            {
+                throw new ApplicationException(string.Format(UiText.fma(), ArchivePath()));
+            }
+            if (index.FindEntry(date, fullPath) != null)
+            {
+                throw new ApplicationException(string.Format(UiText.fmf(), fullPath, ArchivePath()));
+            }
+            var start = stream.Position;
+            using (var ms = new MemoryStream(bytes))
+            {
+                if (compressed)
+                {
+                    using (var cs = new DeflateStream(stream, CompressionMode.Compress, true))
+                    {
+                        ms.CopyTo(cs);
+                    }
+                }
+                else ms.CopyTo(stream);
+            }
+            var length = stream.Position - start;
+            index.CreateEntry(date, fullPath, bytes.Length, length, start, compressed);
+        }
+
+        internal bool ReadFileBytes(string date, string fullPath, out byte[] bytes)
+        {
+            var result = false;
+            bytes = null;
+            var nodeDir = index.FindEntry(date, fullPath);
+            if (nodeDir != null)
+            {
+                bytes = new byte[nodeDir.Size];
+                using (var ms = new MemoryStream(bytes, true))
+                {
+                    stream.Seek(nodeDir.DataOffset, SeekOrigin.Begin);
+                    if (nodeDir.Compressed)
+                    {
+                        using (var ds = new DeflateStream(stream, CompressionMode.Decompress, true))
+                        {
+                            FileUtil.ecu(ds, ms, nodeDir.Size);
+                        }
+                    }
+                    else FileUtil.ecu(stream, ms, nodeDir.Size);
+                }
+                result = true;
+            }
+            else
+            {
+                RaiseMessage(UiText.fmg() + fullPath + UiText.fmh() + date + UiText.fmi() + ArchivePath() + UiText.fmj());
+            }
+            return result;
+        }
+
+        internal ExtractResult ExtractToStream(Stream outStream, string date, string fullPath)
+        {
+            var result = ExtractResult.NotFound;
+            var nodeDir = index.FindEntry(date, fullPath);
+            if (nodeDir != null)
+            {
+                stream.Seek(nodeDir.DataOffset, SeekOrigin.Begin);
+                if (nodeDir.Compressed)
+                {
+                    using (var deflate = new DeflateStream(stream, CompressionMode.Decompress, true))
+                    {
+                        result = FileUtil.ecv(outStream, deflate, nodeDir.Size) ? ExtractResult.Succeeded : ExtractResult.Failed;
+                    }
+                }
+                else result = FileUtil.ecv(outStream, stream, nodeDir.Size) ? ExtractResult.Succeeded : ExtractResult.Failed;
+            }
+            return result;
+        }
+
+        internal string ArchivePath()
+        {
+            return archivePath;
+        }
+
+        private string IndexBackupPath()
+        {
+            return ArchivePath() + UiText.fmk();
+        }
+
+        private void SaveIndexBackup()
+        {
+            var allSnapInfo = index.Serialize();
+            File.WriteAllText(IndexBackupPath(), allSnapInfo, Encoding.UTF8);
+        }
+
+        private bool LoadIndexBackup()
+        {
+            var loaded = false;
+            if (FileUtil.ecy(IndexBackupPath(), 500))
+            {
+                var allInfo = File.ReadAllText(IndexBackupPath(), Encoding.UTF8);
+                index = new ArchiveIndex(allInfo);
+                loaded = true;
+            }
+            return loaded;
+        }
+
+        private void RemoveIndexBackup()
+        {
+            FileUtil.ecu(IndexBackupPath(), true);
+        }
+
+        private static void RaiseMessage(string message)
+        {
+            RaiseNotified(new ArchiveMessageArgs(message));
+        }
+
+        internal static event EventHandler<ArchiveMessageArgs> Notified;
+
+        internal static void RaiseNotified(ArchiveMessageArgs e)
+        {
+            Notified?.Invoke(null, e);
+        }
+
+        internal static void RaiseFormatted(string format, params object[] args)
+        {
+            RaiseMessage(string.Format(format, args));
+        }
+
+        internal List<string> ListFiles()
+        {
+            return index.ListFolders();
+        }
+
+        internal void ExtractAll(string destinationFolder)
+        {
+            var folders = index.ListPaths();
+            var roots = index.ListFolders();
+            if (roots.Count != 1)
+            {
+                throw new ApplicationException(string.Format(UiText.fml(), roots.Count));
+            }
+            var root = roots[0];
+            var basePath = Path.GetFullPath(string.IsNullOrEmpty(destinationFolder) ? "." : destinationFolder)
+                               .TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar)
+                           + Path.DirectorySeparatorChar;
+            foreach (var folder in folders)
+            {
+                var fullPath = Path.Combine(destinationFolder, folder);
+                if (!Path.GetFullPath(fullPath).StartsWith(basePath, StringComparison.OrdinalIgnoreCase))
+                {
+                    continue;
+                }
+                Directory.CreateDirectory(Path.GetDirectoryName(fullPath));
+                ExtractFile(root, folder, fullPath);
+            }
+        }
+
+        private static readonly string Trailer = UiText.fmm();
+
+        #endregion METHODS
+
+        #region INTERNALS
+
+        internal class ArchiveMessageArgs : EventArgs
+        {
+            #region CONSTRUCTORS
+
+            internal ArchiveMessageArgs(string message)
+            {
+                SetMessage(message);
+            }
+
+            #endregion CONSTRUCTORS
+
+            #region METHODS
+
+            internal string GetMessage()
+            {
+                return message;
+            }
+
+            internal void SetMessage(string value)
+            {
+                message = value;
+            }
+
+            private string message;
+
+            #endregion METHODS
+        }
+
+        #endregion INTERNALS
+
+        #region FIELDS
+
+        internal string rootPath = string.Empty;
+        internal ArchiveMode Mode;
+        private readonly string archivePath = string.Empty;
+        private FileStream stream;
+        private ArchiveIndex index;
+
+        #endregion FIELDS
+    }
+
+    #endregion CLASSES
+
+    #region CLASSES
+
+    internal class ArchiveEntry
+    {
+        #region CONSTRUCTORS
+
+        internal ArchiveEntry()
+        {
+        }
+
+        internal ArchiveEntry(string dataString)
+        {
+            string tmpHeader;
+            string tmpInfo;
+            var nodeFiles = dataString.Split(Separator);
+            foreach (var t in nodeFiles)
+            {
+                if (PairParser.eel(t, out tmpHeader, out tmpInfo))
+                {
+                    if (tmpHeader == UiText.fmx())
+                    {
+                        FileName = PairParser.eew(tmpInfo);
+                    }
+                    else if (tmpHeader == UiText.fmy())
+                    {
+                        FolderIndex = int.Parse(tmpInfo, NumberStyles.None, CultureInfo.InvariantCulture);
+                    }
+                    else if (tmpHeader == UiText.fmz())
+                    {
+                        CreationTime = PairParser.eel(tmpInfo);
+                    }
+                    else if (tmpHeader == UiText.fna())
+                    {
+                        LastWriteTime = PairParser.eel(tmpInfo);
+                    }
+                    else if (tmpHeader == UiText.fnb())
+                    {
+                        Attributes = (FileAttributes) int.Parse(tmpInfo, NumberStyles.None, CultureInfo.InvariantCulture);
+                    }
+                    else if (tmpHeader == UiText.fnc())
+                    {
+                        Size = long.Parse(tmpInfo, NumberStyles.None, CultureInfo.InvariantCulture);
+                    }
+                    else if (tmpHeader == UiText.fnd())
+                    {
+                        Compressed = bool.Parse(tmpInfo);
+                    }
+                    else if (tmpHeader == UiText.fne())
+                    {
+                        DataOffset = long.Parse(tmpInfo, NumberStyles.None, CultureInfo.InvariantCulture);
+                    }
+                    else if (tmpHeader == UiText.fnf())
+                    {
+                        StartOffset = long.Parse(tmpInfo, NumberStyles.None, CultureInfo.InvariantCulture);
+                    }
+                }
+            }
+        }
+
+        #endregion CONSTRUCTORS
+
+        #region METHODS
+
+        internal string Serialize()
+        {
+            var allInfo = string.Empty 
+                          + PairParser.eet(UiText.fmx(), PairParser.eey(FileName))
+                          + UiText.eto() + PairParser.eel(UiText.fmy(), FolderIndex) + UiText.eto() 
+                          + PairParser.eet(UiText.fmz(), PairParser.eel(CreationTime)) + UiText.eto() 
+                          + PairParser.eet(UiText.fna(), PairParser.eel(LastWriteTime)) + UiText.eto() 
+                          + PairParser.eel(UiText.fnb(), (int) Attributes) + UiText.eto() 
+                          + PairParser.eel(UiText.fnc(), Size) 
+                          + UiText.eto() + PairParser.eel(UiText.fnd(), Compressed) 
+                          + UiText.eto() + PairParser.eel(UiText.fne(), DataOffset) 
+                          + UiText.eto() + PairParser.eel(UiText.fnf(), StartOffset);
+            return allInfo;
+        }
+        #endregion METHODS
+        #region FIELDS
+        private const char Separator = '|';
+        internal string FileName = string.Empty;
+        internal int FolderIndex = -1;
+        internal DateTime CreationTime = DateTime.MinValue;
+        internal DateTime LastWriteTime = DateTime.MinValue;
+        internal FileAttributes Attributes;
+        internal long Size;
+        internal bool Compressed;
+        internal long DataOffset;
+        internal long StartOffset;
+        private const string FileNameTag = "fN";
+        private const string FolderIndexTag = "fDI";
+        private const string CreationTimeTag = "fCT";
+        private const string LastWriteTimeTag = "fLWT";
+        private const string AttributesTag = "fA";
+        private const string LengthTag = "fL";
+        private const string CompressedTag = "c";
+        private const string StreamOffsetTag = "sO";
+        private const string StreamLengthTag = "sL";
+        #endregion FIELDS
+    }
+
+    internal class ArchiveIndex
+    {
+        #region CONSTRUCTORS
+        internal ArchiveIndex()
+        {
+        }
+
+        internal ArchiveIndex(string dataString)
+        {
+            string tmpHeader;
+            string tmpInfo;
+            var tmpDirectory = string.Empty;
+            var nodeFiles = dataString.Split(RecordSeparator);
+            foreach (var t in nodeFiles)
+            {
+                if (PairParser.eel(t, out tmpHeader, out tmpInfo))
+                {
+                    if (tmpHeader == UiText.fmp())
+                    {
+                        var dir = PairParser.eew(tmpInfo);
+                        folders.Add(dir);
+                        folderLookup.Add(dir, folders.Count - 1);
+                    }
+                    else if (tmpHeader == UiText.fmq())
+                    {
+                        var nodeAttrs = tmpInfo.Split(FieldSeparator);
+                        foreach (var n in nodeAttrs)
+                        {
+                            string tmp1;
+                            string tmp2;
+                            if (PairParser.eel(n, out tmp1, out tmp2))
+                            {
+                                if (tmp1 == UiText.fmr())
+                                {
+                                    tmpDirectory = tmp2;
+                                }
+                                else if (tmp1 == UiText.fms())
+                                {
+                                    var nd = new ArchiveEntry(tmp2);
+                                    AddEntry(tmpDirectory, nd);
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+        }
+        #endregion CONSTRUCTORS
+
+        #region METHODS
+        private int FolderIndexOf(string folder)
+        {
+            var i = 0;
+            for (; i < folders.Count; i++)
+            {
+                if (string.Compare(folder, folders[i], true) == 0)
+                {
+                    break;
+                }
+            }
+            if (i >= folders.Count)
+            {
+                return -1;
+            }
+            return i;
+        }
+
+        private int GetOrAddFolder(string folder)
+        {
+            var folderIndex = FolderIndexOf(folder);
+            if (folderIndex == -1)
+            {
+                folders.Add(folder);
+                folderIndex = folders.Count - 1;
+                folderLookup.Add(folder, folderIndex);
+            }
+            return folderIndex;
+        }
+
+        private void AddEntry(string date, ArchiveEntry entry)
+        {
+            var folderIndex = entry.FolderIndex;
+            if (entries.ContainsKey(date))
+            {
+                var files = entries[date];
+                if (files.ContainsKey(folderIndex))
+                {
+                    files[folderIndex].Add(entry);
+                }
+                else
+                {
+                    files.Add(folderIndex, new List<ArchiveEntry> { entry });
+                }
+            }
+            else
+            {
+                var files = new Dictionary<int, List<ArchiveEntry>>();
+                files.Add(folderIndex, new List<ArchiveEntry> { entry });
+                entries.Add(date, files);
+            }
+        }
+
+        internal string Serialize()
+        {
+            var result = string.Empty;
+            var n = 0;
+            foreach (var d in folders)
+            {
+                n += UiText.fmt().Length + d.Length + 1;
+            }
+            var sb = new StringBuilder(string.Empty, n);
+            foreach (var d in folders)
+            {
+                if (sb.Length > 0)
+                {
+                    sb.Append(RecordSeparator);
+                }
+                sb.Append(UiText.fmt() + PairParser.eey(d));
+            }
+            result += sb.ToString();
+            n = 0;
+            foreach (var t in entries.Keys)
+            {
+                foreach (var d in entries[t].Keys)
+                {
+                    n += UiText.fmu().Length + entries[t][d].Count * 100 + 1;
+                }
+            }
+            sb = new StringBuilder(string.Empty, n);
+            foreach (var t in entries.Keys)
+            {
+                sb.Append(RecordSeparator);
+                sb.Append(UiText.fmu());
+                sb.Append(UiText.fmv());
+                sb.Append(t);
+                foreach (var d in entries[t].Keys)
+                {
+                    foreach (var nd in entries[t][d])
+                    {
+                        sb.Append(FieldSeparator);
+                        sb.Append(UiText.fmw());
+                        sb.Append(nd.Serialize());
+                    }
+                }
+            }
+            result += sb.ToString();
+            return result;
+        }
+
+        internal ArchiveEntry FindEntry(string date, string longPath)
+        {
+            ArchiveEntry result = null;
+            if (entries.ContainsKey(date))
+            {
+                var files = entries[date];
+                var dirIndex = -1;
+                var directoryName = Path.GetDirectoryName(longPath);
+                for (var i = 0; i < folders.Count; i++)
+                {
+                    if (string.Compare(folders[i], directoryName, true) == 0)
+                    {
+                        dirIndex = i;
+                        break;
+                    }
+                }
+                if (dirIndex > -1 && files.ContainsKey(dirIndex))
+                {
+                    var dirNodeFiles = files[dirIndex];
+                    if (dirNodeFiles != null)
+                    {
+                        var fName = Path.GetFileName(longPath);
+                        foreach (var entry in dirNodeFiles)
+                        {
+                            if (string.Compare(entry.FileName, fName, true) == 0)
+                            {
+                                result = entry;
+                                break;
+                            }
+                        }
+                    }
+                }
+            }
+            return result;
+        }
+
+        internal List<string> ListFolders()
+        {
+            return entries.Keys.ToList();
+        }
+
+        internal List<string> ListPaths()
+        {
+            var result = new List<string>();
+            foreach (var t in entries.Keys)
+            {
+                foreach (var d in entries[t].Keys)
+                {
+                    foreach (var nd in entries[t][d])
+                    {
+                        var fullPath = Path.Combine(folders[nd.FolderIndex], nd.FileName);
+                        result.Add(fullPath);
+                    }
+                }
+            }
+            return result;
+        }
+
+        internal ArchiveEntry CreateFileEntry(string shortPath, string longPath, string name, long length, long offset, bool compressed)
+        {
+            FileInfo tmpFileInfo = null;
+            try
+            {
+                tmpFileInfo = new FileInfo(longPath);
+            }
+            catch (Exception ex)
+            {
+                ArchiveFile.RaiseFormatted(UiText.fmn(), longPath, ex.Message);
+                return null;
+            }
+            var nodeDir = new ArchiveEntry
+                          {
+                              FileName = Path.GetFileName(longPath),
+                              FolderIndex = GetOrAddFolder(Path.GetDirectoryName(name)),
+                              CreationTime = tmpFileInfo.CreationTime,
+                              LastWriteTime = tmpFileInfo.LastWriteTime,
+                              Attributes = tmpFileInfo.Attributes,
+                              Size = tmpFileInfo.Length,
+                              StartOffset = length,
+                              DataOffset = offset,
+                              Compressed = compressed
+                          };
+            AddEntry(shortPath, nodeDir);
+            return nodeDir;
+        }
+
+        internal ArchiveEntry CreateEntry(string date, string shortPath, long length,
+            long offset, long offsetFiles, bool compressed)
+        {
+            var nodeDir = new ArchiveEntry
+                          {
+                              FileName = shortPath,
+                              FolderIndex = GetOrAddFolder(string.Empty),
+                              CreationTime = DateTime.ParseExact(date, UiText.fmo(), CultureInfo.InvariantCulture),
+                              Attributes = FileAttributes.Normal,
+                              Size = length,
+                              StartOffset = offset,
+                              DataOffset = offsetFiles,
+                              Compressed = compressed
+                          };
+            nodeDir.LastWriteTime = nodeDir.CreationTime;
+            AddEntry(date, nodeDir);
+            return nodeDir;
+        }
+
+        #endregion METHODS
+
+        #region FIELDS
+
+        private const char RecordSeparator = '§';
+        private const char FieldSeparator = '¦';
+        private Dictionary<string, int> folderLookup = new Dictionary<string, int>();
+        private List<string> folders = new List<string>();
+        private Dictionary<string, Dictionary<int, List<ArchiveEntry>>> entries = new Dictionary<string, Dictionary<int, List<ArchiveEntry>>>();
+
+        #endregion FIELDS
+    }
+
+    #endregion CLASSES
+    #endregion INTERNAL
+}

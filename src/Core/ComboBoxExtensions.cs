@@ -1,0 +1,53 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace Core
+{
+	internal static class ComboBoxExtensions
+	{
+		private const int MaxDropDownWidth = 500;
+
+		internal static void SelectFirstIfNone(this ComboBox comboBox)
+		{
+			if (comboBox.Items.Count > 0 && comboBox.SelectedItem == null)
+			{
+				comboBox.SelectedIndex = 0;
+			}
+		}
+
+		internal static void SelectWhere(this ComboBox comboBox, Func<object, bool> predicate)
+		{
+			foreach (object obj in comboBox.Items)
+			{
+				if (predicate(obj))
+				{
+					comboBox.SelectedItem = obj;
+					break;
+				}
+			}
+		}
+
+		internal static void FitDropDownWidth(this ComboBox comboBox)
+		{
+			// Only ever widens from the current DropDownWidth, and caps measured widths at
+			// MaxDropDownWidth.
+			int num = comboBox.DropDownWidth;
+			using (Graphics graphics = comboBox.CreateGraphics())
+			{
+				foreach (object obj in comboBox.Items)
+				{
+					int num2 = (int)graphics.MeasureString(obj.ToString(), comboBox.Font).Width;
+					if (num < num2)
+					{
+						num = ((num2 < MaxDropDownWidth) ? num2 : MaxDropDownWidth);
+					}
+				}
+			}
+			// Rows visible without scrolling. DropDownHeight 106 and ItemHeight 15 give 7, so 7 or
+			// fewer items take off the scrollbar width.
+			int num3 = comboBox.DropDownHeight / comboBox.ItemHeight;
+			comboBox.DropDownWidth = num - ((comboBox.Items.Count <= num3) ? SystemInformation.VerticalScrollBarWidth : 0);
+		}
+	}
+}

@@ -1,0 +1,173 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using a;
+using App.Archiving;
+using App.Filtering;
+using DriveSnap.Providers;
+
+namespace Core
+{
+    /// <summary>
+    /// Writes the checked entries into one archive: first a text record describing them, then each
+    /// picked snapshot's file. It reports progress and can stop part-way.
+    /// </summary>
+    internal class ExportJob : Job
+    {
+        private List<DriveTextFormatter> tempItemDataList;
+
+
+        internal void Start(List<DriveTextFormatter> itemDataList, string dirpath)
+        {
+            this.tempItemDataList = itemDataList;
+            this.location = dirpath;
+            base.abp();
+        }
+
+        /// <summary>
+        /// Entries are matched by reference on the wrapped object, so the copies built in GetData
+        /// never match; only the original objects do.
+        /// </summary>
+        bool isItemInList(DriveTextFormatter id)
+        {
+            foreach (DriveTextFormatter temp in tempItemDataList)
+            {
+                if (id.coo() == temp.coo())
+                    return true;
+            }
+
+            return false;
+        }
+
+        internal override void Execute()
+        {
+            List<string> hashedFilePathList;
+            int numCheckedDrives, numCheckedDecks, numHashed;
+            // The list of files to copy and the summary counts are built before the archive is
+            // opened.
+            string data = GetData(out hashedFilePathList, out numCheckedDrives, out numCheckedDecks, out numHashed);
+
+            // The handler is attached to a static event, so it is detached again after the try
+            // block; an exception thrown inside the catch would leave it attached.
+            ArchiveFile.Notified += new EventHandler<ArchiveFile.ArchiveMessageArgs>(OnProgress);
+
+            try
+            {
+                ArchiveFile archive = new ArchiveFile(this.location, ArchiveFile.ArchiveMode.Export);
+                archive.rootPath = CacheManager.DataFolder;
+                string filesFolder = CacheManager.GetFilesFolder();
+                // The same time-based name is used for the data record and every file, so all of
+                // them go into one entry group in the archive.
+                string tempDateTime = DateTime.Now.ToString(UiText.fmo());
+                byte[] dataAsBytes = Encoding.UTF8.GetBytes(data);
+                archive.AddBytes(tempDateTime, dataAsBytes, UiText.fds(), true);
+
+                bool cancelled = false;
+
+                foreach (string filepath in hashedFilePathList)
+                {
+                    // Cancellation is checked before each file; the archive is still closed, and
+                    // the partial file is then deleted.
+                    cancelled = this.abo();
+                    if (cancelled)
+                        break;
+
+                    archive.AddFile(tempDateTime, Path.Combine(filesFolder, filepath), true);
+                }
+
+                archive.Close();
+
+                if (!cancelled)
+                {
+                    abk(UiText.hep() + Environment.NewLine +
+                        UiText.fju() + this.location + UiText.fto() + Environment.NewLine +
+                        UiText.heq() + TextFormatter.efd(UiText.fut(), numCheckedDrives) + UiText.eqf() +
+                        TextFormatter.efd(UiText.fuu(), numCheckedDecks) + UiText.eqf() +
+                        TextFormatter.efd(UiText.flb(), numHashed) + UiText.ezp());
+                }
+                else
+                {
+                    vm(UiText.her() + Environment.NewLine +
+                        UiText.fju() + this.location + UiText.fto() + Environment.NewLine +
+                        UiText.hdw());
+
+                    FileUtil.ecu(this.location, true);
+                }
+            }
+            catch (Exception ex)
+            {
+                vm(UiText.hes() + this.location + UiText.gzd() + ex.Message);
+            }
+
+            ArchiveFile.Notified -= new EventHandler<ArchiveFile.ArchiveMessageArgs>(OnProgress);
+        }
+
+        private void OnProgress(object sender, ArchiveFile.ArchiveMessageArgs e)
+        {
+            CacheManager.LogMessage(e.GetMessage(), false);
+            vm(e.GetMessage());
+        }
+
+        /// <summary>
+        /// Rebuilds each checked location with only its checked groups, and each group with only
+        /// its checked snapshots, so unchecked entries are left out of the export. An unchecked
+        /// group is skipped along with its snapshots.
+        /// </summary>
+        private string GetData(out List<string> hashedFilePathList, out int numCheckedDrives, out int numCheckedDecks, out int numHashed)
+        {
+            string data = string.Empty;
+
+            hashedFilePathList = new List<string>();
+            numCheckedDrives = numCheckedDecks = numHashed = 0;
+            foreach (DriveTextFormatter id in tempItemDataList)
+            {
+                LocationBase fileDrive;
+                if ((fileDrive = id.coo() as LocationBase) != null)
+                {
+                    numCheckedDrives++;
+                    LocationBase chunk = fileDrive.Reconstruct(true);
+                    chunk.Expanded = true;
+                    chunk.SnapGroups = new List<SnapGroup>();
+                    foreach (SnapGroup fr in fileDrive.SnapGroups)
+                    {
+                        if (isItemInList(new DriveTextFormatter(fr)))
+                        {
+                            numCheckedDecks++;
+                            SnapGroup file = new SnapGroup(fr.Serialize(true));
+                            file.Expanded = true;
+                            chunk.SnapGroups.Add(file);
+                            file.Snapshots = new List<Snapshot>();
+                            foreach (Snapshot fi in fr.Snapshots)
+                            {
+                                if (isItemInList(new DriveTextFormatter(fi)))
+                                {
+                                    numHashed++;
+                                    file.Snapshots.Add(fi);
+                                    hashedFilePathList.Add(fi.FileName());
+                                }
+                            } // end foreach
+                        }
+                    } // end foreach
+
+                    // Records are separated by newlines, and each one starts with a marker for its
+                    // location type. A location of any other type gets no marker.
+                    if (!String.IsNullOrEmpty(data))
+                        data += Environment.NewLine;
+
+                    if (fileDrive is RemovableVolume)
+                        data += UiText.fvh();
+                    else if (fileDrive is FolderLocation)
+                        data += UiText.fvi();
+                    else if (fileDrive is FixedVolume)
+                        data += UiText.fvj();
+                    data += chunk.Serialize(true);
+                }
+            } // end foreach
+
+            return data;
+        }
+
+        private string location = string.Empty;
+    } // end class
+} // end namespace

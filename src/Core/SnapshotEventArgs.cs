@@ -1,0 +1,32 @@
+using System;
+using App.Archiving;
+
+namespace Core
+{
+	#region SnapshotEventArgs
+    /// <summary>
+    /// Carries the selected item; it may be null, which both controls use to mean nothing is
+    /// selected.
+    /// </summary>
+    internal class SnapshotEventArgs : EventArgs
+    {
+        private ScheduleRule item;
+
+        internal SnapshotEventArgs(ScheduleRule hardlink)
+        {
+            // The item is set only at construction, so handlers all see the same value.
+            SetSnapshotItem(hardlink);
+        }
+
+        internal ScheduleRule GetSnapshotItem()
+        {
+            return item;
+        }
+
+        private void SetSnapshotItem(ScheduleRule e)
+        {
+            item = e;
+        }
+    }
+	#endregion
+}
