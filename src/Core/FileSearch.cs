@@ -3,6 +3,7 @@ using DriveSnap;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
+using a;
 
 namespace Core
 {

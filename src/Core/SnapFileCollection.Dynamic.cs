@@ -4,6 +4,7 @@ using System.Linq;
 using System.IO;
 using App.Archiving;
 using DriveSnap;
+using a;
 
 namespace Core
 {

@@ -5,6 +5,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using App.Archiving;
 using DriveSnap.Properties;
+using a;
 
 namespace DriveSnap
 {

@@ -1,4 +1,5 @@
 using System.Windows.Forms;
+using a;
 namespace DriveSnap
 {
 	public partial class EditFolderDialog : System.Windows.Forms.Form

@@ -3,6 +3,7 @@ using System.Windows.Forms;
 using System.Collections.Generic;
 using App.Archiving;
 using Core;
+using a;
 namespace DriveSnap
 {
 	/// <summary>

@@ -8,6 +8,7 @@ using System.Text;
 using System.Windows.Forms;
 using App.Archiving;
 using Core;
+using a;
 
 namespace DriveSnap
 {

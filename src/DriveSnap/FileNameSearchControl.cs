@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using App.Archiving;
 using Core;
+using a;
 
 namespace DriveSnap
 {

@@ -6,6 +6,7 @@ using App.Archiving;
 using App.Filtering;
 using Core;
 using DriveSnap.Providers;
+using a;
 
 namespace DriveSnap
 {

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Drawing;
 using App.Archiving;
+using a;
 
 namespace DriveSnap
 {

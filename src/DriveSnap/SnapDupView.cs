@@ -9,6 +9,7 @@ using App.Archiving;
 using App.Filtering;
 using App.Localization;
 using Core;
+using a;
 
 namespace DriveSnap
 {

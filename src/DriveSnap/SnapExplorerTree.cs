@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using System.Runtime.InteropServices;
 using Core;
 using App.Archiving;
+using a;
 
 namespace DriveSnap
 {

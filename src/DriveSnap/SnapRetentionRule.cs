@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Windows.Forms;
 using Microsoft.Win32;
+using a;
 
 namespace DriveSnap {
 	/// <summary>

@@ -7,6 +7,7 @@ using System.Text;
 using System.Windows.Forms;
 using App.Archiving;
 using Core;
+using a;
 
 
 namespace DriveSnap

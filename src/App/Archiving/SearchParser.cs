@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using App.Filtering;
 using Core;
+using a;
 
 namespace App.Archiving
 {

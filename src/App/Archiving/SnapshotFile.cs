@@ -6,6 +6,7 @@ using System.IO;
 using Core;
 using System.Globalization;
 using System.IO.Compression;
+using a;
 
 namespace App.Archiving
 {

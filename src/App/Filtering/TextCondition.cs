@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using App.Archiving;
 using Core;
+using a;
 
 namespace App.Filtering
 {

@@ -1,5 +1,6 @@
 using App.Archiving;
 using Core;
+using a;
 
 namespace App.Filtering
 {

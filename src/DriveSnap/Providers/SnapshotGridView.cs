@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using System.Drawing;
 using App.Archiving;
 using SnapshotEventArgs = Core.SnapshotEventArgs;
+using a;
 
 namespace DriveSnap.Providers
 {

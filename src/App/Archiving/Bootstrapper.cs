@@ -1,0 +1,8 @@
+using System;
+
+namespace App.Archiving
+{
+    internal static class Bootstrapper
+    {
+    }
+}

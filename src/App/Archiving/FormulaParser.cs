@@ -1,0 +1,9 @@
+using System;
+using System.Windows.Forms;
+
+namespace App.Archiving
+{
+    internal static class FormulaParser
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using System;
+
+namespace a
+{
+    internal class fw
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using System;
+
+namespace App.Filtering
+{
+    internal class VariableReference : RuleNode
+    {
+    }
+}

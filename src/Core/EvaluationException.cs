@@ -1,0 +1,8 @@
+using System;
+
+namespace Core
+{
+    internal class EvaluationException : Exception
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using System;
+using System.Windows.Forms;
+
+namespace DriveSnap
+{
+    public class BetterGridView : DataGridView
+    {
+        public class CellEventArgs : EventArgs
+        {
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using System;
+
+namespace DriveSnap
+{
+    internal class DupSelection
+    {
+    }
+}

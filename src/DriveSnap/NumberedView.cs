@@ -1,0 +1,8 @@
+using System;
+
+namespace DriveSnap
+{
+    public class NumberedView : View
+    {
+    }
+}

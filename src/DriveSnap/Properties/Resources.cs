@@ -1,0 +1,8 @@
+using System;
+
+namespace DriveSnap.Properties
+{
+    internal static class Resources
+    {
+    }
+}

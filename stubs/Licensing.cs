@@ -1,0 +1,14 @@
+// Stand-in: see README.
+using System;
+
+namespace Licensing
+{
+    internal class License
+    {
+        internal enum Validation { Revoked }
+    }
+
+    internal static class LicenseValidator
+    {
+    }
+}

@@ -1,0 +1,80 @@
+// Stand-in for the program's other hidden string tables: each member returns its own name.
+namespace DriveSnap
+{
+    internal static class Strings
+    {
+        internal static class PCD_Backup_Dialog
+        {
+            public const string SortableSnapDateNumerics = "SortableSnapDateNumerics";
+        }
+        internal static class PCD_Generic
+        {
+            public const string Blank = "Blank";
+            public const string Comma = "Comma";
+            public const string Quant_Days_Label = "Quant_Days_Label";
+            public const string Quant_Hrs_Label = "Quant_Hrs_Label";
+            public const string Quant_Min_Label = "Quant_Min_Label";
+            public const string Quant_Sec_Label = "Quant_Sec_Label";
+            public const string Seconds = "Seconds";
+            public const string TimeFormatSeconds = "TimeFormatSeconds";
+            public const string TimeFormatWithHours = "TimeFormatWithHours";
+            public const string TimeLongTrailer = "TimeLongTrailer";
+            public const string TimeLongWithDays = "TimeLongWithDays";
+            public const string TimeLongWithHours = "TimeLongWithHours";
+            public const string TimeLongWithMinutes = "TimeLongWithMinutes";
+            public const string TimeLongWithoutMinutes = "TimeLongWithoutMinutes";
+        }
+        internal static class PCD_Snap_Log
+        {
+            public const string BuildTimestamp = "BuildTimestamp";
+            public const string CaveFileDate = "CaveFileDate";
+            public const string ElapsedTimePrefix = "ElapsedTimePrefix";
+            public const string LocaleTime = "LocaleTime";
+            public const string LocaleTimeWithMs = "LocaleTimeWithMs";
+            public const string MillisecondsWithThousands = "MillisecondsWithThousands";
+            public const string RemainingTimePrefix = "RemainingTimePrefix";
+            public const string SortableSnapDate = "SortableSnapDate";
+            public const string TimeMachineDefault = "TimeMachineDefault";
+            public const string TimespanFormat = "TimespanFormat";
+        }
+        internal static class PCD_SplashScreen
+        {
+            public const string FormDefaultInterval = "FormDefaultInterval";
+            public const string FormETA = "FormETA";
+            public const string FormatTenMillionths = "FormatTenMillionths";
+            public const string FormatTenThousandths = "FormatTenThousandths";
+        }
+    }
+
+    internal static class MainUIstrings
+    {
+        internal static class Contextual_Help
+        {
+            public const string Snap_Subfolder_Dialog_Alert = "Snap_Subfolder_Dialog_Alert";
+            public const string Snap_Subfolder_Dialog_Needs_Cap_Left = "Snap_Subfolder_Dialog_Needs_Cap_Left";
+            public const string Snap_Subfolder_Dialog_Needs_Cap_Right = "Snap_Subfolder_Dialog_Needs_Cap_Right";
+            public const string Snap_Subfolder_Dialog_Suggestion_Tip = "Snap_Subfolder_Dialog_Suggestion_Tip";
+        }
+    }
+
+    internal static class k
+    {
+        public const string Slash = "Slash";
+        public const string StarterOrange = "StarterOrange";
+    }
+
+    internal static class Generic
+    {
+        public const string Name_Product = "Name_Product";
+    }
+
+    internal static class KeyValueIO
+    {
+        public const string keyValueBridge = "keyValueBridge";
+    }
+
+    internal static class GeneratedValue
+    {
+        public const string ExecutableName = "ExecutableName";
+    }
+}

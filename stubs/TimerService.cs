@@ -1,0 +1,9 @@
+// Stand-in: see README.
+using System;
+
+namespace Core
+{
+    internal static class TimerService
+    {
+    }
+}

@@ -1,0 +1,13 @@
+// Stand-in: see README.
+using System;
+
+namespace App.Archiving
+{
+    internal static class VolumeLookup
+    {
+    }
+
+    internal class VolumeIdentity
+    {
+    }
+}
