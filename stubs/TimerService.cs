@@ -1,9 +1,23 @@
-// Stand-in: see README.
+// Stand-in for the Windows wake timer (waking the machine for a scheduled snapshot): none is available here, so no timer is ever set.
 using System;
 
 namespace Core
 {
     internal static class TimerService
     {
+        internal static DateTime enu()
+        {
+            return DateTime.MinValue;
+        }
+
+        internal static bool env()
+        {
+            return false;
+        }
+
+        internal static bool env(DateTime time)
+        {
+            return false;
+        }
     }
 }

@@ -15,5 +15,7 @@ namespace Core
 			}
 			return array;
 		}
+
+		internal static T[] efw<T>(int count) where T : new() => CreateArray<T>(count);
 	}
 }

@@ -48,6 +48,10 @@ namespace Core
 			}
 		}
 
+		internal void Stop() => End();
+
+		internal void egf() => End();
+
 		internal void End()
 		{
 			try

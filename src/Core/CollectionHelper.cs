@@ -20,5 +20,7 @@ namespace Core
 			}
 			return result;
 		}
+
+		internal static List<T> efx(List<T> source) => Snapshot(source);
 	}
 }

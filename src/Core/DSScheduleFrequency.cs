@@ -57,6 +57,16 @@ namespace Core
 		internal abstract string Serialize();
 
 		/// <summary>
+		/// The kind of schedule, as shown in the schedule list.
+		/// </summary>
+		internal string abq() => GetPrefix();
+
+		/// <summary>
+		/// The days it runs on, as shown in the schedule list.
+		/// </summary>
+		internal string abk() => Describe();
+
+		/// <summary>
 		/// Gets an instance of us given a string
 		/// </summary>
 		/// <param name="s"></param>
@@ -234,7 +244,7 @@ namespace DriveSnap.Providers
 		{
 			// Days are written in list order, joined by the list delimiter, after the run-on
 			// prefix.
-			return UiText.RunOnPrefix() + Describe();
+			return UiText.WeeklyKeyword() + Describe();
 		}
 
 		internal List<DayOfWeek> days = new List<DayOfWeek>();
@@ -310,7 +320,7 @@ namespace DriveSnap.Providers
 
 		internal override string Serialize()
 		{
-			return UiText.RunOnMonthPrefix() + Describe();
+			return UiText.MonthlyKeyword() + Describe();
 		}
 
 		internal List<int> days = new List<int>();

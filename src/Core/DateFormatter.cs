@@ -21,5 +21,19 @@ namespace Core
 		{
 			return DateTimeFormatter.FormatDateOrEmpty(value);
 		}
+
+		internal static long eft(DateTime value) => ToUnixSeconds(value);
+
+		internal static string FriendlyString(DateTime value) => ToFriendlyString(value);
+
+		internal static string Format(DateTime value) => ToFriendlyString(value);
+
+		internal static string efu(DateTime value) => ToFriendlyString(value);
+
+		internal static string efv(DateTime value) => ToFriendlyString(value);
+
+		internal static string FormatFull(DateTime value) => ToDisplayString(value);
+
+		internal static string FriendlyStringFromISO8601(DateTime value) => ToDisplayString(value);
 	}
 }

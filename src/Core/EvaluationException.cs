@@ -4,5 +4,8 @@ namespace Core
 {
     internal class EvaluationException : Exception
     {
+        internal EvaluationException(string name) : base(name)
+        {
+        }
     }
 }

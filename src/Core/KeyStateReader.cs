@@ -5,9 +5,6 @@ namespace Core
 {
 	internal class KeyStateReader
 	{
-		[DllImport("user32", EntryPoint = "GetKeyState")]
-		private static extern short GetKeyState(int virtualKey);
-
 		private KeyStateReader()
 		{
 		}
@@ -16,7 +13,7 @@ namespace Core
 		{
 			// GetKeyState sets the high bit when the key is down and the low bit when toggled. On
 			// little-endian Windows, byte 1 is the high byte and byte 0 the low byte.
-			byte[] array = System.BitConverter.GetBytes(KeyStateReader.GetKeyState((int)key));
+			byte[] array = System.BitConverter.GetBytes(NativeKeyState.GetKeyState((int)key));
 			bool flag = array[0] > 0;
 			bool flag2 = array[1] > 0;
 			return new KeyState(key, flag2, flag);

@@ -77,6 +77,10 @@ namespace Core
                     VariableChecker checker = new VariableChecker();
                     condition.Accept(checker);
                 }
+                else
+                {
+                    throw new SyntaxException(a.UiText.fjs());
+                }
                 Search();
             }
             catch (SyntaxException ex)
@@ -155,7 +159,7 @@ namespace Core
                 {
                     lock (snapshot)
                     {
-                        ScanNode(snapshot, snapshot.Tree);
+                        ScanNode(snapshot, snapshot.Tree());
                     }
                     CacheManager.TrimMemoryCache();
                 }
@@ -178,12 +182,12 @@ namespace Core
             {
                 return;
             }
-            if (node.IsDirectory)
+            if (node.IsDirectory())
             {
                 // The log holds only the folder currently being scanned, for progress display.
                 lock (log)
                 {
-                    log = snapshot.SnapGroup.Location.DisplayName + a.UiText.fal() + snapshot.SnapGroup.BasePath + a.UiText.hfg() + DateTimeFormatter.FormatDate(snapshot.Timestamp) + a.UiText.hfh() + node.GetFolderPath();
+                    log = snapshot.SnapGroup.Location.DisplayName() + a.UiText.fal() + snapshot.SnapGroup.BasePath + a.UiText.hfg() + DateTimeFormatter.FormatDate(snapshot.Timestamp) + a.UiText.hfh() + node.GetFolderPath();
                 }
                 if (node.Children != null)
                 {

@@ -32,8 +32,8 @@ namespace Core
 		/// </summary>
 		internal static bool RestartPending;
 
-		internal static long ActiveCount => queue.ActiveCount();
-		internal static long TotalCount => ActiveCount + queue.PendingCount();
+		internal static long ActiveCount => queue.ActiveCount;
+		internal static long TotalCount => ActiveCount + queue.PendingCount;
 
 		/// <summary>
 		///     Creates the jobs queue and starts its worker threads, which process the operations
@@ -87,7 +87,7 @@ namespace Core
 
 			// Polls once a second and gives up after maxSeconds, e.g. 30 polls for the default,
 			// even if jobs are still active.
-			while(queue.ActiveCount() > 0)
+			while(queue.ActiveCount > 0)
 			{
 				++elapsed;
 				if(elapsed > maxSeconds)
@@ -148,7 +148,7 @@ namespace Core
 		static void OnItemStarted(object sender, ItemEventArgs args)
 		{
 			// The group is null if the item is not a SnapGroup.
-			RaiseSnapStarted(args.Item() as SnapGroup);
+			RaiseSnapStarted(args.Item as SnapGroup);
 		}
 
 		static event EventHandler<SnapEventArgs> snapCompleted;
@@ -182,7 +182,7 @@ namespace Core
 
 		static void OnItemCompleted(object sender, ItemEventArgs args)
 		{
-			RaiseSnapCompleted(args.Item() as SnapGroup);
+			RaiseSnapCompleted(args.Item as SnapGroup);
 		}
 	}
 

@@ -206,7 +206,7 @@ namespace Core
 
 		private void BeforeAction(Snapshot snapshot, FileSystemNode fileFolder)
 		{
-			int indexGlobal = HashHelper.ComputeHash(SubgroupSign(fileFolder));
+			int indexGlobal = SubgroupSign(fileFolder).ComputeHash();
 			if(useTreeSizeArguments)
 			{
 				snapFilesTreeSizeCalc.AddValue(indexGlobal);
@@ -219,7 +219,7 @@ namespace Core
 
 		private void Action(Snapshot snapshot, FileSystemNode fileFolder)
 		{
-			int indexGlobal = HashHelper.ComputeHash(SubgroupSign(fileFolder));
+			int indexGlobal = SubgroupSign(fileFolder).ComputeHash();
 			if(consecutiveIndexes.Contains(indexGlobal))
 			{
 				FileListItem sf = new FileListItem(snapshot, fileFolder);

@@ -11,12 +11,10 @@ namespace Core
     /// </summary>
     internal class SystemMenuHook
     {
-        [DllImport("user32.dll", EntryPoint = "GetSystemMenu", CharSet = CharSet.Auto, SetLastError = true)]
-        private static extern IntPtr GetSystemMenu(IntPtr hWnd, bool bRevert);
-        [DllImport("user32.dll", EntryPoint = "AppendMenu", CharSet = CharSet.Auto, SetLastError = true)]
-        private static extern bool AppendMenu(IntPtr hMenu, int wFlags, int wIDNewItem, string lpNewItem);
-        [DllImport("user32.dll", EntryPoint = "InsertMenu", CharSet = CharSet.Auto, SetLastError = true)]
-        private static extern bool InsertMenu(IntPtr hMenu, int wPosition, int wFlags, int wIDNewItem, string lpNewItem);
+        // user32's system menu is not answered under Mono; the calls go to the stand-in NativeSystemMenu.
+        private static IntPtr GetSystemMenu(IntPtr hWnd, bool bRevert) => NativeSystemMenu.GetSystemMenu(hWnd, bRevert);
+        private static bool AppendMenu(IntPtr hMenu, int wFlags, int wIDNewItem, string lpNewItem) => NativeSystemMenu.AppendMenu(hMenu, wFlags, wIDNewItem, lpNewItem);
+        private static bool InsertMenu(IntPtr hMenu, int wPosition, int wFlags, int wIDNewItem, string lpNewItem) => NativeSystemMenu.InsertMenu(hMenu, wPosition, wFlags, wIDNewItem, lpNewItem);
 
         const int WM_SYSCOMMAND = 0x112;
         const int MF_STRING = 0x0;

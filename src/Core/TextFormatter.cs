@@ -142,6 +142,22 @@ namespace Core
 			return FileUtil.ecv(text, length);
 		}
 
+		/// <summary>
+		/// A count with its label; the label is a composite format holding the count as {0}.
+		/// </summary>
+		internal static string FormatCount(string label, int count)
+		{
+			return string.Format(CultureInfo.CurrentCulture, label, count);
+		}
+
+		internal static string efd(string label, int count) => FormatCount(label, count);
+
+		internal static string Format(string label, int count) => FormatCount(label, count);
+
+		internal static string Loc(string label, int count) => FormatCount(label, count);
+
+		internal static string QuantLabel(string label, int count) => FormatCount(label, count);
+
 		internal static string CapitalizeFirst(this string text)
 		{
 			if (string.IsNullOrEmpty(text))

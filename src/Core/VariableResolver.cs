@@ -4,5 +4,8 @@ namespace Core
 {
     internal abstract class VariableResolver
     {
+        internal abstract double ResolveNumber(string name);
+
+        internal abstract string ResolveText(string name);
     }
 }

@@ -50,7 +50,7 @@ namespace DriveSnap
 
 		internal void ApplyTooltipState()
 		{
-			tttActionTips.Active = CacheManager.Settings.ShowTooltips;
+			tttActionTips.Active = CacheManager.Settings.ShowToolTips;
 		}
 
 		#endregion Form Events

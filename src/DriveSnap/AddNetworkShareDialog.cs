@@ -60,7 +60,7 @@ namespace DriveSnap
 
 		internal void ApplyTooltipState()
 		{
-			tttActionTips.Active = CacheManager.Settings.ShowTooltips;
+			tttActionTips.Active = CacheManager.Settings.ShowToolTips;
 		}
 
 		private void UpdateControlStates()
@@ -434,7 +434,7 @@ namespace DriveSnap
 			lblHint.Padding = new Padding(3, 0, 0, 0);
 			lblHint.Size = new System.Drawing.Size(463, 81);
 			lblHint.TabIndex = 3;
-			lblHint.Text = resources.GetString(UiText.HintLabelResourceKey());
+			lblHint.Text = UiText.HintLabelText();
 			lblHint.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
 			// 
 			// AddNetworkShareDialog

@@ -192,7 +192,7 @@ namespace DriveSnap
 		internal void RefreshColorState()
 		{
 			LegendColor = Entry.color;
-			toolTip1.Active = CacheManager.Settings.showToolTip;
+			toolTip1.Active = CacheManager.Settings.ShowToolTips;
 		}
 
 		protected override void Dispose(bool disposing)

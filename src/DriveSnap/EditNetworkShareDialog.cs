@@ -67,8 +67,8 @@ namespace DriveSnap
 			FileUtil.ecu(this);
 			Text = UiText.hmh() + this.Share.DisplayName();
 			this.checkBoxPromptToMount.Checked = this.Share.PromptToMount;
-			this.resourceCredentialControl.btg(this.Share.UseResourceCredentials);
-			this.resourceCredentialControl.btg(this.Share.FolderPath);
+			this.resourceCredentialControl.SetUsesCredentials(this.Share.UseResourceCredentials);
+			this.resourceCredentialControl.SetPath(this.Share.FolderPath);
 			this.labelFolderPathValue.Text = this.Share.FolderPath;
 			// The custom option is always selected on open, even when the name equals the folder
 			// path.
@@ -86,7 +86,7 @@ namespace DriveSnap
 		/// </summary>
 		internal void UpdateToolTipActive()
 		{
-			this.toolTip.Active = CacheManager.Settings.dde;
+			this.toolTip.Active = CacheManager.Settings.ShowToolTips;
 		}
 
 		/// <summary>
@@ -103,9 +103,9 @@ namespace DriveSnap
 		private void ButtonOK_Click(object sender, EventArgs e)
 		{
 			// Runs before the dialog closes with OK; Cancel leaves Share untouched.
-			this.Share.cap = this.textBoxName.Text.Trim();
+			this.Share.HiddenName = this.textBoxName.Text.Trim();
 			this.Share.PromptToMount = this.checkBoxPromptToMount.Checked;
-			this.Share.UseResourceCredentials = this.resourceCredentialControl.btg();
+			this.Share.UseResourceCredentials = this.resourceCredentialControl.UsesCredentials();
 		}
 
 		/// <summary>
@@ -132,7 +132,7 @@ namespace DriveSnap
 			new ManageCredentialsDialog().ShowDialog(this);
 			// Credentials may have changed in the manager, so the control refreshes itself
 			// afterwards.
-			this.resourceCredentialControl.bti();
+			this.resourceCredentialControl.UpdateStorageList();
 		}
 
 		/// <summary>

@@ -70,7 +70,7 @@ namespace DriveSnap
 
 		internal void RefreshToolTipState()
 		{
-			toolTip1.Active = CacheManager.Settings.showToolTip;
+			toolTip1.Active = CacheManager.Settings.ShowToolTips;
 		}
 
 		protected override void Dispose(bool disposing)

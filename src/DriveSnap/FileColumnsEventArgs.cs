@@ -4,5 +4,11 @@ namespace DriveSnap
 {
     public class FileColumnsEventArgs : EventArgs
     {
+        public FileColumnsEventArgs(FileColumns columns)
+        {
+            Columns = columns;
+        }
+
+        public FileColumns Columns { get; }
     }
 }

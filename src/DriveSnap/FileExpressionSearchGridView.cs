@@ -550,7 +550,7 @@ namespace DriveSnap
 			}
 		}
 
-		internal override void bcy(StreamWriter writer, int[] columns = null)
+		internal override void ExportRows(StreamWriter writer, int[] columns = null)
 		{
 			if (columns == null)
 			{

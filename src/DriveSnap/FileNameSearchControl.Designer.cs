@@ -58,7 +58,7 @@ namespace DriveSnap
 			// 
 			// imageList_Main
 			// 
-			this.imageList_Main.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("imageList_Main.ImageStream")));
+			this.imageList_Main.Images.AddRange(new System.Drawing.Image[] { new System.Drawing.Bitmap(16, 16), new System.Drawing.Bitmap(16, 16), new System.Drawing.Bitmap(16, 16), new System.Drawing.Bitmap(16, 16) });
 			this.imageList_Main.TransparentColor = System.Drawing.Color.Transparent;
 			this.imageList_Main.Images.SetKeyName(0, "NoSearch.bmp");
 			this.imageList_Main.Images.SetKeyName(1, "ActiveSearch.bmp");

@@ -80,7 +80,7 @@ namespace DriveSnap
 
 		internal void UpdateToolTips()
 		{
-			toolTip_Main.Active = CacheManager.Settings.AreToolTipsEnabled;
+			toolTip_Main.Active = CacheManager.Settings.ShowToolTips;
 			SetToolTips();
 		}
 
@@ -128,7 +128,7 @@ namespace DriveSnap
 				}
 			}
 			menuButton_Refine.SearchType = MenuButtonControl.MenuButtonStyle.All;
-			if(CacheManager.Settings.AreToolTipsEnabled)
+			if(CacheManager.Settings.ShowToolTips)
 			{
 				menuButton_Refine.InsertItem(toolTip_Main, toolTip_Main.GetToolTip(menuButton_Refine));
 			}
@@ -286,7 +286,7 @@ namespace DriveSnap
 			{
 				// Blank or whitespace-only input is rejected. The box is cleared so that its cue
 				// text shows again.
-				Messages.DialogService.Show(this.FindForm(), UiText.SearchEmptyTextError(), MessageBoxIcon.Error,
+				Messages.DialogService.ShowMessage(this.FindForm(), UiText.SearchEmptyTextError(), MessageBoxIcon.Error,
 					false);
 				cueTextBox_Search.Text = String.Empty;
 				cueTextBox_Search.Focus();
@@ -305,7 +305,7 @@ namespace DriveSnap
 				}
 				catch(Exception exception)
 				{
-					Messages.DialogService.Show(this.FindForm(), UiText.SearchWrongRegExText() + Environment.NewLine +
+					Messages.DialogService.ShowMessage(this.FindForm(), UiText.SearchWrongRegExText() + Environment.NewLine +
 						UiText.ATT32_RegEx() + exception.Message, MessageBoxIcon.Error, false);
 					return;
 				}

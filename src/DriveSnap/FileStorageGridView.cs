@@ -7,6 +7,7 @@ using App.Filtering;
 using Core;
 using DriveSnap.Providers;
 using a;
+using SnapshotEventArgs = App.Archiving.SnapshotEventArgs;
 
 namespace DriveSnap
 {
@@ -103,7 +104,7 @@ namespace DriveSnap
 			// 
 			// imageList
 			// 
-			this.imageList.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("imageList.ImageStream")));
+			for (int i = 0; i < 7; i++) this.imageList.Images.Add(new Bitmap(16, 16));
 			this.imageList.TransparentColor = System.Drawing.Color.Transparent;
 			this.imageList.Images.SetKeyName(0, UiText.fgcgvNoImage);
 			this.imageList.Images.SetKeyName(1, UiText.fgcgvFixedDrive);

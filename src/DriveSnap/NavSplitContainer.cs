@@ -5,5 +5,13 @@ namespace DriveSnap
 {
     internal class NavSplitContainer : SplitContainer
     {
+        /// <summary>
+        /// Keeps the splitter out of the tab order, so tabbing moves between the navigation bar's
+        /// controls instead of stopping on the splitter.
+        /// </summary>
+        internal void doh()
+        {
+            TabStop = false;
+        }
     }
 }

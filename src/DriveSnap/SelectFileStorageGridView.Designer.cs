@@ -36,7 +36,7 @@ namespace DriveSnap
             // 
             // imgList
             // 
-            this.imgList.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("imgList.ImageStream")));
+            for (int i = 0; i < 7; i++) this.imgList.Images.Add(new System.Drawing.Bitmap(16, 16));
             this.imgList.TransparentColor = System.Drawing.Color.Transparent;
             this.imgList.Images.SetKeyName(0, "");
             this.imgList.Images.SetKeyName(1, "Drive.ico");

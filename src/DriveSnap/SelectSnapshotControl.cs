@@ -264,6 +264,16 @@ namespace DriveSnap
         // An event to notify the main panel whenever we change snapshots.
         internal event EventHandler<SnapshotEventArgs> SnapshotSelected;
 
+        internal void AddSnapshotSelected(EventHandler<SnapshotEventArgs> handler)
+        {
+            SnapshotSelected += handler;
+        }
+
+        internal void RemoveSnapshotSelected(EventHandler<SnapshotEventArgs> handler)
+        {
+            SnapshotSelected -= handler;
+        }
+
         private void RaiseSnapshotSelected(SnapshotEventArgs e)
         {
             EventHandler<SnapshotEventArgs> r = SnapshotSelected;

@@ -6,6 +6,7 @@ namespace DriveSnap
     using System;
     using System.Linq;
     using System.Windows.Forms;
+    using SnapshotEventArgs = App.Archiving.SnapshotEventArgs;
 
     public class SnapDiffView : NumberedView
     {
@@ -104,7 +105,7 @@ namespace DriveSnap
             this.diffGridView.bmy(this.GetDiffSettings().ekx);
             this.diffGridView.bmy(new EventHandler(this.DiffGridView_RowsChanged));
             this.diffGridView.bna(new EventHandler(this.DiffGridView_FilterChanged));
-            this.diffGridView.bxa(new EventHandler<global::BetterGridView.CellEventArgs>(this.DiffGridView_CellHover));
+            this.diffGridView.bxa(new EventHandler<BetterGridView.CellEventArgs>(this.DiffGridView_CellHover));
             this.diffGridView.bmy(new EventHandler<EntryEventArgs>(this.DiffGridView_EntryOpened));
             this.diffGridView.bmy(new EventHandler<EventArgs>(this.DiffGridView_ComparisonCompleted));
             base.Visible = true;
@@ -137,18 +138,18 @@ namespace DriveSnap
         private void DiffGridView_EntryOpened(object sender, EntryEventArgs e)
         {
             Snapshot snapshot = null;
-            if (e.Entry().cer())
+            if (e.Entry().IsLeftSide())
             {
                 snapshot = this.firstSnapshot;
             }
-            else if (e.Entry().ces())
+            else if (e.Entry().IsRightSide())
             {
                 snapshot = this.secondSnapshot;
             }
             if (snapshot != null)
             {
                 SnapGroup group = snapshot.SnapGroup;
-                if (group.Location.abk(true, false) && !FileUtil.ecz(System.IO.Path.Combine(group.FullPath(), e.Entry().abk().RelativePath())))
+                if (group.Location.WaitUntilAvailable(true, false) && !FileUtil.ecz(System.IO.Path.Combine(group.FullPath(), e.Entry().GetTree().RelativePath())))
                 {
                     CacheManager.PlayWarningBeep(false);
                     return;
@@ -260,7 +261,7 @@ namespace DriveSnap
             this.UpdateSummary();
         }
 
-        internal override void ApplyDisplayOptions()
+        internal override void UpdateToolTipState()
         {
             this.searchControl.UpdateToolTips();
             this.toolTip.Active = (this.diffGridView.ShowCellToolTips = CacheManager.Settings.dde);
@@ -283,7 +284,7 @@ namespace DriveSnap
                 textBox.AutoCompleteMode = AutoCompleteMode.SuggestAppend;
                 BusyScope busyScope = new BusyScope(base.FindForm());
                 textBox.AutoCompleteCustomSource = selector.SelectedSnapshot.Tree().GetAutoCompleteList();
-                busyScope.egf();
+                busyScope.End();
             }
             else
             {
@@ -318,7 +319,7 @@ namespace DriveSnap
             this.searchControl.SetControlsEnabled(!isBusy);
         }
 
-        internal override void ResetSnapshots()
+        internal override void ResetSelector()
         {
             this.firstSnapshotSelector.RestoreSnapshotSelection();
             this.secondSnapshotSelector.RestoreSnapshotSelection();
@@ -329,7 +330,7 @@ namespace DriveSnap
             this.diffGridView.bnd();
             this.diffGridView.bmz(new EventHandler(this.DiffGridView_RowsChanged));
             this.diffGridView.bnb(new EventHandler(this.DiffGridView_FilterChanged));
-            this.diffGridView.bxb(new EventHandler<global::BetterGridView.CellEventArgs>(this.DiffGridView_CellHover));
+            this.diffGridView.bxb(new EventHandler<BetterGridView.CellEventArgs>(this.DiffGridView_CellHover));
             this.diffGridView.bmz(new EventHandler<EntryEventArgs>(this.DiffGridView_EntryOpened));
             this.diffGridView.bmz(new EventHandler<EventArgs>(this.DiffGridView_ComparisonCompleted));
             AppEvents.dfg(new EventHandler<EventArgs>(this.OnAppSettingsChanged));
@@ -340,7 +341,7 @@ namespace DriveSnap
             this.secondSnapshot?.UpdateReferenceCount(false);
         }
 
-        private void DiffGridView_CellHover(object sender, global::BetterGridView.CellEventArgs e)
+        private void DiffGridView_CellHover(object sender, BetterGridView.CellEventArgs e)
         {
             this.SetStatusText(e.bxp());
         }
@@ -380,7 +381,7 @@ namespace DriveSnap
                 BusyScope busyScope = new BusyScope(base.FindForm());
                 FileSystemNode firstNode = first.Tree().FindChild(firstFolder);
                 FileSystemNode secondNode = second.Tree().FindChild(secondFolder);
-                busyScope.egf();
+                busyScope.End();
                 if (firstNode == null)
                 {
                     this.egs(a.UiText.ich());
@@ -422,7 +423,7 @@ namespace DriveSnap
             BusyScope busyScope = new BusyScope(base.FindForm());
             this.comparisonCancelled = true;
             this.diffGridView.bng();
-            busyScope.egf();
+            busyScope.End();
         }
 
         private void UpdateSummary()
@@ -552,8 +553,8 @@ namespace DriveSnap
 
         private void DriveInfoButton_Click(object sender, EventArgs e)
         {
-            Messages.DialogService.cwi();
-            Messages.DialogService.cvh(new DriveTextFormatter(this.firstSnapshotSelector.SelectedSnapshot ?? this.secondSnapshotSelector.SelectedSnapshot));
+            Messages.DialogService.HideActiveView();
+            Messages.DialogService.ShowView(new DriveTextFormatter(this.firstSnapshotSelector.SelectedSnapshot ?? this.secondSnapshotSelector.SelectedSnapshot));
         }
 
         private void CompareFoldersCheckBox_CheckedChanged(object sender, EventArgs e)
@@ -600,7 +601,7 @@ namespace DriveSnap
                         this.diffGridView.bxa(streamWriter, null);
                         this.SetSummaryText(string.Concat(new string[]
                         {
-                            TextFormatter.efd(a.UiText.gwz(), this.diffGridView.RowCount),
+                            TextFormatter.FormatCount(a.UiText.gwz(), this.diffGridView.RowCount),
                             a.UiText.gxe(),
                             fileName,
                             a.UiText.ezp()
@@ -613,7 +614,7 @@ namespace DriveSnap
                     this.egs(a.UiText.hss() + ex.Message + a.UiText.ezp());
                 }
                 System.GC.Collect();
-                busyScope.egf();
+                busyScope.End();
             }
         }
 

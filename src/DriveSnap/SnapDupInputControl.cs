@@ -110,7 +110,7 @@ namespace DriveSnap
                 summaryLabel.Visible = false;
                 return;
             }
-            summaryLabel.Text = string.Concat(TextFormatter.efd(UiText.flb(), num), UiText.flc());
+            summaryLabel.Text = string.Concat(TextFormatter.FormatCount(UiText.flb(), num), UiText.flc());
             summaryLabel.Visible = true;
         }
 
@@ -151,7 +151,7 @@ namespace DriveSnap
         {
             ToolTip currentToolTip = toolTip;
             SnapDupInputGridView snapDupInputGridView = grid;
-            bool flag = CacheManager.Settings.dde;
+            bool flag = CacheManager.Settings.ShowToolTips;
             snapDupInputGridView.ShowCellToolTips = flag;
             currentToolTip.Active = flag;
         }

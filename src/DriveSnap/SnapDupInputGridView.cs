@@ -44,7 +44,7 @@ namespace DriveSnap
             imageList = new ImageList(components);
             ((ISupportInitialize)this).BeginInit();
             SuspendLayout();
-            imageList.ImageStream = (ImageListStreamer)componentResourceManager.GetObject(UiText.hdz());
+            for (int i = 0; i < 7; i++) imageList.Images.Add(new Bitmap(16, 16));
             imageList.TransparentColor = Color.Transparent;
             imageList.Images.SetKeyName(0, UiText.hea());
             imageList.Images.SetKeyName(1, UiText.heb());

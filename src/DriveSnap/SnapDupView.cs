@@ -236,7 +236,7 @@ namespace DriveSnap
         SnapGroup group = snapshot.SnapGroup;
         // Nothing happens, and no beep sounds, when the drive is offline. The warning beep sounds
         // only when the drive is available but the file cannot be shown in Explorer.
-        if(group.Location.IsAvailable(true, false) && !FileUtil.ShowInExplorer(System.IO.Path.Combine(group.FullPath(), item.GetFullPath())))
+        if(group.Location.WaitUntilAvailable(true, false) && !FileUtil.ShowInExplorer(System.IO.Path.Combine(group.FullPath(), item.GetFullPath())))
         {
           CacheManager.PlayWarningBeep(false);
           return;
@@ -350,7 +350,7 @@ namespace DriveSnap
           {
             // An input whose note no longer resolves to a node in its snapshot tree cancels the
             // whole comparison.
-            if(item.Record.Tree().FindNode(item.Note) == null)
+            if(item.Record.Tree().FindChild(item.Note) == null)
             {
               validNodes = false;
               this.OutputMessageModalDialog(UiText.DupListInputNotFound());
@@ -501,7 +501,7 @@ namespace DriveSnap
     /// <summary>
     /// Re-applies the input list's include state.
     /// </summary>
-    internal override void RefreshInput()
+    internal override void ResetSelector()
     {
       this.snapDupInputControl.ApplyInclude();
     }
@@ -606,7 +606,7 @@ namespace DriveSnap
     /// <summary>
     /// Applies the application settings to the view.
     /// </summary>
-    internal override void ApplySettings()
+    internal override void UpdateToolTipState()
     {
       this.fileNameSearchControl.UpdateToolTips();
       this.toolTip.Active = this.snapDupResultsGridView.ShowCellToolTips = CacheManager.Settings.ShowToolTips;
@@ -645,7 +645,7 @@ namespace DriveSnap
           // using block closes the file before the status line is shown as final.
           using (StreamWriter writer = new StreamWriter(fileName, false, Encoding.UTF8, 65536))
           {
-            this.snapDupResultsGridView.SaveAsCsv(writer, null);
+            this.snapDupResultsGridView.ExportRows(writer, null);
             // The count comes from the grid's RowCount, so it counts exported rows, not duplicate
             // groups.
             this.SetDefaultStatus(string.Concat(TextFormatter.FormatCount(UiText.Results(), this.snapDupResultsGridView.RowCount), UiText.ExportTo(), fileName, UiText.SentenceEnd()));

@@ -78,7 +78,7 @@ namespace DriveSnap
             // 
             // il_TreeImages
             // 
-            il_TreeImages.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject(UiText.fjv())));
+            il_TreeImages.Images.AddRange(new System.Drawing.Image[] { new System.Drawing.Bitmap(16, 16), new System.Drawing.Bitmap(16, 16) });
             il_TreeImages.TransparentColor = System.Drawing.Color.Transparent;
             il_TreeImages.Images.SetKeyName(0, UiText.hiv());
             il_TreeImages.Images.SetKeyName(1, UiText.hiw());

@@ -4,6 +4,7 @@ using App.Archiving;
 using Core;
 using DriveSnap.Providers;
 using a;
+using SnapshotEventArgs = App.Archiving.SnapshotEventArgs;
 
 namespace DriveSnap
 {
@@ -26,7 +27,7 @@ namespace DriveSnap
 
         internal SearchOptions GetSnapshotState()
         {
-            return this.presenter as SearchOptions;
+            return this.Parameters as SearchOptions;
         }
 
         /// <summary>
@@ -96,7 +97,7 @@ namespace DriveSnap
         {
             this.Visible = false;
 
-            if ( this.presenter != null )
+            if ( this.Parameters != null )
             {
                 // Restores the snapshot saved by SetViewedSnapshot. When there is no presenter,
                 // SelectedSnapshot stays as it was.
@@ -129,7 +130,7 @@ namespace DriveSnap
             if ( logger != null )
                 logger.Stop();
 
-            this.PopulateOptions();
+            this.UpdateToolTipState();
 
             this.ensureCanViewSnapshots();
 

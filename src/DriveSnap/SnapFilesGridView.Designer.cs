@@ -36,7 +36,7 @@ namespace DriveSnap
             // 
             // imageList1
             // 
-            this.imageList1.ImageStream = ( (System.Windows.Forms.ImageListStreamer)( resources.GetObject( "imageList1.ImageStream" ) ) );
+            this.imageList1.Images.AddRange( new System.Drawing.Image[] { new System.Drawing.Bitmap( 16, 16 ), new System.Drawing.Bitmap( 16, 16 ) } );
             this.imageList1.TransparentColor = System.Drawing.Color.Transparent;
             this.imageList1.Images.SetKeyName( 0, "page.png" );
             this.imageList1.Images.SetKeyName( 1, "folder.png" );

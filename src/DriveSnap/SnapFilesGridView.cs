@@ -235,6 +235,11 @@ namespace DriveSnap
             return true;
         }
 
+        private void SortAscending<T>( Func<FileSystemNode, T> keySelector )
+        {
+            files = files.OrderBy( keySelector ).ToList();
+        }
+
         protected override void OnColumnHeaderMouseClick( DataGridViewCellMouseEventArgs e )
         {
             base.OnColumnHeaderMouseClick( e );

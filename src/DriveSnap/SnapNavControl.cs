@@ -83,10 +83,10 @@ namespace DriveSnap {
 			btnAdvancedMode.ImageIndex = 0;
 			advancedMode = false;
 			menuButtonList.AddDropDownOpeningHandler(new EventHandler<EventArgs>(pathHistory_SelectionChange));
-			menuButtonList.AddDropDownOpeningHandler(new EventHandler<MenuButtonListControl.SelectedIndexEventArgs>(popularPath_ButtonClick));
+			menuButtonList.AddSelectedIndexChangedHandler(new EventHandler<MenuButtonListControl.SelectedIndexEventArgs>(popularPath_ButtonClick));
 			menuButtonList.menuItems = _pathHistory;
 			// The history button keeps its tooltip only when tooltips are enabled in the settings.
-			menuButtonList.SetButtonToolTip(toolTip, CacheManager.Settings.dde ? toolTip.GetToolTip(menuButtonList) : string.Empty);
+			menuButtonList.SetButtonToolTip(toolTip, CacheManager.Settings.ShowToolTips ? toolTip.GetToolTip(menuButtonList) : string.Empty);
 			showApplyFilterPanel(true);
 			regularExpressionHelpPanel_init(false);
 			btnClear_refresh();
@@ -108,7 +108,7 @@ namespace DriveSnap {
 		void popularPath_ButtonClick(object sender, MenuButtonListControl.SelectedIndexEventArgs e) {
 			// Sets the history index to the chosen item before raising the event, so later back
 			// and forward steps start from the picked entry.
-			OnPathChanged(_pathHistory[_pathHistoryIndex = e.Index]);
+			OnPathChanged(_pathHistory[_pathHistoryIndex = e.Index()]);
 		}
 
 		void pathHistory_SelectionChange(object sender, EventArgs e) {
@@ -256,7 +256,7 @@ namespace DriveSnap {
 				OnPathChanged(path);
 				AddToHistory(path);
 			} else {
-				Messages.DialogService.cvh(this.ParentForm, !string.IsNullOrWhiteSpace(txtSearchPath.Text) ? UiText.ftg() + txtSearchPath.Text + 
+				Messages.DialogService.ShowMessage(this.ParentForm, !string.IsNullOrWhiteSpace(txtSearchPath.Text) ? UiText.ftg() + txtSearchPath.Text + 
 					UiText.gvy() : 
 					UiText.gvx(), MessageBoxIcon.Error, false);
 				txtSearchPath.Text = searchedPath;
@@ -368,7 +368,7 @@ namespace DriveSnap {
 			// An empty or whitespace-only filter is rejected. Clearing the filter goes through
 			// ClearSearch, which sends an empty search on purpose.
 			if (string.IsNullOrEmpty(searchFilter)) {
-				Messages.DialogService.cvh(this.FindForm(), UiText.fjs(), MessageBoxIcon.Error, false);
+				Messages.DialogService.ShowMessage(this.FindForm(), UiText.fjs(), MessageBoxIcon.Error, false);
 				txtSearchFilter.Text = string.Empty;
 				txtSearchFilter.Focus();
 				return;
@@ -380,7 +380,7 @@ namespace DriveSnap {
 				try {
 					new Regex(searchFilter, matchCase ? RegexOptions.None : RegexOptions.IgnoreCase);
 				} catch (Exception ex) {
-					Messages.DialogService.cvh(this.FindForm(), UiText.fjt() + Environment.NewLine +
+					Messages.DialogService.ShowMessage(this.FindForm(), UiText.fjt() + Environment.NewLine +
 						UiText.fju() + ex.Message, MessageBoxIcon.Error, false);
 					return;
 				}
@@ -581,7 +581,7 @@ namespace DriveSnap {
 		#region Regular Expression Help
 
 		internal void RefreshTooltips() {
-			toolTip.Active = CacheManager.Settings.dde;
+			toolTip.Active = CacheManager.Settings.ShowToolTips;
 			regexHelpMenu_init();
 		}
 
@@ -610,20 +610,20 @@ namespace DriveSnap {
 				{ UiText.fjm(), UiText.fjn() },
 			};
 
-			btnRegexHelp.cxo();
+			btnRegexHelp.InvalidateItems();
 			for (int i = 0; i < items.GetLength(0); i++) {
 				string text = items[i, 0];
 				string hint = items[i, 1];
 				// A row whose text is empty becomes a separator instead of a menu item.
 				if (string.IsNullOrEmpty(text)) {
-					btnRegexHelp.cxp();
+					btnRegexHelp.InsertSeparator();
 				} else {
-					btnRegexHelp.cxo(text, hint, new EventHandler(regexHelpItem_Click), UiText.epi());
+					btnRegexHelp.InsertItem(text, hint, new EventHandler(regexHelpItem_Click), UiText.epi());
 				}
 			}
-			btnRegexHelp.cxk = MenuButtonControl.MenuButtonStyle.DropDown;
-			if (CacheManager.Settings.dde) {
-				btnRegexHelp.cxo(toolTip, toolTip.GetToolTip(btnRegexHelp));
+			btnRegexHelp.SearchType = MenuButtonControl.MenuButtonStyle.DropDown;
+			if (CacheManager.Settings.ShowToolTips) {
+				btnRegexHelp.InsertItem(toolTip, toolTip.GetToolTip(btnRegexHelp));
 			}
 		}
 
@@ -806,7 +806,7 @@ namespace DriveSnap {
 			// 
 			// imageList
 			// 
-			this.imageList.ImageStream = (ImageListStreamer)resources.GetObject(UiText.fjv());
+			this.imageList.Images.AddRange(new Image[] { new Bitmap(16, 16), new Bitmap(16, 16), new Bitmap(16, 16), new Bitmap(16, 16), new Bitmap(16, 16) });
 			this.imageList.TransparentColor = Color.Transparent;
 			this.imageList.Images.SetKeyName(0, UiText.fjw());
 			this.imageList.Images.SetKeyName(1, UiText.fjx());
@@ -957,7 +957,7 @@ namespace DriveSnap {
 			// 
 			// imageListModes
 			// 
-			this.imageListModes.ImageStream = (ImageListStreamer)resources.GetObject(UiText.gwo());
+			this.imageListModes.Images.AddRange(new Image[] { new Bitmap(16, 16), new Bitmap(16, 16), new Bitmap(16, 16) });
 			this.imageListModes.TransparentColor = Color.Transparent;
 			this.imageListModes.Images.SetKeyName(0, UiText.gwp());
 			this.imageListModes.Images.SetKeyName(1, UiText.gwq());

@@ -58,7 +58,7 @@ namespace DriveSnap
             // OK carries DialogResult.OK; resetting to None here keeps the dialog open after a
             // refusal.
             this.DialogResult = DialogResult.None;
-            Messages.DialogService.Alert(this, msg, MessageBoxIcon.Error, false);
+            Messages.DialogService.ShowMessage(this, msg, MessageBoxIcon.Error, false);
             TB_Subfolder_Name.Focus();
         }
         
@@ -69,7 +69,7 @@ namespace DriveSnap
             // prefix survives intact.
             if (subfolder.EndsWith(k.Slash) && !subfolder.EndsWith(k.StarterOrange))
             {
-                subfolder = subfolder.TrimEnd(new char[] { '\\' });
+                subfolder = subfolder.TrimEnd(k.Slash.ToCharArray());
             }
             // Empty input or the bare prefix is accepted and clears the selection.
             if (string.IsNullOrEmpty(subfolder) || subfolder == k.StarterOrange)

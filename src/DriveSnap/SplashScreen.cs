@@ -354,9 +354,9 @@ namespace DriveSnap
         internal static string SerializeSettings()
         {
             return string.Empty + 
-                   percentsLabel + sPercents + 
+                   percentsLabel + KeyValueIO.keyValueBridge + sPercents + 
                    delimiter + 
-                   intervalLabel + sInterval;
+                   intervalLabel + KeyValueIO.keyValueBridge + sInterval;
         }
     }
 }

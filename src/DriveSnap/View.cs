@@ -19,6 +19,17 @@ namespace DriveSnap
 
 		protected bool programClosing;
 
+		/// <summary>
+		/// The view's document (SearchOptions, DiffViewSettings or DupSelection), set by the opener
+		/// before Show and saved as text with viewState.
+		/// </summary>
+		internal object Parameters;
+
+		/// <summary>
+		/// The view that opened this one, e.g. the expression search behind its help window.
+		/// </summary>
+		internal View Controller;
+
 		private IContainer components;
 
 		public View()
@@ -125,6 +136,28 @@ namespace DriveSnap
 		internal virtual void ShowError(string message)
 		{
 			Messages.DialogService.cvh(this.FindForm(), message, MessageBoxIcon.Hand, false);
+		}
+
+		/// <summary>
+		/// Puts the snapshot selectors back on their snapshots after the catalogue changed.
+		/// </summary>
+		internal virtual void ResetSelector()
+		{
+		}
+
+		/// <summary>
+		/// Applies the changed program settings (tooltips, colours) to the view.
+		/// </summary>
+		internal virtual void UpdateToolTipState()
+		{
+		}
+
+		internal virtual void RefreshView()
+		{
+		}
+
+		internal virtual void RefreshViewCursor(bool forceRecalcLayout)
+		{
 		}
 
 		/// <summary>

@@ -20,14 +20,14 @@ namespace App.Archiving {
 	/// Members take implicit values 0 to 7 in order, so reordering changes their numbers.
 	/// </summary>
 	internal enum Stage {
-		Step0, 
-		Step1, 
-		Step2, 
-		Step3, 
-		Step4, 
-		Step5, 
-		Step6, 
-		Step7
+		Equal, 
+		NotEqual, 
+		Variable, 
+		Quoted, 
+		Contains, 
+		StartsWith, 
+		EndsWith, 
+		Matches
 	}
 	
 	internal enum Variant {
@@ -46,11 +46,11 @@ namespace App.Archiving {
 	}
 	
 	internal enum Channel {
-		Lane0, 
-		Lane1, 
-		Lane2, 
-		Lane3, 
-		Lane4, 
-		Lane5
+		And, 
+		Or, 
+		Not, 
+		Text, 
+		OpenBracket, 
+		CloseBracket
 	}
 }

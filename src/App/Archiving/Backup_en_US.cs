@@ -73,6 +73,12 @@ namespace App.Archiving
 			return null;
 		}
 		
+		/** @en_US The drive or folder root of this resource, as shown in captions. */
+		internal string DriveLetter()
+		{
+			return LocationPath();
+		}
+		
 		/** @en_US Whether this resource has to be mounted before use */
 		internal virtual bool NeedsMount()
 		{
@@ -96,20 +102,20 @@ namespace App.Archiving
 		
 		internal virtual string Serialize(bool includeGroups = true)
 		{
-			string text = (a.UiText.fvy() + Core.PairParser.eem(CreationTime));
-			text = text + a.UiText.fvz() + Core.PairParser.eem(TimeAdded);
-			text = text + a.UiText.fwa() + UseResourceCredentials.ToString();
-			text = text + a.UiText.fwb() + PromptToMount.ToString();
-			text = text + a.UiText.fwc() + Expanded.ToString();
+			string text = (CreationTimeKey + KeyValueIO.keyValueBridge + Core.PairParser.eem(CreationTime));
+			text = text + FieldSeparator + TimeAddedKey + KeyValueIO.keyValueBridge + Core.PairParser.eem(TimeAdded);
+			text = text + FieldSeparator + UseResourceCredentialsKey + KeyValueIO.keyValueBridge + UseResourceCredentials.ToString();
+			text = text + FieldSeparator + PromptToMountKey + KeyValueIO.keyValueBridge + PromptToMount.ToString();
+			text = text + FieldSeparator + ExpandedKey + KeyValueIO.keyValueBridge + Expanded.ToString();
 			if (!string.IsNullOrWhiteSpace(Name))
 			{
-				text = text + a.UiText.fra() + Core.PairParser.eey(Name);
+				text = text + FieldSeparator + NameKey + KeyValueIO.keyValueBridge + Core.PairParser.eey(Name);
 			}
 			if (includeGroups)
 			{
 				foreach (SnapGroup group in SnapGroups)
 				{
-					text = text + a.UiText.fwd() + group.Serialize(true);
+					text = text + FieldSeparator + FolderKey + KeyValueIO.keyValueBridge + group.Serialize(true);
 				}
 			}
 			return text;
@@ -124,31 +130,31 @@ namespace App.Archiving
 				string value;
 				if (Core.PairParser.eel(field, out key, out value))
 				{
-					if (key == a.UiText.fqv())
+					if (key == NameKey)
 					{
 						Name = Core.PairParser.eew(value);
 					}
-					else if (key == a.UiText.fwe())
+					else if (key == CreationTimeKey)
 					{
 						CreationTime = Core.PairParser.ees(value);
 					}
-					else if (key == a.UiText.fwf())
+					else if (key == TimeAddedKey)
 					{
 						TimeAdded = Core.PairParser.ees(value);
 					}
-					else if (key == a.UiText.fwg())
+					else if (key == UseResourceCredentialsKey)
 					{
 						UseResourceCredentials = Boolean.Parse(value);
 					}
-					else if (key == a.UiText.fwh())
+					else if (key == PromptToMountKey)
 					{
 						PromptToMount = Boolean.Parse(value);
 					}
-					else if (key == a.UiText.fwi())
+					else if (key == ExpandedKey)
 					{
 						Expanded = Boolean.Parse(value);
 					}
-					else if (key == a.UiText.fuu())
+					else if (key == FolderKey)
 					{
 						SnapGroup group = new SnapGroup(value);
 						group.Location = this;
@@ -398,27 +404,27 @@ namespace App.Archiving
 				string value;
 				if (Core.PairParser.eel(field, out key, out value))
 				{
-					if (key == a.UiText.fwo())
+					if (key == BasePathKey)
 					{
 						BasePath = Core.PairParser.eew(value);
 					}
-					else if (key == a.UiText.fwp())
+					else if (key == LastRunKey)
 					{
 						LastRun = Core.PairParser.eel(value);
 					}
-					else if (key == a.UiText.fwi())
+					else if (key == ExpandedKey)
 					{
 						Expanded = Boolean.Parse(value);
 					}
-					else if (key == a.UiText.fwq())
+					else if (key == RetentionRuleKey)
 					{
 						RetentionRule = DriveSnap.SnapRetentionRule.Parse(value);
 					}
-					else if (key == a.UiText.fwr())
+					else if (key == ApplyRetentionRuleKey)
 					{
 						ApplyRetentionRuleAfterSnap = Boolean.Parse(value);
 					}
-					else if (key == a.UiText.flb())
+					else if (key == SnapKey)
 					{
 						Snapshot snapshot = new Snapshot(value);
 						// Snapshots whose tree cannot be loaded are dropped while parsing, and a
@@ -437,7 +443,7 @@ namespace App.Archiving
 							}
 						}
 					}
-					else if (key == a.UiText.fws())
+					else if (key == ScheduleKey)
 					{
 						ScheduleRule schedule = new ScheduleRule(value);
 						Schedules.Add(schedule);
@@ -449,14 +455,14 @@ namespace App.Archiving
 		internal string Serialize(bool includeSnapshots = true)
 		{
 			string text = string.Empty;
-			text = text + a.UiText.fwt() + Core.PairParser.eey(BasePath);
-			text = text + a.UiText.fwu() + Core.PairParser.eel(LastRun);
-			text = text + a.UiText.fwv() + Expanded.ToString();
-			text = text + a.UiText.fww() + RetentionRule.Serialize();
-			text = text + a.UiText.fwx() + ApplyRetentionRuleAfterSnap.ToString();
+			text = text + FieldSeparator + BasePathKey + KeyValueIO.keyValueBridge + Core.PairParser.eey(BasePath);
+			text = text + FieldSeparator + LastRunKey + KeyValueIO.keyValueBridge + Core.PairParser.eel(LastRun);
+			text = text + FieldSeparator + ExpandedKey + KeyValueIO.keyValueBridge + Expanded.ToString();
+			text = text + FieldSeparator + RetentionRuleKey + KeyValueIO.keyValueBridge + RetentionRule.Serialize();
+			text = text + FieldSeparator + ApplyRetentionRuleKey + KeyValueIO.keyValueBridge + ApplyRetentionRuleAfterSnap.ToString();
 			foreach (ScheduleRule schedule in Schedules)
 			{
-				text = text + a.UiText.fwy() + schedule.Serialize();
+				text = text + FieldSeparator + ScheduleKey + KeyValueIO.keyValueBridge + schedule.Serialize();
 			}
 			if (includeSnapshots)
 			{
@@ -464,7 +470,7 @@ namespace App.Archiving
 				{
 					foreach (Snapshot snapshot in Snapshots)
 					{
-						text = text + a.UiText.fwz() + snapshot.Serialize();
+						text = text + FieldSeparator + SnapKey + KeyValueIO.keyValueBridge + snapshot.Serialize();
 					}
 				}
 			}
@@ -654,6 +660,10 @@ namespace App.Archiving
 		{
 			return Core.DateFormatter.efv(Timestamp);
 		}
+		
+		internal DateTime ccx => Timestamp;
+		
+		internal string cdj() => TimestampText();
 		
 		/** @en_US Returns the file name of this snap. */
 		internal string FileName()
@@ -857,15 +867,15 @@ namespace App.Archiving
 				string value;
 				if (Core.PairParser.eel(field, out key, out value))
 				{
-					if (key == a.UiText.fxz())
+					if (key == TimestampKey)
 					{
 						Timestamp = Core.PairParser.ees(value);
 					}
-					else if (key == a.UiText.fya())
+					else if (key == BlobHashKey)
 					{
 						BlobHash = Core.PairParser.eev(value);
 					}
-					else if (key == a.UiText.fyb())
+					else if (key == StatsKey)
 					{
 						Stats = new ScanStatistics(value);
 					}
@@ -875,7 +885,7 @@ namespace App.Archiving
 		
 		internal string Serialize()
 		{
-			return string.Empty + a.UiText.fyc() + Core.PairParser.eem(Timestamp) + a.UiText.fvm() + a.UiText.fyd() + Core.PairParser.eel(BlobHash) + a.UiText.fvm() + a.UiText.fye() + Stats.Serialize();
+			return string.Empty + TimestampKey + KeyValueIO.keyValueBridge + Core.PairParser.eem(Timestamp) + FieldSeparator + BlobHashKey + KeyValueIO.keyValueBridge + Core.PairParser.eel(BlobHash) + FieldSeparator + StatsKey + KeyValueIO.keyValueBridge + Stats.Serialize();
 		}
 		
 		/** @en_US Whether saving to disk is currently in progress or scheduled */
@@ -1047,11 +1057,11 @@ namespace DriveSnap.Providers
 				string value;
 				if (Core.PairParser.eel(field, out key, out value))
 				{
-					if (key == a.UiText.hmc())
+					if (key == VolumeLabelKey)
 					{
 						VolumeLabel = value;
 					}
-					else if (key == a.UiText.hmd())
+					else if (key == VolumeSerialKey)
 					{
 						// The serial is stored as hexadecimal, so it is parsed with HexNumber to
 						// match how it is written.
@@ -1068,10 +1078,10 @@ namespace DriveSnap.Providers
 			// fields.
 			if (!string.IsNullOrWhiteSpace(text))
 			{
-				text = (text + a.UiText.fji());
+				text = (text + FieldSeparator);
 			}
-			text = text + a.UiText.hme() + VolumeLabel;
-			text = text + a.UiText.hmf() + VolumeSerial.ToString(a.UiText.epl());
+			text = text + VolumeLabelKey + KeyValueIO.keyValueBridge + VolumeLabel;
+			text = text + FieldSeparator + VolumeSerialKey + KeyValueIO.keyValueBridge + VolumeSerial.ToString(a.UiText.epl());
 			return text;
 		}
 	}
@@ -1192,11 +1202,11 @@ namespace App.Filtering
 				string value;
 				if (Core.PairParser.eel(field, out key, out value))
 				{
-					if (key == a.UiText.iew())
+					if (key == RemovableKey)
 					{
 						Removable = Boolean.Parse(value);
 					}
-					else if (key == a.UiText.iex())
+					else if (key == SerialNumberKey)
 					{
 						SerialNumber = value;
 					}
@@ -1219,10 +1229,10 @@ namespace App.Filtering
 			string text = base.Serialize(includeGroups);
 			if (!string.IsNullOrWhiteSpace(text))
 			{
-				text = (text + a.UiText.fji());
+				text = (text + FieldSeparator);
 			}
-			text = text + a.UiText.iey() + Removable.ToString();
-			text = text + a.UiText.iez() + SerialNumber;
+			text = text + RemovableKey + KeyValueIO.keyValueBridge + Removable.ToString();
+			text = text + FieldSeparator + SerialNumberKey + KeyValueIO.keyValueBridge + SerialNumber;
 			return text;
 		}
 		
@@ -1245,6 +1255,8 @@ namespace DriveSnap.Providers
 	{
 		internal string FolderPath;
 		private const string PathKey = "path";
+		/** @en_US The share's display name, as typed in the share dialogs. */
+		internal string HiddenName { set { Name = value; } }
 		
 		internal override string DefaultName()
 		{
@@ -1286,9 +1298,9 @@ namespace DriveSnap.Providers
 			string text = base.Serialize(includeGroups);
 			if (!string.IsNullOrWhiteSpace(text))
 			{
-				text = (text + a.UiText.fji());
+				text = (text + FieldSeparator);
 			}
-			text = text + a.UiText.hmg() + Core.PairParser.eey(FolderPath);
+			text = text + PathKey + KeyValueIO.keyValueBridge + Core.PairParser.eey(FolderPath);
 			return text;
 		}
 		
@@ -1300,7 +1312,7 @@ namespace DriveSnap.Providers
 				string value;
 				if (Core.PairParser.eel(field, out key, out value))
 				{
-					if (key == a.UiText.fzl())
+					if (key == PathKey)
 					{
 						FolderPath = Core.PairParser.eew(value);
 					}

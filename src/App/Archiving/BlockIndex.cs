@@ -129,6 +129,20 @@ namespace App.Archiving
             internal List<int> Values = new List<int>();
             private string fileId = Guid.NewGuid().ToString();
 
+            /// <summary>
+            /// Blocks cover disjoint ranges, so ordering them by MaxKey orders them by where they
+            /// start.
+            /// </summary>
+            internal int StartIndex => MaxKey;
+
+            /// <summary>
+            /// All values of the block, from memory and file, sorted so equal values are adjacent.
+            /// </summary>
+            internal List<int> Candidates()
+            {
+                return LoadAndMerge();
+            }
+
             private string GetFilePath()
             {
                 return Path.Combine(CacheManager.GetSnapshotFolder(), fileId + UiText.fxv());

@@ -492,8 +492,8 @@ namespace App.Archiving {
 
             foreach(var l in lines) {
                 try {
-                    if(l.StartsWith(UiText.fuv())) {
-                        string storedVersion = global::Core.PairParser.een(l, UiText.fuv());
+                    if(l.StartsWith(FileVersionKey)) {
+                        string storedVersion = global::Core.PairParser.een(l, FileVersionKey);
 
                         // versionChanged starts true and is cleared only when the stored version
                         // equals the running one.
@@ -503,52 +503,52 @@ namespace App.Archiving {
 
                         continue;
                     }
-                    else if(l.StartsWith(UiText.fuw())) {
-                        SplashScreen.LoadSettings(global::Core.PairParser.een(l, UiText.fuw()));
+                    else if(l.StartsWith(SplashScreenKey)) {
+                        SplashScreen.LoadSettings(global::Core.PairParser.een(l, SplashScreenKey));
 
                         continue;
                     }
-                    else if(l.StartsWith(UiText.fux())) {
+                    else if(l.StartsWith(ProgramSettingsKey)) {
                         // If the file holds several settings lines, the last one wins.
-                        Settings = new AppEvents(global::Core.PairParser.een(l, UiText.fux()));
+                        Settings = new AppEvents(global::Core.PairParser.een(l, ProgramSettingsKey));
 
                         continue;
                     }
-                    else if(l.StartsWith(UiText.fuy())) {
-                        global::Core.PreferenceStore.ehc(global::Core.PairParser.een(l, UiText.fuy()));
+                    else if(l.StartsWith(ViewManagerKey)) {
+                        global::Core.PreferenceStore.ehc(global::Core.PairParser.een(l, ViewManagerKey));
 
                         continue;
                     }
-                    else if(l.StartsWith(UiText.fdm())) {
-                        RemovableVolume station = new RemovableVolume(global::Core.PairParser.een(l, UiText.fdm()));
+                    else if(l.StartsWith(DriveLabel)) {
+                        RemovableVolume station = new RemovableVolume(global::Core.PairParser.een(l, DriveLabel));
                         Sources.Add(station);
 
                         continue;
                     }
-                    else if(l.StartsWith(UiText.fdn())) {
-                        FolderLocation station = new FolderLocation(global::Core.PairParser.een(l, UiText.fdn()));
+                    else if(l.StartsWith(NetworkShareLabel)) {
+                        FolderLocation station = new FolderLocation(global::Core.PairParser.een(l, NetworkShareLabel));
                         Sources.Add(station);
 
                         continue;
                     }
-                    else if(l.StartsWith(UiText.fdo())) {
-                        FixedVolume station = new FixedVolume(global::Core.PairParser.een(l, UiText.fdo()));
+                    else if(l.StartsWith(OpticalDiskLabel)) {
+                        FixedVolume station = new FixedVolume(global::Core.PairParser.een(l, OpticalDiskLabel));
                         Sources.Add(station);
 
                         continue;
                     }
-                    else if(l.StartsWith(UiText.fuz())) {
-                        NetworkConnection item = new NetworkConnection(global::Core.PairParser.een(l, UiText.fuz()));
+                    else if(l.StartsWith(ResourceCredentialKey)) {
+                        NetworkConnection item = new NetworkConnection(global::Core.PairParser.een(l, ResourceCredentialKey));
                         Shortcuts.Add(item);
 
                         continue;
                     }
-                    else if(l.StartsWith(UiText.fva())) {
+                    else if(l.StartsWith(ExplorerSearchKey)) {
                         // Search history format: a type index, then the entries, all split by the
                         // separator. An index outside 0 to 15 skips the line. An index from 3 to
                         // 15 passes this check but would index past the three collections; that
                         // throws and is logged by the catch.
-                        string e1 = global::Core.PairParser.een(l, UiText.fva());
+                        string e1 = global::Core.PairParser.een(l, ExplorerSearchKey);
                         string[] items = e1.Split(HistorySeparator);
 
                         if(items.Length == 0) {
@@ -587,10 +587,10 @@ namespace App.Archiving {
         private static string BuildSettingsText() {
             StringBuilder elems = new StringBuilder();
 
-            elems.Append(UiText.fvd() + global::Core.FileUtil.ecx().ToString());
-            elems.Append(Environment.NewLine + UiText.fve() + Settings.dfg());
-            elems.Append(Environment.NewLine + UiText.fvf() + SplashScreen.SerializeSettings());
-            elems.Append(Environment.NewLine + UiText.fvg() + global::Core.PreferenceStore.ehc());
+            elems.Append(FileVersionKey + KeyValueIO.keyValueBridge + global::Core.FileUtil.ecx().ToString());
+            elems.Append(Environment.NewLine + ProgramSettingsKey + KeyValueIO.keyValueBridge + Settings.dfg());
+            elems.Append(Environment.NewLine + SplashScreenKey + KeyValueIO.keyValueBridge + SplashScreen.SerializeSettings());
+            elems.Append(Environment.NewLine + ViewManagerKey + KeyValueIO.keyValueBridge + global::Core.PreferenceStore.ehc());
 
             foreach (LocationBase elem0 in Sources) {
                 elems.Append(Environment.NewLine);
@@ -598,30 +598,30 @@ namespace App.Archiving {
                 // A source of any other type is written with no prefix, so the loader would not
                 // read it back.
                 if(elem0 is RemovableVolume) {
-                    elems.Append(UiText.fvh());
+                    elems.Append(DriveLabel + KeyValueIO.keyValueBridge);
                 }
                 else if(elem0 is FolderLocation) {
-                    elems.Append(UiText.fvi());
+                    elems.Append(NetworkShareLabel + KeyValueIO.keyValueBridge);
                 }
                 else if(elem0 is FixedVolume) {
-                    elems.Append(UiText.fvj());
+                    elems.Append(OpticalDiskLabel + KeyValueIO.keyValueBridge);
                 }
 
                 elems.Append(elem0.Serialize(true));
             }
 
             foreach (NetworkConnection elem0 in Shortcuts) {
-                elems.Append(Environment.NewLine + UiText.fvk() + elem0.bsu());
+                elems.Append(Environment.NewLine + ResourceCredentialKey + KeyValueIO.keyValueBridge + elem0.bsu());
             }
 
             for (int n0 = 0; n0 < SearchHistories.Length; n0++) {
-                elems.Append(Environment.NewLine + UiText.fvl() + n0.ToString());
+                elems.Append(Environment.NewLine + ExplorerSearchKey + KeyValueIO.keyValueBridge + n0.ToString());
 
                 foreach (string elem0 in SearchHistories[n0]) {
                     // Entries that contain the separator are left out, because they would split
                     // into extra entries on load.
                     if(!elem0.Contains(HistorySeparator)) {
-                        elems.Append(UiText.fvm() + elem0);
+                        elems.Append(HistorySeparator + elem0);
                     }
                 }
             }
@@ -1164,5 +1164,16 @@ namespace App.Archiving {
         internal static AutoCompleteStringCollection[] SearchHistories = global::Core.ArrayFactory.efw<AutoCompleteStringCollection>(3);
         internal static DateTime NextDueTime = DateTime.MinValue;
         private static DateTime lastWakeWarning = DateTime.MinValue;
+
+        /// <summary>
+        /// The display options as the storage grids read them; ShowToolTips is the program setting.
+        /// </summary>
+        internal static class AppOptions {
+            internal static bool ShowToolTips => Settings.ShowToolTips;
+
+            internal static class ColorScheme {
+                internal static System.Drawing.Color UnavailableBackColor => System.Drawing.SystemColors.Control;
+            }
+        }
     }
 }

@@ -100,7 +100,7 @@ namespace App.Archiving
 			if (Snapshot == null)
 				return string.Empty;
 			// Assumes the snapshot has a group with a location set.
-			return Snapshot.SnapGroup.cbo.DisplayName();
+			return Snapshot.SnapGroup.Location.DisplayName();
 		}
 
 		/// <summary>
@@ -110,7 +110,7 @@ namespace App.Archiving
 		{
 			if (Snapshot == null)
 				return string.Empty;
-			return UiText.fal() + Snapshot.SnapGroup.cbp;
+			return UiText.fal() + Snapshot.SnapGroup.BasePath;
 		}
 
 		/// <summary>
@@ -127,7 +127,7 @@ namespace App.Archiving
 		/// </summary>
 		internal ImageEntry GetFileType()
 		{
-			return CacheManager.ImageStore.cam(GetExtension());
+			return CacheManager.ImageStore.GetEntry(GetExtension());
 		}
 
 		/// <summary>

@@ -81,6 +81,7 @@ namespace App.Archiving
 				// Subfolders are added before files and both are sorted by name, so Children lists
 				// folders first, each group in name order.
 				foreach (DirectoryInfo subDirectory in from info in directory.GetDirectories()
+											  where (info.Attributes & FileAttributes.ReparsePoint) == 0
 											  orderby info.Name
 											  select info)
 				{
@@ -211,6 +212,14 @@ namespace App.Archiving
 		}
 
 		/// <summary>
+		/// Returns the auto-completion list of this folder and its subfolders (same as GetAutoCompleteList).
+		/// </summary>
+		internal AutoCompleteStringCollection SubfolderSuggestions()
+		{
+			return GetAutoCompleteList();
+		}
+
+		/// <summary>
 		/// Recursive function to fill the specified auto-complete string collection with paths composed of this node.
 		/// </summary>
 		private void FillAutoComplete(AutoCompleteStringCollection source)
@@ -266,6 +275,14 @@ namespace App.Archiving
 				}
 			}
 			return current;
+		}
+
+		/// <summary>
+		/// Finds the folder at the specified relative path below this node (same as FindChild).
+		/// </summary>
+		internal FileSystemNode FindNode(string path)
+		{
+			return FindChild(path);
 		}
 
 		/// <summary>
@@ -477,7 +494,7 @@ namespace App.Archiving
 		/// </summary>
 		internal ImageEntry GetFileType()
 		{
-			return CacheManager.ImageStore.cam(GetExtension());
+			return CacheManager.ImageStore.GetEntry(GetExtension());
 		}
 
 		/// <summary>

@@ -97,7 +97,7 @@ namespace App.Archiving
                     // comparison.
                     if (text.Contains('"'))
                     {
-                        condition = SearchParser.Parse(tokens[0].age, caseSensitive);
+                        condition = SearchParser.Parse(tokens[0].age, !caseSensitive);
                     }
                     else
                     {
@@ -265,19 +265,19 @@ namespace App.Archiving
             else if (trimmed.ToLower().StartsWith(a.UiText.fhr()))
             {
                 tokens.Add(new ParseError(Channel.Not));
-                Tokenize(trimmed.Substring(3), tokens);
+                Tokenize(trimmed.Substring(a.UiText.fhr().Length), tokens);
                 return;
             }
             else if (trimmed.ToLower().StartsWith(a.UiText.fhp()))
             {
                 tokens.Add(new ParseError(Channel.And));
-                Tokenize(trimmed.Substring(3), tokens);
+                Tokenize(trimmed.Substring(a.UiText.fhp().Length), tokens);
                 return;
             }
             else if (trimmed.ToLower().StartsWith(a.UiText.fhq()))
             {
                 tokens.Add(new ParseError(Channel.Or));
-                Tokenize(trimmed.Substring(2), tokens);
+                Tokenize(trimmed.Substring(a.UiText.fhq().Length), tokens);
                 return;
             }
             string word = trimmed;

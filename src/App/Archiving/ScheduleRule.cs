@@ -89,15 +89,15 @@ namespace App.Archiving
 				{
 					// Keys are matched exactly. An unknown key is ignored, but a bad value for a
 					// known key throws from the parse call.
-					if (key == UiText.EnabledText())
+					if (key == g_enabledKeyword)
 						enabled = bool.Parse(value);
-					else if (key == UiText.WakeToRunText())
+					else if (key == g_wakeToRunKeyword)
 						wakeToRun = bool.Parse(value);
-					else if (key == UiText.StartTimeText())
+					else if (key == g_startTimeKeyword)
 						startTime = PairParser.ParseTimeSpanFromConfigurationString(value);
-					else if (key == UiText.RepeatEnabledText())
+					else if (key == g_repeatEnabledKeyword)
 						repeatEnabled = bool.Parse(value);
-					else if (key == UiText.RepeatEveryIntervalText())
+					else if (key == g_repeatEveryIntervalKeyword)
 					{
 						// A zero interval is replaced by one hour, so repeat arithmetic never
 						// divides by zero.
@@ -107,9 +107,9 @@ namespace App.Archiving
 						if (repeatEveryInterval == new TimeSpan(0))
 							repeatEveryInterval = new System.TimeSpan(1, 0, 0);
 					}
-					else if (key == UiText.RepeatUntilText())
+					else if (key == g_repeatUntilKeyword)
 						repeatUntil = PairParser.ParseTimeSpanFromConfigurationString(value);
-                    else if (key == UiText.ScheduleFrequencyText())
+                    else if (key == g_frequencyKeyword)
 						frequency = Recurrence.Parse(value);
 				}
 			}
@@ -122,13 +122,13 @@ namespace App.Archiving
 		internal string Serialize()
 		{
 			string str =
-				UiText.EnabledEntry() + enabled.ToString() +
-				UiText.WakeToRunEntry() + wakeToRun.ToString() +
-				UiText.StartTimeEntry() + PairParser.SerializeTimeSpan(startTime) +
-				UiText.RepeatEnabledEntry() + repeatEnabled.ToString() +
-				UiText.RepeatEveryIntervalEntry() + PairParser.SerializeTimeSpan(repeatEveryInterval) +
-				UiText.RepeatUntilEntry() + PairParser.SerializeTimeSpan(repeatUntil) +
-				UiText.ScheduleFrequencyEntry() + frequency.Serialize();
+				g_enabledKeyword + DriveSnap.KeyValueIO.keyValueBridge + enabled.ToString() +
+				Separator + g_wakeToRunKeyword + DriveSnap.KeyValueIO.keyValueBridge + wakeToRun.ToString() +
+				Separator + g_startTimeKeyword + DriveSnap.KeyValueIO.keyValueBridge + PairParser.SerializeTimeSpan(startTime) +
+				Separator + g_repeatEnabledKeyword + DriveSnap.KeyValueIO.keyValueBridge + repeatEnabled.ToString() +
+				Separator + g_repeatEveryIntervalKeyword + DriveSnap.KeyValueIO.keyValueBridge + PairParser.SerializeTimeSpan(repeatEveryInterval) +
+				Separator + g_repeatUntilKeyword + DriveSnap.KeyValueIO.keyValueBridge + PairParser.SerializeTimeSpan(repeatUntil) +
+				Separator + g_frequencyKeyword + DriveSnap.KeyValueIO.keyValueBridge + frequency.Serialize();
 
 			return str;
 		}

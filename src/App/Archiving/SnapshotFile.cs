@@ -23,7 +23,8 @@ namespace App.Archiving
             None = 0,
             Read = 1,
             Create = 2,
-            Update = 3
+            Update = 3,
+            Export = Create
         }
 
         internal enum ExtractResult

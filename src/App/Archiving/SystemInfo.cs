@@ -4,5 +4,9 @@ namespace App.Archiving
 {
     internal static class SystemInfo
     {
+        internal static string dbd()
+        {
+            return Environment.OSVersion.VersionString;
+        }
     }
 }

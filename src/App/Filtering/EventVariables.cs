@@ -54,7 +54,7 @@ namespace App.Filtering
             }
             if (name == UiText.hgc())
             {
-                value = snapshot.SnapGroup.Location.DisplayName;
+                value = snapshot.SnapGroup.Location.DisplayName();
             }
             else if (name == UiText.hgd())
             {

@@ -62,7 +62,7 @@ namespace App.Filtering
             }
             else if (name == UiText.hgf())
             {
-                value = file.RelativePath;
+                value = file.RelativePath();
             }
             else if (name == UiText.hgg())
             {
@@ -78,7 +78,7 @@ namespace App.Filtering
             }
             else if (name == UiText.hgc())
             {
-                value = snapshot.SnapGroup.Location.DisplayName;
+                value = snapshot.SnapGroup.Location.DisplayName();
             }
             else if (name == UiText.hgd())
             {
