@@ -1,4 +1,5 @@
-// Stand-in for the program's other hidden string tables: each member returns its own name.
+// Stand-in for the program's other hidden string tables: each member returns its own name,
+// except those commented, whose value the file system or a stored format needs.
 namespace DriveSnap
 {
     internal static class Strings
@@ -9,7 +10,7 @@ namespace DriveSnap
         }
         internal static class PCD_Generic
         {
-            public const string Blank = "Blank";
+            public const string Blank = " "; // separator of the splash record's numbers (read back with Split())
             public const string Comma = "Comma";
             public const string Quant_Days_Label = "Quant_Days_Label";
             public const string Quant_Hrs_Label = "Quant_Hrs_Label";
@@ -17,17 +18,17 @@ namespace DriveSnap
             public const string Quant_Sec_Label = "Quant_Sec_Label";
             public const string Seconds = "Seconds";
             public const string TimeFormatSeconds = "TimeFormatSeconds";
-            public const string TimeFormatWithHours = "TimeFormatWithHours";
-            public const string TimeLongTrailer = "TimeLongTrailer";
-            public const string TimeLongWithDays = "TimeLongWithDays";
-            public const string TimeLongWithHours = "TimeLongWithHours";
-            public const string TimeLongWithMinutes = "TimeLongWithMinutes";
-            public const string TimeLongWithoutMinutes = "TimeLongWithoutMinutes";
+            public const string TimeFormatWithHours = @"hh\:mm\:ss"; // TimeSpan format (a name is no valid one)
+            public const string TimeLongTrailer = @"\.fff"; // TimeSpan format
+            public const string TimeLongWithDays = @"d\.hh\:mm\:ss"; // TimeSpan format (a name is no valid one)
+            public const string TimeLongWithHours = @"h\:mm\:ss"; // TimeSpan format
+            public const string TimeLongWithMinutes = @"m\:ss"; // TimeSpan format
+            public const string TimeLongWithoutMinutes = @"%s"; // TimeSpan format
         }
         internal static class PCD_Snap_Log
         {
             public const string BuildTimestamp = "BuildTimestamp";
-            public const string CaveFileDate = "CaveFileDate";
+            public const string CaveFileDate = "yyyy-MM-dd"; // date in the journal file's name
             public const string ElapsedTimePrefix = "ElapsedTimePrefix";
             public const string LocaleTime = "LocaleTime";
             public const string LocaleTimeWithMs = "LocaleTimeWithMs";
@@ -39,10 +40,10 @@ namespace DriveSnap
         }
         internal static class PCD_SplashScreen
         {
-            public const string FormDefaultInterval = "FormDefaultInterval";
+            public const string FormDefaultInterval = "0.0015"; // default of that number
             public const string FormETA = "FormETA";
-            public const string FormatTenMillionths = "FormatTenMillionths";
-            public const string FormatTenThousandths = "FormatTenThousandths";
+            public const string FormatTenMillionths = "0.0000000"; // number written to the settings and read back
+            public const string FormatTenThousandths = "0.0000"; // number written to the settings and read back
         }
     }
 
@@ -70,7 +71,7 @@ namespace DriveSnap
 
     internal static class KeyValueIO
     {
-        public const string keyValueBridge = "keyValueBridge";
+        public const string keyValueBridge = " "; // key/value bridge of every settings record (split at the first space)
     }
 
     internal static class GeneratedValue

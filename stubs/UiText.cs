@@ -1,9 +1,27 @@
 // Stand-in for the program's hidden string table: each member returns its own name.
-// Members that a file format or the file system needs return that value (see the group at the top).
+// Members whose value the file system or a stored format needs return that value: the group at the top.
 namespace a
 {
     internal static partial class UiText
     {
+        // Values that the file system or a stored format needs (not UI text):
+        public static string fal() => System.IO.Path.DirectorySeparatorChar.ToString(); // path separator
+        public static string fgn() => "*"; // search pattern of every file of a folder
+        public static string fuq() => "*" + fxv(); // search pattern of the scratch files, named <Guid><fxv()>
+        public static string eqv() => "D"; // Guid format of the scratch file names (Guid.ToString())
+        public static string epl() => "X"; // hex format of file times and volume serials, read back as hex
+        public static string fly() => "X16"; // archive index length: 16 hex digits
+        public static string hap() => Core.PairParser.TimestampFormat; // date format written and read back
+        public static string haq() => "yyyy"; // prefix of the written DateTime.MinValue / MaxValue
+        public static string gzb() => @"hh\:mm\:ss"; // TimeSpan format written and read back
+        public static string epi() => ""; // no sign before a positive TimeSpan; the empty item of a list
+        public static string epk() => "-"; // sign before a negative TimeSpan
+        public static string fto() => " "; // key/value bridge of the archive index (split at the first space)
+        public static string fmo() => "yyyyMMddHHmmss"; // date format of the archive index, written and read back
+        public static string CsvFieldSeparator() => ","; // CSV field separator
+        public static string DocumentFieldSeparator() => "|"; // separator of a view document's Base64 fields
+        public static string ListDelimiter() => ","; // separator of the days of a weekly or monthly recurrence
+
         public static string ATT16_CaretBeginsWith() => "ATT16_CaretBeginsWith";
         public static string ATT16_CharInAngleBrackets_InCharacterClass() => "ATT16_CharInAngleBrackets_InCharacterClass";
         public static string ATT16_CloseBracket_CloseGroup() => "ATT16_CloseBracket_CloseGroup";
@@ -101,7 +119,6 @@ namespace a
         public static string CredentialPathLabelText() => "CredentialPathLabelText";
         public static string CredentialStoredFor() => "CredentialStoredFor";
         public static string CredentialUserLabelText() => "CredentialUserLabelText";
-        public static string CsvFieldSeparator() => "CsvFieldSeparator";
         public static string CsvFileExtension() => "CsvFileExtension";
         public static string CsvFilenameFilter() => "CsvFilenameFilter";
         public static string DDKToggleSearch() => "DDKToggleSearch";
@@ -116,7 +133,6 @@ namespace a
         public static string DiffStateFirstOnly() => "DiffStateFirstOnly";
         public static string DiffStateIdentical() => "DiffStateIdentical";
         public static string DiffStateSecondOnly() => "DiffStateSecondOnly";
-        public static string DocumentFieldSeparator() => "DocumentFieldSeparator";
         public static string Dollar_EndsWith_ToolTip() => "Dollar_EndsWith_ToolTip";
         public static string DropDownMenuName() => "DropDownMenuName";
         public static string Dublicated() => "Dublicated";
@@ -191,7 +207,8 @@ namespace a
         public static string LabelSnapDupInfo() => "LabelSnapDupInfo";
         public static string LegendLabelName() => "LegendLabelName";
         public static string LegendLabelText() => "LegendLabelText";
-        public static string ListDelimiter() => "ListDelimiter";
+        public static string MainMenuExit() => "MainMenuExit";
+        public static string MainMenuFile() => "MainMenuFile";
         public static string ManageCredentialsButtonName() => "ManageCredentialsButtonName";
         public static string ManageCredentialsButtonText() => "ManageCredentialsButtonText";
         public static string ManageCredentialsButtonTip() => "ManageCredentialsButtonTip";
@@ -319,12 +336,8 @@ namespace a
         public static string WindowNameDup() => "WindowNameDup";
         public static string Word_Group_ToolTip() => "Word_Group_ToolTip";
         public static string Yen_ReservedCharacters_ToolTip() => "Yen_ReservedCharacters_ToolTip";
-        public static string epi() => "epi";
-        public static string epk() => "epk";
-        public static string epl() => "epl";
         public static string ept() => "ept";
         public static string eqf() => "eqf";
-        public static string eqv() => "eqv";
         public static string eto() => "eto";
         public static string etx() => "etx";
         public static string eul() => "eul";
@@ -334,7 +347,6 @@ namespace a
         public const string fDeviceName = "fDeviceName";
         public const string fDriveSnapExplorer = "fDriveSnapExplorer";
         public const string fOpenFolder = "fOpenFolder";
-        public static string fal() => "fal";
         public static string fba() => "fba";
         public static string fbd() => "fbd";
         public static string fbf() => "fbf";
@@ -398,7 +410,6 @@ namespace a
         public const string fgcgvcgPathToolTip = "fgcgvcgPathToolTip";
         public const string fgcgvcgPreview = "fgcgvcgPreview";
         public const string fgcgvcgPreviewToolTip = "fgcgvcgPreviewToolTip";
-        public static string fgn() => "fgn";
         public static string fgo() => "fgo";
         public static string fgr() => "fgr";
         public static string fgs() => "fgs";
@@ -513,7 +524,6 @@ namespace a
         public static string flv() => "flv";
         public static string flw() => "flw";
         public static string flx() => "flx";
-        public static string fly() => "fly";
         public static string flz() => "flz";
         public static string fma() => "fma";
         public static string fmb() => "fmb";
@@ -529,7 +539,6 @@ namespace a
         public static string fml() => "fml";
         public static string fmm() => "fmm";
         public static string fmn() => "fmn";
-        public static string fmo() => "fmo";
         public static string fmp() => "fmp";
         public static string fmq() => "fmq";
         public static string fmr() => "fmr";
@@ -565,7 +574,6 @@ namespace a
         public static string ftl() => "ftl";
         public static string ftm() => "ftm";
         public static string ftn() => "ftn";
-        public static string fto() => "fto";
         public static string ftp() => "ftp";
         public static string ftq() => "ftq";
         public static string ftr() => "ftr";
@@ -593,7 +601,6 @@ namespace a
         public static string fun() => "fun";
         public static string fuo() => "fuo";
         public static string fup() => "fup";
-        public static string fuq() => "fuq";
         public static string fur() => "fur";
         public static string fus() => "fus";
         public static string fut() => "fut";
@@ -791,11 +798,8 @@ namespace a
         public static string gxr() => "gxr";
         public static string gyv() => "gyv";
         public static string gyx() => "gyx";
-        public static string gzb() => "gzb";
         public static string gzd() => "gzd";
         public static string gzy() => "gzy";
-        public static string hap() => "hap";
-        public static string haq() => "haq";
         public static string har() => "har";
         public static string has() => "has";
         public static string hat() => "hat";
@@ -984,14 +988,12 @@ namespace a
         public static string idc() => "idc";
         public static string idd() => "idd";
         public static string ide() => "ide";
-        public static string idf() => "idf";
         public static string idg() => "idg";
         public static string idh() => "idh";
         public static string idi() => "idi";
         public static string idj() => "idj";
         public static string idk() => "idk";
         public static string idl() => "idl";
-        public static string idm() => "idm";
         public static string idn() => "idn";
         public static string ido() => "ido";
         public static string idp() => "idp";

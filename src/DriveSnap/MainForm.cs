@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using a;
 using App.Archiving;
@@ -138,6 +139,25 @@ namespace DriveSnap
 		internal void cvh(DriveTextFormatter node)
 		{
 			this.ShowView(node);
+		}
+
+		/// <summary>
+		/// Shows or hides the search bar of the open help windows.
+		/// </summary>
+		internal Action ToggleHelpSearch => () =>
+		{
+			foreach (SearchHelpView help in Application.OpenForms.OfType<SearchHelpView>().ToList())
+			{
+				help.ToggleSearch();
+			}
+		};
+
+		internal void ShowOptions()
+		{
+			using (OptionsDialog dialog = new OptionsDialog())
+			{
+				dialog.ShowDialog(this);
+			}
 		}
 
 		private void MessagePublished(object sender, LogEventArgs e)

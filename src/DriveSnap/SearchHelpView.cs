@@ -327,5 +327,9 @@ namespace DriveSnap {
 		void DDKToggleSearch() {
 			Search(true);
 		}
+
+		internal void ToggleSearch() {
+			Search(!searchPanel.Visible);
+		}
 	}
 }

@@ -779,7 +779,7 @@ namespace DriveSnap
             this.allCheckBox.UseVisualStyleBackColor = true;
             this.allCheckBox.CheckStateChanged += new System.EventHandler(this.AllCheckBox_CheckStateChanged);
             this.copyFirstToSecondButton.Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right);
-            this.copyFirstToSecondButton.BackgroundImage = (System.Drawing.Image)componentResourceManager.GetObject(a.UiText.idf());
+            this.copyFirstToSecondButton.BackgroundImage = new System.Drawing.Bitmap(16, 16);
             this.copyFirstToSecondButton.BackgroundImageLayout = System.Windows.Forms.ImageLayout.Zoom;
             this.copyFirstToSecondButton.Location = new System.Drawing.Point(719, 51);
             this.copyFirstToSecondButton.Name = a.UiText.idg();
@@ -831,7 +831,7 @@ namespace DriveSnap
             this.toolTip.SetToolTip(this.attributesCheckBox, a.UiText.idl());
             this.attributesCheckBox.UseVisualStyleBackColor = true;
             this.copySecondToFirstButton.Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right);
-            this.copySecondToFirstButton.BackgroundImage = (System.Drawing.Image)componentResourceManager.GetObject(a.UiText.idm());
+            this.copySecondToFirstButton.BackgroundImage = new System.Drawing.Bitmap(16, 16);
             this.copySecondToFirstButton.BackgroundImageLayout = System.Windows.Forms.ImageLayout.Zoom;
             this.copySecondToFirstButton.Location = new System.Drawing.Point(719, 78);
             this.copySecondToFirstButton.Name = a.UiText.idn();

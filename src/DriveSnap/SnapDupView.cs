@@ -1077,7 +1077,7 @@ namespace DriveSnap
       this.tfInfo.Padding = new System.Windows.Forms.Padding(3, 0, 0, 0);
       this.tfInfo.Size = new System.Drawing.Size(706, 45);
       this.tfInfo.TabIndex = 0;
-      this.tfInfo.Text = rsrcMan.GetString(UiText.LabelSnapDupInfo());
+      this.tfInfo.Text = UiText.LabelSnapDupInfo();
       this.tfInfo.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
 
       this.groupBoxReq.Controls.Add(this.labelBy);

@@ -90,7 +90,7 @@ namespace DriveSnap
             // 
             this.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
             this.BackColor = System.Drawing.Color.LightGray;
-            this.BackgroundImage = ((System.Drawing.Image)(resources.GetObject("$this.BackgroundImage")));
+            this.BackgroundImage = new System.Drawing.Bitmap(601, 400);
             this.ClientSize = new System.Drawing.Size(601, 400);
             this.Controls.Add(this.Label_Version);
             this.Controls.Add(this.Label_ETA);
