@@ -705,10 +705,6 @@ namespace a
         public static string fyo() => "fyo";
         public static string fyp() => "fyp";
         public static string fyq() => "fyq";
-        public static string fyr() => "fyr";
-        public static string fys() => "fys";
-        public static string fyt() => "fyt";
-        public static string fyu() => "fyu";
         public static string fyv() => "fyv";
         public static string fyw() => "fyw";
         public static string fyx() => "fyx";

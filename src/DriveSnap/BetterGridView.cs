@@ -51,6 +51,14 @@ namespace DriveSnap
 
         private EventHandler<CellEventArgs> cellEvent;
 
+        /// <summary>
+        /// The rows are the subclass's list, one for one: no row for new input.
+        /// </summary>
+        public BetterGridView()
+        {
+            AllowUserToAddRows = false;
+        }
+
         private int AddColumn(DataGridViewColumn column, string header, int width, string toolTip)
         {
             column.HeaderText = header;
@@ -205,6 +213,11 @@ namespace DriveSnap
         /// </summary>
         internal void RecalculateColSize(int column)
         {
+            // A grid is laid out before its columns are added.
+            if (column >= Columns.Count)
+            {
+                return;
+            }
             int width = ClientSize.Width - (VerticalScrollBar.Visible ? VerticalScrollBar.Width : 0) - (RowHeadersVisible ? RowHeadersWidth : 0);
             foreach (DataGridViewColumn other in Columns)
             {

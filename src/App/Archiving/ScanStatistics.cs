@@ -1,6 +1,7 @@
 using a;
 using Core;
 using System;
+using DriveSnap;
 
 namespace App.Archiving
 {
@@ -90,13 +91,13 @@ namespace App.Archiving
 			string result = string.Concat(new string[]
 			{
 				string.Empty,
-				UiText.fyr(),
+				UiText.fyn() + KeyValueIO.keyValueBridge,
 				FileCount.ToString(),
-				UiText.fys(),
+				"$" + UiText.fyo() + KeyValueIO.keyValueBridge,
 				FolderCount.ToString(),
-				UiText.fyt(),
+				"$" + UiText.fyp() + KeyValueIO.keyValueBridge,
 				TotalLength.ToString(),
-				UiText.fyu(),
+				"$" + UiText.fyq() + KeyValueIO.keyValueBridge,
 				PairParser.een(ElapsedTime)
 			});
 			return result;

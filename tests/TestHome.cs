@@ -1,0 +1,127 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using App.Archiving;
+using DriveSnap;
+using DriveSnap.Providers;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace DriveSnap.Tests
+{
+	/// <summary>
+	/// A data folder of its own for each test, and the program's start behind the licence check:
+	/// what a new process would have, then CacheManager.Initialize.
+	/// </summary>
+	internal sealed class TestHome : IDisposable
+	{
+		internal readonly string Root;
+
+		internal TestHome()
+		{
+			Root = Path.Combine(Path.GetTempPath(), "ds-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(Root);
+			Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Root, "data"));
+		}
+
+		internal void Start()
+		{
+			CacheManager.Sources.Clear();
+			CacheManager.Shortcuts.Clear();
+			CacheManager.Settings = null;
+			CacheManager.ShuttingDown = false;
+			CacheManager.Initialize();
+			SplashScreen.CloseSplash();
+		}
+
+		internal void Stop(bool skipSave = false)
+		{
+			CacheManager.Shutdown(skipSave);
+		}
+
+		/// <summary>
+		/// Makes files under Root: "a/b.txt:5" is a file of 5 bytes, "a/c/" a folder.
+		/// </summary>
+		internal string Tree(string folder, params string[] entries)
+		{
+			string top = Path.Combine(Root, folder);
+			Directory.CreateDirectory(top);
+			foreach (string entry in entries)
+			{
+				string[] parts = entry.Split(':');
+				string path = Path.Combine(top, parts[0]);
+				if (parts[0].EndsWith("/"))
+				{
+					Directory.CreateDirectory(path);
+					continue;
+				}
+				Directory.CreateDirectory(Path.GetDirectoryName(path));
+				File.WriteAllBytes(path, new byte[parts.Length > 1 ? int.Parse(parts[1]) : 1]);
+			}
+			return top;
+		}
+
+		/// <summary>
+		/// The share name of a local folder: under MONO_IOMAP, \\tmp\x is the folder /tmp/x.
+		/// </summary>
+		internal static string Unc(string folder)
+		{
+			return "\\" + folder.Replace('/', '\\');
+		}
+
+		/// <summary>
+		/// A network-share location on a folder under Root, with a folder group per subfolder.
+		/// </summary>
+		internal FolderLocation Share(string folder, params string[] groups)
+		{
+			FolderLocation share = new FolderLocation { FolderPath = Unc(Path.Combine(Root, folder)), Name = folder };
+			CacheManager.Sources.Add(share);
+			foreach (string group in groups)
+			{
+				share.AddSnapGroup(group, false);
+			}
+			return share;
+		}
+
+		/// <summary>
+		/// Queues a snapshot of the group, as the program does, and waits for it.
+		/// </summary>
+		internal static Snapshot Snap(SnapGroup group)
+		{
+			int before = group.Snapshots.Count;
+			Core.ScheduleService.duv(group);
+			for (int i = 0; i < 600 && group.IsRunning; i++)
+			{
+				Application.DoEvents();
+				System.Threading.Thread.Sleep(50);
+			}
+			Assert.False(group.IsRunning);
+			return group.Snapshots.Count > before ? group.Snapshots.Last() : null;
+		}
+
+		/// <summary>
+		/// The texts of one column of a grid, row by row.
+		/// </summary>
+		internal static string[] Column(DataGridView grid, int column)
+		{
+			return Enumerable.Range(0, grid.RowCount).Select(row => Convert.ToString(grid[column, row].FormattedValue)).ToArray();
+		}
+
+		public void Dispose()
+		{
+			foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
+			{
+				form.Dispose();
+			}
+			try
+			{
+				Directory.Delete(Root, true);
+			}
+			catch (IOException)
+			{
+			}
+		}
+	}
+}
