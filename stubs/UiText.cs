@@ -207,8 +207,17 @@ namespace a
         public static string LabelSnapDupInfo() => "LabelSnapDupInfo";
         public static string LegendLabelName() => "LegendLabelName";
         public static string LegendLabelText() => "LegendLabelText";
+        public static string MainDeleteConfirm() => "MainDeleteConfirm";
+        public static string MainDeleteFailed() => "MainDeleteFailed";
+        public static string MainMenuAddFolder() => "MainMenuAddFolder";
+        public static string MainMenuAddShare() => "MainMenuAddShare";
+        public static string MainMenuCompare() => "MainMenuCompare";
+        public static string MainMenuDuplicates() => "MainMenuDuplicates";
         public static string MainMenuExit() => "MainMenuExit";
         public static string MainMenuFile() => "MainMenuFile";
+        public static string MainMenuRename() => "MainMenuRename";
+        public static string MainMenuSearch() => "MainMenuSearch";
+        public static string MainMenuView() => "MainMenuView";
         public static string ManageCredentialsButtonName() => "ManageCredentialsButtonName";
         public static string ManageCredentialsButtonText() => "ManageCredentialsButtonText";
         public static string ManageCredentialsButtonTip() => "ManageCredentialsButtonTip";

@@ -58,8 +58,8 @@ namespace DriveSnap
 		private EventHandler nodeSelected;
 		private EventHandler rescanRequested;
 		private EventHandler copyPathRequested;
-		private EventHandler checkAllRequested;
-		private EventHandler uncheckAllRequested;
+		private EventHandler deleteRequested;
+		private EventHandler propertiesRequested;
 		private EventHandler refreshRequested;
 		private EventHandler<SnapshotEventArgs> snapshotOpened;
 		private DriveTextFormatter selectedNode;
@@ -308,34 +308,34 @@ namespace DriveSnap
 			copyPathRequested?.Invoke(this, new EventArgs());
 		}
 
-		internal void AddCheckAllRequestedHandler(EventHandler handler)
+		internal void AddDeleteRequestedHandler(EventHandler handler)
 		{
-			checkAllRequested += handler;
+			deleteRequested += handler;
 		}
 
-		internal void RemoveCheckAllRequestedHandler(EventHandler handler)
+		internal void RemoveDeleteRequestedHandler(EventHandler handler)
 		{
-			checkAllRequested -= handler;
+			deleteRequested -= handler;
 		}
 
-		private void RaiseCheckAllRequested()
+		private void RaiseDeleteRequested()
 		{
-			checkAllRequested?.Invoke(this, new EventArgs());
+			deleteRequested?.Invoke(this, new EventArgs());
 		}
 
-		internal void AddUncheckAllRequestedHandler(EventHandler handler)
+		internal void AddPropertiesRequestedHandler(EventHandler handler)
 		{
-			uncheckAllRequested += handler;
+			propertiesRequested += handler;
 		}
 
-		internal void RemoveUncheckAllRequestedHandler(EventHandler handler)
+		internal void RemovePropertiesRequestedHandler(EventHandler handler)
 		{
-			uncheckAllRequested -= handler;
+			propertiesRequested -= handler;
 		}
 
-		private void RaiseUncheckAllRequested()
+		private void RaisePropertiesRequested()
 		{
-			uncheckAllRequested?.Invoke(this, new EventArgs());
+			propertiesRequested?.Invoke(this, new EventArgs());
 		}
 
 		internal void AddRefreshRequestedHandler(EventHandler handler)
@@ -360,22 +360,22 @@ namespace DriveSnap
 
 		private void ContextMenuSnapshotCopyLinkClick(object sender, EventArgs e)
 		{
-			RaiseRescanRequested();
+			RaiseCopyPathRequested();
 		}
 
 		private void ContextMenuSnapshotUpdateClick(object sender, EventArgs e)
 		{
-			RaiseCopyPathRequested();
+			RaiseRescanRequested();
 		}
 
 		private void ContextMenuSnapshotDeleteClick(object sender, EventArgs e)
 		{
-			RaiseCheckAllRequested();
+			RaiseDeleteRequested();
 		}
 
 		private void ContextMenuSnapshotPropertiesClick(object sender, EventArgs e)
 		{
-			RaiseUncheckAllRequested();
+			RaisePropertiesRequested();
 		}
 
 		private void ContextMenuSnapshotRefreshClick(object sender, EventArgs e)

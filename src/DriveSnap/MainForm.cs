@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using a;
 using App.Archiving;
 using Core;
+using DriveSnap.Providers;
 
 namespace DriveSnap
 {
@@ -33,8 +34,17 @@ namespace DriveSnap
 			this.ClientSize = new Size(900, 560);
 			this.mainMenu = new MenuStrip();
 			ToolStripMenuItem fileMenu = new ToolStripMenuItem(UiText.MainMenuFile());
+			fileMenu.DropDownItems.Add(UiText.MainMenuAddShare(), null, this.AddShare);
+			fileMenu.DropDownItems.Add(UiText.MainMenuAddFolder(), null, this.AddFolder);
+			fileMenu.DropDownItems.Add(UiText.MainMenuRename(), null, this.RenameLocation);
+			fileMenu.DropDownItems.Add(new ToolStripSeparator());
 			fileMenu.DropDownItems.Add(UiText.MainMenuExit(), null, (s, e) => this.Close());
+			ToolStripMenuItem viewMenu = new ToolStripMenuItem(UiText.MainMenuView());
+			viewMenu.DropDownItems.Add(UiText.MainMenuCompare(), null, (s, e) => this.OpenView(new SnapDiffView()));
+			viewMenu.DropDownItems.Add(UiText.MainMenuDuplicates(), null, (s, e) => this.OpenView(new SnapDupView()));
+			viewMenu.DropDownItems.Add(UiText.MainMenuSearch(), null, (s, e) => this.OpenView(new SearchHost()));
 			this.mainMenu.Items.Add(fileMenu);
+			this.mainMenu.Items.Add(viewMenu);
 			this.storageGrid = new FileStorageGridView { Dock = DockStyle.Fill };
 			StatusStrip statusStrip = new StatusStrip();
 			this.statusLabel = new ToolStripStatusLabel { Spring = true, TextAlign = ContentAlignment.MiddleLeft };
@@ -46,6 +56,15 @@ namespace DriveSnap
 			this.notifyIcon = new NotifyIcon { Text = Generic.Name_Product, Icon = this.Icon, Visible = true };
 			this.storageGrid.ConfigureGrid();
 			this.storageGrid.ReloadAll();
+			this.storageGrid.AddNodeSelectedHandler(this.OpenSelected);
+			this.storageGrid.AddSnapshotOpenedHandler((s, e) => this.OpenExplorer(e.Snapshot()));
+			this.storageGrid.AddRescanRequestedHandler(this.RescanSelected);
+			this.storageGrid.AddCopyPathRequestedHandler(this.CopySelectedPath);
+			this.storageGrid.AddDeleteRequestedHandler(this.DeleteSelected);
+			this.storageGrid.AddPropertiesRequestedHandler(this.EditSelected);
+			this.storageGrid.AddRefreshRequestedHandler((s, e) => this.storageGrid.ReloadAll(false));
+			ScheduleService.SnapStarted += this.SnapStarted;
+			ScheduleService.SnapCompleted += this.SnapCompleted;
 			CacheManager.AddChangedListener(this.MessagePublished);
 			this.Shown += (s, e) => SplashScreen.CloseSplash();
 			csm = this;
@@ -160,6 +179,157 @@ namespace DriveSnap
 			}
 		}
 
+		/// <summary>
+		/// Registers a view with the view manager, which hands it its remembered state, and shows it.
+		/// </summary>
+		internal void OpenView(View view)
+		{
+			PreferenceStore.ehc(view);
+			view.Show();
+		}
+
+		internal void OpenExplorer(Snapshot snapshot)
+		{
+			this.OpenView(new SnapExplorerView { Parameters = new SearchOptions { driveTreeViewSnapTime = snapshot.Timestamp } });
+		}
+
+		private object SelectedNode => this.storageGrid.GetCurrentNode()?.GetNode();
+
+		/// <summary>
+		/// The location of the selected row, or of the folder or snapshot on it.
+		/// </summary>
+		private LocationBase SelectedLocation => this.SelectedNode as LocationBase ?? (this.SelectedNode as SnapGroup)?.Location ?? (this.SelectedNode as Snapshot)?.SnapGroup.Location;
+
+		/// <summary>
+		/// Saves the catalogue and shows it again after a change.
+		/// </summary>
+		private void CatalogueChanged()
+		{
+			CacheManager.SaveDiagnostics();
+			this.storageGrid.ReloadAll(false);
+		}
+
+		private void OpenSelected(object sender, EventArgs e)
+		{
+			if (this.SelectedNode is Snapshot snapshot)
+			{
+				this.OpenExplorer(snapshot);
+			}
+		}
+
+		/// <summary>
+		/// Takes a snapshot of every folder of the selected location.
+		/// </summary>
+		private void RescanSelected(object sender, EventArgs e)
+		{
+			if (this.SelectedNode is LocationBase location)
+			{
+				foreach (SnapGroup group in location.SnapGroups)
+				{
+					ScheduleService.duv(group);
+				}
+			}
+		}
+
+		private void CopySelectedPath(object sender, EventArgs e)
+		{
+			DriveTextFormatter node = this.storageGrid.GetCurrentNode();
+			if (node != null)
+			{
+				Clipboard.SetText(node.GetPath());
+			}
+		}
+
+		private void DeleteSelected(object sender, EventArgs e)
+		{
+			DriveTextFormatter node = this.storageGrid.GetCurrentNode();
+			if (node == null || !this.cvh(this, UiText.MainDeleteConfirm() + node.GetName()))
+			{
+				return;
+			}
+			object item = node.GetNode();
+			bool deleted = item is Snapshot snapshot ? snapshot.TryDelete() : item is SnapGroup group ? group.Delete() : ((LocationBase)item).Delete();
+			if (!deleted)
+			{
+				this.ShowMessage(this, UiText.MainDeleteFailed() + node.GetName(), MessageBoxIcon.Error, false);
+			}
+			this.CatalogueChanged();
+		}
+
+		/// <summary>
+		/// The properties of a share or a folder are its edit dialogs.
+		/// </summary>
+		private void EditSelected(object sender, EventArgs e)
+		{
+			Form dialog = this.SelectedNode is FolderLocation share ? new EditNetworkShareDialog { Share = share } : this.SelectedNode is SnapGroup group ? new EditFolderDialog { folderSettings = group } : (Form)null;
+			if (dialog != null && dialog.ShowDialog(this) == DialogResult.OK)
+			{
+				this.CatalogueChanged();
+			}
+			dialog?.Dispose();
+		}
+
+		private void AddShare(object sender, EventArgs e)
+		{
+			using (AddNetworkShareDialog dialog = new AddNetworkShareDialog())
+			{
+				if (dialog.ShowDialog(this) == DialogResult.OK)
+				{
+					this.CatalogueChanged();
+				}
+			}
+		}
+
+		private void AddFolder(object sender, EventArgs e)
+		{
+			if (this.SelectedLocation == null)
+			{
+				return;
+			}
+			using (AddFolderDialog dialog = new AddFolderDialog { Target = this.SelectedLocation })
+			{
+				if (dialog.ShowDialog(this) == DialogResult.OK)
+				{
+					this.CatalogueChanged();
+				}
+			}
+		}
+
+		private void RenameLocation(object sender, EventArgs e)
+		{
+			LocationBase location = this.SelectedLocation;
+			if (location == null)
+			{
+				return;
+			}
+			using (RenameDialog dialog = new RenameDialog { CurrentName = location.DisplayName() })
+			{
+				if (dialog.ShowDialog(this) == DialogResult.OK)
+				{
+					location.Name = dialog.NewName;
+					this.CatalogueChanged();
+				}
+			}
+		}
+
+		/// <summary>
+		/// A running folder is marked in the grid; when its snapshot ends, the catalogue is saved,
+		/// since a snapshot file that it does not name is deleted at the next start.
+		/// </summary>
+		private void SnapStarted(object sender, SnapEventArgs e)
+		{
+			this.BeginInvoke(new Action(() => this.storageGrid.HighlightNode(e.Group)));
+		}
+
+		private void SnapCompleted(object sender, SnapEventArgs e)
+		{
+			this.BeginInvoke(new Action(() =>
+			{
+				this.storageGrid.HighlightNode(e.Group);
+				this.CatalogueChanged();
+			}));
+		}
+
 		private void MessagePublished(object sender, LogEventArgs e)
 		{
 			if (this.InvokeRequired)
@@ -173,6 +343,8 @@ namespace DriveSnap
 		protected override void OnFormClosed(FormClosedEventArgs e)
 		{
 			CacheManager.RemoveChangedListener(this.MessagePublished);
+			ScheduleService.SnapStarted -= this.SnapStarted;
+			ScheduleService.SnapCompleted -= this.SnapCompleted;
 			this.notifyIcon.Dispose();
 			base.OnFormClosed(e);
 		}
