@@ -102,6 +102,42 @@ namespace DriveSnap.Tests
 		}
 
 		/// <summary>
+		/// Runs act on the first shown form that match accepts, once it is there: for the modal
+		/// dialogs and message boxes that the next step opens.
+		/// </summary>
+		internal static void WhenShown(Func<Form, bool> match, Action<Form> act)
+		{
+			Timer timer = new Timer { Interval = 100 };
+			timer.Tick += (s, e) =>
+			{
+				Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && match(f));
+				if (form != null)
+				{
+					timer.Dispose();
+					act(form);
+				}
+			};
+			timer.Start();
+		}
+
+		internal static void WhenShown<T>(Action<T> act) where T : Form
+		{
+			WhenShown(f => f is T, f => act((T)f));
+		}
+
+		/// <summary>
+		/// Answers the next message box, and returns its text through the result.
+		/// </summary>
+		internal static void AnswerMessageBox(DialogResult answer, Action<string> text = null)
+		{
+			WhenShown(f => f.GetType().Name == "MessageBoxForm", f =>
+			{
+				text?.Invoke(string.Join(" ", f.Controls.Cast<Control>().Select(c => c.Text)) + f.Text);
+				f.DialogResult = answer;
+			});
+		}
+
+		/// <summary>
 		/// The texts of one column of a grid, row by row.
 		/// </summary>
 		internal static string[] Column(DataGridView grid, int column)
