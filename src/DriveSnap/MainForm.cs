@@ -340,13 +340,20 @@ namespace DriveSnap
 			this.statusLabel.Text = e.GetText();
 		}
 
-		protected override void OnFormClosed(FormClosedEventArgs e)
+		/// <summary>
+		/// Closing the window disposes it too; a window disposed without closing (as the tests do)
+		/// must not leave its handlers on the static events either.
+		/// </summary>
+		protected override void Dispose(bool disposing)
 		{
-			CacheManager.RemoveChangedListener(this.MessagePublished);
-			ScheduleService.SnapStarted -= this.SnapStarted;
-			ScheduleService.SnapCompleted -= this.SnapCompleted;
-			this.notifyIcon.Dispose();
-			base.OnFormClosed(e);
+			if (disposing)
+			{
+				CacheManager.RemoveChangedListener(this.MessagePublished);
+				ScheduleService.SnapStarted -= this.SnapStarted;
+				ScheduleService.SnapCompleted -= this.SnapCompleted;
+				this.notifyIcon.Dispose();
+			}
+			base.Dispose(disposing);
 		}
 	}
 }
