@@ -61,6 +61,15 @@ namespace DriveSnap.Tests
 			Assert.True(done());
 		}
 
+		/// <summary>
+		/// The splash screen fades out on its own thread after the start, and TestHome.Dispose
+		/// disposes the open forms: a test that opens no window waits for it to go.
+		/// </summary>
+		private static void WaitForSplash()
+		{
+			WaitFor(() => Application.OpenForms.Count == 0);
+		}
+
 		[Fact]
 		public void UpdateOnALocationRowTakesASnapshotOfTheTreeThatSurvivesARestart()
 		{
@@ -103,6 +112,7 @@ namespace DriveSnap.Tests
 			{
 				string docs = MakeTree(home);
 				home.Start();
+				WaitForSplash();
 				ScanStatistics stats = new ScanStatistics();
 				bool cancel = false;
 				FileSystemNode tree;
@@ -175,6 +185,7 @@ namespace DriveSnap.Tests
 			using (TestHome home = new TestHome())
 			{
 				home.Start();
+				WaitForSplash();
 				SnapGroup group = home.Share("host/share", "docs").SnapGroups[0];
 				foreach (int days in new[] { 30, 20, 19, 0 })
 				{
