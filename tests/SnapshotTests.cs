@@ -141,7 +141,7 @@ namespace DriveSnap.Tests
 				home.Start();
 				SnapGroup group = home.Share("host/share", "docs").SnapGroups[0];
 				DateTime due = DateTime.Now.AddSeconds(2);
-				group.Schedules.Add(new ScheduleRule(due.TimeOfDay) { enabled = true, wakeToRun = false });
+				group.Schedules.Add(new ScheduleRule(due.TimeOfDay) { enabled = true });
 				using (MainForm main = new MainForm())
 				{
 					main.Show();
