@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -147,10 +148,19 @@ namespace DriveSnap.Tests
 
 		public void Dispose()
 		{
-			foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
+			// The splash fades out on a thread of its own, which changes OpenForms meanwhile.
+			List<Form> forms = null;
+			while (forms == null)
 			{
-				form.Dispose();
+				try
+				{
+					forms = Application.OpenForms.Cast<Form>().Where(f => !f.InvokeRequired).ToList();
+				}
+				catch (InvalidOperationException)
+				{
+				}
 			}
+			forms.ForEach(f => f.Dispose());
 			try
 			{
 				Directory.Delete(Root, true);
