@@ -18,6 +18,11 @@ namespace a
         public static string epk() => "-"; // sign before a negative TimeSpan
         public static string fto() => " "; // key/value bridge of the archive index (split at the first space)
         public static string fmo() => "yyyyMMddHHmmss"; // date format of the archive index, written and read back
+        public static string fmt() => fmp() + fto(); // folder record of the archive index: the tag that the reader splits off
+        public static string fmu() => fmq() + fto(); // entry record of the archive index: the tag that the reader splits off
+        public static string fmv() => fmr() + fto(); // date field of an entry record: the tag that the reader splits off
+        public static string fmw() => fms() + fto(); // file field of an entry record: the tag that the reader splits off
+        public static string eto() => "|"; // field separator of an archive entry, the one ArchiveEntry splits on
         public static string CsvFieldSeparator() => ","; // CSV field separator
         public static string DocumentFieldSeparator() => "|"; // separator of a view document's Base64 fields
         public static string ListDelimiter() => ","; // separator of the days of a weekly or monthly recurrence
@@ -158,6 +163,10 @@ namespace a
         public static string EnabledText() => "EnabledText";
         public static string ExplorerItemCount() => "ExplorerItemCount";
         public static string ExplorerSearchCount() => "ExplorerSearchCount";
+        public static string ExportBrowse() => "ExportBrowse";
+        public static string ExportStart() => "ExportStart";
+        public static string ExportStop() => "ExportStop";
+        public static string ExportTitle() => "ExportTitle";
         public static string ExportTo() => "ExportTo";
         public static string ExpressionHelp() => "ExpressionHelp";
         public static string ExpressionIgnoreCase() => "ExpressionIgnoreCase";
@@ -214,6 +223,7 @@ namespace a
         public static string MainMenuCompare() => "MainMenuCompare";
         public static string MainMenuDuplicates() => "MainMenuDuplicates";
         public static string MainMenuExit() => "MainMenuExit";
+        public static string MainMenuExport() => "MainMenuExport";
         public static string MainMenuFile() => "MainMenuFile";
         public static string MainMenuRename() => "MainMenuRename";
         public static string MainMenuSearch() => "MainMenuSearch";
@@ -347,7 +357,6 @@ namespace a
         public static string Yen_ReservedCharacters_ToolTip() => "Yen_ReservedCharacters_ToolTip";
         public static string ept() => "ept";
         public static string eqf() => "eqf";
-        public static string eto() => "eto";
         public static string etx() => "etx";
         public static string eul() => "eul";
         public static string ezp() => "ezp";
@@ -552,10 +561,6 @@ namespace a
         public static string fmq() => "fmq";
         public static string fmr() => "fmr";
         public static string fms() => "fms";
-        public static string fmt() => "fmt";
-        public static string fmu() => "fmu";
-        public static string fmv() => "fmv";
-        public static string fmw() => "fmw";
         public static string fmx() => "fmx";
         public static string fmy() => "fmy";
         public static string fmz() => "fmz";

@@ -37,6 +37,7 @@ namespace DriveSnap
 			fileMenu.DropDownItems.Add(UiText.MainMenuAddShare(), null, this.AddShare);
 			fileMenu.DropDownItems.Add(UiText.MainMenuAddFolder(), null, this.AddFolder);
 			fileMenu.DropDownItems.Add(UiText.MainMenuRename(), null, this.RenameLocation);
+			fileMenu.DropDownItems.Add(UiText.MainMenuExport(), null, this.Export);
 			fileMenu.DropDownItems.Add(new ToolStripSeparator());
 			fileMenu.DropDownItems.Add(UiText.MainMenuExit(), null, (s, e) => this.Close());
 			ToolStripMenuItem viewMenu = new ToolStripMenuItem(UiText.MainMenuView());
@@ -309,6 +310,14 @@ namespace DriveSnap
 					location.Name = dialog.NewName;
 					this.CatalogueChanged();
 				}
+			}
+		}
+
+		private void Export(object sender, EventArgs e)
+		{
+			using (ExportDialog dialog = new ExportDialog())
+			{
+				dialog.ShowDialog(this);
 			}
 		}
 

@@ -507,14 +507,14 @@ namespace DriveSnap
                 this.SetColumnSortParams(-1, true);
             }
 
-            this.AddRows(itemDataList.Count);
-
             // A reset rebuilds idDict, so every item goes back to expanded and selected. A sort
             // keeps the existing entries and only refreshes their row indices.
             if (resetState)
                 RebuildRowStates();
             else
                 UpdateRowIndices();
+
+            this.AddRows(itemDataList.Count);
 
             if (autoSizeNameColumn)
                 AutoSizeNameColumn();
