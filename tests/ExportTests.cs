@@ -68,6 +68,7 @@ namespace DriveSnap.Tests
 						dialog.Close();
 					});
 					((ToolStripMenuItem)main.MainMenuStrip.Items[0]).DropDownItems.Cast<ToolStripItem>().First(item => item.Text == UiText.MainMenuExport()).PerformClick();
+					main.Close();
 					Assert.StartsWith(UiText.hep(), messages);
 				}
 

@@ -34,6 +34,7 @@ namespace DriveSnap.Tests
 					Assert.EndsWith("pics", names[4]);
 					Assert.Equal(new[] { "", "1", "1", "1", "1", "1" }, TestHome.Column(main.storageGrid, 6));
 					Assert.True(main.storageGrid.Rows.Cast<System.Windows.Forms.DataGridViewRow>().All(r => r.Visible));
+					main.Close();
 				}
 				home.Stop();
 
