@@ -60,12 +60,18 @@ namespace DriveSnap.Tests
 					string messages = null;
 					TestHome.WhenShown<ExportDialog>(dialog =>
 					{
-						Tick(dialog.grid, dialog.grid.ShowVolume(shareA));
-						Tick(dialog.grid, dialog.grid.ShowVolume(shareB));
-						Tick(dialog.grid, dialog.grid.ShowFolder(shareA.SnapGroups[0]));
-						Tick(dialog.grid, dialog.grid.ShowSnapshot(a1[1]));
-						messages = Export(dialog, path);
-						dialog.Close();
+						try
+						{
+							Tick(dialog.grid, dialog.grid.ShowVolume(shareA));
+							Tick(dialog.grid, dialog.grid.ShowVolume(shareB));
+							Tick(dialog.grid, dialog.grid.ShowFolder(shareA.SnapGroups[0]));
+							Tick(dialog.grid, dialog.grid.ShowSnapshot(a1[1]));
+							messages = Export(dialog, path);
+						}
+						finally
+						{
+							dialog.Close();
+						}
 					});
 					((ToolStripMenuItem)main.MainMenuStrip.Items[0]).DropDownItems.Cast<ToolStripItem>().First(item => item.Text == UiText.MainMenuExport()).PerformClick();
 					main.Close();
