@@ -60,8 +60,8 @@ namespace DriveSnap
 
     internal static class k
     {
-        public const string Slash = "Slash";
-        public const string StarterOrange = "StarterOrange";
+        public static readonly string Slash = a.UiText.fal(); // the separator FileSystemNode.SubfolderSuggestions writes
+        public static readonly string StarterOrange = a.UiText.ezp(); // the prefix SubfolderSuggestions writes and FindChild strips
     }
 
     internal static class Generic

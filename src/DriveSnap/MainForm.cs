@@ -41,7 +41,7 @@ namespace DriveSnap
 			fileMenu.DropDownItems.Add(UiText.MainMenuExit(), null, (s, e) => this.Close());
 			ToolStripMenuItem viewMenu = new ToolStripMenuItem(UiText.MainMenuView());
 			viewMenu.DropDownItems.Add(UiText.MainMenuCompare(), null, (s, e) => this.OpenView(new SnapDiffView()));
-			viewMenu.DropDownItems.Add(UiText.MainMenuDuplicates(), null, (s, e) => this.OpenView(new SnapDupView()));
+			viewMenu.DropDownItems.Add(UiText.MainMenuDuplicates(), null, (s, e) => this.OpenView(new SnapDupView { Parameters = new DupSelection() }));
 			viewMenu.DropDownItems.Add(UiText.MainMenuSearch(), null, (s, e) => this.OpenView(new SearchHost()));
 			this.mainMenu.Items.Add(fileMenu);
 			this.mainMenu.Items.Add(viewMenu);
