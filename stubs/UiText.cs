@@ -19,6 +19,8 @@ namespace a
         public static string fto() => " "; // key/value bridge of the archive index (split at the first space)
         public static string fmo() => "yyyyMMddHHmmss"; // date format of the archive index, written and read back
         public static string CsvFieldSeparator() => ","; // CSV field separator
+        public static string CsvFileExtension() => "csv"; // extension the save dialog adds to a CSV file name
+        public static string CsvFilenameFilter() => "CsvFilenameFilter|*.csv"; // save dialog filter: text|search pattern
         public static string DocumentFieldSeparator() => "|"; // separator of a view document's Base64 fields
         public static string ListDelimiter() => ","; // separator of the days of a weekly or monthly recurrence
 
@@ -119,8 +121,6 @@ namespace a
         public static string CredentialPathLabelText() => "CredentialPathLabelText";
         public static string CredentialStoredFor() => "CredentialStoredFor";
         public static string CredentialUserLabelText() => "CredentialUserLabelText";
-        public static string CsvFileExtension() => "CsvFileExtension";
-        public static string CsvFilenameFilter() => "CsvFilenameFilter";
         public static string DDKToggleSearch() => "DDKToggleSearch";
         public static string DDKToggleSearchEx() => "DDKToggleSearchEx";
         public static string DailyKeyword() => "DailyKeyword";

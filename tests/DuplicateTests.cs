@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -19,7 +20,7 @@ namespace DriveSnap.Tests
 		private static FolderLocation Trees(TestHome home)
 		{
 			string top = home.Tree("host/share", "one/a/x.txt:3", "one/b/x.txt:3", "one/e/x.txt:3", "one/d/x.txt:5", "one/a/y.txt:7", "two/c/x.txt:3", "two/y.txt:7");
-			foreach (string file in Directory.GetFiles(top, "*", SearchOption.AllDirectories))
+			foreach (string file in Directory.GetFiles(top, "*.txt", SearchOption.AllDirectories))
 			{
 				File.SetLastWriteTime(file, file.Contains("/e/") ? new DateTime(2019, 1, 1) : new DateTime(2020, 1, 1));
 			}
@@ -30,14 +31,27 @@ namespace DriveSnap.Tests
 			return share;
 		}
 
-		private static SnapDupView OpenView(MainForm main)
+		/// <summary>
+		/// Opens the duplicates view from the main window with every folder's latest snapshot
+		/// included; the main window is closed at the end, so it leaves the snapshot events.
+		/// </summary>
+		private static void InView(Action<SnapDupView> act)
 		{
-			main.Show();
-			((ToolStripMenuItem)main.MainMenuStrip.Items[1]).DropDownItems[1].PerformClick();
-			Application.DoEvents();
-			SnapDupView view = Application.OpenForms.OfType<SnapDupView>().Single();
-			Find<CheckBox>(view, UiText.fld()).CheckState = CheckState.Checked;
-			return view;
+			MainForm main = new MainForm();
+			try
+			{
+				main.Show();
+				((ToolStripMenuItem)main.MainMenuStrip.Items[1]).DropDownItems[1].PerformClick();
+				Application.DoEvents();
+				SnapDupView view = Application.OpenForms.OfType<SnapDupView>().Single();
+				Find<CheckBox>(view, UiText.fld()).CheckState = CheckState.Checked;
+				act(view);
+			}
+			finally
+			{
+				main.Close();
+				main.Dispose();
+			}
 		}
 
 		private static T Find<T>(Control root, string name) where T : Control
@@ -62,6 +76,12 @@ namespace DriveSnap.Tests
 			}
 			grid.RemoveChangedHandler(changed);
 			Assert.True(done);
+			return Rows(view);
+		}
+
+		private static string[] Rows(SnapDupView view)
+		{
+			SnapDupResultsGridView grid = Find<SnapDupResultsGridView>(view, UiText.NameSnapDupResultsGridView());
 			string[] names = TestHome.Column(grid, 0);
 			string[] snaps = TestHome.Column(grid, 1);
 			return names.Select((name, row) => snaps[row] == "" ? name : "  " + snaps[row].Split('/').Last() + "/" + name).ToArray();
@@ -73,12 +93,157 @@ namespace DriveSnap.Tests
 			using (TestHome home = new TestHome())
 			{
 				Trees(home);
-				using (MainForm main = new MainForm())
+				InView(view =>
 				{
-					SnapDupView view = OpenView(main);
 					string[] rows = Search(view);
 					Assert.Equal(new[] { "x.txt", "  one/a/x.txt", "  one/b/x.txt", "  one/e/x.txt", "  two/c/x.txt", "y.txt", "  one/a/y.txt", "  two/y.txt" }, rows);
+				});
+				home.Stop(true);
+			}
+		}
+
+		[Fact]
+		public void WriteTimeSplitsTheCopyOffAndTheStatusCountsTheGroups()
+		{
+			using (TestHome home = new TestHome())
+			{
+				Trees(home);
+				InView(view =>
+				{
+					Find<CheckBox>(view, UiText.NameChkReqMTime()).Checked = true;
+					Assert.Equal(new[] { "x.txt", "  one/a/x.txt", "  one/b/x.txt", "  two/c/x.txt", "y.txt", "  one/a/y.txt", "  two/y.txt" }, Search(view));
+					int groups, dupes;
+					Find<SnapDupResultsGridView>(view, UiText.NameSnapDupResultsGridView()).GetNumGroupsAndDupes(out groups, out dupes);
+					Assert.Equal(new[] { 2, 5 }, new[] { groups, dupes });
+					Assert.Equal(string.Format(UiText.DupDirCountFmt2(), 2, 5), Find<TextBox>(view, UiText.NameStatusTextBox()).Text);
+				});
+				home.Stop(true);
+			}
+		}
+
+		/// <summary>
+		/// Double-clicks the subfolder cell of the folder's snapshot and, in the dialog that opens,
+		/// tries each text in turn; returns the messages of the refusals.
+		/// </summary>
+		private static string NarrowTo(SnapDupView view, string folder, params string[] texts)
+		{
+			SnapDupInputGridView input = Find<SnapDupInputGridView>(view, UiText.flk());
+			int row = Array.IndexOf(TestHome.Column(input, 3), folder);
+			input.CurrentCell = input[4, row];
+			string refusals = string.Empty;
+			TestHome.WhenShown<SnapSubfolderDialog>(dialog =>
+			{
+				foreach (string text in texts)
+				{
+					TestHome.WhenShown(f => f.GetType().Name == "MessageBoxForm", f =>
+					{
+						refusals += f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f);
+						f.DialogResult = DialogResult.OK;
+					});
+					Find<TextBox>(dialog, "TB_Subfolder_Name").Text = text;
+					dialog.AcceptButton.PerformClick();
+					Application.DoEvents();
 				}
+			});
+			typeof(SnapDupInputGridView).GetMethod("OnCellDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(input, new object[] { new DataGridViewCellEventArgs(4, row) });
+			return refusals;
+		}
+
+		[Fact]
+		public void NarrowingToASubfolderLeavesOnlyItsFiles()
+		{
+			using (TestHome home = new TestHome())
+			{
+				Trees(home);
+				InView(view =>
+				{
+					Assert.Equal(string.Empty, NarrowTo(view, "one", UiText.ezp() + UiText.fal() + "A" + UiText.fal()));
+					Assert.Equal(new[] { "x.txt", "  one/a/x.txt", "  two/c/x.txt", "y.txt", "  one/a/y.txt", "  two/y.txt" }, Search(view));
+				});
+				home.Stop(true);
+			}
+		}
+
+		[Fact]
+		public void SubfolderDialogRefusesAFolderTheSnapshotDoesNotHold()
+		{
+			using (TestHome home = new TestHome())
+			{
+				Trees(home);
+				InView(view =>
+				{
+					string refusals = NarrowTo(view, "two", UiText.ezp() + UiText.fal() + "a", "c", UiText.ezp() + UiText.fal() + "c");
+					Assert.Contains(MainUIstrings.Contextual_Help.Snap_Subfolder_Dialog_Needs_Cap_Left, refusals);
+					Assert.Contains(MainUIstrings.Contextual_Help.Snap_Subfolder_Dialog_Alert, refusals);
+					Assert.Equal(UiText.ezp() + UiText.fal() + "c", TestHome.Column(Find<SnapDupInputGridView>(view, UiText.flk()), 4)[1]);
+				});
+				home.Stop(true);
+			}
+		}
+
+		[Fact]
+		public void ResultsAreSavedAsCsvAndShownAgainFromHistory()
+		{
+			using (TestHome home = new TestHome())
+			{
+				Trees(home);
+				InView(view =>
+				{
+					string[] rows = Search(view);
+					CheckBox history = Find<CheckBox>(view, UiText.NameChkShowHistory());
+					history.Checked = false;
+					Assert.Empty(TestHome.Column(Find<SnapDupResultsGridView>(view, UiText.NameSnapDupResultsGridView()), 0));
+					history.Checked = true;
+					Assert.Equal(rows, Rows(view));
+					string csv = Path.Combine(home.Root, "dupes.csv");
+					FileDialog save = (FileDialog)typeof(SnapDupView).GetField("saveFileDialog", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view);
+					TestHome.WhenShown(f => f.GetType().Name == "DialogForm", f =>
+					{
+						((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(save)).Text = csv;
+						((Button)typeof(FileDialog).GetField("openSaveButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(save)).PerformClick();
+					});
+					Find<Button>(view, UiText.NameBtnSaveAsCsv()).PerformClick();
+					string[] lines = File.ReadAllLines(csv);
+					Assert.Equal(9, lines.Length);
+					Assert.StartsWith("x.txt" + UiText.CsvFieldSeparator(), lines[1]);
+					Assert.StartsWith("a/x.txt" + UiText.CsvFieldSeparator(), lines[2]);
+					Assert.StartsWith("y.txt" + UiText.CsvFieldSeparator(), lines[6]);
+				});
+				home.Stop(true);
+			}
+		}
+
+		[Fact]
+		public void LowMemoryLimitGivesTheSameGroupsThroughTheBlockIndex()
+		{
+			using (TestHome home = new TestHome())
+			{
+				FolderLocation share = Trees(home);
+				CacheManager.Settings.MemoryLimit = 0;
+				// The snapshot counts more files than the limit lets the finder sort in memory.
+				share.SnapGroups[1].Snapshots[0].Stats.FileCount = 2000000;
+				InView(view => Assert.Equal(new[] { "x.txt", "  one/a/x.txt", "  one/b/x.txt", "  one/e/x.txt", "  two/c/x.txt", "y.txt", "  one/a/y.txt", "  two/y.txt" }, Search(view)));
+				home.Stop(true);
+			}
+		}
+
+		[Fact]
+		public void BlockIndexSpillsPastAMillionValuesAndLeavesNoFiles()
+		{
+			using (TestHome home = new TestHome())
+			{
+				home.Start();
+				BlockIndex index = new BlockIndex();
+				for (int i = 0; i <= 1000000; i++)
+				{
+					index.AddValue(i % 600000);
+				}
+				Assert.Equal(2, Directory.GetFiles(CacheManager.GetSnapshotFolder(), UiText.fuq()).Length);
+				List<int> values = index.Blocks.Values.OrderBy(block => block.StartIndex).SelectMany(block => block.Candidates()).ToList();
+				Assert.Equal(1000001, values.Count);
+				Assert.Equal(values.OrderBy(v => v), values);
+				index.FlushAll();
+				Assert.Empty(Directory.GetFiles(CacheManager.GetSnapshotFolder(), UiText.fuq()));
 				home.Stop(true);
 			}
 		}
