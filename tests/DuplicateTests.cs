@@ -66,17 +66,40 @@ namespace DriveSnap.Tests
 		{
 			SnapDupResultsGridView grid = Find<SnapDupResultsGridView>(view, UiText.NameSnapDupResultsGridView());
 			bool done = false;
+			string messages = string.Empty;
 			EventHandler<EventArgs> changed = (s, e) => done = true;
 			grid.AddChangedHandler(changed);
-			Find<Button>(view, UiText.NameBtnStart()).PerformClick();
-			for (int i = 0; i < 500 && !done; i++)
+			using (CloseMessageBoxes(text => messages += text))
 			{
-				Application.DoEvents();
-				System.Threading.Thread.Sleep(20);
+				Find<Button>(view, UiText.NameBtnStart()).PerformClick();
+				for (int i = 0; i < 500 && !done; i++)
+				{
+					Application.DoEvents();
+					System.Threading.Thread.Sleep(20);
+				}
 			}
 			grid.RemoveChangedHandler(changed);
+			Assert.Equal(string.Empty, messages);
 			Assert.True(done);
 			return Rows(view);
+		}
+
+		/// <summary>
+		/// Answers every message box shown until disposed, and passes on its text.
+		/// </summary>
+		private static Timer CloseMessageBoxes(Action<string> text)
+		{
+			Timer timer = new Timer { Interval = 100 };
+			timer.Tick += (s, e) =>
+			{
+				foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.Visible && f.GetType().Name == "MessageBoxForm").ToList())
+				{
+					text((string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box));
+					box.DialogResult = DialogResult.OK;
+				}
+			};
+			timer.Start();
+			return timer;
 		}
 
 		private static string[] Rows(SnapDupView view)
@@ -93,11 +116,7 @@ namespace DriveSnap.Tests
 			using (TestHome home = new TestHome())
 			{
 				Trees(home);
-				InView(view =>
-				{
-					string[] rows = Search(view);
-					Assert.Equal(new[] { "x.txt", "  one/a/x.txt", "  one/b/x.txt", "  one/e/x.txt", "  two/c/x.txt", "y.txt", "  one/a/y.txt", "  two/y.txt" }, rows);
-				});
+				InView(view => Assert.Equal(new[] { "x.txt", "  one/a/x.txt", "  one/b/x.txt", "  one/e/x.txt", "  two/c/x.txt", "y.txt", "  one/a/y.txt", "  two/y.txt" }, Search(view)));
 				home.Stop(true);
 			}
 		}
@@ -135,17 +154,14 @@ namespace DriveSnap.Tests
 			{
 				foreach (string text in texts)
 				{
-					TestHome.WhenShown(f => f.GetType().Name == "MessageBoxForm", f =>
-					{
-						refusals += f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f);
-						f.DialogResult = DialogResult.OK;
-					});
 					Find<TextBox>(dialog, "TB_Subfolder_Name").Text = text;
 					dialog.AcceptButton.PerformClick();
-					Application.DoEvents();
 				}
 			});
-			typeof(SnapDupInputGridView).GetMethod("OnCellDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(input, new object[] { new DataGridViewCellEventArgs(4, row) });
+			using (CloseMessageBoxes(text => refusals += text))
+			{
+				typeof(SnapDupInputGridView).GetMethod("OnCellDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(input, new object[] { new DataGridViewCellEventArgs(4, row) });
+			}
 			return refusals;
 		}
 
