@@ -1,8 +1,8 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using a;
 using App.Archiving;
@@ -13,13 +13,29 @@ namespace DriveSnap.Tests
 {
 	public class DuplicateTests
 	{
+		[DllImport("libc")]
+		private static extern int creat(string path, int mode);
+
+		[DllImport("libc")]
+		private static extern int close(int file);
+
 		/// <summary>
 		/// Two folders "one" and "two" of a share: x.txt (3 B) in one/a, one/b, one/e (older write
-		/// time) and two/c; x.txt of 5 B in one/d; y.txt (7 B) in one/a and two.
+		/// time) and two/c; x.txt of 5 B in one/d; y.txt (7 B) in one/a and two; and as many empty
+		/// files of other names under one/many (made with libc: Mono's path mapping is too slow).
 		/// </summary>
-		private static FolderLocation Trees(TestHome home)
+		private static FolderLocation Trees(TestHome home, int manyFiles = 0)
 		{
 			string top = home.Tree("host/share", "one/a/x.txt:3", "one/b/x.txt:3", "one/e/x.txt:3", "one/d/x.txt:5", "one/a/y.txt:7", "two/c/x.txt:3", "two/y.txt:7");
+			for (int i = 0; i < manyFiles; i++)
+			{
+				string folder = Path.Combine(top, "one", "many", (i / 1000).ToString());
+				if (i % 1000 == 0)
+				{
+					Directory.CreateDirectory(folder);
+				}
+				close(creat(Path.Combine(folder, i.ToString()), 420));
+			}
 			foreach (string file in Directory.GetFiles(top, "*.txt", SearchOption.AllDirectories))
 			{
 				File.SetLastWriteTime(file, file.Contains("/e/") ? new DateTime(2019, 1, 1) : new DateTime(2020, 1, 1));
@@ -72,7 +88,7 @@ namespace DriveSnap.Tests
 			using (CloseMessageBoxes(text => messages += text))
 			{
 				Find<Button>(view, UiText.NameBtnStart()).PerformClick();
-				for (int i = 0; i < 500 && !done; i++)
+				for (int i = 0; i < 3000 && !done; i++)
 				{
 					Application.DoEvents();
 					System.Threading.Thread.Sleep(20);
@@ -230,35 +246,22 @@ namespace DriveSnap.Tests
 		}
 
 		[Fact]
-		public void LowMemoryLimitGivesTheSameGroupsThroughTheBlockIndex()
+		public void LowMemoryLimitGivesTheSameGroupsThroughBlockIndexFiles()
 		{
 			using (TestHome home = new TestHome())
 			{
-				FolderLocation share = Trees(home);
+				// Past a million values the block index spills to files; the lowest limit sorts
+				// up to 1,310,720 files in memory.
+				Trees(home, 1320000);
 				CacheManager.Settings.MemoryLimit = 0;
-				// The snapshot counts more files than the limit lets the finder sort in memory.
-				share.SnapGroups[1].Snapshots[0].Stats.FileCount = 2000000;
-				InView(view => Assert.Equal(new[] { "x.txt", "  one/a/x.txt", "  one/b/x.txt", "  one/e/x.txt", "  two/c/x.txt", "y.txt", "  one/a/y.txt", "  two/y.txt" }, Search(view)));
-				home.Stop(true);
-			}
-		}
-
-		[Fact]
-		public void BlockIndexSpillsPastAMillionValuesAndLeavesNoFiles()
-		{
-			using (TestHome home = new TestHome())
-			{
-				home.Start();
-				BlockIndex index = new BlockIndex();
-				for (int i = 0; i <= 1000000; i++)
+				int blockFiles = 0;
+				using (FileSystemWatcher watcher = new FileSystemWatcher(CacheManager.GetSnapshotFolder(), UiText.fuq()))
 				{
-					index.AddValue(i % 600000);
+					watcher.Created += (s, e) => blockFiles++;
+					watcher.EnableRaisingEvents = true;
+					InView(view => Assert.Equal(new[] { "x.txt", "  one/a/x.txt", "  one/b/x.txt", "  one/e/x.txt", "  two/c/x.txt", "y.txt", "  one/a/y.txt", "  two/y.txt" }, Search(view)));
 				}
-				Assert.Equal(2, Directory.GetFiles(CacheManager.GetSnapshotFolder(), UiText.fuq()).Length);
-				List<int> values = index.Blocks.Values.OrderBy(block => block.StartIndex).SelectMany(block => block.Candidates()).ToList();
-				Assert.Equal(1000001, values.Count);
-				Assert.Equal(values.OrderBy(v => v), values);
-				index.FlushAll();
+				Assert.Equal(2, blockFiles);
 				Assert.Empty(Directory.GetFiles(CacheManager.GetSnapshotFolder(), UiText.fuq()));
 				home.Stop(true);
 			}
