@@ -420,9 +420,9 @@ namespace DriveSnap
                 return;
             }
             // remove specifier
-            if (path.StartsWith(UiText.fyl()))
+            if (path.StartsWith(UiText.ezp()))
             {
-                path = path.Substring(UiText.fyl().Length);
+                path = path.Substring(UiText.ezp().Length);
             }
 
             // split string
