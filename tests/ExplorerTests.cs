@@ -9,19 +9,35 @@ using Xunit;
 
 namespace DriveSnap.Tests
 {
-	public class ExplorerTests
+	/// <summary>
+	/// Each test opens the explorer from the main window on a snapshot of t: a/x.txt (3 B), b/,
+	/// y.bin (10 B).
+	/// </summary>
+	public class ExplorerTests : IDisposable
 	{
-		/// <summary>
-		/// A snapshot of t: a/x.txt (3 B), b/, y.bin (10 B), and the main window.
-		/// </summary>
-		private static Snapshot Start(TestHome home, out MainForm main)
+		private readonly TestHome home = new TestHome();
+		private readonly MainForm main;
+		private readonly Snapshot snapshot;
+		private readonly SnapExplorerView view;
+
+		public ExplorerTests()
 		{
 			home.Tree("host/share", "t/a/x.txt:3", "t/b/", "t/y.bin:10");
 			home.Start();
-			Snapshot snapshot = TestHome.Snap(home.Share("host/share", "t").SnapGroups[0]);
+			snapshot = TestHome.Snap(home.Share("host/share", "t").SnapGroups[0]);
 			main = new MainForm();
 			main.Show();
-			return snapshot;
+			view = Open();
+		}
+
+		/// <summary>
+		/// Closing (not only disposing) the main window takes its handlers off the static events.
+		/// </summary>
+		public void Dispose()
+		{
+			main.Close();
+			home.Stop(true);
+			home.Dispose();
 		}
 
 		private static T Field<T>(object owner, string name)
@@ -32,7 +48,7 @@ namespace DriveSnap.Tests
 		/// <summary>
 		/// Opens the explorer on the snapshot with the catalogue grid's Open item.
 		/// </summary>
-		private static SnapExplorerView Open(MainForm main, Snapshot snapshot)
+		private SnapExplorerView Open()
 		{
 			Assert.True(main.storageGrid.EnsureSnapshotVisible(snapshot) >= 0);
 			Field<ToolStripMenuItem>(main.storageGrid, "contextMenuSnapshotOpenExplorer").PerformClick();
@@ -40,64 +56,83 @@ namespace DriveSnap.Tests
 			return Assert.Single(Application.OpenForms.OfType<SnapExplorerView>());
 		}
 
-		private static SnapshotControl Body(SnapExplorerView view) => Field<SnapshotControl>(view, "snapshotControl1");
+		private SnapshotControl Body => Field<SnapshotControl>(view, "snapshotControl1");
 
-		private static SnapNavControl Nav(SnapExplorerView view) => Field<SnapNavControl>(Body(view), "navControl");
+		private SnapNavControl Nav => Field<SnapNavControl>(Body, "navControl");
 
-		private static string[] Files(SnapExplorerView view) => TestHome.Column(Field<SnapFilesGridView>(Body(view), "filesGrid"), 1);
+		private SnapFilesGridView FilesGrid => Field<SnapFilesGridView>(Body, "filesGrid");
+
+		private SnapFilesSearchGridView SearchGrid => Field<SnapFilesSearchGridView>(Body, "searchGrid");
 
 		/// <summary>
-		/// Types a filter and applies it, then waits for the name search; returns the names found.
+		/// Goes to a folder as typed in the path box.
 		/// </summary>
-		private static string[] Filter(SnapExplorerView view, string text, SnapSearchType type = SnapSearchType.Normal, int folderColumn = 1)
+		private void GoTo(string folder)
 		{
-			SnapNavControl nav = Nav(view);
-			nav.SetSearchType(type);
-			Field<TextBox>(nav, "txtSearchFilter").Text = text;
-			Field<Button>(nav, "btnApplyFilter").PerformClick();
-			Core.FileSearch search = Field<Core.FileSearch>(Body(view), "fileSearch");
+			Field<TextBox>(Nav, "txtSearchPath").Text = Nav.GetCurrentPath() + Path.DirectorySeparatorChar + folder;
+			Field<Button>(Nav, "btnSearch").PerformClick();
+		}
+
+		/// <summary>
+		/// Applies a filter as typed, and waits for its name search.
+		/// </summary>
+		private void Filter(string text, SnapSearchType type = SnapSearchType.Normal)
+		{
+			Nav.SetSearchType(type);
+			Field<TextBox>(Nav, "txtSearchFilter").Text = text;
+			Field<Button>(Nav, "btnApplyFilter").PerformClick();
+			Core.FileSearch search = Field<Core.FileSearch>(Body, "fileSearch");
 			for (int i = 0; i < 100 && search.IsRunning; i++)
 			{
 				System.Threading.Thread.Sleep(20);
 			}
 			Application.DoEvents();
-			return TestHome.Column(Field<SnapFilesSearchGridView>(Body(view), "searchGrid"), folderColumn);
 		}
 
 		[Fact]
 		public void OpenShowsTheFoldersAndTheFilesWithTheirSizesAndDates()
 		{
-			using (TestHome home = new TestHome())
-			{
-				Snapshot snapshot = Start(home, out MainForm main);
-				SnapExplorerView view = Open(main, snapshot);
-				SnapExplorerTree tree = Field<SnapExplorerTree>(Body(view), "explorerTree");
-				SnapFilesGridView files = Field<SnapFilesGridView>(Body(view), "filesGrid");
-				Assert.Equal(new[] { "a", "b" }, tree.Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text));
-				Assert.Equal(new[] { "a", "b", "y.bin" }, TestHome.Column(files, 1));
-				Assert.Equal(10L, files[2, 2].Value);
-				Assert.Equal(File.GetLastWriteTime(Path.Combine(home.Root, "host/share/t/y.bin")), (DateTime)files[3, 2].Value, TimeSpan.FromSeconds(1));
-				main.Close();
-				home.Stop(true);
-			}
+			SnapExplorerTree tree = Field<SnapExplorerTree>(Body, "explorerTree");
+			Assert.Equal(new[] { "a", "b" }, tree.Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text));
+			Assert.Equal(new[] { "a", "b", "y.bin" }, TestHome.Column(FilesGrid, 1));
+			Assert.Equal(10L, FilesGrid[2, 2].Value);
+			Assert.Equal(File.GetLastWriteTime(Path.Combine(home.Root, "host/share/t/y.bin")), (DateTime)FilesGrid[3, 2].Value, TimeSpan.FromSeconds(1));
 		}
 
 		[Fact]
 		public void ATypedSubfolderPathGoesThereAndBackGoesBack()
 		{
-			using (TestHome home = new TestHome())
+			GoTo("A");
+			Assert.Equal(new[] { "x.txt" }, TestHome.Column(FilesGrid, 1));
+			Field<Button>(Nav, "btnGoBack").PerformClick();
+			Assert.Equal(new[] { "a", "b", "y.bin" }, TestHome.Column(FilesGrid, 1));
+		}
+
+		[Theory]
+		[InlineData(SnapSearchType.WildCards, "*.B?N", "y.bin")]
+		[InlineData(SnapSearchType.WildCards, "x*", "x.txt")]
+		[InlineData(SnapSearchType.Regex, @"^[xy]\.(txt|bin)$", "x.txt|y.bin")]
+		[InlineData(SnapSearchType.Regex, "T$", "x.txt")]
+		[InlineData(SnapSearchType.Normal, ".", "x.txt|y.bin")]
+		public void AFilterLeavesTheMatchingFiles(SnapSearchType type, string filter, string names)
+		{
+			Filter(filter, type);
+			Assert.Equal(names.Split('|'), TestHome.Column(SearchGrid, 1).OrderBy(n => n));
+		}
+
+		[Fact]
+		public void ABrokenRegularExpressionIsRefusedWithItsMessage()
+		{
+			string shown = null;
+			TestHome.WhenShown(f => f.GetType().Name == "MessageBoxForm", f =>
 			{
-				Snapshot snapshot = Start(home, out MainForm main);
-				SnapExplorerView view = Open(main, snapshot);
-				SnapNavControl nav = Nav(view);
-				Field<TextBox>(nav, "txtSearchPath").Text = nav.GetCurrentPath() + Path.DirectorySeparatorChar + "A";
-				Field<Button>(nav, "btnSearch").PerformClick();
-				Assert.Equal(new[] { "x.txt" }, Files(view));
-				Field<Button>(nav, "btnGoBack").PerformClick();
-				Assert.Equal(new[] { "a", "b", "y.bin" }, Files(view));
-				main.Close();
-				home.Stop(true);
-			}
+				shown = Field<string>(f, "msgbox_text");
+				f.DialogResult = DialogResult.OK;
+			});
+			Filter("x(", SnapSearchType.Regex);
+			ArgumentException error = Assert.ThrowsAny<ArgumentException>(() => new System.Text.RegularExpressions.Regex("x("));
+			Assert.Contains(error.Message, shown);
+			Assert.Equal(0, SearchGrid.RowCount);
 		}
 	}
 }
