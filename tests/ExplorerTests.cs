@@ -18,7 +18,7 @@ namespace DriveSnap.Tests
 		private readonly TestHome home = new TestHome();
 		private readonly MainForm main;
 		private readonly Snapshot snapshot;
-		private readonly SnapExplorerView view;
+		private SnapExplorerView view;
 
 		public ExplorerTests()
 		{
@@ -42,7 +42,7 @@ namespace DriveSnap.Tests
 
 		private static T Field<T>(object owner, string name)
 		{
-			return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+			return (T)owner.GetType().GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
 		}
 
 		/// <summary>
@@ -133,6 +133,29 @@ namespace DriveSnap.Tests
 			ArgumentException error = Assert.ThrowsAny<ArgumentException>(() => new System.Text.RegularExpressions.Regex("x("));
 			Assert.Contains(error.Message, shown);
 			Assert.Equal(0, SearchGrid.RowCount);
+		}
+
+		[Fact]
+		public void ANameSearchUnderAFolderListsTheMatchingFilesWithTheirFolders()
+		{
+			GoTo("a");
+			Filter(".");
+			Assert.Equal(new[] { "x.txt" }, TestHome.Column(SearchGrid, 1));
+			Assert.EndsWith(Path.DirectorySeparatorChar + "a", TestHome.Column(SearchGrid, 6)[0]);
+		}
+
+		[Fact]
+		public void AnotherSnapshotPickedInTheSelectorIsShown()
+		{
+			view.Close();
+			home.Tree("host/share", "t/z.txt");
+			Snapshot second = TestHome.Snap(snapshot.SnapGroup);
+			view = Open();
+			Assert.Equal(new[] { "a", "b", "y.bin" }, TestHome.Column(FilesGrid, 1));
+			ComboBox snapshots = Field<ComboBox>(Field<SelectSnapshotControl>(view, "selectSnapshotControl1"), "snapshotCombo");
+			snapshots.SelectedItem = snapshots.Items.Cast<object>().Single(item => Field<Snapshot>(item, "Snapshot") == second);
+			Assert.Equal(new[] { "a", "b", "y.bin", "z.txt" }, TestHome.Column(FilesGrid, 1));
+			Assert.Same(second, view.SelectedSnapshot);
 		}
 	}
 }
