@@ -157,5 +157,13 @@ namespace DriveSnap.Tests
 			Assert.Equal(new[] { "a", "b", "y.bin", "z.txt" }, TestHome.Column(FilesGrid, 1));
 			Assert.Same(second, view.SelectedSnapshot);
 		}
+
+		[Fact]
+		public void GoingBackSelectsTheSnapshotInTheCatalogue()
+		{
+			main.storageGrid.EnsureGroupVisible(snapshot.SnapGroup.Location);
+			Field<Button>(view, "button_RebuildCatalog").PerformClick();
+			Assert.Same(snapshot, main.storageGrid.GetCurrentNode().GetNode());
+		}
 	}
 }
