@@ -22,6 +22,7 @@ namespace DriveSnap.Tests
 
 		public ExplorerTests()
 		{
+			Core.PreferenceStore.ehc(string.Empty);
 			home.Tree("host/share", "t/a/x.txt:3", "t/b/", "t/y.bin:10");
 			home.Start();
 			snapshot = TestHome.Snap(home.Share("host/share", "t").SnapGroups[0]);
@@ -38,6 +39,7 @@ namespace DriveSnap.Tests
 			main.Close();
 			home.Stop(true);
 			home.Dispose();
+			Core.PreferenceStore.ehc(string.Empty);
 		}
 
 		private static T Field<T>(object owner, string name)
@@ -144,8 +146,11 @@ namespace DriveSnap.Tests
 			Assert.EndsWith(Path.DirectorySeparatorChar + "a", TestHome.Column(SearchGrid, 6)[0]);
 		}
 
-		[Fact]
-		public void AnotherSnapshotPickedInTheSelectorIsShown()
+		/// <summary>
+		/// Takes a second snapshot with z.txt added, opens the explorer again and picks the new
+		/// snapshot in its selector.
+		/// </summary>
+		private Snapshot PickSecond()
 		{
 			view.Close();
 			home.Tree("host/share", "t/z.txt");
@@ -154,8 +159,14 @@ namespace DriveSnap.Tests
 			Assert.Equal(new[] { "a", "b", "y.bin" }, TestHome.Column(FilesGrid, 1));
 			ComboBox snapshots = Field<ComboBox>(Field<SelectSnapshotControl>(view, "selectSnapshotControl1"), "snapshotCombo");
 			snapshots.SelectedItem = snapshots.Items.Cast<object>().Single(item => Field<Snapshot>(item, "Snapshot") == second);
+			return second;
+		}
+
+		[Fact]
+		public void AnotherSnapshotPickedInTheSelectorIsShown()
+		{
+			Assert.Same(PickSecond(), view.SelectedSnapshot);
 			Assert.Equal(new[] { "a", "b", "y.bin", "z.txt" }, TestHome.Column(FilesGrid, 1));
-			Assert.Same(second, view.SelectedSnapshot);
 		}
 
 		[Fact]
@@ -164,6 +175,24 @@ namespace DriveSnap.Tests
 			main.storageGrid.EnsureGroupVisible(snapshot.SnapGroup.Location);
 			Field<Button>(view, "button_RebuildCatalog").PerformClick();
 			Assert.Same(snapshot, main.storageGrid.GetCurrentNode().GetNode());
+		}
+
+		[Fact]
+		public void TheExplorerReopensOnTheSnapshotItShowed()
+		{
+			Snapshot second = PickSecond();
+			main.Close();
+			home.Stop();
+			home.Start();
+			using (MainForm again = new MainForm())
+			{
+				again.Show();
+				Application.DoEvents();
+				view = Assert.Single(Application.OpenForms.OfType<SnapExplorerView>(), v => !v.IsDisposed && v != view);
+				Assert.Equal(second.Timestamp, view.SelectedSnapshot.Timestamp);
+				Assert.Equal(new[] { "a", "b", "y.bin", "z.txt" }, TestHome.Column(FilesGrid, 1));
+				again.Close();
+			}
 		}
 	}
 }

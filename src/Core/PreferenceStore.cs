@@ -79,6 +79,17 @@ namespace Core
             }
         }
 
+        /// <summary>
+        /// The states of the views that were open when the program last ended, not reopened yet.
+        /// </summary>
+        internal static List<SessionState> GetReopenStates()
+        {
+            lock (states)
+            {
+                return states.Where(s => s.WasOpen && s.ejf == null).ToList();
+            }
+        }
+
         internal static IEnumerable<T> ehj<T>() where T : View
         {
             return GetInstances<T>();

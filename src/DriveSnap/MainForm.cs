@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
@@ -27,6 +28,15 @@ namespace DriveSnap
 		private readonly ToolStripStatusLabel statusLabel;
 
 		private readonly NotifyIcon notifyIcon;
+
+		/// <summary>
+		/// The views that open again at start-up when they were open at the end, each made from
+		/// its saved document.
+		/// </summary>
+		private static readonly Dictionary<string, Func<string, View>> Reopened = new Dictionary<string, Func<string, View>>
+		{
+			{ nameof(SnapExplorerView), document => new SnapExplorerView { Parameters = new SearchOptions(document) } },
+		};
 
 		internal MainForm()
 		{
@@ -66,7 +76,16 @@ namespace DriveSnap
 			ScheduleService.SnapStarted += this.SnapStarted;
 			ScheduleService.SnapCompleted += this.SnapCompleted;
 			CacheManager.AddChangedListener(this.MessagePublished);
-			this.Shown += (s, e) => SplashScreen.CloseSplash();
+			this.Shown += (s, e) =>
+			{
+				SplashScreen.CloseSplash();
+				foreach (SessionState state in PreferenceStore.GetReopenStates().Where(saved => Reopened.ContainsKey(saved.TypeName)))
+				{
+					View view = Reopened[state.TypeName](state.Document);
+					view.viewState = state;
+					this.OpenView(view);
+				}
+			};
 			csm = this;
 		}
 
@@ -342,6 +361,11 @@ namespace DriveSnap
 
 		protected override void OnFormClosed(FormClosedEventArgs e)
 		{
+			// Closed by the program, the open views keep their states and documents as open ones.
+			foreach (View view in PreferenceStore.GetInstances<View>())
+			{
+				view.ForceClose();
+			}
 			CacheManager.RemoveChangedListener(this.MessagePublished);
 			ScheduleService.SnapStarted -= this.SnapStarted;
 			ScheduleService.SnapCompleted -= this.SnapCompleted;
