@@ -366,11 +366,19 @@ namespace DriveSnap
 			{
 				view.ForceClose();
 			}
+			base.OnFormClosed(e);
+		}
+
+		/// <summary>
+		/// Also a main window that is only disposed leaves the program's static events.
+		/// </summary>
+		protected override void Dispose(bool disposing)
+		{
 			CacheManager.RemoveChangedListener(this.MessagePublished);
 			ScheduleService.SnapStarted -= this.SnapStarted;
 			ScheduleService.SnapCompleted -= this.SnapCompleted;
 			this.notifyIcon.Dispose();
-			base.OnFormClosed(e);
+			base.Dispose(disposing);
 		}
 	}
 }
