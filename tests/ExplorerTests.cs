@@ -10,8 +10,8 @@ using Xunit;
 namespace DriveSnap.Tests
 {
 	/// <summary>
-	/// Each test opens the explorer from the main window on a snapshot of t: a/x.txt (3 B), b/,
-	/// y.bin (10 B).
+	/// Each test opens the explorer from the main window on a snapshot of t: a/x.txt (3 B), b/
+	/// c/w.doc, y.bin (10 B).
 	/// </summary>
 	public class ExplorerTests : IDisposable
 	{
@@ -23,7 +23,7 @@ namespace DriveSnap.Tests
 		public ExplorerTests()
 		{
 			Core.PreferenceStore.ehc(string.Empty);
-			home.Tree("host/share", "t/a/x.txt:3", "t/b/", "t/y.bin:10");
+			home.Tree("host/share", "t/a/x.txt:3", "t/b/c/w.doc", "t/y.bin:10");
 			home.Start();
 			snapshot = TestHome.Snap(home.Share("host/share", "t").SnapGroups[0]);
 			main = new MainForm();
@@ -104,8 +104,8 @@ namespace DriveSnap.Tests
 		[Fact]
 		public void ATypedSubfolderPathGoesThereAndBackGoesBack()
 		{
-			GoTo("A");
-			Assert.Equal(new[] { "x.txt" }, TestHome.Column(FilesGrid, 1));
+			GoTo("B" + Path.DirectorySeparatorChar + "C");
+			Assert.Equal(new[] { "w.doc" }, TestHome.Column(FilesGrid, 1));
 			Field<Button>(Nav, "btnGoBack").PerformClick();
 			Assert.Equal(new[] { "a", "b", "y.bin" }, TestHome.Column(FilesGrid, 1));
 		}
@@ -115,7 +115,7 @@ namespace DriveSnap.Tests
 		[InlineData(SnapSearchType.WildCards, "x*", "x.txt")]
 		[InlineData(SnapSearchType.Regex, @"^[xy]\.(txt|bin)$", "x.txt|y.bin")]
 		[InlineData(SnapSearchType.Regex, "T$", "x.txt")]
-		[InlineData(SnapSearchType.Normal, ".", "x.txt|y.bin")]
+		[InlineData(SnapSearchType.Normal, ".", "w.doc|x.txt|y.bin")]
 		public void AFilterLeavesTheMatchingFiles(SnapSearchType type, string filter, string names)
 		{
 			Filter(filter, type);

@@ -74,6 +74,11 @@ namespace DriveSnap
             this.snapshot = snapshot;
             this.navControl.ClearHistory();
             this.explorerTree.CurrentDrive = snapshot;
+            if (snapshot != null)
+            {
+                // Every folder of the snapshot, also those the tree has not loaded yet.
+                this.navControl.SetPathAutoComplete(snapshot.Tree().SubfolderSuggestions());
+            }
             this.FillExplorerContents();
         }
 
@@ -97,8 +102,7 @@ namespace DriveSnap
             this.filesGrid.LoadFiles(folder != null ? folder.GetSortedChildren() : null, true, false, true);
             if (folder != null)
             {
-                this.navControl.SetPathAutoComplete(this.explorerTree.AutoCompleteItems);
-                // Written like the tree's auto-complete entries, so the shown path can be submitted as is.
+                // Written like the snapshot's folder suggestions, so the shown path can be submitted as is.
                 string path = this.explorerTree.SelectedRelativePath;
                 this.navControl.SetCurrentPath(string.IsNullOrEmpty(path) ? UiText.ezp() : UiText.ezp() + UiText.fal() + path);
             }
