@@ -181,6 +181,7 @@ namespace DriveSnap.Tests
 		public void TheExplorerReopensOnTheSnapshotItShowed()
 		{
 			Snapshot second = PickSecond();
+			view.Bounds = new System.Drawing.Rectangle(40, 30, 700, 480);
 			main.Close();
 			home.Stop();
 			home.Start();
@@ -190,6 +191,7 @@ namespace DriveSnap.Tests
 				Application.DoEvents();
 				view = Assert.Single(Application.OpenForms.OfType<SnapExplorerView>(), v => !v.IsDisposed && v != view);
 				Assert.Equal(second.Timestamp, view.SelectedSnapshot.Timestamp);
+				Assert.Equal(new System.Drawing.Rectangle(40, 30, 700, 480), view.Bounds);
 				Assert.Equal(new[] { "a", "b", "y.bin", "z.txt" }, TestHome.Column(FilesGrid, 1));
 				again.Close();
 			}

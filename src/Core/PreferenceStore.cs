@@ -34,6 +34,11 @@ namespace Core
                 {
                     states.Add(view.viewState);
                 }
+                if (view.IsHandleCreated)
+                {
+                    // A shown view (registered again at its close) records its window.
+                    view.SaveState();
+                }
                 view.viewState.ejf = view;
                 if (view.Parameters != null)
                 {
