@@ -10,8 +10,8 @@ using Xunit;
 namespace DriveSnap.Tests
 {
 	/// <summary>
-	/// Each test opens the explorer from the main window on a snapshot of t: a/x.txt (3 B), b/
-	/// c/w.doc, y.bin (10 B).
+	/// Each test opens the explorer from the main window on a snapshot of t: a/x.txt (3 B),
+	/// b/c/w.doc, y.bin (10 B).
 	/// </summary>
 	public class ExplorerTests : IDisposable
 	{
@@ -32,7 +32,8 @@ namespace DriveSnap.Tests
 		}
 
 		/// <summary>
-		/// Closing (not only disposing) the main window takes its handlers off the static events.
+		/// The main window closes as at the end of a run; the view manager keeps no state for the
+		/// next test.
 		/// </summary>
 		public void Dispose()
 		{
@@ -132,6 +133,7 @@ namespace DriveSnap.Tests
 				f.DialogResult = DialogResult.OK;
 			});
 			Filter("x(", SnapSearchType.Regex);
+			// The message is the parser's own.
 			ArgumentException error = Assert.ThrowsAny<ArgumentException>(() => new System.Text.RegularExpressions.Regex("x("));
 			Assert.Contains(error.Message, shown);
 			Assert.Equal(0, SearchGrid.RowCount);
