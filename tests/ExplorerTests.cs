@@ -149,15 +149,14 @@ namespace DriveSnap.Tests
 		}
 
 		/// <summary>
-		/// Takes a second snapshot with z.txt added, opens the explorer again and picks the new
-		/// snapshot in its selector.
+		/// Takes a second snapshot with z.txt added while the explorer is open, and picks it in
+		/// the explorer's selector.
 		/// </summary>
 		private Snapshot PickSecond()
 		{
-			view.Close();
 			home.Tree("host/share", "t/z.txt");
 			Snapshot second = TestHome.Snap(snapshot.SnapGroup);
-			view = Open();
+			Application.DoEvents();
 			Assert.Equal(new[] { "a", "b", "y.bin" }, TestHome.Column(FilesGrid, 1));
 			ComboBox snapshots = Field<ComboBox>(Field<SelectSnapshotControl>(view, "selectSnapshotControl1"), "snapshotCombo");
 			snapshots.SelectedItem = snapshots.Items.Cast<object>().Single(item => Field<Snapshot>(item, "Snapshot") == second);

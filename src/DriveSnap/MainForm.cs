@@ -220,12 +220,16 @@ namespace DriveSnap
 		private LocationBase SelectedLocation => this.SelectedNode as LocationBase ?? (this.SelectedNode as SnapGroup)?.Location ?? (this.SelectedNode as Snapshot)?.SnapGroup.Location;
 
 		/// <summary>
-		/// Saves the catalogue and shows it again after a change.
+		/// Saves the catalogue and shows it again after a change, also in the open views' selectors.
 		/// </summary>
 		private void CatalogueChanged()
 		{
 			CacheManager.SaveDiagnostics();
 			this.storageGrid.ReloadAll(false);
+			foreach (View view in PreferenceStore.GetInstances<View>())
+			{
+				view.ResetSelector();
+			}
 		}
 
 		private void OpenSelected(object sender, EventArgs e)
