@@ -34,6 +34,11 @@ namespace Core
                 {
                     states.Add(view.viewState);
                 }
+                if (view.IsHandleCreated)
+                {
+                    // A shown view (registered again at its close) records its window.
+                    view.SaveState();
+                }
                 view.viewState.ejf = view;
                 if (view.Parameters != null)
                 {
@@ -76,6 +81,17 @@ namespace Core
             lock (states)
             {
                 return states.Select(s => s.ejf).OfType<T>().ToList();
+            }
+        }
+
+        /// <summary>
+        /// The states of the views that were open when the program last ended, not reopened yet.
+        /// </summary>
+        internal static List<SessionState> GetReopenStates()
+        {
+            lock (states)
+            {
+                return states.Where(s => s.WasOpen && s.ejf == null).ToList();
             }
         }
 
