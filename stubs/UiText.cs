@@ -276,6 +276,14 @@ namespace a
         public static string OpenBracket_OpenGroup_ToolTip() => "OpenBracket_OpenGroup_ToolTip";
         public static string OpenCurlyBracket_Repetition_ToolTip() => "OpenCurlyBracket_Repetition_ToolTip";
         public static string OpenParenthesis_GroupSaving_ToolTip() => "OpenParenthesis_GroupSaving_ToolTip";
+        public static string OptionsApplyRetentionText() => "OptionsApplyRetentionText";
+        public static string OptionsMaxMatchesText() => "OptionsMaxMatchesText";
+        public static string OptionsMaxSnapsText() => "OptionsMaxSnapsText";
+        public static string OptionsMemoryLimitText() => "OptionsMemoryLimitText";
+        public static string OptionsSoundsText() => "OptionsSoundsText";
+        public static string OptionsSplashText() => "OptionsSplashText";
+        public static string OptionsTitle() => "OptionsTitle";
+        public static string OptionsToolTipsText() => "OptionsToolTipsText";
         public static string ParentFolderLabelText() => "ParentFolderLabelText";
         public static string PathNotAccepted() => "PathNotAccepted";
         public static string PickButtonName() => "PickButtonName";

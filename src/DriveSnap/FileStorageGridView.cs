@@ -1260,7 +1260,7 @@ namespace DriveSnap
 		internal void ApplyToolTipSettings()
 		{
 			// A single option controls tooltips in both menus and in the grid cells.
-			this.contextMenuCheck.ShowItemToolTips = this.contextMenuSnapshot.ShowItemToolTips = this.ShowCellToolTips = CacheManager.AppOptions.ShowToolTips;
+			this.contextMenuCheck.ShowItemToolTips = this.contextMenuSnapshot.ShowItemToolTips = this.ShowCellToolTips = CacheManager.Settings.ShowToolTips;
 			Invalidate();
 		}
 	}

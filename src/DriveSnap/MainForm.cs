@@ -41,7 +41,7 @@ namespace DriveSnap
 			fileMenu.DropDownItems.Add(UiText.MainMenuExit(), null, (s, e) => this.Close());
 			ToolStripMenuItem viewMenu = new ToolStripMenuItem(UiText.MainMenuView());
 			viewMenu.DropDownItems.Add(UiText.MainMenuCompare(), null, (s, e) => this.OpenView(new SnapDiffView()));
-			viewMenu.DropDownItems.Add(UiText.MainMenuDuplicates(), null, (s, e) => this.OpenView(new SnapDupView()));
+			viewMenu.DropDownItems.Add(UiText.MainMenuDuplicates(), null, (s, e) => this.OpenView(new SnapDupView { Parameters = new DupSelection() }));
 			viewMenu.DropDownItems.Add(UiText.MainMenuSearch(), null, (s, e) => this.OpenView(new SearchHost()));
 			this.mainMenu.Items.Add(fileMenu);
 			this.mainMenu.Items.Add(viewMenu);
@@ -55,6 +55,7 @@ namespace DriveSnap
 			this.MainMenuStrip = this.mainMenu;
 			this.notifyIcon = new NotifyIcon { Text = Generic.Name_Product, Icon = this.Icon, Visible = true };
 			this.storageGrid.ConfigureGrid();
+			this.storageGrid.ApplyToolTipSettings();
 			this.storageGrid.ReloadAll();
 			this.storageGrid.AddNodeSelectedHandler(this.OpenSelected);
 			this.storageGrid.AddSnapshotOpenedHandler((s, e) => this.OpenExplorer(e.Snapshot()));
@@ -175,7 +176,15 @@ namespace DriveSnap
 		{
 			using (OptionsDialog dialog = new OptionsDialog())
 			{
-				dialog.ShowDialog(this);
+				if (dialog.ShowDialog(this) == DialogResult.OK)
+				{
+					// The changed settings take effect in the open windows.
+					foreach (View view in Application.OpenForms.OfType<View>().ToList())
+					{
+						view.UpdateToolTipState();
+					}
+					this.storageGrid.ApplyToolTipSettings();
+				}
 			}
 		}
 

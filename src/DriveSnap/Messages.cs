@@ -19,11 +19,11 @@ namespace DriveSnap
 		}
 
 		/// <summary>
-		/// A view that loads takes the program's tooltip setting.
+		/// A view that loads: each view applies the program's settings (UpdateToolTipState) itself at
+		/// the end of its own Load, once its legends are bound; View_Load runs before that.
 		/// </summary>
 		internal static void cvh(View view)
 		{
-			view.UpdateToolTipState();
 		}
 	}
 }

@@ -264,7 +264,7 @@ namespace DriveSnap
         internal override void UpdateToolTipState()
         {
             this.searchControl.UpdateToolTips();
-            this.toolTip.Active = (this.diffGridView.ShowCellToolTips = CacheManager.Settings.dde);
+            this.toolTip.Active = (this.diffGridView.ShowCellToolTips = CacheManager.Settings.ShowToolTips);
             this.diffGridView.Invalidate();
             this.fileColumnsButton.RefreshToolTipState();
             this.firstColorLegend.RefreshColorState();

@@ -511,7 +511,7 @@ namespace DriveSnap
                                         ( verticalScrollbarIsVisible ? SystemInformation.VerticalScrollBarWidth : 0 ) -
                                         Columns.Count + 5 /* for border width */;
 
-                    Columns[cidx_Name].Width = nameColWidth;
+                    Columns[cidx_Name].Width = Math.Max(nameColWidth, Columns[cidx_Name].MinimumWidth);
                 }
             }
         }

@@ -501,7 +501,7 @@ namespace DriveSnap
                     // grid, 500 px of fixed columns, a 17 px scroll bar and 7 columns, the width
                     // is 900 - 500 - 17 - 7 + 4 = 380.
                     int availableWidth = gridWidth - minTotalWidth - (isScrolling ? SystemInformation.VerticalScrollBarWidth : 0) - Columns.Count + 4;
-                    Columns[COL_FILE_FULL_PATH].Width = availableWidth;
+                    Columns[COL_FILE_FULL_PATH].Width = Math.Max(availableWidth, Columns[COL_FILE_FULL_PATH].MinimumWidth);
                 }
             }
         }

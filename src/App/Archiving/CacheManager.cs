@@ -931,7 +931,7 @@ namespace App.Archiving {
                 }
             }
 
-            var NoSpaceThresholdBytes = Settings.ddm * 1024L * 1024L;
+            var NoSpaceThresholdBytes = Settings.MemoryLimit * 1024L * 1024L;
 
             if(totalSize > NoSpaceThresholdBytes) {
                 foreach (Snapshot snapshot in files.OrderBy(s => s.LastAccess())) {

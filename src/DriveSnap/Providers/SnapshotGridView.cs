@@ -441,7 +441,7 @@ namespace DriveSnap.Providers
         {
             // Tooltips, including the repeat description, appear only when this cached setting is
             // on.
-            ShowCellToolTips = CacheManager.Settings.dde;
+            ShowCellToolTips = CacheManager.Settings.ShowToolTips;
         }
     }
 	#endregion
