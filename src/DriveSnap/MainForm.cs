@@ -351,11 +351,24 @@ namespace DriveSnap
 
 		protected override void OnFormClosed(FormClosedEventArgs e)
 		{
+			// Closed by the program, the open views keep their states and documents as open ones.
+			foreach (View view in PreferenceStore.GetInstances<View>())
+			{
+				view.ForceClose();
+			}
+			base.OnFormClosed(e);
+		}
+
+		/// <summary>
+		/// Also a main window that is only disposed leaves the program's static events.
+		/// </summary>
+		protected override void Dispose(bool disposing)
+		{
 			CacheManager.RemoveChangedListener(this.MessagePublished);
 			ScheduleService.SnapStarted -= this.SnapStarted;
 			ScheduleService.SnapCompleted -= this.SnapCompleted;
 			this.notifyIcon.Dispose();
-			base.OnFormClosed(e);
+			base.Dispose(disposing);
 		}
 	}
 }
