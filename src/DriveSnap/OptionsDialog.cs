@@ -69,7 +69,7 @@ namespace DriveSnap
 			return new BetterNumericUpDown
 			{
 				Anchor = AnchorStyles.Top | AnchorStyles.Right,
-				Location = new System.Drawing.Point(262, top),
+				Location = new System.Drawing.Point(328, top),
 				Size = new System.Drawing.Size(80, 20),
 				Minimum = minimum,
 				Maximum = maximum,
@@ -91,21 +91,21 @@ namespace DriveSnap
 			lblMaxSnaps = new Label { AutoSize = true, Location = new System.Drawing.Point(12, 140), Text = UiText.OptionsMaxSnapsText() };
 			numMaxSnaps = NumberBox(138, 1, 16, 1);
 			numMaxSnaps.TabIndex = 5;
-			retentionPanel = new SnapRetentionPanel { Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right, Location = new System.Drawing.Point(12, 166), Size = new System.Drawing.Size(330, 144), TabIndex = 6 };
+			retentionPanel = new SnapRetentionPanel { Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right, Location = new System.Drawing.Point(12, 166), Size = new System.Drawing.Size(396, 144), TabIndex = 6 };
 			chkApplyRetention = new CheckBox { AutoSize = true, Location = new System.Drawing.Point(12, 316), TabIndex = 7, Text = UiText.OptionsApplyRetentionText() };
-			btnOk = new Button { Anchor = AnchorStyles.Top | AnchorStyles.Right, DialogResult = DialogResult.OK, Location = new System.Drawing.Point(186, 346), Size = new System.Drawing.Size(75, 23), TabIndex = 8, Text = UiText.OkButtonText(), UseVisualStyleBackColor = true };
+			btnOk = new Button { Anchor = AnchorStyles.Top | AnchorStyles.Right, DialogResult = DialogResult.OK, Location = new System.Drawing.Point(252, 346), Size = new System.Drawing.Size(75, 23), TabIndex = 8, Text = UiText.OkButtonText(), UseVisualStyleBackColor = true };
 			btnOk.Click += new EventHandler(HandleOk_Click);
-			btnCancel = new Button { Anchor = AnchorStyles.Top | AnchorStyles.Right, DialogResult = DialogResult.Cancel, Location = new System.Drawing.Point(267, 346), Size = new System.Drawing.Size(75, 23), TabIndex = 9, Text = UiText.CancelButtonText(), UseVisualStyleBackColor = true };
+			btnCancel = new Button { Anchor = AnchorStyles.Top | AnchorStyles.Right, DialogResult = DialogResult.Cancel, Location = new System.Drawing.Point(333, 346), Size = new System.Drawing.Size(75, 23), TabIndex = 9, Text = UiText.CancelButtonText(), UseVisualStyleBackColor = true };
 			SuspendLayout();
 			AcceptButton = btnOk;
 			AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
 			AutoScaleMode = AutoScaleMode.Font;
 			CancelButton = btnCancel;
-			ClientSize = new System.Drawing.Size(354, 381);
+			ClientSize = new System.Drawing.Size(420, 381);
 			Controls.AddRange(new Control[] { chkToolTips, chkSounds, chkSplash, lblMemoryLimit, numMemoryLimit, lblMaxMatches, numMaxMatches, lblMaxSnaps, numMaxSnaps, retentionPanel, chkApplyRetention, btnOk, btnCancel });
 			MaximizeBox = false;
 			MinimizeBox = false;
-			MinimumSize = new System.Drawing.Size(370, 420);
+			MinimumSize = new System.Drawing.Size(436, 420);
 			ShowInTaskbar = false;
 			StartPosition = FormStartPosition.CenterParent;
 			Text = UiText.OptionsTitle();
