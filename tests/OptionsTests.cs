@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using a;
 using App.Archiving;
 using Core;
-using DriveSnap.Providers;
 using Xunit;
 
 namespace DriveSnap.Tests
