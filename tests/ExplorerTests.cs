@@ -22,7 +22,6 @@ namespace DriveSnap.Tests
 
 		public ExplorerTests()
 		{
-			Core.PreferenceStore.ehc(string.Empty);
 			home.Tree("host/share", "t/a/x.txt:3", "t/b/c/w.doc", "t/y.bin:10");
 			home.Start();
 			snapshot = TestHome.Snap(home.Share("host/share", "t").SnapGroups[0]);
@@ -32,15 +31,13 @@ namespace DriveSnap.Tests
 		}
 
 		/// <summary>
-		/// The main window closes as at the end of a run; the view manager keeps no state for the
-		/// next test.
+		/// The main window closes as at the end of a run.
 		/// </summary>
 		public void Dispose()
 		{
 			main.Close();
 			home.Stop(true);
 			home.Dispose();
-			Core.PreferenceStore.ehc(string.Empty);
 		}
 
 		private static T Field<T>(object owner, string name)

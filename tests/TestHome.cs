@@ -33,6 +33,7 @@ namespace DriveSnap.Tests
 			CacheManager.Shortcuts.Clear();
 			CacheManager.Settings = null;
 			CacheManager.ShuttingDown = false;
+			Core.PreferenceStore.ehc(string.Empty);
 			CacheManager.Initialize();
 			SplashScreen.CloseSplash();
 		}

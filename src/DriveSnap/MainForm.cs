@@ -66,6 +66,7 @@ namespace DriveSnap
 			this.MainMenuStrip = this.mainMenu;
 			this.notifyIcon = new NotifyIcon { Text = Generic.Name_Product, Icon = this.Icon, Visible = true };
 			this.storageGrid.ConfigureGrid();
+			this.storageGrid.ApplyToolTipSettings();
 			this.storageGrid.ReloadAll();
 			this.storageGrid.AddNodeSelectedHandler(this.OpenSelected);
 			this.storageGrid.AddSnapshotOpenedHandler((s, e) => this.OpenExplorer(e.Snapshot()));
@@ -195,7 +196,15 @@ namespace DriveSnap
 		{
 			using (OptionsDialog dialog = new OptionsDialog())
 			{
-				dialog.ShowDialog(this);
+				if (dialog.ShowDialog(this) == DialogResult.OK)
+				{
+					// The changed settings take effect in the open windows.
+					foreach (View view in Application.OpenForms.OfType<View>().ToList())
+					{
+						view.UpdateToolTipState();
+					}
+					this.storageGrid.ApplyToolTipSettings();
+				}
 			}
 		}
 
