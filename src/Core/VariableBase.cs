@@ -35,9 +35,9 @@ namespace Core
         protected double ParseValue(string name)
         {
             double value = 0.0;
-            if (name.StartsWith(UiText.hfi()))
+            if (name.StartsWith(DateTimePrefix))
             {
-                string datePart = name.Substring(UiText.hfi().Length);
+                string datePart = name.Substring(DateTimePrefix.Length);
                 System.DateTime date = System.DateTime.MinValue;
                 try
                 {
@@ -65,13 +65,13 @@ namespace Core
                     throw new SyntaxException(UiText.hfk() + name + UiText.fqt());
                 }
             }
-            else if (name == UiText.hfl())
+            else if (name == Now)
             {
                 value = DateFormatter.eft(System.DateTime.Now);
             }
-            else if (name.StartsWith(UiText.hfm()))
+            else if (name.StartsWith(DaysPrefix))
             {
-                string days = name.Substring(UiText.hfm().Length);
+                string days = name.Substring(DaysPrefix.Length);
                 try
                 {
                     // Days become seconds, e.g. 2 days give 172800.
@@ -82,9 +82,9 @@ namespace Core
                     throw new SyntaxException(UiText.hfn() + name + UiText.fqt());
                 }
             }
-            else if (name.StartsWith(UiText.hfo()))
+            else if (name.StartsWith(TimeSpanPrefix))
             {
-                string spanText = name.Substring(UiText.hfo().Length);
+                string spanText = name.Substring(TimeSpanPrefix.Length);
                 string format = string.Empty;
                 // The text length picks the time span format; lengths of 7 or under 2 leave the
                 // format empty.
@@ -119,21 +119,21 @@ namespace Core
                 string textName = name.Substring(0, name.Length - UiText.hft().Length);
                 value = ResolveText(textName).Length;
             }
-            else if (name.StartsWith(UiText.hfu()) || name.StartsWith(UiText.hfv()) || name.StartsWith(UiText.hfw()))
+            else if (name.StartsWith(KbPrefix) || name.StartsWith(MbPrefix) || name.StartsWith(GbPrefix))
             {
                 // Assumes the three size prefixes share one length, since only one is used to cut
                 // the number.
-                string amount = name.Substring(UiText.hfx().Length);
+                string amount = name.Substring(KbPrefix.Length);
                 try
                 {
                     // One step is 1024, e.g. 3 in the smallest unit is 3072, in the next is
                     // 3145728 and in the largest is 3221225472.
                     value = long.Parse(amount) * 1024.0;
-                    if (name.StartsWith(UiText.hfv()))
+                    if (name.StartsWith(MbPrefix))
                     {
                         value *= 1024.0;
                     }
-                    else if (name.StartsWith(UiText.hfw()))
+                    else if (name.StartsWith(GbPrefix))
                     {
                         value *= (1024.0 * 1024.0);
                     }
@@ -161,28 +161,28 @@ namespace Core
         {
             string[] textNames = new string[]
             {
-                UiText.hgc(),
-                UiText.hgd(),
-                UiText.hge(),
-                UiText.hgf(),
-                UiText.hgg(),
-                UiText.hgh(),
-                UiText.hgi()
+                DiskName,
+                SnapFolder,
+                FileName,
+                FilePath,
+                FileFolder,
+                FileExtension,
+                FileAttributes
             };
             string[] numberNames = new string[]
             {
-                UiText.hgj(),
-                UiText.hgk(),
-                UiText.hgl(),
-                UiText.hgm(),
-                UiText.hgn(),
-                UiText.hfi(),
-                UiText.hfl(),
-                UiText.hfm(),
-                UiText.hfo(),
-                UiText.hfu(),
-                UiText.hfv(),
-                UiText.hfw()
+                SnapTimestamp,
+                FileLastWriteTime,
+                FileLastAccessTime,
+                FileCreationTime,
+                FileSize,
+                DateTimePrefix,
+                Now,
+                DaysPrefix,
+                TimeSpanPrefix,
+                KbPrefix,
+                MbPrefix,
+                GbPrefix
             };
             bool known = textNames.Contains(name);
             if (!known)

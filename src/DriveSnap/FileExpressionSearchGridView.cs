@@ -513,10 +513,10 @@ namespace DriveSnap
 			// Snapshot path and file name each get a fifth, root a tenth, and directory the rest.
 			// For remaining 480 that is 96, 48, 96 and 240; directory also takes any rounding
 			// remainder.
-			used += (base.Columns[snapshotPathColumn].Width = remaining / 5);
-			used += (base.Columns[snapshotRootColumn].Width = remaining / 10);
-			used += (base.Columns[fileNameColumn].Width = remaining / 5);
-			base.Columns[directoryColumn].Width = remaining - used;
+			used += (base.Columns[snapshotPathColumn].Width = Math.Max(remaining / 5, base.Columns[snapshotPathColumn].MinimumWidth));
+			used += (base.Columns[snapshotRootColumn].Width = Math.Max(remaining / 10, base.Columns[snapshotRootColumn].MinimumWidth));
+			used += (base.Columns[fileNameColumn].Width = Math.Max(remaining / 5, base.Columns[fileNameColumn].MinimumWidth));
+			base.Columns[directoryColumn].Width = Math.Max(remaining - used, base.Columns[directoryColumn].MinimumWidth);
 		}
 
 		protected override void OnSizeChanged(EventArgs e)

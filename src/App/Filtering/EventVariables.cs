@@ -19,16 +19,16 @@ namespace App.Filtering
         {
             double value = 0.0;
             name = name.ToLower();
-            if (name == UiText.hgk() ||
-                name == UiText.hgl() ||
-                name == UiText.hgm() ||
-                name == UiText.hgn())
+            if (name == FileLastWriteTime ||
+                name == FileLastAccessTime ||
+                name == FileCreationTime ||
+                name == FileSize)
             {
                 // Throwing EvaluationException instead of returning a value marks a file-level
                 // variable as not available at snapshot level.
                 throw new EvaluationException(name);
             }
-            if (name == UiText.hgj())
+            if (name == SnapTimestamp)
             {
                 value = DateFormatter.eft(snapshot.Timestamp);
             }
@@ -42,21 +42,21 @@ namespace App.Filtering
         {
             string value = UiText.epi();
             name = name.ToLower();
-            if (name == UiText.hge() ||
-                name == UiText.hgf() ||
-                name == UiText.hgg() ||
-                name == UiText.hgh() ||
-                name == UiText.hgi())
+            if (name == FileName ||
+                name == FilePath ||
+                name == FileFolder ||
+                name == FileExtension ||
+                name == FileAttributes)
             {
                 // File-level text variables are likewise refused, leaving them for the per-file
                 // scan.
                 throw new EvaluationException(name);
             }
-            if (name == UiText.hgc())
+            if (name == DiskName)
             {
                 value = snapshot.SnapGroup.Location.DisplayName();
             }
-            else if (name == UiText.hgd())
+            else if (name == SnapFolder)
             {
                 value = UiText.fal() + snapshot.SnapGroup.BasePath;
             }

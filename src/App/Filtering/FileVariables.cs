@@ -23,23 +23,23 @@ namespace App.Filtering
             // Names are lowered so variables are matched without regard to case.
             name = name.ToLower();
             FileSystemNode file = node;
-            if (name == UiText.hgk())
+            if (name == FileLastWriteTime)
             {
                 value = DateFormatter.eft(file.LastWriteTime);
             }
-            else if (name == UiText.hgl())
+            else if (name == FileLastAccessTime)
             {
                 value = DateFormatter.eft(file.LastAccessTime);
             }
-            else if (name == UiText.hgm())
+            else if (name == FileCreationTime)
             {
                 value = DateFormatter.eft(file.CreationTime);
             }
-            else if (name == UiText.hgn())
+            else if (name == FileSize)
             {
                 value = file.Length;
             }
-            else if (name == UiText.hgj())
+            else if (name == SnapTimestamp)
             {
                 value = DateFormatter.eft(snapshot.Timestamp);
             }
@@ -56,31 +56,31 @@ namespace App.Filtering
             string value = UiText.epi();
             name = name.ToLower();
             FileSystemNode file = node;
-            if (name == UiText.hge())
+            if (name == FileName)
             {
                 value = file.Name;
             }
-            else if (name == UiText.hgf())
+            else if (name == FilePath)
             {
                 value = file.RelativePath();
             }
-            else if (name == UiText.hgg())
+            else if (name == FileFolder)
             {
                 value = file.GetFolderPath();
             }
-            else if (name == UiText.hgh())
+            else if (name == FileExtension)
             {
                 value = file.GetExtension();
             }
-            else if (name == UiText.hgi())
+            else if (name == FileAttributes)
             {
                 value = FileUtil.ecu(file.Attributes);
             }
-            else if (name == UiText.hgc())
+            else if (name == DiskName)
             {
                 value = snapshot.SnapGroup.Location.DisplayName();
             }
-            else if (name == UiText.hgd())
+            else if (name == SnapFolder)
             {
                 // The base path is prefixed the same way as in EventVariables, so both give the
                 // same text.

@@ -1,0 +1,151 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using a;
+using App.Archiving;
+using Core;
+using DriveSnap.Providers;
+using Xunit;
+
+namespace DriveSnap.Tests
+{
+	/// <summary>
+	/// The expression search (View, Search in the main window) over two snapshots of docs: the
+	/// first has a/x.txt (3 B), b/y.bin (10 B) and big.dat (5000 B), the second also a/x2.txt.
+	/// The language's keywords are the string stand-ins' own names: fgr is "=", fln "contains",
+	/// fhp / fhq / fhr "and" / "or" / "not".
+	/// </summary>
+	public class SearchTests : IDisposable
+	{
+		private readonly TestHome home = new TestHome();
+		private readonly MainForm main;
+		private readonly SearchHost host;
+
+		public SearchTests()
+		{
+			home.Tree("host/share", "docs/a/x.txt:3", "docs/b/y.bin:10", "docs/big.dat:5000");
+			home.Start();
+			SnapGroup docs = home.Share("host/share", "docs").SnapGroups[0];
+			Assert.NotNull(TestHome.Snap(docs));
+			System.Threading.Thread.Sleep(1100);
+			home.Tree("host/share", "docs/a/x2.txt:4");
+			Assert.NotNull(TestHome.Snap(docs));
+			main = new MainForm();
+			main.Show();
+			ToolStripMenuItem view = (ToolStripMenuItem)main.MainMenuStrip.Items[1];
+			view.DropDownItems.Cast<ToolStripItem>().Single(i => i.Text == UiText.MainMenuSearch()).PerformClick();
+			host = Assert.Single(Application.OpenForms.OfType<SearchHost>());
+			Application.DoEvents();
+		}
+
+		/// <summary>
+		/// Closing (not only disposing) the main window takes its handlers off the static events.
+		/// </summary>
+		public void Dispose()
+		{
+			main.Close();
+			home.Stop(true);
+			home.Dispose();
+			CacheManager.SearchHistories[(int)SnapSearchType.Normal].Clear();
+		}
+
+		private Control Input(string text)
+		{
+			return host.Controls.OfType<FlowLayoutPanel>().Single().Controls.Cast<Control>().Single(c => c.Text == text);
+		}
+
+		/// <summary>
+		/// Types the expression, sets "latest only", presses start and waits for the end of the run;
+		/// returns the job.
+		/// </summary>
+		private ScanJob Run(string expression, bool latestOnly = false)
+		{
+			host.Controls.OfType<TextBox>().Single().Text = expression;
+			((CheckBox)Input(UiText.ExpressionLatestOnly())).Checked = latestOnly;
+			Button start = (Button)Input(UiText.ExpressionStart());
+			start.PerformClick();
+			for (int i = 0; i < 200 && !start.Enabled; i++)
+			{
+				Application.DoEvents();
+				System.Threading.Thread.Sleep(50);
+			}
+			for (int i = 0; i < 5; i++)
+			{
+				Application.DoEvents();
+				System.Threading.Thread.Sleep(50);
+			}
+			Assert.True(start.Enabled);
+			return (ScanJob)typeof(SearchHost).GetField("job", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(host);
+		}
+
+		/// <summary>
+		/// The file names in the result grid (its sixth column), sorted.
+		/// </summary>
+		private string[] Found()
+		{
+			return TestHome.Column(host.Controls.OfType<FileExpressionSearchGridView>().Single(), 5).OrderBy(n => n).ToArray();
+		}
+
+		[Theory]
+		[InlineData("[$filename fln \"x\"]", false, "x.txt x.txt x2.txt")]
+		[InlineData("[$filesize FormulaGreater 100]", false, "big.dat big.dat")]
+		[InlineData("([$fileextension fgr \".bin\"] fhq [$filename fln \"big\"]) fhp fhr [$filefolder fgr \"\"]", false, "y.bin y.bin")]
+		[InlineData("[$filename fln \"x\"]", true, "x.txt x2.txt")]
+		public void ExpressionFindsItsFilesInTheSnapshots(string expression, bool latestOnly, string expected)
+		{
+			Run(expression, latestOnly);
+			Assert.Equal(expected.Split(' '), Found());
+			Assert.Contains(expression, CacheManager.SearchHistories[(int)SnapSearchType.Normal].Cast<string>());
+		}
+
+		[Fact]
+		public void MatchLimitStopsTheSearch()
+		{
+			CacheManager.Settings.ddx = 2;
+			ScanJob job = Run("[$filename fln \".\"]");
+			Assert.Equal(2, Found().Length);
+			Assert.True(job.Progress < 7);
+		}
+
+		[Theory]
+		[InlineData("", "fjs")]
+		[InlineData("[$nosuch fln \"x\"]", "hevhfz$nosuchfqt")]
+		[InlineData("[$nosuch FormulaGreater 1]", "hevhfz$nosuchfqt")]
+		[InlineData("[$filename fln \"x\"", "hevfib")]
+		public void BadExpressionIsRefusedBeforeAnyFileIsRead(string expression, string message)
+		{
+			string shown = null;
+			TestHome.WhenShown(f => f.GetType().Name == "MessageBoxForm", f =>
+			{
+				shown = (string)f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f);
+				f.DialogResult = DialogResult.OK;
+			});
+			ScanJob job = Run(expression);
+			Assert.Contains(message, shown);
+			Assert.Equal(0, job.Progress);
+			Assert.Empty(Found());
+		}
+
+		/// <summary>
+		/// The help window's system menu has the "toggle search" item; WM_SYSCOMMAND with its id
+		/// shows or hides the search bar, and the next one undoes it.
+		/// </summary>
+		[Fact]
+		public void HelpOpensFromTheSearchViewAndTogglesItsSearch()
+		{
+			((Button)Input(UiText.ExpressionHelp())).PerformClick();
+			Application.DoEvents();
+			SearchHelpView help = Assert.Single(Application.OpenForms.OfType<SearchHelpView>());
+			Control bar = help.Controls[UiText.SearchPanelName()];
+			int id = NativeSystemMenu.Menus[help.Handle].Single(i => i.Value == UiText.DDKToggleSearch()).Key;
+			MethodInfo wndProc = typeof(SearchHelpView).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance);
+			bool shown = bar.Visible;
+			wndProc.Invoke(help, new object[] { Message.Create(help.Handle, 0x112, (IntPtr)id, IntPtr.Zero) });
+			Assert.Equal(!shown, bar.Visible);
+			wndProc.Invoke(help, new object[] { Message.Create(help.Handle, 0x112, (IntPtr)id, IntPtr.Zero) });
+			Assert.Equal(shown, bar.Visible);
+			NativeSystemMenu.Menus.Remove(help.Handle);
+		}
+	}
+}
