@@ -57,24 +57,33 @@ namespace DriveSnap.Tests
 
 		/// <summary>
 		/// Types the expression, sets "latest only", presses start and waits for the end of the run;
-		/// returns the job.
+		/// returns the job, and the text of the message box the run showed, if any (it is answered).
 		/// </summary>
-		private ScanJob Run(string expression, bool latestOnly = false)
+		private ScanJob Run(string expression, bool latestOnly, out string message)
 		{
+			string shown = null;
+			Timer answer = new Timer { Interval = 100 };
+			answer.Tick += (s, e) =>
+			{
+				Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.GetType().Name == "MessageBoxForm");
+				if (box != null)
+				{
+					shown = (string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
+					box.DialogResult = DialogResult.OK;
+				}
+			};
+			answer.Start();
 			host.Controls.OfType<TextBox>().Single().Text = expression;
 			((CheckBox)Input(UiText.ExpressionLatestOnly())).Checked = latestOnly;
 			Button start = (Button)Input(UiText.ExpressionStart());
 			start.PerformClick();
-			for (int i = 0; i < 200 && !start.Enabled; i++)
+			for (int i = 0; i < 200 && (!start.Enabled || i < 5); i++)
 			{
 				Application.DoEvents();
 				System.Threading.Thread.Sleep(50);
 			}
-			for (int i = 0; i < 5; i++)
-			{
-				Application.DoEvents();
-				System.Threading.Thread.Sleep(50);
-			}
+			answer.Dispose();
+			message = shown;
 			Assert.True(start.Enabled);
 			return (ScanJob)typeof(SearchHost).GetField("job", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(host);
 		}
@@ -94,7 +103,8 @@ namespace DriveSnap.Tests
 		[InlineData("[$filename fln \"x\"]", true, "x.txt x2.txt")]
 		public void ExpressionFindsItsFilesInTheSnapshots(string expression, bool latestOnly, string expected)
 		{
-			Run(expression, latestOnly);
+			Run(expression, latestOnly, out string message);
+			Assert.Null(message);
 			Assert.Equal(expected.Split(' '), Found());
 			Assert.Contains(expression, CacheManager.SearchHistories[(int)SnapSearchType.Normal].Cast<string>());
 		}
@@ -103,7 +113,8 @@ namespace DriveSnap.Tests
 		public void MatchLimitStopsTheSearch()
 		{
 			CacheManager.Settings.ddx = 2;
-			ScanJob job = Run("[$filename fln \".\"]");
+			ScanJob job = Run("[$filename fln \".\"]", false, out string message);
+			Assert.Null(message);
 			Assert.Equal(2, Found().Length);
 			Assert.True(job.Progress < 7);
 		}
@@ -115,13 +126,7 @@ namespace DriveSnap.Tests
 		[InlineData("[$filename fln \"x\"", "hevfib")]
 		public void BadExpressionIsRefusedBeforeAnyFileIsRead(string expression, string message)
 		{
-			string shown = null;
-			TestHome.WhenShown(f => f.GetType().Name == "MessageBoxForm", f =>
-			{
-				shown = (string)f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f);
-				f.DialogResult = DialogResult.OK;
-			});
-			ScanJob job = Run(expression);
+			ScanJob job = Run(expression, false, out string shown);
 			Assert.Contains(message, shown);
 			Assert.Equal(0, job.Progress);
 			Assert.Empty(Found());
