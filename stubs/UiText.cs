@@ -21,6 +21,7 @@ namespace a
         public static string CsvFieldSeparator() => ","; // CSV field separator
         public static string DocumentFieldSeparator() => "|"; // separator of a view document's Base64 fields
         public static string ListDelimiter() => ","; // separator of the days of a weekly or monthly recurrence
+        public static string UncPrefix() => @"\\"; // start of a network (UNC) path, \\server\share
 
         public static string ATT16_CaretBeginsWith() => "ATT16_CaretBeginsWith";
         public static string ATT16_CharInAngleBrackets_InCharacterClass() => "ATT16_CharInAngleBrackets_InCharacterClass";
@@ -336,7 +337,6 @@ namespace a
         public static string TemplateFolderLabelName() => "TemplateFolderLabelName";
         public static string TemplateFolderLabelText() => "TemplateFolderLabelText";
         public const string TypeColumnHeader = "TypeColumnHeader";
-        public static string UncPrefix() => "UncPrefix";
         public static string VerticalBar_or_ToolTip() => "VerticalBar_or_ToolTip";
         public static string WakeToRunEntry() => "WakeToRunEntry";
         public static string WakeToRunText() => "WakeToRunText";

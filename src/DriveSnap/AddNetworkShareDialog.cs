@@ -121,13 +121,9 @@ namespace DriveSnap
 				try
 				{
 					DirectoryInfo di = new DirectoryInfo(path);
-					// Walks to the top of the path; for a UNC path this is the "\\server\share"
-					// root.
-					for (; di.Parent != null; di = di.Parent) { }
-					if (di.FullName.StartsWith(UiText.UncPrefix()))
-					{
-						rootFolder = di.FullName;
-					}
+					// The top of the path; for a UNC path this is the "\\server\share" root, where
+					// a walk up the DirectoryInfo parents stops on Windows.
+					rootFolder = ShareConnector.Root(path);
 				}
 				catch (Exception) { }
 			}
