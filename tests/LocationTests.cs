@@ -20,6 +20,26 @@ namespace DriveSnap.Tests
 			return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
 		}
 
+		/// <summary>
+		/// Opens the main window, runs the steps in it and closes it, as the user does: closing it
+		/// ends its subscriptions to the snapshot events.
+		/// </summary>
+		private static void InMainWindow(Action<MainForm> steps)
+		{
+			using (MainForm main = new MainForm())
+			{
+				main.Show();
+				try
+				{
+					steps(main);
+				}
+				finally
+				{
+					main.Close();
+				}
+			}
+		}
+
 		private static void ClickMenu(MainForm main, string text)
 		{
 			main.MainMenuStrip.Items.Cast<ToolStripMenuItem>().SelectMany(m => m.DropDownItems.Cast<ToolStripItem>()).First(i => i.Text == text).PerformClick();
@@ -49,8 +69,21 @@ namespace DriveSnap.Tests
 		private static string Submit(Form dialog, string okButton)
 		{
 			string message = null;
-			TestHome.AnswerMessageBox(DialogResult.OK, text => message = text);
-			Field<Button>(dialog, okButton).PerformClick();
+			using (Timer timer = new Timer { Interval = 100 })
+			{
+				timer.Tick += (s, e) =>
+				{
+					Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.GetType().Name == "MessageBoxForm");
+					if (box != null)
+					{
+						timer.Stop();
+						message = Field<string>(box, "msgbox_text");
+						box.DialogResult = DialogResult.OK;
+					}
+				};
+				timer.Start();
+				Field<Button>(dialog, okButton).PerformClick();
+			}
 			if (dialog.DialogResult == DialogResult.None)
 			{
 				dialog.DialogResult = DialogResult.Cancel;
@@ -75,9 +108,8 @@ namespace DriveSnap.Tests
 				home.Tree("docs", "a.txt:5");
 				home.Start();
 				string share = TestHome.Unc(home.Root);
-				using (MainForm main = new MainForm())
+				InMainWindow(main =>
 				{
-					main.Show();
 					TestHome.WhenShown<AddNetworkShareDialog>(d =>
 					{
 						Field<TextBox>(d, "txbParentFolder").Text = share + @"\docs";
@@ -92,8 +124,82 @@ namespace DriveSnap.Tests
 					Assert.Equal("docs", group.BasePath);
 					WaitForSnapshot(group);
 					Assert.Equal(5, Assert.Single(group.Snapshots).Stats.TotalLength);
-				}
+				});
 				home.Stop();
+			}
+		}
+
+		[Fact]
+		public void FolderIsAddedToTheSelectedLocationAndSnapshotNow()
+		{
+			using (TestHome home = new TestHome())
+			{
+				home.Tree("share", "pics/b.png:7");
+				home.Start();
+				FolderLocation share = home.Share("share");
+				InMainWindow(main =>
+				{
+					ClickRow(main, share);
+					TestHome.WhenShown<AddFolderDialog>(d =>
+					{
+						Field<TextBox>(d, "txbxServerAnsicherheit").Text += "pics";
+						Assert.Null(Submit(d, "btnOk"));
+					});
+					ClickMenu(main, UiText.MainMenuAddFolder());
+					SnapGroup group = Assert.Single(share.SnapGroups);
+					Assert.Equal("pics", group.BasePath);
+					WaitForSnapshot(group);
+					Assert.Equal(7, Assert.Single(group.Snapshots).Stats.TotalLength);
+				});
+				home.Stop();
+			}
+		}
+
+		/// <summary>
+		/// A share path that is empty, not a network path, or on the root of a share already added;
+		/// a folder path that is empty, outside the location, or a folder already added.
+		/// </summary>
+		[Theory]
+		[InlineData(true, "", "AddFolderMissing")]
+		[InlineData(true, "{root}", "NetworkPathOnly")]
+		[InlineData(true, "{share}\\docs", "AddCustomRootExists")]
+		[InlineData(false, "", "AddFolderMissing")]
+		[InlineData(false, "\\\\tmp\\elsewhere", "AddFolderNotPath2")]
+		[InlineData(false, "{share}/docs", "AddFolderNotResultSize")]
+		public void WrongPathsAreRefused(bool addShare, string path, string message)
+		{
+			using (TestHome home = new TestHome())
+			{
+				home.Tree("docs", "a.txt:5");
+				home.Start();
+				FolderLocation share = home.Share("", "docs");
+				InMainWindow(main =>
+				{
+					ClickRow(main, share);
+					string typed = path.Replace("{root}", home.Root).Replace("{share}", share.FolderPath);
+					string shown = null;
+					if (addShare)
+					{
+						TestHome.WhenShown<AddNetworkShareDialog>(d =>
+						{
+							Field<TextBox>(d, "txbParentFolder").Text = typed;
+							shown = Submit(d, "btnOk");
+						});
+					}
+					else
+					{
+						TestHome.WhenShown<AddFolderDialog>(d =>
+						{
+							Field<TextBox>(d, "txbxServerAnsicherheit").Text = typed;
+							shown = Submit(d, "btnOk");
+						});
+					}
+					ClickMenu(main, addShare ? UiText.MainMenuAddShare() : UiText.MainMenuAddFolder());
+					Assert.Contains(message, shown);
+					Assert.Equal(share, Assert.Single(CacheManager.Sources));
+					Assert.Single(share.SnapGroups);
+				});
+				home.Stop(true);
 			}
 		}
 	}
