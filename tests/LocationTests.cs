@@ -202,5 +202,145 @@ namespace DriveSnap.Tests
 				home.Stop(true);
 			}
 		}
+			[Fact]
+		public void ShareIsEditedWithAStoredCredentialAndKeepsItAfterARestart()
+		{
+			using (TestHome home = new TestHome())
+			{
+				home.Tree("share", "docs/");
+				home.Start();
+				FolderLocation share = home.Share("share");
+				string other = TestHome.Unc(Path.Combine(home.Root, "other"));
+				string shown = null;
+				InMainWindow(main =>
+				{
+					TestHome.WhenShown<EditNetworkShareDialog>(d =>
+					{
+						Field<TextBox>(d, "textBoxName").Text = "Office";
+						Field<CheckBox>(d, "checkBoxPromptToMount").Checked = false;
+						TestHome.WhenShown<ManageCredentialsDialog>(m =>
+						{
+							foreach (string path in new[] { share.FolderPath, other })
+							{
+								Field<TextBox>(m, "textBoxPath").Text = path;
+								Field<TextBox>(m, "textBoxUser").Text = "me";
+								Field<TextBox>(m, "textBoxPassword").Text = "secret";
+								m.Controls.OfType<Button>().First(b => b.Text == UiText.AddButtonText()).PerformClick();
+							}
+							Field<ListBox>(m, "listCredentials").SelectedItem = other;
+							m.Controls.OfType<Button>().First(b => b.Text == UiText.RemoveButtonText()).PerformClick();
+							m.Close();
+						});
+						Field<Button>(d, "buttonManageCredentials").PerformClick();
+						CheckBox useCredentials = Field<CheckBox>(Field<ResourceCredentialControl>(d, "resourceCredentialControl"), "checkBoxUse");
+						shown = useCredentials.Text;
+						useCredentials.Checked = true;
+						Field<Button>(d, "buttonOK").PerformClick();
+					});
+					ClickRow(main, share, "contextMenuSnapshotProperties");
+					Assert.Equal(UiText.CredentialStoredFor() + share.FolderPath, shown);
+					Assert.Equal("Office", TestHome.Column(main.storageGrid, 2)[0]);
+				});
+				string credential = Assert.Single(CacheManager.Shortcuts).bsu();
+				home.Stop(true);
+
+				home.Start();
+				FolderLocation loaded = Assert.IsType<FolderLocation>(Assert.Single(CacheManager.Sources));
+				Assert.Equal("Office", loaded.DisplayName());
+				Assert.False(loaded.PromptToMount);
+				Assert.True(loaded.UseResourceCredentials);
+				Assert.Equal(credential, Assert.Single(CacheManager.Shortcuts).bsu());
+				home.Stop(true);
+			}
+		}
+
+		/// <summary>
+		/// A blank name gives the location its default name, its path.
+		/// </summary>
+		[Theory]
+		[InlineData("Photos", "Photos")]
+		[InlineData("  ", null)]
+		public void LocationIsRenamed(string typed, string shown)
+		{
+			using (TestHome home = new TestHome())
+			{
+				home.Tree("share", "docs/");
+				home.Start();
+				FolderLocation share = home.Share("share");
+				InMainWindow(main =>
+				{
+					TestHome.WhenShown<RenameDialog>(d =>
+					{
+						Field<TextBox>(d, "newVolumeLabelTextBox").Text = typed;
+						Field<Button>(d, "okButton").PerformClick();
+					});
+					ClickRow(main, share);
+					ClickMenu(main, UiText.MainMenuRename());
+					Assert.Equal(shown ?? share.FolderPath, TestHome.Column(main.storageGrid, 2)[0]);
+				});
+				home.Stop(true);
+			}
+		}
+
+		[Fact]
+		public void FolderRulesAreKeptOnCancelAndStoredOnOk()
+		{
+			using (TestHome home = new TestHome())
+			{
+				home.Tree("share", "docs/");
+				home.Start();
+				SnapGroup group = home.Share("share", "docs").SnapGroups[0];
+				SnapRetentionRule before = group.RetentionRule;
+				InMainWindow(main =>
+				{
+					foreach (string button in new[] { "btnCancel", "btnOk" })
+					{
+						TestHome.WhenShown<EditFolderDialog>(d =>
+						{
+							SchedulesControl schedules = Field<SchedulesControl>(d, "m_pnlSchedules");
+							schedules.Controls.OfType<Button>().First(b => b.Text == UiText.AddButtonText()).PerformClick();
+							SnapshotGridView grid = Field<SnapshotGridView>(schedules, "grid");
+							grid[grid.FirstFlagColumn, 0].Value = true;
+							SnapRetentionPanel retention = Field<SnapRetentionPanel>(d, "m_panelSnapRetention");
+							Field<RadioButton>(retention, "countRadioButton").Checked = true;
+							Field<NumericUpDown>(retention, "maxCount").Value = 5;
+							Field<Button>(d, button).PerformClick();
+						});
+						ClickRow(main, group, "contextMenuSnapshotProperties");
+						if (button == "btnCancel")
+						{
+							Assert.Empty(group.Schedules);
+							Assert.Same(before, group.RetentionRule);
+						}
+					}
+				});
+				ScheduleRule rule = Assert.Single(group.Schedules);
+				Assert.True(rule.enabled);
+				Assert.IsType<DailyRecurrence>(rule.frequency);
+				Assert.Equal(5, Assert.IsType<CountSnapRetentionRule>(group.RetentionRule).MaxCount);
+				CacheManager.UpdateNextDueTime();
+				Assert.Equal(rule.NextRunAfter(DateTime.Now), CacheManager.NextDueTime);
+				Assert.Equal(rule.startTime, CacheManager.NextDueTime.TimeOfDay);
+				home.Stop(true);
+			}
+		}
+
+		[Fact]
+		public void CopyLinkPutsThePathOfTheNodeOnTheClipboard()
+		{
+			using (TestHome home = new TestHome())
+			{
+				home.Tree("share", "docs/");
+				home.Start();
+				SnapGroup group = home.Share("share", "docs").SnapGroups[0];
+				InMainWindow(main =>
+				{
+					Clipboard.Clear();
+					ClickRow(main, group, "contextMenuSnapshotCopyLink");
+					Assert.Equal(group.FullPath(), Clipboard.GetText());
+				});
+				home.Stop(true);
+			}
+		}
 	}
 }
