@@ -326,6 +326,45 @@ namespace DriveSnap.Tests
 		}
 
 		[Fact]
+		public void FolderRulesAreMovedAndRemovedInTheList()
+		{
+			using (TestHome home = new TestHome())
+			{
+				home.Tree("share", "docs/");
+				home.Start();
+				SnapGroup group = home.Share("share", "docs").SnapGroups[0];
+				ScheduleRule[] added = null;
+				ScheduleRule[] shown = null;
+				InMainWindow(main =>
+				{
+					TestHome.WhenShown<EditFolderDialog>(d =>
+					{
+						SchedulesControl schedules = Field<SchedulesControl>(d, "m_pnlSchedules");
+						Func<string, Button> button = text => schedules.Controls.OfType<Button>().First(b => b.Text == text);
+						SnapshotGridView grid = Field<SnapshotGridView>(schedules, "grid");
+						for (int i = 0; i < 3; i++)
+						{
+							button(UiText.AddButtonText()).PerformClick();
+						}
+						added = grid.GetAllItems().ToArray();
+						grid.SelectItem(added[2]);
+						button(UiText.MoveUpButtonText()).PerformClick();
+						grid.SelectItem(added[0]);
+						button(UiText.MoveDownButtonText()).PerformClick();
+						grid.SelectItem(added[1]);
+						button(UiText.RemoveButtonText()).PerformClick();
+						shown = grid.GetAllItems().ToArray();
+						Field<Button>(d, "btnOk").PerformClick();
+					});
+					ClickRow(main, group, "contextMenuSnapshotProperties");
+				});
+				Assert.Equal(new[] { added[2], added[0] }, shown);
+				Assert.Equal(shown, group.Schedules);
+				home.Stop(true);
+			}
+		}
+
+		[Fact]
 		public void CopyLinkPutsThePathOfTheNodeOnTheClipboard()
 		{
 			using (TestHome home = new TestHome())
