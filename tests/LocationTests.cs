@@ -21,8 +21,7 @@ namespace DriveSnap.Tests
 		}
 
 		/// <summary>
-		/// Opens the main window, runs the steps in it and closes it, as the user does: closing it
-		/// ends its subscriptions to the snapshot events.
+		/// Opens the main window, runs the steps in it and closes it, as the user does.
 		/// </summary>
 		private static void InMainWindow(Action<MainForm> steps)
 		{

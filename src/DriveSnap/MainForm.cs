@@ -340,13 +340,13 @@ namespace DriveSnap
 			this.statusLabel.Text = e.GetText();
 		}
 
-		protected override void OnFormClosed(FormClosedEventArgs e)
+		protected override void Dispose(bool disposing)
 		{
 			CacheManager.RemoveChangedListener(this.MessagePublished);
 			ScheduleService.SnapStarted -= this.SnapStarted;
 			ScheduleService.SnapCompleted -= this.SnapCompleted;
 			this.notifyIcon.Dispose();
-			base.OnFormClosed(e);
+			base.Dispose(disposing);
 		}
 	}
 }
