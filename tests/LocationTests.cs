@@ -50,7 +50,7 @@ namespace DriveSnap.Tests
 		private static void ClickRow(MainForm main, object node, string menuItem = null)
 		{
 			main.storageGrid.CheckAllRows(true);
-			int row = Enumerable.Range(0, main.storageGrid.RowCount).First(i =>
+			Enumerable.Range(0, main.storageGrid.RowCount).First(i =>
 			{
 				main.storageGrid.CurrentCell = main.storageGrid[2, i];
 				return main.storageGrid.GetCurrentNode().GetNode() == node;
