@@ -107,15 +107,17 @@ namespace DriveSnap.Tests
 				home.Tree("docs", "a.txt:5");
 				home.Start();
 				string share = TestHome.Unc(home.Root);
+				string refused = "";
 				InMainWindow(main =>
 				{
 					TestHome.WhenShown<AddNetworkShareDialog>(d =>
 					{
 						Field<TextBox>(d, "txbParentFolder").Text = share + @"\docs";
 						Field<TextBox>(d, "txbHiddenName").Text = "Office";
-						Assert.Null(Submit(d, "btnOk"));
+						refused = Submit(d, "btnOk");
 					});
 					ClickMenu(main, UiText.MainMenuAddShare());
+					Assert.Null(refused);
 					FolderLocation location = Assert.IsType<FolderLocation>(Assert.Single(CacheManager.Sources));
 					Assert.Equal(share, location.FolderPath);
 					Assert.Equal("Office", location.DisplayName());
@@ -136,15 +138,17 @@ namespace DriveSnap.Tests
 				home.Tree("share", "pics/b.png:7");
 				home.Start();
 				FolderLocation share = home.Share("share");
+				string refused = "";
 				InMainWindow(main =>
 				{
 					ClickRow(main, share);
 					TestHome.WhenShown<AddFolderDialog>(d =>
 					{
 						Field<TextBox>(d, "txbxServerAnsicherheit").Text += "pics";
-						Assert.Null(Submit(d, "btnOk"));
+						refused = Submit(d, "btnOk");
 					});
 					ClickMenu(main, UiText.MainMenuAddFolder());
+					Assert.Null(refused);
 					SnapGroup group = Assert.Single(share.SnapGroups);
 					Assert.Equal("pics", group.BasePath);
 					WaitForSnapshot(group);
