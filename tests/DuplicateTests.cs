@@ -60,6 +60,8 @@ namespace DriveSnap.Tests
 				((ToolStripMenuItem)main.MainMenuStrip.Items[1]).DropDownItems[1].PerformClick();
 				Application.DoEvents();
 				SnapDupView view = Application.OpenForms.OfType<SnapDupView>().Single();
+				// A hovered cell's text would stand in the status line instead of the counts.
+				Cursor.Position = new System.Drawing.Point(Screen.PrimaryScreen.Bounds.Right - 1, Screen.PrimaryScreen.Bounds.Bottom - 1);
 				Find<CheckBox>(view, UiText.fld()).CheckState = CheckState.Checked;
 				act(view);
 			}
@@ -93,6 +95,7 @@ namespace DriveSnap.Tests
 					Application.DoEvents();
 					System.Threading.Thread.Sleep(20);
 				}
+				Application.DoEvents();
 			}
 			grid.RemoveChangedHandler(changed);
 			Assert.Equal(string.Empty, messages);
