@@ -19,11 +19,11 @@ namespace DriveSnap
 		}
 
 		/// <summary>
-		/// A view that loads takes the program's tooltip setting.
+		/// A view that loads: each view applies the tooltip setting itself once its controls are
+		/// bound (its own load handler runs after this one).
 		/// </summary>
 		internal static void cvh(View view)
 		{
-			view.UpdateToolTipState();
 		}
 	}
 }

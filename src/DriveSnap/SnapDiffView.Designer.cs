@@ -77,6 +77,7 @@ namespace DriveSnap
 
         private void SnapDiffView_Load(object sender, EventArgs e)
         {
+            this.Parameters = this.Parameters ?? (string.IsNullOrEmpty(this.viewState.Document) ? new DiffViewSettings() : new DiffViewSettings(this.viewState.Document));
             SetCueText(this.firstFolderTextBox);
             SetCueText(this.secondFolderTextBox);
             this.firstFolderTextBox.Text = this.GetDiffSettings().ekp;

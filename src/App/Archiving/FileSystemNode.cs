@@ -247,8 +247,8 @@ namespace App.Archiving
 			FileSystemNode current = this;
 			// A leading prefix is stripped before splitting, and empty parts from doubled
 			// separators are dropped.
-			if (path.StartsWith(UiText.fyl()))
-				path = path.Substring(UiText.fyl().Length);
+			if (path.StartsWith(UiText.ezp()))
+				path = path.Substring(UiText.ezp().Length);
 			foreach (string part in path.Split(new char[] { Path.DirectorySeparatorChar }, StringSplitOptions.RemoveEmptyEntries))
 			{
 				bool found = false;
