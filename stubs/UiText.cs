@@ -21,6 +21,7 @@ namespace a
         public static string CsvFieldSeparator() => ","; // CSV field separator
         public static string DocumentFieldSeparator() => "|"; // separator of a view document's Base64 fields
         public static string ListDelimiter() => ","; // separator of the days of a weekly or monthly recurrence
+        public static string gxb() => "gxb|*.csv"; // save dialog filter: FileDialog.Filter splits it into a name and the search pattern of the CSV files
 
         public static string ATT16_CaretBeginsWith() => "ATT16_CaretBeginsWith";
         public static string ATT16_CharInAngleBrackets_InCharacterClass() => "ATT16_CharInAngleBrackets_InCharacterClass";
@@ -797,7 +798,6 @@ namespace a
         public static string gwx() => "gwx";
         public static string gwy() => "gwy";
         public static string gwz() => "gwz";
-        public static string gxb() => "gxb";
         public static string gxd() => "gxd";
         public static string gxe() => "gxe";
         public static string gxr() => "gxr";

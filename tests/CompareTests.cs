@@ -32,9 +32,34 @@ namespace DriveSnap.Tests
 			return group;
 		}
 
+		/// <summary>
+		/// The main window, closed afterwards as the user closes it (its listeners go with it).
+		/// </summary>
+		private static void WithMain(Action<MainForm> act)
+		{
+			MainForm main = new MainForm();
+			try
+			{
+				main.Show();
+				act(main);
+			}
+			finally
+			{
+				main.Close();
+				main.Dispose();
+			}
+		}
+
 		private static T Get<T>(object owner, string field)
 		{
-			return (T)owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+			for (Type type = owner.GetType(); ; type = type.BaseType)
+			{
+				FieldInfo info = type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic);
+				if (info != null)
+				{
+					return (T)info.GetValue(owner);
+				}
+			}
 		}
 
 		/// <summary>
@@ -83,9 +108,8 @@ namespace DriveSnap.Tests
 			using (TestHome home = new TestHome())
 			{
 				SnapGroup group = TwoSnapshots(home);
-				using (MainForm main = new MainForm())
+				WithMain(main =>
 				{
-					main.Show();
 					SnapDiffView view = OpenCompare(main);
 					SnapFilesDiffGridView grid = Compare(view, group.Snapshots[0], group.Snapshots[1]);
 					Assert.Equal(new[]
@@ -97,7 +121,206 @@ namespace DriveSnap.Tests
 					int firstOnly, secondOnly, firstMoved, secondMoved, different, identical;
 					grid.bmy(out firstOnly, out secondOnly, out firstMoved, out secondMoved, out different, out identical);
 					Assert.Equal(new[] { 1, 2, 0, 0, 2, 3 }, new[] { firstOnly, secondOnly, firstMoved, secondMoved, different, identical });
-				}
+				});
+				home.Stop(true);
+			}
+		}
+
+		[Theory]
+		[InlineData(false, "grow.txt")]
+		[InlineData(true, "grow.txt touched.txt")]
+		public void DifferentOnlyLeavesTheChangedFilesAndWriteTimeCounts(bool writeTime, string expected)
+		{
+			using (TestHome home = new TestHome())
+			{
+				SnapGroup group = TwoSnapshots(home);
+				WithMain(main =>
+				{
+					SnapDiffView view = OpenCompare(main);
+					Get<CheckBox>(view, "firstOnlyCheckBox").Checked = false;
+					Get<CheckBox>(view, "secondOnlyCheckBox").Checked = false;
+					SnapFilesDiffGridView grid = Compare(view, group.Snapshots[0], group.Snapshots[1], false, writeTime);
+					Assert.Equal(expected, string.Join(" ", TestHome.Column(grid, 1).OrderBy(path => path)));
+				});
+				home.Stop(true);
+			}
+		}
+
+		[Fact]
+		public void NameFilterLeavesTheMatchingRowsAndRefusesABrokenRegex()
+		{
+			using (TestHome home = new TestHome())
+			{
+				SnapGroup group = TwoSnapshots(home);
+				WithMain(main =>
+				{
+					SnapDiffView view = OpenCompare(main);
+					SnapFilesDiffGridView grid = Compare(view, group.Snapshots[0], group.Snapshots[1]);
+					Get<CheckBox>(view, "searchCheckBox").Checked = true;
+					FileNameSearchControl search = Get<FileNameSearchControl>(view, "searchControl");
+					Get<CueTextBox>(search, "cueTextBox_Search").Text = "row";
+					Get<Button>(search, "button_Clear").PerformClick();
+					Assert.Equal(new[] { "grow.txt" }, TestHome.Column(grid, 1));
+
+					Get<CheckBox>(search, "checkBox_RegEx").Checked = true;
+					Get<CueTextBox>(search, "cueTextBox_Search").Text = "(";
+					string message = null;
+					TestHome.WhenShown(form => form.GetType().Name == "MessageBoxForm", form =>
+					{
+						message = Get<string>(form, "msgbox_text");
+						form.DialogResult = DialogResult.OK;
+					});
+					Get<Button>(search, "button_Clear").PerformClick();
+					Assert.Contains("SearchWrongRegExText", message);
+					Assert.Equal(new[] { "grow.txt" }, TestHome.Column(grid, 1));
+				});
+				home.Stop(true);
+			}
+		}
+
+		[Fact]
+		public void AHiddenColumnStaysHiddenAfterARestart()
+		{
+			using (TestHome home = new TestHome())
+			{
+				PreferenceStore.ehc(string.Empty);
+				home.Start();
+				WithMain(main =>
+				{
+					SnapDiffView view = OpenCompare(main);
+					Get<FileColumnsButton>(view, "fileColumnsButton").Controls[0].Select();
+					((Button)Get<FileColumnsButton>(view, "fileColumnsButton").Controls[0]).PerformClick();
+					FileColumnsPopup popup = Application.OpenForms.OfType<FileColumnsPopup>().Single();
+					CheckedListBox list = Get<CheckedListBox>(popup, "checkedListBox1");
+					list.SelectedIndex = 4;
+					list.SetItemChecked(4, false);
+					Assert.Equal(new[] { 6, 11 }, Hidden(Get<SnapFilesDiffGridView>(view, "diffGridView")));
+					view.Close();
+				});
+				home.Stop();
+
+				home.Start();
+				WithMain(main =>
+				{
+					SnapDiffView view = OpenCompare(main);
+					Assert.Equal(new[] { 6, 11 }, Hidden(Get<SnapFilesDiffGridView>(view, "diffGridView")));
+					view.Close();
+				});
+				home.Stop(true);
+				PreferenceStore.ehc(string.Empty);
+			}
+		}
+
+		private static int[] Hidden(DataGridView grid)
+		{
+			return grid.Columns.Cast<DataGridViewColumn>().Where(column => !column.Visible).Select(column => column.Index).ToArray();
+		}
+
+		/// <summary>
+		/// The colour painted in the middle of a grid row.
+		/// </summary>
+		private static Color RowColor(DataGridView grid, int row)
+		{
+			using (Bitmap bitmap = new Bitmap(grid.Width, grid.Height))
+			{
+				grid.DrawToBitmap(bitmap, new Rectangle(0, 0, grid.Width, grid.Height));
+				Rectangle cell = grid.GetCellDisplayRectangle(1, row, false);
+				return bitmap.GetPixel(cell.X + cell.Width - 3, cell.Y + cell.Height / 2);
+			}
+		}
+
+		[Fact]
+		public void AColourPickedForFirstOnlyRepaintsEveryComparisonAndIsSaved()
+		{
+			using (TestHome home = new TestHome())
+			{
+				SnapGroup group = TwoSnapshots(home);
+				WithMain(main =>
+				{
+					SnapDiffView one = OpenCompare(main);
+					SnapDiffView two = OpenCompare(main);
+					SnapFilesDiffGridView[] grids = { Compare(one, group.Snapshots[0], group.Snapshots[1]), Compare(two, group.Snapshots[0], group.Snapshots[1]) };
+					int gone = Array.IndexOf(TestHome.Column(grids[0], 1), "gone.txt");
+					TestHome.WhenShown<NamedColorDialog>(dialog =>
+					{
+						dialog.Color = Color.Red;
+						dialog.DialogResult = DialogResult.OK;
+					});
+					Label swatch = (Label)Get<ColorLegendControl>(one, "firstColorLegend").Controls[0];
+					swatch.ContextMenuStrip.Items[0].PerformClick();
+					Assert.Equal(Color.Red.ToArgb(), Get<ColorLegendControl>(two, "firstColorLegend").LegendColor.ToArgb());
+					Assert.All(grids, grid => Assert.Equal(Color.Red.ToArgb(), RowColor(grid, gone).ToArgb()));
+				});
+				home.Stop(true);
+				home.Start();
+				Assert.Equal(Color.Red.ToArgb(), CacheManager.Settings.dea.color.ToArgb());
+				home.Stop(true);
+			}
+		}
+
+		[Fact]
+		public void TheCsvHoldsOneLinePerRow()
+		{
+			using (TestHome home = new TestHome())
+			{
+				SnapGroup group = TwoSnapshots(home);
+				WithMain(main =>
+				{
+					SnapDiffView view = OpenCompare(main);
+					SnapFilesDiffGridView grid = Compare(view, group.Snapshots[0], group.Snapshots[1]);
+					string csv = Path.Combine(home.Root, "rows.csv");
+					SaveFileDialog save = Get<SaveFileDialog>(view, "saveFileDialog");
+					TestHome.WhenShown(form => form.GetType().Name == "DialogForm", form =>
+					{
+						Get<ComboBox>(save, "fileNameComboBox").Text = csv;
+						Get<Button>(save, "openSaveButton").PerformClick();
+					});
+					Get<Button>(view, "exportButton").PerformClick();
+					string[] lines = File.ReadAllLines(csv);
+					Assert.Equal(grid.RowCount + 1, lines.Length);
+					Assert.Contains(lines, line => line.StartsWith("DiffStateFirstOnly,gone.txt,"));
+				});
+				home.Stop(true);
+			}
+		}
+
+		[Fact]
+		public void DriveInfoShowsTheSnapshotInTheCatalogue()
+		{
+			using (TestHome home = new TestHome())
+			{
+				SnapGroup group = TwoSnapshots(home);
+				WithMain(main =>
+				{
+					SnapDiffView view = OpenCompare(main);
+					Get<SelectSnapshotControl>(view, "firstSnapshotSelector").SetSelectedSnapshot(group.Snapshots[0]);
+					Get<Button>(view, "driveInfoButton").PerformClick();
+					Assert.Same(group.Snapshots[0], main.storageGrid.GetCurrentNode().GetNode());
+				});
+				home.Stop(true);
+			}
+		}
+
+		[Fact]
+		public void ASubfolderSuggestionComparesThatFolder()
+		{
+			using (TestHome home = new TestHome())
+			{
+				SnapGroup group = TwoSnapshots(home);
+				WithMain(main =>
+				{
+					SnapDiffView view = OpenCompare(main);
+					Get<SelectSnapshotControl>(view, "firstSnapshotSelector").SetSelectedSnapshot(group.Snapshots[0]);
+					Get<SelectSnapshotControl>(view, "secondSnapshotSelector").SetSelectedSnapshot(group.Snapshots[1]);
+					Get<CheckBox>(view, "compareFoldersCheckBox").Checked = true;
+					foreach (string box in new[] { "firstFolderTextBox", "secondFolderTextBox" })
+					{
+						CueTextBox text = Get<CueTextBox>(view, box);
+						text.Text = text.AutoCompleteCustomSource.Cast<string>().Single(folder => folder.EndsWith("sub"));
+					}
+					SnapFilesDiffGridView grid = Compare(view, group.Snapshots[0], group.Snapshots[1]);
+					Assert.Equal(new[] { "sub/in.txt DiffStateIdentical" }, Marks(grid));
+				});
 				home.Stop(true);
 			}
 		}
