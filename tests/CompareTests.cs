@@ -33,7 +33,8 @@ namespace DriveSnap.Tests
 		}
 
 		/// <summary>
-		/// The main window, closed afterwards as the user closes it (its listeners go with it).
+		/// The main window; afterwards the comparisons and the main window are closed as the user
+		/// closes them, so their listeners go, and the remembered view states are dropped.
 		/// </summary>
 		private static void WithMain(Action<MainForm> act)
 		{
@@ -45,8 +46,10 @@ namespace DriveSnap.Tests
 			}
 			finally
 			{
+				Application.OpenForms.OfType<SnapDiffView>().ToList().ForEach(view => view.Close());
 				main.Close();
 				main.Dispose();
+				PreferenceStore.ehc(string.Empty);
 			}
 		}
 
@@ -60,6 +63,35 @@ namespace DriveSnap.Tests
 					return (T)info.GetValue(owner);
 				}
 			}
+		}
+
+		/// <summary>
+		/// Clicks the button and answers the message boxes it shows; returns the last message, or
+		/// null when none was shown.
+		/// </summary>
+		private static string Click(Button button)
+		{
+			string shown = null;
+			Timer timer = new Timer { Interval = 100 };
+			timer.Tick += (sender, e) =>
+			{
+				Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(form => form.Visible && form.GetType().Name == "MessageBoxForm");
+				if (box != null)
+				{
+					shown = Get<string>(box, "msgbox_text");
+					box.DialogResult = DialogResult.OK;
+				}
+			};
+			timer.Start();
+			try
+			{
+				button.PerformClick();
+			}
+			finally
+			{
+				timer.Dispose();
+			}
+			return shown;
 		}
 
 		/// <summary>
@@ -83,7 +115,7 @@ namespace DriveSnap.Tests
 				Get<CheckBox>(view, "identicalCheckBox").Checked = true;
 			}
 			Get<CheckBox>(view, "lastWriteTimeCheckBox").Checked = writeTime;
-			Get<Button>(view, "compareButton").PerformClick();
+			Assert.Null(Click(Get<Button>(view, "compareButton")));
 			SnapFilesDiffGridView grid = Get<SnapFilesDiffGridView>(view, "diffGridView");
 			for (int i = 0; i < 200 && grid.bnb(); i++)
 			{
@@ -164,14 +196,7 @@ namespace DriveSnap.Tests
 
 					Get<CheckBox>(search, "checkBox_RegEx").Checked = true;
 					Get<CueTextBox>(search, "cueTextBox_Search").Text = "(";
-					string message = null;
-					TestHome.WhenShown(form => form.GetType().Name == "MessageBoxForm", form =>
-					{
-						message = Get<string>(form, "msgbox_text");
-						form.DialogResult = DialogResult.OK;
-					});
-					Get<Button>(search, "button_Clear").PerformClick();
-					Assert.Contains("SearchWrongRegExText", message);
+					Assert.Contains("SearchWrongRegExText", Click(Get<Button>(search, "button_Clear")));
 					Assert.Equal(new[] { "grow.txt" }, TestHome.Column(grid, 1));
 				});
 				home.Stop(true);
@@ -183,12 +208,10 @@ namespace DriveSnap.Tests
 		{
 			using (TestHome home = new TestHome())
 			{
-				PreferenceStore.ehc(string.Empty);
 				home.Start();
 				WithMain(main =>
 				{
 					SnapDiffView view = OpenCompare(main);
-					Get<FileColumnsButton>(view, "fileColumnsButton").Controls[0].Select();
 					((Button)Get<FileColumnsButton>(view, "fileColumnsButton").Controls[0]).PerformClick();
 					FileColumnsPopup popup = Application.OpenForms.OfType<FileColumnsPopup>().Single();
 					CheckedListBox list = Get<CheckedListBox>(popup, "checkedListBox1");
@@ -196,18 +219,16 @@ namespace DriveSnap.Tests
 					list.SetItemChecked(4, false);
 					Assert.Equal(new[] { 6, 11 }, Hidden(Get<SnapFilesDiffGridView>(view, "diffGridView")));
 					view.Close();
+					home.Stop();
 				});
-				home.Stop();
 
 				home.Start();
 				WithMain(main =>
 				{
 					SnapDiffView view = OpenCompare(main);
 					Assert.Equal(new[] { 6, 11 }, Hidden(Get<SnapFilesDiffGridView>(view, "diffGridView")));
-					view.Close();
 				});
 				home.Stop(true);
-				PreferenceStore.ehc(string.Empty);
 			}
 		}
 
