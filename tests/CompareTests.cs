@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
@@ -7,7 +6,6 @@ using System.Reflection;
 using System.Windows.Forms;
 using App.Archiving;
 using Core;
-using DriveSnap.Providers;
 using Xunit;
 
 namespace DriveSnap.Tests

@@ -19,8 +19,8 @@ namespace DriveSnap
 		}
 
 		/// <summary>
-		/// A view that loads: each view applies the tooltip setting itself once its controls are
-		/// bound (its own load handler runs after this one).
+		/// A view that loads: each view applies the program's settings (UpdateToolTipState) itself at
+		/// the end of its own Load, once its legends are bound; View_Load runs before that.
 		/// </summary>
 		internal static void cvh(View view)
 		{
