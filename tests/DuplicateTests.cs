@@ -232,6 +232,8 @@ namespace DriveSnap.Tests
 					Assert.Equal(rows, Rows(view));
 					string csv = Path.Combine(home.Root, "dupes.csv");
 					FileDialog save = (FileDialog)typeof(SnapDupView).GetField("saveFileDialog", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view);
+					// The dialog starts in the last folder it showed: another test's, gone by now.
+					save.InitialDirectory = home.Root;
 					TestHome.WhenShown(f => f.GetType().Name == "DialogForm", f =>
 					{
 						((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(save)).Text = csv;

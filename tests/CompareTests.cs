@@ -1,0 +1,349 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using App.Archiving;
+using Core;
+using Xunit;
+
+namespace DriveSnap.Tests
+{
+	public class CompareTests
+	{
+		/// <summary>
+		/// Two snapshots of one folder, changed in between: gone.txt removed, grow.txt grown,
+		/// keep.txt untouched, touched.txt given another write time, new.txt and newdir/ added.
+		/// </summary>
+		private static SnapGroup TwoSnapshots(TestHome home)
+		{
+			string data = Path.Combine(home.Tree("host/share", "data/keep.txt:3", "data/gone.txt:2", "data/grow.txt:3", "data/touched.txt:4", "data/sub/in.txt:1"), "data");
+			home.Start();
+			SnapGroup group = home.Share("host/share", "data").SnapGroups[0];
+			Assert.NotNull(TestHome.Snap(group));
+			File.Delete(Path.Combine(data, "gone.txt"));
+			File.WriteAllBytes(Path.Combine(data, "grow.txt"), new byte[5]);
+			File.SetLastWriteTime(Path.Combine(data, "touched.txt"), DateTime.Now.AddHours(-3));
+			home.Tree("host/share", "data/new.txt:4", "data/newdir/");
+			Assert.NotNull(TestHome.Snap(group));
+			return group;
+		}
+
+		/// <summary>
+		/// The main window; afterwards the comparisons and the main window are closed as the user
+		/// closes them, so their listeners go, and the remembered view states are dropped.
+		/// </summary>
+		private static void WithMain(Action<MainForm> act)
+		{
+			MainForm main = new MainForm();
+			try
+			{
+				main.Show();
+				act(main);
+			}
+			finally
+			{
+				Application.OpenForms.OfType<SnapDiffView>().ToList().ForEach(view => view.Close());
+				main.Close();
+				main.Dispose();
+				PreferenceStore.ehc(string.Empty);
+			}
+		}
+
+		private static T Get<T>(object owner, string field)
+		{
+			for (Type type = owner.GetType(); ; type = type.BaseType)
+			{
+				FieldInfo info = type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic);
+				if (info != null)
+				{
+					return (T)info.GetValue(owner);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Clicks the button and answers the message boxes it shows; returns the last message, or
+		/// null when none was shown.
+		/// </summary>
+		private static string Click(Button button)
+		{
+			string shown = null;
+			Timer timer = new Timer { Interval = 100 };
+			timer.Tick += (sender, e) =>
+			{
+				Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(form => form.Visible && form.GetType().Name == "MessageBoxForm");
+				if (box != null)
+				{
+					shown = Get<string>(box, "msgbox_text");
+					box.DialogResult = DialogResult.OK;
+				}
+			};
+			timer.Start();
+			try
+			{
+				button.PerformClick();
+			}
+			finally
+			{
+				timer.Dispose();
+			}
+			return shown;
+		}
+
+		/// <summary>
+		/// Opens the comparison from the main window's View menu, as the user does.
+		/// </summary>
+		private static SnapDiffView OpenCompare(MainForm main)
+		{
+			((ToolStripMenuItem)main.MainMenuStrip.Items[1]).DropDownItems[0].PerformClick();
+			return Application.OpenForms.OfType<SnapDiffView>().Last();
+		}
+
+		/// <summary>
+		/// Picks both snapshots, sets the filter and equality boxes, clicks Compare and waits.
+		/// </summary>
+		private static SnapFilesDiffGridView Compare(SnapDiffView view, Snapshot first, Snapshot second, bool all = true, bool writeTime = true)
+		{
+			Get<SelectSnapshotControl>(view, "firstSnapshotSelector").SetSelectedSnapshot(first);
+			Get<SelectSnapshotControl>(view, "secondSnapshotSelector").SetSelectedSnapshot(second);
+			if (all)
+			{
+				Get<CheckBox>(view, "identicalCheckBox").Checked = true;
+			}
+			Get<CheckBox>(view, "lastWriteTimeCheckBox").Checked = writeTime;
+			Assert.Null(Click(Get<Button>(view, "compareButton")));
+			SnapFilesDiffGridView grid = Get<SnapFilesDiffGridView>(view, "diffGridView");
+			for (int i = 0; i < 200 && grid.bnb(); i++)
+			{
+				Application.DoEvents();
+				System.Threading.Thread.Sleep(20);
+			}
+			Assert.False(grid.bnb());
+			return grid;
+		}
+
+		/// <summary>
+		/// The rows as "path mark".
+		/// </summary>
+		private static string[] Marks(SnapFilesDiffGridView grid)
+		{
+			return TestHome.Column(grid, 1).Zip(TestHome.Column(grid, 0), (path, mark) => path + " " + mark).OrderBy(row => row).ToArray();
+		}
+
+		[Fact]
+		public void ComparingTwoSnapshotsMarksEveryFileAndCountsThem()
+		{
+			using (TestHome home = new TestHome())
+			{
+				SnapGroup group = TwoSnapshots(home);
+				WithMain(main =>
+				{
+					SnapDiffView view = OpenCompare(main);
+					SnapFilesDiffGridView grid = Compare(view, group.Snapshots[0], group.Snapshots[1]);
+					Assert.Equal(new[]
+					{
+						"gone.txt DiffStateFirstOnly", "grow.txt DiffStateDifferent", "keep.txt DiffStateIdentical",
+						"new.txt DiffStateSecondOnly", "newdir DiffStateSecondOnly", "sub DiffStateIdentical",
+						"sub/in.txt DiffStateIdentical", "touched.txt DiffStateDifferent",
+					}, Marks(grid));
+					int firstOnly, secondOnly, firstMoved, secondMoved, different, identical;
+					grid.bmy(out firstOnly, out secondOnly, out firstMoved, out secondMoved, out different, out identical);
+					Assert.Equal(new[] { 1, 2, 0, 0, 2, 3 }, new[] { firstOnly, secondOnly, firstMoved, secondMoved, different, identical });
+				});
+				home.Stop(true);
+			}
+		}
+
+		[Theory]
+		[InlineData(false, "grow.txt")]
+		[InlineData(true, "grow.txt touched.txt")]
+		public void DifferentOnlyLeavesTheChangedFilesAndWriteTimeCounts(bool writeTime, string expected)
+		{
+			using (TestHome home = new TestHome())
+			{
+				SnapGroup group = TwoSnapshots(home);
+				WithMain(main =>
+				{
+					SnapDiffView view = OpenCompare(main);
+					Get<CheckBox>(view, "firstOnlyCheckBox").Checked = false;
+					Get<CheckBox>(view, "secondOnlyCheckBox").Checked = false;
+					SnapFilesDiffGridView grid = Compare(view, group.Snapshots[0], group.Snapshots[1], false, writeTime);
+					Assert.Equal(expected, string.Join(" ", TestHome.Column(grid, 1).OrderBy(path => path)));
+				});
+				home.Stop(true);
+			}
+		}
+
+		[Fact]
+		public void NameFilterLeavesTheMatchingRowsAndRefusesABrokenRegex()
+		{
+			using (TestHome home = new TestHome())
+			{
+				SnapGroup group = TwoSnapshots(home);
+				WithMain(main =>
+				{
+					SnapDiffView view = OpenCompare(main);
+					SnapFilesDiffGridView grid = Compare(view, group.Snapshots[0], group.Snapshots[1]);
+					Get<CheckBox>(view, "searchCheckBox").Checked = true;
+					FileNameSearchControl search = Get<FileNameSearchControl>(view, "searchControl");
+					Get<CueTextBox>(search, "cueTextBox_Search").Text = "row";
+					Get<Button>(search, "button_Clear").PerformClick();
+					Assert.Equal(new[] { "grow.txt" }, TestHome.Column(grid, 1));
+
+					Get<CheckBox>(search, "checkBox_RegEx").Checked = true;
+					Get<CueTextBox>(search, "cueTextBox_Search").Text = "(";
+					Assert.Contains("SearchWrongRegExText", Click(Get<Button>(search, "button_Clear")));
+					Assert.Equal(new[] { "grow.txt" }, TestHome.Column(grid, 1));
+				});
+				home.Stop(true);
+			}
+		}
+
+		[Fact]
+		public void AHiddenColumnStaysHiddenAfterARestart()
+		{
+			using (TestHome home = new TestHome())
+			{
+				home.Start();
+				WithMain(main =>
+				{
+					SnapDiffView view = OpenCompare(main);
+					((Button)Get<FileColumnsButton>(view, "fileColumnsButton").Controls[0]).PerformClick();
+					FileColumnsPopup popup = Application.OpenForms.OfType<FileColumnsPopup>().Single();
+					CheckedListBox list = Get<CheckedListBox>(popup, "checkedListBox1");
+					list.SelectedIndex = 4;
+					list.SetItemChecked(4, false);
+					Assert.Equal(new[] { 6, 11 }, Hidden(Get<SnapFilesDiffGridView>(view, "diffGridView")));
+					view.Close();
+					home.Stop();
+				});
+
+				home.Start();
+				WithMain(main =>
+				{
+					SnapDiffView view = OpenCompare(main);
+					Assert.Equal(new[] { 6, 11 }, Hidden(Get<SnapFilesDiffGridView>(view, "diffGridView")));
+				});
+				home.Stop(true);
+			}
+		}
+
+		private static int[] Hidden(DataGridView grid)
+		{
+			return grid.Columns.Cast<DataGridViewColumn>().Where(column => !column.Visible).Select(column => column.Index).ToArray();
+		}
+
+		/// <summary>
+		/// The colour painted in the middle of a grid row.
+		/// </summary>
+		private static Color RowColor(DataGridView grid, int row)
+		{
+			using (Bitmap bitmap = new Bitmap(grid.Width, grid.Height))
+			{
+				grid.DrawToBitmap(bitmap, new Rectangle(0, 0, grid.Width, grid.Height));
+				Rectangle cell = grid.GetCellDisplayRectangle(1, row, false);
+				return bitmap.GetPixel(cell.X + cell.Width - 3, cell.Y + cell.Height / 2);
+			}
+		}
+
+		[Fact]
+		public void AColourPickedForFirstOnlyRepaintsEveryComparisonAndIsSaved()
+		{
+			using (TestHome home = new TestHome())
+			{
+				SnapGroup group = TwoSnapshots(home);
+				WithMain(main =>
+				{
+					SnapDiffView one = OpenCompare(main);
+					SnapDiffView two = OpenCompare(main);
+					SnapFilesDiffGridView[] grids = { Compare(one, group.Snapshots[0], group.Snapshots[1]), Compare(two, group.Snapshots[0], group.Snapshots[1]) };
+					int gone = Array.IndexOf(TestHome.Column(grids[0], 1), "gone.txt");
+					TestHome.WhenShown<NamedColorDialog>(dialog =>
+					{
+						dialog.Color = Color.Red;
+						dialog.DialogResult = DialogResult.OK;
+					});
+					Label swatch = (Label)Get<ColorLegendControl>(one, "firstColorLegend").Controls[0];
+					swatch.ContextMenuStrip.Items[0].PerformClick();
+					Assert.Equal(Color.Red.ToArgb(), Get<ColorLegendControl>(two, "firstColorLegend").LegendColor.ToArgb());
+					Assert.All(grids, grid => Assert.Equal(Color.Red.ToArgb(), RowColor(grid, gone).ToArgb()));
+				});
+				home.Stop(true);
+				home.Start();
+				Assert.Equal(Color.Red.ToArgb(), CacheManager.Settings.dea.color.ToArgb());
+				home.Stop(true);
+			}
+		}
+
+		[Fact]
+		public void TheCsvHoldsOneLinePerRow()
+		{
+			using (TestHome home = new TestHome())
+			{
+				SnapGroup group = TwoSnapshots(home);
+				WithMain(main =>
+				{
+					SnapDiffView view = OpenCompare(main);
+					SnapFilesDiffGridView grid = Compare(view, group.Snapshots[0], group.Snapshots[1]);
+					string csv = Path.Combine(home.Root, "rows.csv");
+					SaveFileDialog save = Get<SaveFileDialog>(view, "saveFileDialog");
+					// The dialog starts in the last folder it showed: another test's, gone by now.
+					save.InitialDirectory = home.Root;
+					TestHome.WhenShown(form => form.GetType().Name == "DialogForm", form =>
+					{
+						Get<ComboBox>(save, "fileNameComboBox").Text = csv;
+						Get<Button>(save, "openSaveButton").PerformClick();
+					});
+					Get<Button>(view, "exportButton").PerformClick();
+					string[] lines = File.ReadAllLines(csv);
+					Assert.Equal(grid.RowCount + 1, lines.Length);
+					Assert.Contains(lines, line => line.StartsWith("DiffStateFirstOnly,gone.txt,"));
+				});
+				home.Stop(true);
+			}
+		}
+
+		[Fact]
+		public void DriveInfoShowsTheSnapshotInTheCatalogue()
+		{
+			using (TestHome home = new TestHome())
+			{
+				SnapGroup group = TwoSnapshots(home);
+				WithMain(main =>
+				{
+					SnapDiffView view = OpenCompare(main);
+					Get<SelectSnapshotControl>(view, "firstSnapshotSelector").SetSelectedSnapshot(group.Snapshots[0]);
+					Get<Button>(view, "driveInfoButton").PerformClick();
+					Assert.Same(group.Snapshots[0], main.storageGrid.GetCurrentNode().GetNode());
+				});
+				home.Stop(true);
+			}
+		}
+
+		[Fact]
+		public void ASubfolderSuggestionComparesThatFolder()
+		{
+			using (TestHome home = new TestHome())
+			{
+				SnapGroup group = TwoSnapshots(home);
+				WithMain(main =>
+				{
+					SnapDiffView view = OpenCompare(main);
+					Get<SelectSnapshotControl>(view, "firstSnapshotSelector").SetSelectedSnapshot(group.Snapshots[0]);
+					Get<SelectSnapshotControl>(view, "secondSnapshotSelector").SetSelectedSnapshot(group.Snapshots[1]);
+					Get<CheckBox>(view, "compareFoldersCheckBox").Checked = true;
+					foreach (string box in new[] { "firstFolderTextBox", "secondFolderTextBox" })
+					{
+						CueTextBox text = Get<CueTextBox>(view, box);
+						text.Text = text.AutoCompleteCustomSource.Cast<string>().Single(folder => folder.EndsWith("sub"));
+					}
+					SnapFilesDiffGridView grid = Compare(view, group.Snapshots[0], group.Snapshots[1]);
+					Assert.Equal(new[] { "sub/in.txt DiffStateIdentical" }, Marks(grid));
+				});
+				home.Stop(true);
+			}
+		}
+	}
+}
