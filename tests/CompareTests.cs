@@ -51,18 +51,6 @@ namespace DriveSnap.Tests
 			}
 		}
 
-		private static T Get<T>(object owner, string field)
-		{
-			for (Type type = owner.GetType(); ; type = type.BaseType)
-			{
-				FieldInfo info = type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic);
-				if (info != null)
-				{
-					return (T)info.GetValue(owner);
-				}
-			}
-		}
-
 		/// <summary>
 		/// Clicks the button and answers the message boxes it shows; returns the last message, or
 		/// null when none was shown.
@@ -76,7 +64,7 @@ namespace DriveSnap.Tests
 				Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(form => form.Visible && form.GetType().Name == "MessageBoxForm");
 				if (box != null)
 				{
-					shown = Get<string>(box, "msgbox_text");
+					shown = TestHome.Field<string>(box, "msgbox_text");
 					box.DialogResult = DialogResult.OK;
 				}
 			};
@@ -106,15 +94,15 @@ namespace DriveSnap.Tests
 		/// </summary>
 		private static SnapFilesDiffGridView Compare(SnapDiffView view, Snapshot first, Snapshot second, bool all = true, bool writeTime = true)
 		{
-			Get<SelectSnapshotControl>(view, "firstSnapshotSelector").SetSelectedSnapshot(first);
-			Get<SelectSnapshotControl>(view, "secondSnapshotSelector").SetSelectedSnapshot(second);
+			TestHome.Field<SelectSnapshotControl>(view, "firstSnapshotSelector").SetSelectedSnapshot(first);
+			TestHome.Field<SelectSnapshotControl>(view, "secondSnapshotSelector").SetSelectedSnapshot(second);
 			if (all)
 			{
-				Get<CheckBox>(view, "identicalCheckBox").Checked = true;
+				TestHome.Field<CheckBox>(view, "identicalCheckBox").Checked = true;
 			}
-			Get<CheckBox>(view, "lastWriteTimeCheckBox").Checked = writeTime;
-			Assert.Null(Click(Get<Button>(view, "compareButton")));
-			SnapFilesDiffGridView grid = Get<SnapFilesDiffGridView>(view, "diffGridView");
+			TestHome.Field<CheckBox>(view, "lastWriteTimeCheckBox").Checked = writeTime;
+			Assert.Null(Click(TestHome.Field<Button>(view, "compareButton")));
+			SnapFilesDiffGridView grid = TestHome.Field<SnapFilesDiffGridView>(view, "diffGridView");
 			for (int i = 0; i < 200 && grid.bnb(); i++)
 			{
 				Application.DoEvents();
@@ -167,8 +155,8 @@ namespace DriveSnap.Tests
 				WithMain(main =>
 				{
 					SnapDiffView view = OpenCompare(main);
-					Get<CheckBox>(view, "firstOnlyCheckBox").Checked = false;
-					Get<CheckBox>(view, "secondOnlyCheckBox").Checked = false;
+					TestHome.Field<CheckBox>(view, "firstOnlyCheckBox").Checked = false;
+					TestHome.Field<CheckBox>(view, "secondOnlyCheckBox").Checked = false;
 					SnapFilesDiffGridView grid = Compare(view, group.Snapshots[0], group.Snapshots[1], false, writeTime);
 					Assert.Equal(expected, string.Join(" ", TestHome.Column(grid, 1).OrderBy(path => path)));
 				});
@@ -186,15 +174,15 @@ namespace DriveSnap.Tests
 				{
 					SnapDiffView view = OpenCompare(main);
 					SnapFilesDiffGridView grid = Compare(view, group.Snapshots[0], group.Snapshots[1]);
-					Get<CheckBox>(view, "searchCheckBox").Checked = true;
-					FileNameSearchControl search = Get<FileNameSearchControl>(view, "searchControl");
-					Get<CueTextBox>(search, "cueTextBox_Search").Text = "row";
-					Get<Button>(search, "button_Clear").PerformClick();
+					TestHome.Field<CheckBox>(view, "searchCheckBox").Checked = true;
+					FileNameSearchControl search = TestHome.Field<FileNameSearchControl>(view, "searchControl");
+					TestHome.Field<CueTextBox>(search, "cueTextBox_Search").Text = "row";
+					TestHome.Field<Button>(search, "button_Clear").PerformClick();
 					Assert.Equal(new[] { "grow.txt" }, TestHome.Column(grid, 1));
 
-					Get<CheckBox>(search, "checkBox_RegEx").Checked = true;
-					Get<CueTextBox>(search, "cueTextBox_Search").Text = "(";
-					Assert.Contains("SearchWrongRegExText", Click(Get<Button>(search, "button_Clear")));
+					TestHome.Field<CheckBox>(search, "checkBox_RegEx").Checked = true;
+					TestHome.Field<CueTextBox>(search, "cueTextBox_Search").Text = "(";
+					Assert.Contains("SearchWrongRegExText", Click(TestHome.Field<Button>(search, "button_Clear")));
 					Assert.Equal(new[] { "grow.txt" }, TestHome.Column(grid, 1));
 				});
 				home.Stop(true);
@@ -210,12 +198,12 @@ namespace DriveSnap.Tests
 				WithMain(main =>
 				{
 					SnapDiffView view = OpenCompare(main);
-					((Button)Get<FileColumnsButton>(view, "fileColumnsButton").Controls[0]).PerformClick();
+					((Button)TestHome.Field<FileColumnsButton>(view, "fileColumnsButton").Controls[0]).PerformClick();
 					FileColumnsPopup popup = Application.OpenForms.OfType<FileColumnsPopup>().Single();
-					CheckedListBox list = Get<CheckedListBox>(popup, "checkedListBox1");
+					CheckedListBox list = TestHome.Field<CheckedListBox>(popup, "checkedListBox1");
 					list.SelectedIndex = 4;
 					list.SetItemChecked(4, false);
-					Assert.Equal(new[] { 6, 11 }, Hidden(Get<SnapFilesDiffGridView>(view, "diffGridView")));
+					Assert.Equal(new[] { 6, 11 }, Hidden(TestHome.Field<SnapFilesDiffGridView>(view, "diffGridView")));
 					view.Close();
 					home.Stop();
 				});
@@ -224,7 +212,7 @@ namespace DriveSnap.Tests
 				WithMain(main =>
 				{
 					SnapDiffView view = OpenCompare(main);
-					Assert.Equal(new[] { 6, 11 }, Hidden(Get<SnapFilesDiffGridView>(view, "diffGridView")));
+					Assert.Equal(new[] { 6, 11 }, Hidden(TestHome.Field<SnapFilesDiffGridView>(view, "diffGridView")));
 				});
 				home.Stop(true);
 			}
@@ -265,9 +253,9 @@ namespace DriveSnap.Tests
 						dialog.Color = Color.Red;
 						dialog.DialogResult = DialogResult.OK;
 					});
-					Label swatch = (Label)Get<ColorLegendControl>(one, "firstColorLegend").Controls[0];
+					Label swatch = (Label)TestHome.Field<ColorLegendControl>(one, "firstColorLegend").Controls[0];
 					swatch.ContextMenuStrip.Items[0].PerformClick();
-					Assert.Equal(Color.Red.ToArgb(), Get<ColorLegendControl>(two, "firstColorLegend").LegendColor.ToArgb());
+					Assert.Equal(Color.Red.ToArgb(), TestHome.Field<ColorLegendControl>(two, "firstColorLegend").LegendColor.ToArgb());
 					Assert.All(grids, grid => Assert.Equal(Color.Red.ToArgb(), RowColor(grid, gone).ToArgb()));
 				});
 				home.Stop(true);
@@ -288,15 +276,15 @@ namespace DriveSnap.Tests
 					SnapDiffView view = OpenCompare(main);
 					SnapFilesDiffGridView grid = Compare(view, group.Snapshots[0], group.Snapshots[1]);
 					string csv = Path.Combine(home.Root, "rows.csv");
-					SaveFileDialog save = Get<SaveFileDialog>(view, "saveFileDialog");
+					SaveFileDialog save = TestHome.Field<SaveFileDialog>(view, "saveFileDialog");
 					// The dialog starts in the last folder it showed: another test's, gone by now.
 					save.InitialDirectory = home.Root;
 					TestHome.WhenShown(form => form.GetType().Name == "DialogForm", form =>
 					{
-						Get<ComboBox>(save, "fileNameComboBox").Text = csv;
-						Get<Button>(save, "openSaveButton").PerformClick();
+						TestHome.Field<ComboBox>(save, "fileNameComboBox").Text = csv;
+						TestHome.Field<Button>(save, "openSaveButton").PerformClick();
 					});
-					Get<Button>(view, "exportButton").PerformClick();
+					TestHome.Field<Button>(view, "exportButton").PerformClick();
 					string[] lines = File.ReadAllLines(csv);
 					Assert.Equal(grid.RowCount + 1, lines.Length);
 					Assert.Contains(lines, line => line.StartsWith("DiffStateFirstOnly,gone.txt,"));
@@ -314,8 +302,8 @@ namespace DriveSnap.Tests
 				WithMain(main =>
 				{
 					SnapDiffView view = OpenCompare(main);
-					Get<SelectSnapshotControl>(view, "firstSnapshotSelector").SetSelectedSnapshot(group.Snapshots[0]);
-					Get<Button>(view, "driveInfoButton").PerformClick();
+					TestHome.Field<SelectSnapshotControl>(view, "firstSnapshotSelector").SetSelectedSnapshot(group.Snapshots[0]);
+					TestHome.Field<Button>(view, "driveInfoButton").PerformClick();
 					Assert.Same(group.Snapshots[0], main.storageGrid.GetCurrentNode().GetNode());
 				});
 				home.Stop(true);
@@ -331,12 +319,12 @@ namespace DriveSnap.Tests
 				WithMain(main =>
 				{
 					SnapDiffView view = OpenCompare(main);
-					Get<SelectSnapshotControl>(view, "firstSnapshotSelector").SetSelectedSnapshot(group.Snapshots[0]);
-					Get<SelectSnapshotControl>(view, "secondSnapshotSelector").SetSelectedSnapshot(group.Snapshots[1]);
-					Get<CheckBox>(view, "compareFoldersCheckBox").Checked = true;
+					TestHome.Field<SelectSnapshotControl>(view, "firstSnapshotSelector").SetSelectedSnapshot(group.Snapshots[0]);
+					TestHome.Field<SelectSnapshotControl>(view, "secondSnapshotSelector").SetSelectedSnapshot(group.Snapshots[1]);
+					TestHome.Field<CheckBox>(view, "compareFoldersCheckBox").Checked = true;
 					foreach (string box in new[] { "firstFolderTextBox", "secondFolderTextBox" })
 					{
-						CueTextBox text = Get<CueTextBox>(view, box);
+						CueTextBox text = TestHome.Field<CueTextBox>(view, box);
 						text.Text = text.AutoCompleteCustomSource.Cast<string>().Single(folder => folder.EndsWith("sub"));
 					}
 					SnapFilesDiffGridView grid = Compare(view, group.Snapshots[0], group.Snapshots[1]);

@@ -40,37 +40,32 @@ namespace DriveSnap.Tests
 			home.Dispose();
 		}
 
-		private static T Field<T>(object owner, string name)
-		{
-			return (T)owner.GetType().GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
-		}
-
 		/// <summary>
 		/// Opens the explorer on the snapshot with the catalogue grid's Open item.
 		/// </summary>
 		private SnapExplorerView Open()
 		{
 			Assert.True(main.storageGrid.EnsureSnapshotVisible(snapshot) >= 0);
-			Field<ToolStripMenuItem>(main.storageGrid, "contextMenuSnapshotOpenExplorer").PerformClick();
+			TestHome.Field<ToolStripMenuItem>(main.storageGrid, "contextMenuSnapshotOpenExplorer").PerformClick();
 			Application.DoEvents();
 			return Assert.Single(Application.OpenForms.OfType<SnapExplorerView>());
 		}
 
-		private SnapshotControl Body => Field<SnapshotControl>(view, "snapshotControl1");
+		private SnapshotControl Body => TestHome.Field<SnapshotControl>(view, "snapshotControl1");
 
-		private SnapNavControl Nav => Field<SnapNavControl>(Body, "navControl");
+		private SnapNavControl Nav => TestHome.Field<SnapNavControl>(Body, "navControl");
 
-		private SnapFilesGridView FilesGrid => Field<SnapFilesGridView>(Body, "filesGrid");
+		private SnapFilesGridView FilesGrid => TestHome.Field<SnapFilesGridView>(Body, "filesGrid");
 
-		private SnapFilesSearchGridView SearchGrid => Field<SnapFilesSearchGridView>(Body, "searchGrid");
+		private SnapFilesSearchGridView SearchGrid => TestHome.Field<SnapFilesSearchGridView>(Body, "searchGrid");
 
 		/// <summary>
 		/// Goes to a folder as typed in the path box.
 		/// </summary>
 		private void GoTo(string folder)
 		{
-			Field<TextBox>(Nav, "txtSearchPath").Text = Nav.GetCurrentPath() + Path.DirectorySeparatorChar + folder;
-			Field<Button>(Nav, "btnSearch").PerformClick();
+			TestHome.Field<TextBox>(Nav, "txtSearchPath").Text = Nav.GetCurrentPath() + Path.DirectorySeparatorChar + folder;
+			TestHome.Field<Button>(Nav, "btnSearch").PerformClick();
 		}
 
 		/// <summary>
@@ -79,9 +74,9 @@ namespace DriveSnap.Tests
 		private void Filter(string text, SnapSearchType type = SnapSearchType.Normal)
 		{
 			Nav.SetSearchType(type);
-			Field<TextBox>(Nav, "txtSearchFilter").Text = text;
-			Field<Button>(Nav, "btnApplyFilter").PerformClick();
-			Core.FileSearch search = Field<Core.FileSearch>(Body, "fileSearch");
+			TestHome.Field<TextBox>(Nav, "txtSearchFilter").Text = text;
+			TestHome.Field<Button>(Nav, "btnApplyFilter").PerformClick();
+			Core.FileSearch search = TestHome.Field<Core.FileSearch>(Body, "fileSearch");
 			for (int i = 0; i < 100 && search.IsRunning; i++)
 			{
 				System.Threading.Thread.Sleep(20);
@@ -92,7 +87,7 @@ namespace DriveSnap.Tests
 		[Fact]
 		public void OpenShowsTheFoldersAndTheFilesWithTheirSizesAndDates()
 		{
-			SnapExplorerTree tree = Field<SnapExplorerTree>(Body, "explorerTree");
+			SnapExplorerTree tree = TestHome.Field<SnapExplorerTree>(Body, "explorerTree");
 			Assert.Equal(new[] { "a", "b" }, tree.Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text));
 			Assert.Equal(new[] { "a", "b", "y.bin" }, TestHome.Column(FilesGrid, 1));
 			Assert.Equal(10L, FilesGrid[2, 2].Value);
@@ -104,7 +99,7 @@ namespace DriveSnap.Tests
 		{
 			GoTo("B" + Path.DirectorySeparatorChar + "C");
 			Assert.Equal(new[] { "w.doc" }, TestHome.Column(FilesGrid, 1));
-			Field<Button>(Nav, "btnGoBack").PerformClick();
+			TestHome.Field<Button>(Nav, "btnGoBack").PerformClick();
 			Assert.Equal(new[] { "a", "b", "y.bin" }, TestHome.Column(FilesGrid, 1));
 		}
 
@@ -126,7 +121,7 @@ namespace DriveSnap.Tests
 			string shown = null;
 			TestHome.WhenShown(f => f.GetType().Name == "MessageBoxForm", f =>
 			{
-				shown = Field<string>(f, "msgbox_text");
+				shown = TestHome.Field<string>(f, "msgbox_text");
 				f.DialogResult = DialogResult.OK;
 			});
 			Filter("x(", SnapSearchType.Regex);
@@ -155,8 +150,8 @@ namespace DriveSnap.Tests
 			Snapshot second = TestHome.Snap(snapshot.SnapGroup);
 			Application.DoEvents();
 			Assert.Equal(new[] { "a", "b", "y.bin" }, TestHome.Column(FilesGrid, 1));
-			ComboBox snapshots = Field<ComboBox>(Field<SelectSnapshotControl>(view, "selectSnapshotControl1"), "snapshotCombo");
-			snapshots.SelectedItem = snapshots.Items.Cast<object>().Single(item => Field<Snapshot>(item, "Snapshot") == second);
+			ComboBox snapshots = TestHome.Field<ComboBox>(TestHome.Field<SelectSnapshotControl>(view, "selectSnapshotControl1"), "snapshotCombo");
+			snapshots.SelectedItem = snapshots.Items.Cast<object>().Single(item => TestHome.Field<Snapshot>(item, "Snapshot") == second);
 			return second;
 		}
 
@@ -171,7 +166,7 @@ namespace DriveSnap.Tests
 		public void GoingBackSelectsTheSnapshotInTheCatalogue()
 		{
 			main.storageGrid.EnsureGroupVisible(snapshot.SnapGroup.Location);
-			Field<Button>(view, "button_RebuildCatalog").PerformClick();
+			TestHome.Field<Button>(view, "button_RebuildCatalog").PerformClick();
 			Assert.Same(snapshot, main.storageGrid.GetCurrentNode().GetNode());
 		}
 

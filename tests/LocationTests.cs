@@ -15,11 +15,6 @@ namespace DriveSnap.Tests
 		/// <summary>
 		/// A private control or menu item of a form, by its field name.
 		/// </summary>
-		private static T Field<T>(object owner, string name)
-		{
-			return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
-		}
-
 		/// <summary>
 		/// Opens the main window, runs the steps in it and closes it, as the user does.
 		/// </summary>
@@ -57,7 +52,7 @@ namespace DriveSnap.Tests
 			});
 			if (menuItem != null)
 			{
-				Field<ToolStripMenuItem>(main.storageGrid, menuItem).PerformClick();
+				TestHome.Field<ToolStripMenuItem>(main.storageGrid, menuItem).PerformClick();
 			}
 		}
 
@@ -76,12 +71,12 @@ namespace DriveSnap.Tests
 					if (box != null)
 					{
 						timer.Stop();
-						message = Field<string>(box, "msgbox_text");
+						message = TestHome.Field<string>(box, "msgbox_text");
 						box.DialogResult = DialogResult.OK;
 					}
 				};
 				timer.Start();
-				Field<Button>(dialog, okButton).PerformClick();
+				TestHome.Field<Button>(dialog, okButton).PerformClick();
 			}
 			if (dialog.DialogResult == DialogResult.None)
 			{
@@ -112,8 +107,8 @@ namespace DriveSnap.Tests
 				{
 					TestHome.WhenShown<AddNetworkShareDialog>(d =>
 					{
-						Field<TextBox>(d, "txbParentFolder").Text = share + @"\docs";
-						Field<TextBox>(d, "txbHiddenName").Text = "Office";
+						TestHome.Field<TextBox>(d, "txbParentFolder").Text = share + @"\docs";
+						TestHome.Field<TextBox>(d, "txbHiddenName").Text = "Office";
 						refused = Submit(d, "btnOk");
 					});
 					ClickMenu(main, UiText.MainMenuAddShare());
@@ -144,7 +139,7 @@ namespace DriveSnap.Tests
 					ClickRow(main, share);
 					TestHome.WhenShown<AddFolderDialog>(d =>
 					{
-						Field<TextBox>(d, "txbxServerAnsicherheit").Text += "pics";
+						TestHome.Field<TextBox>(d, "txbxServerAnsicherheit").Text += "pics";
 						refused = Submit(d, "btnOk");
 					});
 					ClickMenu(main, UiText.MainMenuAddFolder());
@@ -185,7 +180,7 @@ namespace DriveSnap.Tests
 					{
 						TestHome.WhenShown<AddNetworkShareDialog>(d =>
 						{
-							Field<TextBox>(d, "txbParentFolder").Text = typed;
+							TestHome.Field<TextBox>(d, "txbParentFolder").Text = typed;
 							shown = Submit(d, "btnOk");
 						});
 					}
@@ -193,7 +188,7 @@ namespace DriveSnap.Tests
 					{
 						TestHome.WhenShown<AddFolderDialog>(d =>
 						{
-							Field<TextBox>(d, "txbxServerAnsicherheit").Text = typed;
+							TestHome.Field<TextBox>(d, "txbxServerAnsicherheit").Text = typed;
 							shown = Submit(d, "btnOk");
 						});
 					}
@@ -219,26 +214,26 @@ namespace DriveSnap.Tests
 				{
 					TestHome.WhenShown<EditNetworkShareDialog>(d =>
 					{
-						Field<TextBox>(d, "textBoxName").Text = "Office";
-						Field<CheckBox>(d, "checkBoxPromptToMount").Checked = false;
+						TestHome.Field<TextBox>(d, "textBoxName").Text = "Office";
+						TestHome.Field<CheckBox>(d, "checkBoxPromptToMount").Checked = false;
 						TestHome.WhenShown<ManageCredentialsDialog>(m =>
 						{
 							foreach (string path in new[] { share.FolderPath, other })
 							{
-								Field<TextBox>(m, "textBoxPath").Text = path;
-								Field<TextBox>(m, "textBoxUser").Text = "me";
-								Field<TextBox>(m, "textBoxPassword").Text = "secret";
+								TestHome.Field<TextBox>(m, "textBoxPath").Text = path;
+								TestHome.Field<TextBox>(m, "textBoxUser").Text = "me";
+								TestHome.Field<TextBox>(m, "textBoxPassword").Text = "secret";
 								m.Controls.OfType<Button>().First(b => b.Text == UiText.AddButtonText()).PerformClick();
 							}
-							Field<ListBox>(m, "listCredentials").SelectedItem = other;
+							TestHome.Field<ListBox>(m, "listCredentials").SelectedItem = other;
 							m.Controls.OfType<Button>().First(b => b.Text == UiText.RemoveButtonText()).PerformClick();
 							m.Close();
 						});
-						Field<Button>(d, "buttonManageCredentials").PerformClick();
-						CheckBox useCredentials = Field<CheckBox>(Field<ResourceCredentialControl>(d, "resourceCredentialControl"), "checkBoxUse");
+						TestHome.Field<Button>(d, "buttonManageCredentials").PerformClick();
+						CheckBox useCredentials = TestHome.Field<CheckBox>(TestHome.Field<ResourceCredentialControl>(d, "resourceCredentialControl"), "checkBoxUse");
 						shown = useCredentials.Text;
 						useCredentials.Checked = true;
-						Field<Button>(d, "buttonOK").PerformClick();
+						TestHome.Field<Button>(d, "buttonOK").PerformClick();
 					});
 					ClickRow(main, share, "contextMenuSnapshotProperties");
 					Assert.Equal(UiText.CredentialStoredFor() + share.FolderPath, shown);
@@ -274,8 +269,8 @@ namespace DriveSnap.Tests
 				{
 					TestHome.WhenShown<RenameDialog>(d =>
 					{
-						Field<TextBox>(d, "newVolumeLabelTextBox").Text = typed;
-						Field<Button>(d, "okButton").PerformClick();
+						TestHome.Field<TextBox>(d, "newVolumeLabelTextBox").Text = typed;
+						TestHome.Field<Button>(d, "okButton").PerformClick();
 					});
 					ClickRow(main, share);
 					ClickMenu(main, UiText.MainMenuRename());
@@ -300,14 +295,14 @@ namespace DriveSnap.Tests
 					{
 						TestHome.WhenShown<EditFolderDialog>(d =>
 						{
-							SchedulesControl schedules = Field<SchedulesControl>(d, "m_pnlSchedules");
+							SchedulesControl schedules = TestHome.Field<SchedulesControl>(d, "m_pnlSchedules");
 							schedules.Controls.OfType<Button>().First(b => b.Text == UiText.AddButtonText()).PerformClick();
-							SnapshotGridView grid = Field<SnapshotGridView>(schedules, "grid");
+							SnapshotGridView grid = TestHome.Field<SnapshotGridView>(schedules, "grid");
 							grid[grid.FirstFlagColumn, 0].Value = true;
-							SnapRetentionPanel retention = Field<SnapRetentionPanel>(d, "m_panelSnapRetention");
-							Field<RadioButton>(retention, "countRadioButton").Checked = true;
-							Field<NumericUpDown>(retention, "maxCount").Value = 5;
-							Field<Button>(d, button).PerformClick();
+							SnapRetentionPanel retention = TestHome.Field<SnapRetentionPanel>(d, "m_panelSnapRetention");
+							TestHome.Field<RadioButton>(retention, "countRadioButton").Checked = true;
+							TestHome.Field<NumericUpDown>(retention, "maxCount").Value = 5;
+							TestHome.Field<Button>(d, button).PerformClick();
 						});
 						ClickRow(main, group, "contextMenuSnapshotProperties");
 						if (button == "btnCancel")
@@ -342,9 +337,9 @@ namespace DriveSnap.Tests
 				{
 					TestHome.WhenShown<EditFolderDialog>(d =>
 					{
-						SchedulesControl schedules = Field<SchedulesControl>(d, "m_pnlSchedules");
+						SchedulesControl schedules = TestHome.Field<SchedulesControl>(d, "m_pnlSchedules");
 						Func<string, Button> button = text => schedules.Controls.OfType<Button>().First(b => b.Text == text);
-						SnapshotGridView grid = Field<SnapshotGridView>(schedules, "grid");
+						SnapshotGridView grid = TestHome.Field<SnapshotGridView>(schedules, "grid");
 						for (int i = 0; i < 3; i++)
 						{
 							button(UiText.AddButtonText()).PerformClick();
@@ -357,7 +352,7 @@ namespace DriveSnap.Tests
 						grid.SelectItem(added[1]);
 						button(UiText.RemoveButtonText()).PerformClick();
 						shown = grid.GetAllItems().ToArray();
-						Field<Button>(d, "btnOk").PerformClick();
+						TestHome.Field<Button>(d, "btnOk").PerformClick();
 					});
 					ClickRow(main, group, "contextMenuSnapshotProperties");
 				});

@@ -52,11 +52,6 @@ namespace DriveSnap.Tests
 			}
 		}
 
-		private static T Field<T>(object owner, string name)
-		{
-			return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
-		}
-
 		[Fact]
 		public void ToolTipsTurnedOffAreOffInTheMainWindowAndAnOpenExplorerAndSaved()
 		{
@@ -70,12 +65,12 @@ namespace DriveSnap.Tests
 					main.OpenExplorer(snapshot);
 					SnapExplorerView explorer = Application.OpenForms.OfType<SnapExplorerView>().Single();
 					Assert.True(main.storageGrid.ShowCellToolTips);
-					Assert.True(Field<ToolTip>(explorer, "toolTip1").Active);
+					Assert.True(TestHome.Field<ToolTip>(explorer, "toolTip1").Active);
 
 					Options(main, dialog => dialog.chkToolTips.Checked = false);
 
 					Assert.False(main.storageGrid.ShowCellToolTips);
-					Assert.False(Field<ToolTip>(explorer, "toolTip1").Active);
+					Assert.False(TestHome.Field<ToolTip>(explorer, "toolTip1").Active);
 				});
 				home.Stop(true);
 				home.Start();
@@ -102,16 +97,16 @@ namespace DriveSnap.Tests
 				{
 					Options(main, dialog =>
 					{
-						Field<RadioButton>(dialog.retentionPanel, "countRadioButton").Checked = true;
-						Field<BetterNumericUpDown>(dialog.retentionPanel, "maxCount").Value = 3;
+						TestHome.Field<RadioButton>(dialog.retentionPanel, "countRadioButton").Checked = true;
+						TestHome.Field<BetterNumericUpDown>(dialog.retentionPanel, "maxCount").Value = 3;
 						dialog.chkApplyRetention.Checked = runAfterSnapshot;
 					});
 
 					main.storageGrid.CurrentCell = main.storageGrid[2, 0];
 					TestHome.WhenShown<AddFolderDialog>(dialog =>
 					{
-						Field<TextBox>(dialog, "txbxServerAnsicherheit").Text += "docs";
-						Field<Button>(dialog, "btnOk").PerformClick();
+						TestHome.Field<TextBox>(dialog, "txbxServerAnsicherheit").Text += "docs";
+						TestHome.Field<Button>(dialog, "btnOk").PerformClick();
 					});
 					((ToolStripMenuItem)main.MainMenuStrip.Items[0]).DropDownItems[1].PerformClick();
 
@@ -147,7 +142,7 @@ namespace DriveSnap.Tests
 				home.Stop(true);
 				home.Start();
 				object queue = typeof(ScheduleService).GetField("queue", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-				Assert.Single(Field<List<System.Threading.Thread>>(queue, "threads"));
+				Assert.Single(TestHome.Field<List<System.Threading.Thread>>(queue, "threads"));
 				home.Stop(true);
 			}
 		}
@@ -167,7 +162,7 @@ namespace DriveSnap.Tests
 						dialog.numMemoryLimit.Value = 1000;
 						dialog.numMaxMatches.Value = 500;
 						dialog.numMaxSnaps.Value = 5;
-						Field<RadioButton>(dialog.retentionPanel, "timeRadioButton").Checked = true;
+						TestHome.Field<RadioButton>(dialog.retentionPanel, "timeRadioButton").Checked = true;
 					}, false);
 					Assert.True(main.storageGrid.ShowCellToolTips);
 				});

@@ -140,6 +140,21 @@ namespace DriveSnap.Tests
 		}
 
 		/// <summary>
+		/// A private field of a control, looked up on its type and the types it derives from.
+		/// </summary>
+		internal static T Field<T>(object owner, string name)
+		{
+			for (Type type = owner.GetType(); ; type = type.BaseType)
+			{
+				System.Reflection.FieldInfo info = type.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+				if (info != null)
+				{
+					return (T)info.GetValue(owner);
+				}
+			}
+		}
+
+		/// <summary>
 		/// The texts of one column of a grid, row by row.
 		/// </summary>
 		internal static string[] Column(DataGridView grid, int column)
