@@ -31,27 +31,6 @@ namespace DriveSnap.Tests
 		}
 
 		/// <summary>
-		/// The main window; afterwards the comparisons and the main window are closed as the user
-		/// closes them, so their listeners go, and the remembered view states are dropped.
-		/// </summary>
-		private static void WithMain(Action<MainForm> act)
-		{
-			MainForm main = new MainForm();
-			try
-			{
-				main.Show();
-				act(main);
-			}
-			finally
-			{
-				Application.OpenForms.OfType<SnapDiffView>().ToList().ForEach(view => view.Close());
-				main.Close();
-				main.Dispose();
-				PreferenceStore.ehc(string.Empty);
-			}
-		}
-
-		/// <summary>
 		/// Clicks the button and answers the message boxes it shows; returns the last message, or
 		/// null when none was shown.
 		/// </summary>
@@ -126,7 +105,7 @@ namespace DriveSnap.Tests
 			using (TestHome home = new TestHome())
 			{
 				SnapGroup group = TwoSnapshots(home);
-				WithMain(main =>
+				TestHome.InMainWindow(main =>
 				{
 					SnapDiffView view = OpenCompare(main);
 					SnapFilesDiffGridView grid = Compare(view, group.Snapshots[0], group.Snapshots[1]);
@@ -152,7 +131,7 @@ namespace DriveSnap.Tests
 			using (TestHome home = new TestHome())
 			{
 				SnapGroup group = TwoSnapshots(home);
-				WithMain(main =>
+				TestHome.InMainWindow(main =>
 				{
 					SnapDiffView view = OpenCompare(main);
 					TestHome.Field<CheckBox>(view, "firstOnlyCheckBox").Checked = false;
@@ -170,7 +149,7 @@ namespace DriveSnap.Tests
 			using (TestHome home = new TestHome())
 			{
 				SnapGroup group = TwoSnapshots(home);
-				WithMain(main =>
+				TestHome.InMainWindow(main =>
 				{
 					SnapDiffView view = OpenCompare(main);
 					SnapFilesDiffGridView grid = Compare(view, group.Snapshots[0], group.Snapshots[1]);
@@ -195,7 +174,7 @@ namespace DriveSnap.Tests
 			using (TestHome home = new TestHome())
 			{
 				home.Start();
-				WithMain(main =>
+				TestHome.InMainWindow(main =>
 				{
 					SnapDiffView view = OpenCompare(main);
 					((Button)TestHome.Field<FileColumnsButton>(view, "fileColumnsButton").Controls[0]).PerformClick();
@@ -209,7 +188,7 @@ namespace DriveSnap.Tests
 				});
 
 				home.Start();
-				WithMain(main =>
+				TestHome.InMainWindow(main =>
 				{
 					SnapDiffView view = OpenCompare(main);
 					Assert.Equal(new[] { 6, 11 }, Hidden(TestHome.Field<SnapFilesDiffGridView>(view, "diffGridView")));
@@ -242,7 +221,7 @@ namespace DriveSnap.Tests
 			using (TestHome home = new TestHome())
 			{
 				SnapGroup group = TwoSnapshots(home);
-				WithMain(main =>
+				TestHome.InMainWindow(main =>
 				{
 					SnapDiffView one = OpenCompare(main);
 					SnapDiffView two = OpenCompare(main);
@@ -271,7 +250,7 @@ namespace DriveSnap.Tests
 			using (TestHome home = new TestHome())
 			{
 				SnapGroup group = TwoSnapshots(home);
-				WithMain(main =>
+				TestHome.InMainWindow(main =>
 				{
 					SnapDiffView view = OpenCompare(main);
 					SnapFilesDiffGridView grid = Compare(view, group.Snapshots[0], group.Snapshots[1]);
@@ -299,7 +278,7 @@ namespace DriveSnap.Tests
 			using (TestHome home = new TestHome())
 			{
 				SnapGroup group = TwoSnapshots(home);
-				WithMain(main =>
+				TestHome.InMainWindow(main =>
 				{
 					SnapDiffView view = OpenCompare(main);
 					TestHome.Field<SelectSnapshotControl>(view, "firstSnapshotSelector").SetSelectedSnapshot(group.Snapshots[0]);
@@ -316,7 +295,7 @@ namespace DriveSnap.Tests
 			using (TestHome home = new TestHome())
 			{
 				SnapGroup group = TwoSnapshots(home);
-				WithMain(main =>
+				TestHome.InMainWindow(main =>
 				{
 					SnapDiffView view = OpenCompare(main);
 					TestHome.Field<SelectSnapshotControl>(view, "firstSnapshotSelector").SetSelectedSnapshot(group.Snapshots[0]);

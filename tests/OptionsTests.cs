@@ -35,23 +35,6 @@ namespace DriveSnap.Tests
 			Assert.True(shown);
 		}
 
-		/// <summary>
-		/// Shows the main window, runs act in it and closes it as the user closes it.
-		/// </summary>
-		private static void InMainWindow(Action<MainForm> act)
-		{
-			MainForm main = new MainForm();
-			main.Show();
-			try
-			{
-				act(main);
-			}
-			finally
-			{
-				main.Close();
-			}
-		}
-
 		[Fact]
 		public void ToolTipsTurnedOffAreOffInTheMainWindowAndAnOpenExplorerAndSaved()
 		{
@@ -60,7 +43,7 @@ namespace DriveSnap.Tests
 				home.Tree("host/share", "docs/a.txt:5");
 				home.Start();
 				Snapshot snapshot = TestHome.Snap(home.Share("host/share", "docs").SnapGroups[0]);
-				InMainWindow(main =>
+				TestHome.InMainWindow(main =>
 				{
 					main.OpenExplorer(snapshot);
 					SnapExplorerView explorer = Application.OpenForms.OfType<SnapExplorerView>().Single();
@@ -93,7 +76,7 @@ namespace DriveSnap.Tests
 				home.Tree("host/share", "docs/a.txt:5");
 				home.Start();
 				home.Share("host/share");
-				InMainWindow(main =>
+				TestHome.InMainWindow(main =>
 				{
 					Options(main, dialog =>
 					{
@@ -135,7 +118,7 @@ namespace DriveSnap.Tests
 			using (TestHome home = new TestHome())
 			{
 				home.Start();
-				InMainWindow(main =>
+				TestHome.InMainWindow(main =>
 				{
 					Options(main, dialog => dialog.numMaxSnaps.Value = 1);
 				});
@@ -154,7 +137,7 @@ namespace DriveSnap.Tests
 			{
 				home.Start();
 				string before = CacheManager.Settings.dfg();
-				InMainWindow(main =>
+				TestHome.InMainWindow(main =>
 				{
 					Options(main, dialog =>
 					{
@@ -177,7 +160,7 @@ namespace DriveSnap.Tests
 			using (TestHome home = new TestHome())
 			{
 				home.Start();
-				InMainWindow(main =>
+				TestHome.InMainWindow(main =>
 				{
 					Options(main, dialog =>
 					{

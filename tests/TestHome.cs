@@ -140,6 +140,24 @@ namespace DriveSnap.Tests
 		}
 
 		/// <summary>
+		/// Shows a main window, runs act in it and closes it as the user does.
+		/// </summary>
+		internal static void InMainWindow(Action<MainForm> act)
+		{
+			MainForm main = new MainForm();
+			try
+			{
+				main.Show();
+				act(main);
+			}
+			finally
+			{
+				main.Close();
+				main.Dispose();
+			}
+		}
+
+		/// <summary>
 		/// A private field of a control, looked up on its type and the types it derives from.
 		/// </summary>
 		internal static T Field<T>(object owner, string name)
