@@ -35,7 +35,11 @@ namespace DriveSnap.Tests
 			CacheManager.ShuttingDown = false;
 			Core.PreferenceStore.ehc(string.Empty);
 			CacheManager.Initialize();
+			// The splash fades out on a UI thread of its own. Two UI threads on one X display take
+			// each other's events under Mono, so the test goes on once the splash has ended.
+			System.Threading.Thread splash = (System.Threading.Thread)typeof(SplashScreen).GetField("ssThread", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
 			SplashScreen.CloseSplash();
+			splash?.Join(10000);
 		}
 
 		internal void Stop(bool skipSave = false)
