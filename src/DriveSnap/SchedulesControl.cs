@@ -24,7 +24,7 @@ namespace DriveSnap
             grid.SetupColumns();
             grid.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
             grid.Size = new Size(395, 235);
-            grid.AllowUserToAddRows = grid.AllowUserToDeleteRows = grid.RowHeadersVisible = false;
+            grid.AllowUserToDeleteRows = grid.RowHeadersVisible = false;
             Button buttonAdd = new Button { Anchor = AnchorStyles.Top | AnchorStyles.Right, Location = new Point(401, 0), Size = new Size(75, 23), Text = UiText.AddButtonText() };
             Button buttonRemove = new Button { Anchor = AnchorStyles.Top | AnchorStyles.Right, Location = new Point(401, 29), Size = new Size(75, 23), Text = UiText.RemoveButtonText() };
             Button buttonUp = new Button { Anchor = AnchorStyles.Top | AnchorStyles.Right, Location = new Point(401, 58), Size = new Size(75, 23), Text = UiText.MoveUpButtonText() };

@@ -35,7 +35,7 @@ namespace DriveSnap
             this.helpButton = new Button { Text = UiText.ExpressionHelp(), AutoSize = true };
             this.inputPanel = new FlowLayoutPanel { Dock = DockStyle.Top, AutoSize = true };
             this.inputPanel.Controls.AddRange(new Control[] { this.ignoreCaseCheckBox, this.latestOnlyCheckBox, this.startButton, this.stopButton, this.helpButton });
-            this.resultsGrid = new FileExpressionSearchGridView { Dock = DockStyle.Fill, AllowUserToAddRows = false, AllowUserToDeleteRows = false, RowHeadersVisible = false };
+            this.resultsGrid = new FileExpressionSearchGridView { Dock = DockStyle.Fill, AllowUserToDeleteRows = false, RowHeadersVisible = false };
             this.statusLabel = new StatusLabel { Dock = DockStyle.Bottom };
             this.refreshTimer = new Timer { Interval = 500 };
             this.Controls.Add(this.resultsGrid);

@@ -34,8 +34,8 @@ namespace DriveSnap
         {
             this.navControl = new SnapNavControl { Dock = DockStyle.Top };
             this.explorerTree = new SnapExplorerTree { Dock = DockStyle.Fill };
-            this.filesGrid = new SnapFilesGridView { Dock = DockStyle.Fill, AllowUserToAddRows = false, AllowUserToDeleteRows = false, RowHeadersVisible = false };
-            this.searchGrid = new SnapFilesSearchGridView { Dock = DockStyle.Fill, AllowUserToAddRows = false, AllowUserToDeleteRows = false, RowHeadersVisible = false };
+            this.filesGrid = new SnapFilesGridView { Dock = DockStyle.Fill, AllowUserToDeleteRows = false, RowHeadersVisible = false };
+            this.searchGrid = new SnapFilesSearchGridView { Dock = DockStyle.Fill, AllowUserToDeleteRows = false, RowHeadersVisible = false };
             this.splitContainer = new SplitContainer { Dock = DockStyle.Fill };
             this.splitContainer.Panel1.Controls.Add(this.explorerTree);
             // Both grids fill the right panel, so both are laid out; the one in front is shown.
