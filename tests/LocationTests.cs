@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -358,6 +359,31 @@ namespace DriveSnap.Tests
 				});
 				Assert.Equal(new[] { added[2], added[0] }, shown);
 				Assert.Equal(shown, group.Schedules);
+				home.Stop(true);
+			}
+		}
+
+		[Fact]
+		public void FolderRulesListAndItsButtonsLieInsideTheDialog()
+		{
+			using (TestHome home = new TestHome())
+			{
+				home.Tree("share", "docs/");
+				home.Start();
+				SnapGroup group = home.Share("share", "docs").SnapGroups[0];
+				InMainWindow(main =>
+				{
+					TestHome.WhenShown<EditFolderDialog>(d =>
+					{
+						SchedulesControl schedules = TestHome.Field<SchedulesControl>(d, "m_pnlSchedules");
+						Assert.True(d.ClientRectangle.Contains(schedules.Bounds), schedules.Bounds.ToString());
+						// Mono scales the dialog by its font and rounds each bound: one pixel either way.
+						Rectangle inside = Rectangle.Inflate(schedules.ClientRectangle, 1, 1);
+						Assert.All(schedules.Controls.Cast<Control>(), c => Assert.True(inside.Contains(c.Bounds), c.Bounds + " in " + inside));
+						d.Close();
+					});
+					ClickRow(main, group, "contextMenuSnapshotProperties");
+				});
 				home.Stop(true);
 			}
 		}

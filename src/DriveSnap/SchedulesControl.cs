@@ -19,6 +19,8 @@ namespace DriveSnap
 
         public SchedulesControl()
         {
+            // Sized before the anchored children are added, so they keep their places in it.
+            Size = new Size(476, 235);
             grid = new SnapshotGridView();
             // The grid fits its columns on every resize, so they must exist before it is sized.
             grid.SetupColumns();
@@ -34,7 +36,6 @@ namespace DriveSnap
             buttonUp.Click += (s, e) => MoveSelected(ScheduleRule.MoveUp);
             buttonDown.Click += (s, e) => MoveSelected(ScheduleRule.MoveDown);
             Controls.AddRange(new Control[] { grid, buttonAdd, buttonRemove, buttonUp, buttonDown });
-            Size = new Size(476, 235);
         }
 
         internal void SetEntries(List<ScheduleRule> entries)
