@@ -27,6 +27,7 @@ namespace a
         public static string CsvFileExtension() => "csv"; // extension the save dialog adds to a CSV file name
         public static string CsvFilenameFilter() => "CsvFilenameFilter|*.csv"; // save dialog filter: text|search pattern
         public static string DocumentFieldSeparator() => "|"; // separator of a view document's Base64 fields
+        public static string EmptyString() => ""; // start of the day list of a weekly or monthly recurrence, written and read back
         public static string ListDelimiter() => ","; // separator of the days of a weekly or monthly recurrence
         public static string UncPrefix() => @"\\"; // start of a network (UNC) path, \\server\share
         public static string gxb() => "gxb|*.csv"; // save dialog filter: FileDialog.Filter splits it into a name and the search pattern of the CSV files
@@ -158,7 +159,6 @@ namespace a
         public static string EditFolderCaption2() => "EditFolderCaption2";
         public static string EditFolderDialogName() => "EditFolderDialogName";
         public static string EditFolderDialogText() => "EditFolderDialogText";
-        public static string EmptyString() => "EmptyString";
         public static string EnabledCheckBoxName() => "EnabledCheckBoxName";
         public static string EnabledCheckBoxText() => "EnabledCheckBoxText";
         public static string EnabledEntry() => "EnabledEntry";
@@ -328,6 +328,9 @@ namespace a
         public static string SaveDialogDuplicateResultsTitle() => "SaveDialogDuplicateResultsTitle";
         public static string ScheduleFrequencyEntry() => "ScheduleFrequencyEntry";
         public static string ScheduleFrequencyText() => "ScheduleFrequencyText";
+        public static string ScheduleRepeatCheckBox() => "ScheduleRepeatCheckBox";
+        public static string ScheduleRepeatUntilLabel() => "ScheduleRepeatUntilLabel";
+        public static string ScheduleStartTimeLabel() => "ScheduleStartTimeLabel";
         public static string ScheduleUnknownType() => "ScheduleUnknownType";
         public static string SchedulesPanelName() => "SchedulesPanelName";
         public static string SearchEmptyTextError() => "SearchEmptyTextError";

@@ -86,6 +86,15 @@ namespace DriveSnap.Tests
 			return message;
 		}
 
+		/// <summary>
+		/// Opens Properties on a folder row and runs the steps in its dialog once it is shown.
+		/// </summary>
+		private static void InFolderDialog(MainForm main, SnapGroup group, Action<EditFolderDialog, SchedulesControl> steps)
+		{
+			TestHome.WhenShown<EditFolderDialog>(d => steps(d, TestHome.Field<SchedulesControl>(d, "m_pnlSchedules")));
+			ClickRow(main, group, "contextMenuSnapshotProperties");
+		}
+
 		private static void WaitForSnapshot(SnapGroup group)
 		{
 			for (int i = 0; i < 600 && (group.IsRunning || group.Snapshots.Count == 0); i++)
@@ -371,19 +380,79 @@ namespace DriveSnap.Tests
 				home.Tree("share", "docs/");
 				home.Start();
 				SnapGroup group = home.Share("share", "docs").SnapGroups[0];
+				InMainWindow(main => InFolderDialog(main, group, (d, schedules) =>
+				{
+					Assert.True(d.ClientRectangle.Contains(schedules.Bounds), schedules.Bounds.ToString());
+					// Mono scales the dialog by its font and rounds each bound: one pixel either way.
+					Rectangle inside = Rectangle.Inflate(schedules.ClientRectangle, 1, 1);
+					Assert.All(schedules.Controls.Cast<Control>(), c => Assert.True(inside.Contains(c.Bounds), c.Bounds + " in " + inside));
+					d.Close();
+				}));
+				home.Stop(true);
+			}
+		}
+
+		/// <summary>
+		/// Each change of the panel goes into the selected rule and its row; Cancel keeps the old
+		/// rule, OK stores it, and a new start shows it the same.
+		/// </summary>
+		[Fact]
+		public void FolderRuleIsSetInItsPanelKeptOnCancelAndReadBackAfterARestart()
+		{
+			using (TestHome home = new TestHome())
+			{
+				home.Tree("share", "docs/");
+				home.Start();
+				SnapGroup group = home.Share("share", "docs").SnapGroups[0];
+				group.Schedules.Add(new ScheduleRule(new TimeSpan(6, 0, 0)));
+				string old = group.Schedules[0].Serialize();
 				InMainWindow(main =>
 				{
-					TestHome.WhenShown<EditFolderDialog>(d =>
+					foreach (string button in new[] { "btnCancel", "btnOk" })
 					{
-						SchedulesControl schedules = TestHome.Field<SchedulesControl>(d, "m_pnlSchedules");
-						Assert.True(d.ClientRectangle.Contains(schedules.Bounds), schedules.Bounds.ToString());
-						// Mono scales the dialog by its font and rounds each bound: one pixel either way.
-						Rectangle inside = Rectangle.Inflate(schedules.ClientRectangle, 1, 1);
-						Assert.All(schedules.Controls.Cast<Control>(), c => Assert.True(inside.Contains(c.Bounds), c.Bounds + " in " + inside));
-						d.Close();
-					});
-					ClickRow(main, group, "contextMenuSnapshotProperties");
+						InFolderDialog(main, group, (d, schedules) =>
+						{
+							SnapshotGridView grid = TestHome.Field<SnapshotGridView>(schedules, "grid");
+							Func<int, string> cell = column => TestHome.Column(grid, column)[0];
+							ComboBox frequency = TestHome.Field<ComboBox>(schedules, "frequency");
+							CheckedListBox days = TestHome.Field<CheckedListBox>(schedules, "days");
+							TestHome.Field<DateTimePicker>(schedules, "startTime").Value = DateTime.Today.AddHours(7.5);
+							Assert.Equal("07:30:00", cell(grid.ValueColumn));
+							frequency.SelectedIndex = 1;
+							days.SetItemChecked((int)DayOfWeek.Monday, true);
+							Assert.Equal(UiText.WeeklyKeyword() + "|Monday", cell(grid.DescriptionColumn) + "|" + cell(grid.DetailColumn));
+							frequency.SelectedIndex = 2;
+							foreach (int day in new[] { 5, 9, 20 })
+							{
+								days.SetItemChecked(day - 1, true);
+							}
+							days.SetItemChecked(9 - 1, false);
+							Assert.Equal(UiText.MonthlyKeyword() + "|5,20", cell(grid.DescriptionColumn) + "|" + cell(grid.DetailColumn));
+							TestHome.Field<CheckBox>(schedules, "repeat").Checked = true;
+							TestHome.Field<DateTimePicker>(schedules, "repeatEvery").Value = DateTime.Today.AddHours(2);
+							TestHome.Field<DateTimePicker>(schedules, "repeatUntil").Value = DateTime.Today.AddHours(18);
+							Assert.Equal(UiText.MonthlyKeyword() + UiText.hol(), cell(grid.DescriptionColumn));
+							Assert.Equal(UiText.hoj() + "02:00:00" + UiText.hok() + "18:00:00" + UiText.ezp(), grid[grid.ValueColumn, 0].ToolTipText);
+							TestHome.Field<Button>(d, button).PerformClick();
+						});
+						if (button == "btnCancel")
+						{
+							Assert.Equal(old, group.Schedules[0].Serialize());
+						}
+					}
 				});
+				home.Stop();
+				home.Start();
+				InMainWindow(main => InFolderDialog(main, CacheManager.Sources.Single().SnapGroups.Single(), (d, schedules) =>
+				{
+					Func<string, TimeSpan> time = name => TestHome.Field<DateTimePicker>(schedules, name).Value.TimeOfDay;
+					Assert.Equal(new object[] { new TimeSpan(7, 30, 0), 2, "5,20", true, new TimeSpan(2, 0, 0), new TimeSpan(18, 0, 0) }, new object[]
+					{
+						time("startTime"), TestHome.Field<ComboBox>(schedules, "frequency").SelectedIndex, string.Join(",", TestHome.Field<CheckedListBox>(schedules, "days").CheckedItems.Cast<object>()),
+						TestHome.Field<CheckBox>(schedules, "repeat").Checked, time("repeatEvery"), time("repeatUntil")
+					});
+					d.Close();
+				}));
 				home.Stop(true);
 			}
 		}
