@@ -23,7 +23,7 @@ namespace DriveSnap
         private Panel editor = new Panel { Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right, Location = new Point(0, 153), Size = new Size(476, 80) };
         private DateTimePicker startTime = TimePicker(75, 0);
         private ComboBox frequency = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Location = new Point(165, 0), Size = new Size(100, 21), Items = { UiText.DailyKeyword(), UiText.WeeklyKeyword(), UiText.MonthlyKeyword() } };
-        private CheckedListBox days = new CheckedListBox { CheckOnClick = true, MultiColumn = true, ColumnWidth = 70, Location = new Point(270, 0), Size = new Size(206, 80) };
+        private CheckedListBox days = new CheckedListBox { CheckOnClick = true, MultiColumn = true, Location = new Point(270, 0), Size = new Size(206, 80) };
         private CheckBox repeat = new CheckBox { Location = new Point(0, 28), Size = new Size(75, 20), Text = UiText.ScheduleRepeatCheckBox() };
         private DateTimePicker repeatEvery = TimePicker(75, 28);
         private DateTimePicker repeatUntil = TimePicker(75, 56);
@@ -93,6 +93,7 @@ namespace DriveSnap
                 startTime.Value = DateTime.Today + rule.startTime;
                 frequency.SelectedIndex = rule.frequency is WeeklyRecurrence ? 1 : rule.frequency is MonthlyRecurrence ? 2 : 0;
                 days.Items.Clear();
+                days.ColumnWidth = rule.frequency is MonthlyRecurrence ? 35 : 70;
                 if (rule.frequency is WeeklyRecurrence weekly)
                     foreach (DayOfWeek day in Enum.GetValues(typeof(DayOfWeek)))
                         days.Items.Add(day, weekly.days.Contains(day));
