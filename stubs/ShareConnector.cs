@@ -7,9 +7,12 @@ namespace App.Archiving
 {
     internal static class ShareConnector
     {
+        /// <summary>
+        /// False for a path it cannot connect, an empty or illegal one too: WNetAddConnection2 reports an error and throws nothing.
+        /// </summary>
         internal static bool Connect(string path, string user, string password, bool interactive)
         {
-            return new DirectoryInfo(path).Exists;
+            return Directory.Exists(path);
         }
 
         /// <summary>

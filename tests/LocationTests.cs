@@ -253,6 +253,48 @@ namespace DriveSnap.Tests
 		}
 
 		/// <summary>
+		/// Manage credentials refuses a blank path; a blank credential that the settings hold (saved
+		/// before that refusal) does not stop the next start.
+		/// </summary>
+		[Fact]
+		public void ABlankCredentialIsRefusedAndAStoredOneDoesNotStopTheStart()
+		{
+			using (TestHome home = new TestHome())
+			{
+				home.Tree("share", "docs/");
+				home.Start();
+				FolderLocation share = home.Share("share");
+				string shown = null;
+				InMainWindow(main =>
+				{
+					TestHome.WhenShown<EditNetworkShareDialog>(d =>
+					{
+						TestHome.WhenShown<ManageCredentialsDialog>(m =>
+						{
+							TestHome.WhenShown(f => f.GetType().Name == "MessageBoxForm", f =>
+							{
+								shown = TestHome.Field<string>(f, "msgbox_text");
+								f.DialogResult = DialogResult.OK;
+							});
+							m.Controls.OfType<Button>().First(b => b.Text == UiText.AddButtonText()).PerformClick();
+							m.Close();
+						});
+						TestHome.Field<Button>(d, "buttonManageCredentials").PerformClick();
+						d.Close();
+					});
+					ClickRow(main, share, "contextMenuSnapshotProperties");
+				});
+				Assert.Equal(UiText.AddFolderMissing(), shown);
+				Assert.Empty(CacheManager.Shortcuts);
+				CacheManager.Shortcuts.Add(new NetworkConnection(string.Empty, string.Empty, string.Empty));
+				home.Stop();
+				home.Start();
+				Assert.Single(CacheManager.Shortcuts);
+				home.Stop(true);
+			}
+		}
+
+		/// <summary>
 		/// A blank name gives the location its default name, its path.
 		/// </summary>
 		[Theory]

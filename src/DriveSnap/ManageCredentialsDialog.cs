@@ -57,8 +57,13 @@ namespace DriveSnap
 
         private void ButtonAdd_Click(object sender, EventArgs e)
         {
-            // A path that is stored already is refused (compared without case).
-            if (!CacheManager.AddShortcut(new NetworkConnection(textBoxPath.Text.Trim(), textBoxUser.Text, textBoxPassword.Text)))
+            // A blank path is refused, as the add dialogs refuse one; a path that is stored already
+            // is refused too (compared without case).
+            if (textBoxPath.Text.Trim().Length == 0)
+            {
+                Messages.DialogService.ShowMessage(this, UiText.AddFolderMissing(), MessageBoxIcon.Error, false);
+            }
+            else if (!CacheManager.AddShortcut(new NetworkConnection(textBoxPath.Text.Trim(), textBoxUser.Text, textBoxPassword.Text)))
             {
                 Messages.DialogService.ShowMessage(this, UiText.CredentialExists() + textBoxPath.Text.Trim(), MessageBoxIcon.Error, false);
             }
