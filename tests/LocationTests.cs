@@ -322,8 +322,11 @@ namespace DriveSnap.Tests
 			}
 		}
 
+		/// <summary>
+		/// The user edits no text cell of a grid, only check boxes: the schedule's in the dialog.
+		/// </summary>
 		[Fact]
-		public void FolderRulesAreKeptOnCancelAndStoredOnOk()
+		public void FolderRulesAreKeptOnCancelAndStoredOnOkAndGridsTakeOnlyCheckBoxEdits()
 		{
 			using (TestHome home = new TestHome())
 			{
@@ -340,7 +343,12 @@ namespace DriveSnap.Tests
 							SchedulesControl schedules = TestHome.Field<SchedulesControl>(d, "m_pnlSchedules");
 							schedules.Controls.OfType<Button>().First(b => b.Text == UiText.AddButtonText()).PerformClick();
 							SnapshotGridView grid = TestHome.Field<SnapshotGridView>(schedules, "grid");
-							grid[grid.FirstFlagColumn, 0].Value = true;
+							// The user's edit of the check box: a read-only cell would open none.
+							grid.CurrentCell = grid[grid.FirstFlagColumn, 0];
+							if (grid.BeginEdit(false))
+							{
+								grid.CurrentCell.Value = true;
+							}
 							SnapRetentionPanel retention = TestHome.Field<SnapRetentionPanel>(d, "m_panelSnapRetention");
 							TestHome.Field<RadioButton>(retention, "countRadioButton").Checked = true;
 							TestHome.Field<NumericUpDown>(retention, "maxCount").Value = 5;
@@ -353,6 +361,8 @@ namespace DriveSnap.Tests
 							Assert.Same(before, group.RetentionRule);
 						}
 					}
+					// A second click on the catalogue's selected path cell opens no editor.
+					Assert.False(main.storageGrid.BeginEdit(false));
 				});
 				ScheduleRule rule = Assert.Single(group.Schedules);
 				Assert.True(rule.enabled);

@@ -67,7 +67,10 @@ namespace DriveSnap
             // The grids sort their own data, so the base never sorts; EnableColumnSorting only
             // lets a column show the sort glyph.
             column.SortMode = DataGridViewColumnSortMode.NotSortable;
-            return Columns.Add(column);
+            int index = Columns.Add(column);
+            // The user edits no text cell, only the check boxes.
+            column.ReadOnly = column is DataGridViewTextBoxColumn;
+            return index;
         }
 
         internal int AddColumn(string header)
