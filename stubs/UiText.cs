@@ -30,6 +30,7 @@ namespace a
         public static string ListDelimiter() => ","; // separator of the days of a weekly or monthly recurrence
         public static string UncPrefix() => @"\\"; // start of a network (UNC) path, \\server\share
         public static string gxb() => "gxb|*.csv"; // save dialog filter: FileDialog.Filter splits it into a name and the search pattern of the CSV files
+        public static string ezp() => "."; // name character of the expression language: its prefix variables ($kb., $days., ...) end with it; also the root of a snapshot's paths (./a/b)
 
         public static string ATT16_CaretBeginsWith() => "ATT16_CaretBeginsWith";
         public static string ATT16_CharInAngleBrackets_InCharacterClass() => "ATT16_CharInAngleBrackets_InCharacterClass";
@@ -368,7 +369,6 @@ namespace a
         public static string eqf() => "eqf";
         public static string etx() => "etx";
         public static string eul() => "eul";
-        public static string ezp() => "ezp";
         public const string fAt = "fAt";
         public const string fByte = "fByte";
         public const string fDeviceName = "fDeviceName";

@@ -99,6 +99,8 @@ namespace DriveSnap.Tests
 		[Theory]
 		[InlineData("[$filename fln \"x\"]", false, "x.txt x.txt x2.txt")]
 		[InlineData("[$filesize FormulaGreater 100]", false, "big.dat big.dat")]
+		[InlineData("[$filesize FormulaGreater $kb.1]", false, "big.dat big.dat")]
+		[InlineData("[$filelastwritetime FormulaGreater $now - $days.3]", true, "big.dat x.txt x2.txt y.bin")]
 		[InlineData("([$fileextension fgr \".bin\"] fhq [$filename fln \"big\"]) fhp fhr [$filefolder fgr \"\"]", false, "y.bin y.bin")]
 		[InlineData("[$filename fln \"x\"]", true, "x.txt x2.txt")]
 		public void ExpressionFindsItsFilesInTheSnapshots(string expression, bool latestOnly, string expected)
