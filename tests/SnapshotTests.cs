@@ -133,7 +133,7 @@ namespace DriveSnap.Tests
 		}
 
 		[Fact]
-		public void AScheduleDueInTheNextMinuteTakesItsSnapshotWithoutAnyClick()
+		public void AScheduleDueInTheNextMinuteTakesItsSnapshotWithoutAnyClickAndALaterUpdateIsManual()
 		{
 			using (TestHome home = new TestHome())
 			{
@@ -148,6 +148,12 @@ namespace DriveSnap.Tests
 					// The schedule timer looks every 30 s.
 					WaitFor(() => group.Snapshots.Count == 1 && main.storageGrid.RowCount == 3, 45);
 					Assert.Equal(due, group.LastRun);
+					// A later Update is the user's own: its end is not told as a scheduled one.
+					ToolStripItem status = main.Controls.OfType<StatusStrip>().Single().Items[0];
+					status.Text = string.Empty;
+					ClickMenu(main.storageGrid, group.Location, UiText.fgcgvContextMenuSnapshotUpdateText);
+					WaitFor(() => group.Snapshots.Count == 2 && (status.Text.StartsWith(UiText.fxg()) || status.Text.StartsWith(UiText.fxh())));
+					Assert.StartsWith(UiText.fxg(), status.Text);
 				}
 				home.Stop(true);
 			}

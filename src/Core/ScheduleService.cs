@@ -25,6 +25,9 @@ namespace Core
 			catch(Exception)
 			{
 			}
+			// The scheduler marks the group's run (CacheManager.CollectDueItems); a later Update is
+			// the user's own.
+			group.IsManual = false;
 		}
 
 		/// <summary>
