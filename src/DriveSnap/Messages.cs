@@ -11,11 +11,11 @@ namespace DriveSnap
 		internal static MainForm DialogService => MainForm.csm;
 
 		/// <summary>
-		/// Whether the main window is there to notify the user; until it exists, nothing is shown.
+		/// Whether a beep is held back besides the Sounds setting: nothing holds one back.
 		/// </summary>
 		internal static bool cwb()
 		{
-			return MainForm.cwb();
+			return false;
 		}
 
 		/// <summary>
