@@ -249,6 +249,7 @@ namespace DriveSnap.Tests
 		{
 			using (TestHome home = new TestHome())
 			{
+				home.Tree("host/share", "data/big.bin:1000");
 				SnapGroup group = TwoSnapshots(home);
 				TestHome.InMainWindow(main =>
 				{
@@ -267,6 +268,9 @@ namespace DriveSnap.Tests
 					string[] lines = File.ReadAllLines(csv);
 					Assert.Equal(grid.RowCount + 1, lines.Length);
 					Assert.Contains(lines, line => line.StartsWith("DiffStateFirstOnly,gone.txt,"));
+					// A size of 1,000 bytes holds the separator: the field is quoted, the line keeps its fields.
+					Func<string, int> fields = line => System.Text.RegularExpressions.Regex.Replace(line, "\"[^\"]*\"", string.Empty).Split(',').Length;
+					Assert.All(lines, line => Assert.Equal(fields(lines[0]), fields(line)));
 				});
 				home.Stop(true);
 			}

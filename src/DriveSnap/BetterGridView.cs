@@ -315,14 +315,23 @@ namespace DriveSnap
         /// </summary>
         internal void ExportColumnHeaders(StreamWriter writer, int[] excludedColumns)
         {
-            writer.WriteLine(string.Join(UiText.CsvFieldSeparator(), Columns.Cast<DataGridViewColumn>().Where(column => !excludedColumns.Contains(column.Index)).Select(column => column.HeaderText)));
+            writer.WriteLine(string.Join(UiText.CsvFieldSeparator(), Columns.Cast<DataGridViewColumn>().Where(column => !excludedColumns.Contains(column.Index)).Select(column => CsvField(column.HeaderText))));
+        }
+
+        /// <summary>
+        /// A field that holds the separator, a double quote or a line break is written in double
+        /// quotes, its quotes doubled.
+        /// </summary>
+        private static string CsvField(string value)
+        {
+            return value == null || value.IndexOfAny((UiText.CsvFieldSeparator() + "\"\r\n").ToCharArray()) < 0 ? value : "\"" + value.Replace("\"", "\"\"") + "\"";
         }
 
         internal void AppendColumnValue(StringBuilder line, int column, string value, int[] excludedColumns, bool separator)
         {
             if (!excludedColumns.Contains(column))
             {
-                line.Append(value);
+                line.Append(CsvField(value));
                 if (separator)
                 {
                     line.Append(UiText.CsvFieldSeparator());
