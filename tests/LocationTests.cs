@@ -263,6 +263,48 @@ namespace DriveSnap.Tests
 		}
 
 		/// <summary>
+		/// Manage credentials refuses a blank path; a blank credential that the settings hold (saved
+		/// before that refusal) does not stop the next start.
+		/// </summary>
+		[Fact]
+		public void ABlankCredentialIsRefusedAndAStoredOneDoesNotStopTheStart()
+		{
+			using (TestHome home = new TestHome())
+			{
+				home.Tree("share", "docs/");
+				home.Start();
+				FolderLocation share = home.Share("share");
+				string shown = null;
+				InMainWindow(main =>
+				{
+					TestHome.WhenShown<EditNetworkShareDialog>(d =>
+					{
+						TestHome.WhenShown<ManageCredentialsDialog>(m =>
+						{
+							TestHome.WhenShown(f => f.GetType().Name == "MessageBoxForm", f =>
+							{
+								shown = TestHome.Field<string>(f, "msgbox_text");
+								f.DialogResult = DialogResult.OK;
+							});
+							m.Controls.OfType<Button>().First(b => b.Text == UiText.AddButtonText()).PerformClick();
+							m.Close();
+						});
+						TestHome.Field<Button>(d, "buttonManageCredentials").PerformClick();
+						d.Close();
+					});
+					ClickRow(main, share, "contextMenuSnapshotProperties");
+				});
+				Assert.Equal(UiText.AddFolderMissing(), shown);
+				Assert.Empty(CacheManager.Shortcuts);
+				CacheManager.Shortcuts.Add(new NetworkConnection(string.Empty, string.Empty, string.Empty));
+				home.Stop();
+				home.Start();
+				Assert.Single(CacheManager.Shortcuts);
+				home.Stop(true);
+			}
+		}
+
+		/// <summary>
 		/// A blank name gives the location its default name, its path.
 		/// </summary>
 		[Theory]
@@ -290,8 +332,11 @@ namespace DriveSnap.Tests
 			}
 		}
 
+		/// <summary>
+		/// The user edits no text cell of a grid, only check boxes: the schedule's in the dialog.
+		/// </summary>
 		[Fact]
-		public void FolderRulesAreKeptOnCancelAndStoredOnOk()
+		public void FolderRulesAreKeptOnCancelAndStoredOnOkAndGridsTakeOnlyCheckBoxEdits()
 		{
 			using (TestHome home = new TestHome())
 			{
@@ -308,7 +353,12 @@ namespace DriveSnap.Tests
 							SchedulesControl schedules = TestHome.Field<SchedulesControl>(d, "m_pnlSchedules");
 							schedules.Controls.OfType<Button>().First(b => b.Text == UiText.AddButtonText()).PerformClick();
 							SnapshotGridView grid = TestHome.Field<SnapshotGridView>(schedules, "grid");
-							grid[grid.FirstFlagColumn, 0].Value = true;
+							// The user's edit of the check box: a read-only cell would open none.
+							grid.CurrentCell = grid[grid.FirstFlagColumn, 0];
+							if (grid.BeginEdit(false))
+							{
+								grid.CurrentCell.Value = true;
+							}
 							SnapRetentionPanel retention = TestHome.Field<SnapRetentionPanel>(d, "m_panelSnapRetention");
 							TestHome.Field<RadioButton>(retention, "countRadioButton").Checked = true;
 							TestHome.Field<NumericUpDown>(retention, "maxCount").Value = 5;
@@ -321,6 +371,8 @@ namespace DriveSnap.Tests
 							Assert.Same(before, group.RetentionRule);
 						}
 					}
+					// A second click on the catalogue's selected path cell opens no editor.
+					Assert.False(main.storageGrid.BeginEdit(false));
 				});
 				ScheduleRule rule = Assert.Single(group.Schedules);
 				Assert.True(rule.enabled);
