@@ -279,6 +279,10 @@ namespace a
         public static string NameStatusTextBox() => "NameStatusTextBox";
         public static string NameTfInfo() => "NameTfInfo";
         public static string NamedColorDialogCaption() => "NamedColorDialogCaption";
+        public static string NavRegExCheckText() => "NavRegExCheckText";
+        public static string NavRegExToolTip() => "NavRegExToolTip";
+        public static string NavWildcardsCheckText() => "NavWildcardsCheckText";
+        public static string NavWildcardsToolTip() => "NavWildcardsToolTip";
         public static string NearestColorItemName() => "NearestColorItemName";
         public static string NearestColorItemText() => "NearestColorItemText";
         public static string Negation_InCharacterClasses_ToolTip() => "Negation_InCharacterClasses_ToolTip";

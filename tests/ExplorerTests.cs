@@ -68,12 +68,18 @@ namespace DriveSnap.Tests
 			TestHome.Field<Button>(Nav, "btnSearch").PerformClick();
 		}
 
+		private CheckBox Wildcards => TestHome.Field<CheckBox>(Nav, "cbWildcards");
+
+		private CheckBox RegEx => TestHome.Field<CheckBox>(Nav, "cbRegEx");
+
 		/// <summary>
-		/// Applies a filter as typed, and waits for its name search.
+		/// Picks the search type with its check box, applies a filter as typed, and waits for its
+		/// name search.
 		/// </summary>
 		private void Filter(string text, SnapSearchType type = SnapSearchType.Normal)
 		{
-			Nav.SetSearchType(type);
+			Wildcards.Checked = type == SnapSearchType.WildCards;
+			RegEx.Checked = type == SnapSearchType.Regex;
 			TestHome.Field<TextBox>(Nav, "txtSearchFilter").Text = text;
 			TestHome.Field<Button>(Nav, "btnApplyFilter").PerformClick();
 			Core.FileSearch search = TestHome.Field<Core.FileSearch>(Body, "fileSearch");
@@ -82,6 +88,34 @@ namespace DriveSnap.Tests
 				System.Threading.Thread.Sleep(20);
 			}
 			Application.DoEvents();
+		}
+
+		/// <summary>
+		/// Double-clicks a row of the file list as the mouse does: the pointer on its size cell,
+		/// two clicks there, then the grid's double click, which finds the cell under the pointer.
+		/// </summary>
+		private void DoubleClick(string name)
+		{
+			System.Drawing.Rectangle cell = FilesGrid.GetCellDisplayRectangle(2, Array.IndexOf(TestHome.Column(FilesGrid, 1), name), false);
+			Cursor.Position = FilesGrid.PointToScreen(new System.Drawing.Point(cell.X + 5, cell.Y + 5));
+			foreach (int clicks in new[] { 1, 2 })
+			{
+				MouseEventArgs mouse = new MouseEventArgs(MouseButtons.Left, clicks, cell.X + 5, cell.Y + 5, 0);
+				typeof(DataGridView).GetMethod("OnMouseDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(FilesGrid, new object[] { mouse });
+				typeof(DataGridView).GetMethod("OnMouseUp", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(FilesGrid, new object[] { mouse });
+			}
+			typeof(DataGridView).GetMethod("OnDoubleClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(FilesGrid, new object[] { EventArgs.Empty });
+			Application.DoEvents();
+		}
+
+		[Fact]
+		public void ADoubleClickedFolderOfTheFileListIsOpenedAndUpGoesBack()
+		{
+			DoubleClick("b");
+			DoubleClick("c");
+			Assert.Equal(new[] { "w.doc" }, TestHome.Column(FilesGrid, 1));
+			TestHome.Field<Button>(Nav, "btnGoUp").PerformClick();
+			Assert.Equal(new[] { "c" }, TestHome.Column(FilesGrid, 1));
 		}
 
 		[Fact]
@@ -113,6 +147,7 @@ namespace DriveSnap.Tests
 		{
 			Filter(filter, type);
 			Assert.Equal(names.Split('|'), TestHome.Column(SearchGrid, 1).OrderBy(n => n));
+			Assert.Equal(type == SnapSearchType.Regex, TestHome.Field<Panel>(Nav, "regexHelpPanel").Visible);
 		}
 
 		[Fact]
@@ -171,9 +206,10 @@ namespace DriveSnap.Tests
 		}
 
 		[Fact]
-		public void TheExplorerReopensOnTheSnapshotItShowed()
+		public void TheExplorerReopensOnTheSnapshotAndTheSearchTypeItShowed()
 		{
 			Snapshot second = PickSecond();
+			RegEx.Checked = true;
 			view.Bounds = new System.Drawing.Rectangle(40, 30, 700, 480);
 			main.Close();
 			home.Stop();
@@ -186,6 +222,8 @@ namespace DriveSnap.Tests
 				Assert.Equal(second.Timestamp, view.SelectedSnapshot.Timestamp);
 				Assert.Equal(new System.Drawing.Rectangle(40, 30, 700, 480), view.Bounds);
 				Assert.Equal(new[] { "a", "b", "y.bin", "z.txt" }, TestHome.Column(FilesGrid, 1));
+				Assert.True(RegEx.Checked && !Wildcards.Checked);
+				Assert.Equal(SnapSearchType.Regex, Nav.GetSearchType());
 				again.Close();
 			}
 		}

@@ -45,6 +45,8 @@ namespace DriveSnap {
 		private Button btnAdvancedMode;
 		private ImageList imageListModes;
 		private CheckBox cbMatchCase;
+		private CheckBox cbWildcards;
+		private CheckBox cbRegEx;
 		private Panel searchPathPanel;
 		private Panel searchButtonPanel;
 		private Panel navButtonsPanel;
@@ -420,11 +422,23 @@ namespace DriveSnap {
 				searchType = value;
 				// Options must be bound first, because this line dereferences Options.
 				Options.ejr = searchType;
+				cbWildcards.Checked = searchType == SnapSearchType.WildCards;
+				cbRegEx.Checked = searchType == SnapSearchType.Regex;
 
 				setSearchFilterCueBanner();
 				regularExpressionHelpPanel_init(searchType == SnapSearchType.Regex);
 				btnClear_init();
 			}
+		}
+
+
+		void cbSearchType_CheckedChanged(object sender, EventArgs m) {
+			// The user's choice: checking one box unchecks the other, as in the file-name search
+			// of the compare and duplicates views; neither checked is a normal search.
+			if (((CheckBox)sender).Checked) {
+				(sender == cbWildcards ? cbRegEx : cbWildcards).Checked = false;
+			}
+			SetSearchType(cbWildcards.Checked ? SnapSearchType.WildCards : cbRegEx.Checked ? SnapSearchType.Regex : SnapSearchType.Normal);
 		}
 
 
@@ -785,6 +799,8 @@ namespace DriveSnap {
 			this.btnClear = new Button();
 			this.matchCasePanel = new Panel();
 			this.cbMatchCase = new CheckBox();
+			this.cbWildcards = new CheckBox();
+			this.cbRegEx = new CheckBox();
 			this.regexHelpPanel = new Panel();
 			this.btnRegexHelp = new MenuButtonControl();
 			this.toolTip = new ToolTip(this.components);
@@ -831,6 +847,8 @@ namespace DriveSnap {
 			this.splitContainer.Panel2.Controls.Add(this.clearPanel);
 			this.splitContainer.Panel2.Controls.Add(this.matchCasePanel);
 			this.splitContainer.Panel2.Controls.Add(this.regexHelpPanel);
+			this.splitContainer.Panel2.Controls.Add(this.cbWildcards);
+			this.splitContainer.Panel2.Controls.Add(this.cbRegEx);
 			this.splitContainer.Panel2MinSize = 200;
 			this.splitContainer.Size = new Size(496, 22);
 			this.splitContainer.SplitterDistance = 265;
@@ -1109,6 +1127,24 @@ namespace DriveSnap {
 			this.toolTip.SetToolTip(this.cbMatchCase, UiText.fkh());
 			this.cbMatchCase.UseVisualStyleBackColor = true;
 			this.cbMatchCase.CheckedChanged += new EventHandler(this.cbMatchCase_CheckedChanged);
+			// 
+			// cbWildcards
+			// 
+			this.cbWildcards.Appearance = Appearance.Button;
+			this.cbWildcards.Dock = DockStyle.Right;
+			this.cbWildcards.Size = new Size(28, 21);
+			this.cbWildcards.Text = UiText.NavWildcardsCheckText();
+			this.toolTip.SetToolTip(this.cbWildcards, UiText.NavWildcardsToolTip());
+			this.cbWildcards.CheckedChanged += new EventHandler(this.cbSearchType_CheckedChanged);
+			// 
+			// cbRegEx
+			// 
+			this.cbRegEx.Appearance = Appearance.Button;
+			this.cbRegEx.Dock = DockStyle.Right;
+			this.cbRegEx.Size = new Size(28, 21);
+			this.cbRegEx.Text = UiText.NavRegExCheckText();
+			this.toolTip.SetToolTip(this.cbRegEx, UiText.NavRegExToolTip());
+			this.cbRegEx.CheckedChanged += new EventHandler(this.cbSearchType_CheckedChanged);
 			// 
 			// regexHelpPanel
 			// 

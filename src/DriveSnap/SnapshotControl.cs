@@ -180,9 +180,13 @@ namespace DriveSnap
             this.fileFilterChanged?.Invoke(this, EventArgs.Empty);
         }
 
+        /// <summary>
+        /// The files grid is refilled once its double click or key event has ended: refilled
+        /// inside it, Mono's grid can keep a current cell of a removed row.
+        /// </summary>
         private void FilesGrid_FolderOpened(object sender, FileEventArgs e)
         {
-            this.explorerTree.SelectItem(e.GetFile());
+            this.BeginInvoke(new MethodInvoker(() => this.explorerTree.SelectItem(e.GetFile())));
         }
 
         /// <summary>
