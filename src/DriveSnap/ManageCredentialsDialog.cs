@@ -59,13 +59,14 @@ namespace DriveSnap
         {
             // A blank path is refused, as the add dialogs refuse one; a path that is stored already
             // is refused too (compared without case).
-            if (textBoxPath.Text.Trim().Length == 0)
+            string path = textBoxPath.Text.Trim();
+            if (path.Length == 0)
             {
                 Messages.DialogService.ShowMessage(this, UiText.AddFolderMissing(), MessageBoxIcon.Error, false);
             }
-            else if (!CacheManager.AddShortcut(new NetworkConnection(textBoxPath.Text.Trim(), textBoxUser.Text, textBoxPassword.Text)))
+            else if (!CacheManager.AddShortcut(new NetworkConnection(path, textBoxUser.Text, textBoxPassword.Text)))
             {
-                Messages.DialogService.ShowMessage(this, UiText.CredentialExists() + textBoxPath.Text.Trim(), MessageBoxIcon.Error, false);
+                Messages.DialogService.ShowMessage(this, UiText.CredentialExists() + path, MessageBoxIcon.Error, false);
             }
             FillList();
         }
