@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using App.Archiving;
 using DriveSnap.Providers;
@@ -90,22 +89,9 @@ namespace DriveSnap.Tests
 			Application.DoEvents();
 		}
 
-		/// <summary>
-		/// Double-clicks a row of the file list as the mouse does: the pointer on its size cell,
-		/// two clicks there, then the grid's double click, which finds the cell under the pointer.
-		/// </summary>
 		private void DoubleClick(string name)
 		{
-			System.Drawing.Rectangle cell = FilesGrid.GetCellDisplayRectangle(2, Array.IndexOf(TestHome.Column(FilesGrid, 1), name), false);
-			Cursor.Position = FilesGrid.PointToScreen(new System.Drawing.Point(cell.X + 5, cell.Y + 5));
-			foreach (int clicks in new[] { 1, 2 })
-			{
-				MouseEventArgs mouse = new MouseEventArgs(MouseButtons.Left, clicks, cell.X + 5, cell.Y + 5, 0);
-				typeof(DataGridView).GetMethod("OnMouseDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(FilesGrid, new object[] { mouse });
-				typeof(DataGridView).GetMethod("OnMouseUp", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(FilesGrid, new object[] { mouse });
-			}
-			typeof(DataGridView).GetMethod("OnDoubleClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(FilesGrid, new object[] { EventArgs.Empty });
-			Application.DoEvents();
+			TestHome.DoubleClick(FilesGrid, 2, Array.IndexOf(TestHome.Column(FilesGrid, 1), name));
 		}
 
 		[Fact]

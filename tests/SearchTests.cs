@@ -135,6 +135,38 @@ namespace DriveSnap.Tests
 		}
 
 		/// <summary>
+		/// A double-clicked result shows its file's folder (xdg-open on this platform, here a script
+		/// first on PATH that records its argument); a file deleted after the snapshot opens nothing.
+		/// </summary>
+		[Fact]
+		public void ADoubleClickedResultShowsItsFolder()
+		{
+			string opened = System.IO.Path.Combine(home.Root, "opened.txt");
+			string bin = home.Tree("bin", "xdg-open");
+			System.IO.File.WriteAllText(System.IO.Path.Combine(bin, "xdg-open"), "#!/bin/sh\necho \"$1\" >> " + opened + "\n");
+			System.Diagnostics.Process.Start("chmod", "+x " + System.IO.Path.Combine(bin, "xdg-open")).WaitForExit();
+			string path = Environment.GetEnvironmentVariable("PATH");
+			Environment.SetEnvironmentVariable("PATH", bin + ":" + path);
+			try
+			{
+				Run("[$filesize FormulaGreater 2]", true, out _);
+				FileExpressionSearchGridView grid = host.Controls.OfType<FileExpressionSearchGridView>().Single();
+				string docs = System.IO.Path.Combine(home.Root, "host/share/docs");
+				System.IO.File.Delete(System.IO.Path.Combine(docs, "big.dat"));
+				foreach (string name in new[] { "x.txt", "y.bin", "big.dat" })
+				{
+					TestHome.DoubleClick(grid, 5, Array.IndexOf(TestHome.Column(grid, 5), name));
+				}
+				System.Threading.Thread.Sleep(1000);
+				Assert.Equal(new[] { System.IO.Path.Combine(docs, "a"), System.IO.Path.Combine(docs, "b") }, System.IO.File.ReadAllLines(opened).OrderBy(l => l));
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("PATH", path);
+			}
+		}
+
+		/// <summary>
 		/// The help window's system menu has the "toggle search" item; WM_SYSCOMMAND with its id
 		/// shows or hides the search bar, and the next one undoes it.
 		/// </summary>

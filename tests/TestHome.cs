@@ -184,6 +184,24 @@ namespace DriveSnap.Tests
 			return Enumerable.Range(0, grid.RowCount).Select(row => Convert.ToString(grid[column, row].FormattedValue)).ToArray();
 		}
 
+		/// <summary>
+		/// Double-clicks a cell as the mouse does: the pointer on it, two clicks there, then the
+		/// grid's double click, which finds the cell under the pointer.
+		/// </summary>
+		internal static void DoubleClick(DataGridView grid, int column, int row)
+		{
+			System.Drawing.Rectangle cell = grid.GetCellDisplayRectangle(column, row, false);
+			Cursor.Position = grid.PointToScreen(new System.Drawing.Point(cell.X + 5, cell.Y + 5));
+			foreach (int clicks in new[] { 1, 2 })
+			{
+				MouseEventArgs mouse = new MouseEventArgs(MouseButtons.Left, clicks, cell.X + 5, cell.Y + 5, 0);
+				typeof(DataGridView).GetMethod("OnMouseDown", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(grid, new object[] { mouse });
+				typeof(DataGridView).GetMethod("OnMouseUp", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(grid, new object[] { mouse });
+			}
+			typeof(DataGridView).GetMethod("OnDoubleClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(grid, new object[] { EventArgs.Empty });
+			Application.DoEvents();
+		}
+
 		public void Dispose()
 		{
 			// The splash fades out on a thread of its own, which changes OpenForms meanwhile.

@@ -51,6 +51,7 @@ namespace DriveSnap
             this.startButton.Click += this.startButton_Click;
             this.stopButton.Click += this.stopButton_Click;
             this.helpButton.Click += this.helpButton_Click;
+            this.resultsGrid.EntryOpened += this.resultsGrid_EntryOpened;
             this.refreshTimer.Tick += this.refreshTimer_Tick;
             this.Load += this.SearchHost_Load;
             this.FormClosed += this.SearchHost_FormClosed;
@@ -88,6 +89,14 @@ namespace DriveSnap
         private void helpButton_Click(object sender, EventArgs e)
         {
             new SearchHelpView { Controller = this }.Show(this);
+        }
+
+        /// <summary>
+        /// Shows an opened result's file on its drive, as the duplicates view does.
+        /// </summary>
+        private void resultsGrid_EntryOpened(object sender, FileListItemEventArgs e)
+        {
+            SnapDupView.LocateItem(e.Item());
         }
 
         private void SetRunning(bool running)

@@ -218,7 +218,7 @@ namespace DriveSnap
     {
       if(e.Item() != null)
       {
-        this.LocateItem(e.Item());
+        LocateItem(e.Item());
       }
     }
 
@@ -227,7 +227,7 @@ namespace DriveSnap
     /// Shows the file of a list item on its drive, if the drive is available.
     /// </summary>
     /// <param name="item">The file list item.</param>
-    void LocateItem(FileListItem item)
+    internal static void LocateItem(FileListItem item)
     {
       // Items with no snapshot cannot be mapped to a path, so they only beep.
       Snapshot snapshot = item.Snapshot;
@@ -697,7 +697,7 @@ namespace DriveSnap
       if(selNode != null)
       {
         // Locate works on the single selected cell. The grid is set to single selection of cells.
-        this.LocateItem(selNode.Data);
+        LocateItem(selNode.Data);
         return;
       }
       // With no selected cell there is nothing to locate, so only the warning sounds.
