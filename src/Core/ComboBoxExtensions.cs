@@ -32,7 +32,7 @@ namespace Core
 		{
 			// Only ever widens from the current DropDownWidth, and caps measured widths at
 			// MaxDropDownWidth.
-			int num = comboBox.DropDownWidth;
+			int num = 0;
 			using (Graphics graphics = comboBox.CreateGraphics())
 			{
 				foreach (object obj in comboBox.Items)
@@ -44,10 +44,11 @@ namespace Core
 					}
 				}
 			}
-			// Rows visible without scrolling. DropDownHeight 106 and ItemHeight 15 give 7, so 7 or
-			// fewer items take off the scrollbar width.
+			// Rows visible without scrolling. DropDownHeight 106 and ItemHeight 15 give 7, so more
+			// than 7 items scroll and get room for the scrollbar. The widest text with that room
+			// is compared with the current width, so a repeated call gives the same width.
 			int num3 = comboBox.DropDownHeight / comboBox.ItemHeight;
-			comboBox.DropDownWidth = num - ((comboBox.Items.Count <= num3) ? SystemInformation.VerticalScrollBarWidth : 0);
+			comboBox.DropDownWidth = Math.Max(comboBox.DropDownWidth, num + ((comboBox.Items.Count > num3) ? SystemInformation.VerticalScrollBarWidth : 0));
 		}
 	}
 }

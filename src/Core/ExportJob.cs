@@ -52,9 +52,10 @@ namespace Core
             // block; an exception thrown inside the catch would leave it attached.
             ArchiveFile.Notified += new EventHandler<ArchiveFile.ArchiveMessageArgs>(OnProgress);
 
+            ArchiveFile archive = null;
             try
             {
-                ArchiveFile archive = new ArchiveFile(this.location, ArchiveFile.ArchiveMode.Export);
+                archive = new ArchiveFile(this.location, ArchiveFile.ArchiveMode.Export);
                 archive.rootPath = CacheManager.DataFolder;
                 string filesFolder = CacheManager.GetFilesFolder();
                 // The same time-based name is used for the data record and every file, so all of
@@ -98,6 +99,8 @@ namespace Core
             catch (Exception ex)
             {
                 vm(UiText.hes() + this.location + UiText.gzd() + ex.Message);
+                // A file that could not be added leaves the archive open; it is closed all the same.
+                archive?.Close();
             }
 
             ArchiveFile.Notified -= new EventHandler<ArchiveFile.ArchiveMessageArgs>(OnProgress);

@@ -63,8 +63,8 @@ namespace Core
 
 		internal void Scan(List<SnapItem> items, SnapFileEquality equality)
 		{
-			Reset();
 			TerminateProcess();
+			Reset();
 			snapItems = items;
 			SetEquality(equality);
 			int filesCount = 0;
@@ -156,15 +156,21 @@ namespace Core
 				// The reference count is held for as long as the snapshot tree is read under its
 				// lock.
 				currentSnapshot.UpdateReferenceCount(true);
-				lock(currentSnapshot)
+				try
 				{
-					FileSystemNode startNode = currentSnapshot.Tree().FindChild(item.Note);
-					if(startNode != null)
+					lock(currentSnapshot)
 					{
-						action(currentSnapshot, startNode);
+						FileSystemNode startNode = currentSnapshot.Tree().FindChild(item.Note);
+						if(startNode != null)
+						{
+							action(currentSnapshot, startNode);
+						}
 					}
 				}
-				currentSnapshot.UpdateReferenceCount(false);
+				finally
+				{
+					currentSnapshot.UpdateReferenceCount(false);
+				}
 			}
 		}
 
