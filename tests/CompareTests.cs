@@ -14,17 +14,19 @@ namespace DriveSnap.Tests
 	{
 		/// <summary>
 		/// Two snapshots of one folder, changed in between: gone.txt removed, grow.txt grown,
-		/// keep.txt untouched, touched.txt given another write time, new.txt and newdir/ added.
+		/// keep.txt untouched, touched.txt given another write time, locked.txt made read-only,
+		/// new.txt and newdir/ added.
 		/// </summary>
 		private static SnapGroup TwoSnapshots(TestHome home)
 		{
-			string data = Path.Combine(home.Tree("host/share", "data/keep.txt:3", "data/gone.txt:2", "data/grow.txt:3", "data/touched.txt:4", "data/sub/in.txt:1"), "data");
+			string data = Path.Combine(home.Tree("host/share", "data/keep.txt:3", "data/gone.txt:2", "data/grow.txt:3", "data/touched.txt:4", "data/locked.txt:2", "data/sub/in.txt:1"), "data");
 			home.Start();
 			SnapGroup group = home.Share("host/share", "data").SnapGroups[0];
 			Assert.NotNull(TestHome.Snap(group));
 			File.Delete(Path.Combine(data, "gone.txt"));
 			File.WriteAllBytes(Path.Combine(data, "grow.txt"), new byte[5]);
 			File.SetLastWriteTime(Path.Combine(data, "touched.txt"), DateTime.Now.AddHours(-3));
+			File.SetAttributes(Path.Combine(data, "locked.txt"), FileAttributes.ReadOnly);
 			home.Tree("host/share", "data/new.txt:4", "data/newdir/");
 			Assert.NotNull(TestHome.Snap(group));
 			return group;
@@ -112,21 +114,22 @@ namespace DriveSnap.Tests
 					Assert.Equal(new[]
 					{
 						"gone.txt DiffStateFirstOnly", "grow.txt DiffStateDifferent", "keep.txt DiffStateIdentical",
-						"new.txt DiffStateSecondOnly", "newdir DiffStateSecondOnly", "sub DiffStateIdentical",
+						"locked.txt DiffStateIdentical", "new.txt DiffStateSecondOnly", "newdir DiffStateSecondOnly", "sub DiffStateIdentical",
 						"sub/in.txt DiffStateIdentical", "touched.txt DiffStateDifferent",
 					}, Marks(grid));
 					int firstOnly, secondOnly, firstMoved, secondMoved, different, identical;
 					grid.bmy(out firstOnly, out secondOnly, out firstMoved, out secondMoved, out different, out identical);
-					Assert.Equal(new[] { 1, 2, 0, 0, 2, 3 }, new[] { firstOnly, secondOnly, firstMoved, secondMoved, different, identical });
+					Assert.Equal(new[] { 1, 2, 0, 0, 2, 4 }, new[] { firstOnly, secondOnly, firstMoved, secondMoved, different, identical });
 				});
 				home.Stop(true);
 			}
 		}
 
 		[Theory]
-		[InlineData(false, "grow.txt")]
-		[InlineData(true, "grow.txt touched.txt")]
-		public void DifferentOnlyLeavesTheChangedFilesAndWriteTimeCounts(bool writeTime, string expected)
+		[InlineData(false, false, "grow.txt")]
+		[InlineData(true, false, "grow.txt touched.txt")]
+		[InlineData(false, true, "grow.txt locked.txt")]
+		public void DifferentOnlyLeavesTheChangedFilesAndWriteTimeAndAttributesCount(bool writeTime, bool attributes, string expected)
 		{
 			using (TestHome home = new TestHome())
 			{
@@ -136,6 +139,7 @@ namespace DriveSnap.Tests
 					SnapDiffView view = OpenCompare(main);
 					TestHome.Field<CheckBox>(view, "firstOnlyCheckBox").Checked = false;
 					TestHome.Field<CheckBox>(view, "secondOnlyCheckBox").Checked = false;
+					TestHome.Field<CheckBox>(view, "attributesCheckBox").Checked = attributes;
 					SnapFilesDiffGridView grid = Compare(view, group.Snapshots[0], group.Snapshots[1], false, writeTime);
 					Assert.Equal(expected, string.Join(" ", TestHome.Column(grid, 1).OrderBy(path => path)));
 				});

@@ -261,12 +261,13 @@ namespace App.Archiving
 		{
 			bool available = true;
 			// Refreshes once before the first check; each pass waits up to 1000 ms for the path,
-			// and without prompting one failed check ends the loop while still returning true.
+			// and without prompting one failed check ends the loop and returns false.
 			TryConnect(true);
 			while (!Core.FileUtil.ecx(LocationPath(), 1000))
 			{
 				if (!prompt)
 				{
+					available = false;
 					break;
 				}
 				string message = a.UiText.fwj() + EscapedDisplayName() + a.UiText.fwk();
@@ -692,9 +693,10 @@ namespace App.Archiving
 		{
 			if (CanLoadTree)
 			{
-				// CanLoadTree is cleared before the load and set back only when the checksum
-				// matches, so a missing file, a checksum mismatch or an exception leaves the tree
-				// permanently unloadable and later Tree() calls return null without retrying.
+				// CanLoadTree is cleared before the load and set back when the checksum matches,
+				// so a missing file or a checksum mismatch leaves the tree permanently unloadable
+				// and later Tree() calls return null without retrying. An exception is logged and
+				// lets a later call try again.
 				CanLoadTree = false;
 				try
 				{
@@ -725,7 +727,9 @@ namespace App.Archiving
 						}
 					}
 				}
-				catch (Exception) {
+				catch (Exception ex) {
+					CacheManager.LogMessage(a.UiText.fxw() + FilePath() + a.UiText.gzd() + ex.Message, false);
+					CanLoadTree = true;
 				}
 			}
 			return CanLoadTree;

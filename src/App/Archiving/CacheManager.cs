@@ -720,8 +720,8 @@ namespace App.Archiving {
         }
 
         /// <summary>
-        /// Matching ignores a trailing backslash on the input and is case-insensitive. The stored
-        /// path is not trimmed, so a stored trailing backslash never matches.
+        /// Matching ignores a trailing backslash on the input and on the stored path, and is
+        /// case-insensitive.
         /// </summary>
         internal static FolderLocation FindDriveByPath(string e) {
             if(string.IsNullOrWhiteSpace(e)) {
@@ -734,7 +734,7 @@ namespace App.Archiving {
                 foreach(LocationBase elem in Sources) {
                     FolderLocation station = elem as FolderLocation;
 
-                    if(station == null || station.FolderPath.ToLower() != s) {
+                    if(station == null || station.FolderPath.TrimEnd('\\').ToLower() != s) {
                         continue;
                     }
 

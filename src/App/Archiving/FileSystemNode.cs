@@ -447,9 +447,8 @@ namespace App.Archiving
 		/// </summary>
 		internal static bool IsEquivalentTo(FileSystemNode first, FileSystemNode second, SnapFileEquality equality)
 		{
-			// Length and Attributes are always compared, whatever flags are given, so the
-			// Attributes flag adds no further check.
-			bool equal = first.Length == second.Length && first.Attributes == second.Attributes;
+			// Length is always compared; the times and the attributes only when their flag is given.
+			bool equal = first.Length == second.Length;
 			if (equal && (equality & SnapFileEquality.CreationTime) != 0)
 				equal = first.CreationTime == second.CreationTime;
 			if (equal && (equality & SnapFileEquality.LastWriteTime) != 0)

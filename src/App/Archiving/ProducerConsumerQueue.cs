@@ -167,7 +167,13 @@ namespace App.Archiving {
 						if (a != null) {
 							lock (processingList)
 								processingList.Add(t);
-							a(t);
+							// An item whose processor throws still ends as completed, and the thread
+							// goes on with the next item.
+							try {
+								a(t);
+							}
+							catch (Exception) {
+							}
 							lock(processingList)
 								processingList.Remove(t);
 						}
@@ -235,8 +241,13 @@ namespace App.Archiving {
 		internal void CancelWorkers() {
 			IsStopping = true;
 
+			// A worker that ended its loop normally has disposed of its token source already.
 			foreach (CancellationTokenSource cts in tokenSources)
-				cts.Cancel();
+				try {
+					cts.Cancel();
+				}
+				catch (ObjectDisposedException) {
+				}
 		}
 
 		internal void DrainQueue() {

@@ -129,6 +129,11 @@ namespace App.Archiving
                                 ThrowError(a.UiText.fhw(), tokens);
                             }
                             condition = ParseExpression(inner, caseSensitive);
+                            // As at the top level, inner tokens that no term took are an error.
+                            if (inner.Count > 0)
+                            {
+                                ThrowError(a.UiText.fgy(), inner);
+                            }
                             // Drops the whole group including both brackets, e.g. index 4 removes
                             // tokens 0 to 4.
                             tokens.RemoveRange(0, index + 1);

@@ -48,20 +48,29 @@ namespace App.Archiving
         {
             Mode = snapAccess;
             archivePath = path;
-            if (snapAccess == ArchiveMode.Create)
+            // A file whose index cannot be read is not kept open.
+            try
             {
-                stream = File.Create(path);
-                index = new ArchiveIndex();
+                if (snapAccess == ArchiveMode.Create)
+                {
+                    stream = File.Create(path);
+                    index = new ArchiveIndex();
+                }
+                else if (snapAccess == ArchiveMode.Read)
+                {
+                    stream = File.OpenRead(path);
+                    LoadIndex();
+                }
+                else if (snapAccess == ArchiveMode.Update)
+                {
+                    stream = File.Open(path, FileMode.Open, FileAccess.ReadWrite, FileShare.None);
+                    LoadIndex();
+                }
             }
-            else if (snapAccess == ArchiveMode.Read)
+            catch
             {
-                stream = File.OpenRead(path);
-                LoadIndex();
-            }
-            else if (snapAccess == ArchiveMode.Update)
-            {
-                stream = File.Open(path, FileMode.Open, FileAccess.ReadWrite, FileShare.None);
-                LoadIndex();
+                stream?.Dispose();
+                throw;
             }
         }
 
@@ -149,7 +158,13 @@ namespace App.Archiving
             {
                 throw new ApplicationException(string.Format(UiText.fma(), ArchivePath()));
             }
-            if (index.FindEntry(shortPath, longPath) != null)
+            var myLongPath = longPath;
+            if (rootPath != string.Empty)
+            {
+                myLongPath = myLongPath.Substring(rootPath.Length + 1);
+            }
+            // Entries are kept under the path relative to rootPath, so that is the path looked up.
+            if (index.FindEntry(shortPath, myLongPath) != null)
             {
                 throw new ApplicationException(string.Format(UiText.fmb(), longPath, ArchivePath()));
             }
@@ -166,11 +181,6 @@ namespace App.Archiving
                 else fs.CopyTo(stream);
             }
             var length = stream.Position - start;
-            var myLongPath = longPath;
-            if (rootPath != string.Empty)
-            {
-                myLongPath = myLongPath.Substring(rootPath.Length + 1);
-            }
             index.CreateFileEntry(shortPath, longPath, myLongPath, length, start, compressed);
         }
 
@@ -758,8 +768,8 @@ namespace App.Archiving
         {
             var nodeDir = new ArchiveEntry
                           {
-                              FileName = shortPath,
-                              FolderIndex = GetOrAddFolder(string.Empty),
+                              FileName = Path.GetFileName(shortPath),
+                              FolderIndex = GetOrAddFolder(Path.GetDirectoryName(shortPath)),
                               CreationTime = DateTime.ParseExact(date, UiText.fmo(), CultureInfo.InvariantCulture),
                               Attributes = FileAttributes.Normal,
                               Size = length,
