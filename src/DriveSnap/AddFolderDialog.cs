@@ -101,9 +101,9 @@ namespace DriveSnap
 			if (Target.TryConnect(true))
 			{
 				string selectedPath = txbxServerAnsicherheit.Text;
-				// Case-insensitive only on this side: the typed path is upper-cased, the location
-				// path is not, so a location path with lower-case letters always falls back to it.
-				if (!FileUtil.IsValidFolder(selectedPath, 100) || !selectedPath.ToUpper().StartsWith(Target.LocationPath()))
+				// A typed folder outside the location, compared without regard to case, falls back
+				// to the location path.
+				if (!FileUtil.IsValidFolder(selectedPath, 100) || !selectedPath.StartsWith(Target.LocationPath(), StringComparison.OrdinalIgnoreCase))
 				{
 					selectedPath = Target.LocationPath();
 				}
@@ -118,6 +118,7 @@ namespace DriveSnap
 				{
 					txbxServerAnsicherheit.Text = fbd.SelectedPath;
 				}
+				fbd.Dispose();
 			}
 			else
 			{

@@ -111,6 +111,7 @@ namespace DriveSnap
 					Messages.DialogService.ShowMessage(this, UiText.PathNotAccepted() + fbd.SelectedPath + UiText.NetworkPathOnly(), System.Windows.Forms.MessageBoxIcon.Error, false);
 				}
 			}
+			fbd.Dispose();
 		}
 
 		private string GetRootFolderFromPath(string path)
@@ -227,6 +228,7 @@ namespace DriveSnap
 		{
 			ManageCredentialsDialog mcd = new ManageCredentialsDialog();
 			mcd.ShowDialog(this);
+			mcd.Dispose();
 			// The credential list may have changed in the dialog just closed, so it is reloaded.
 			cctResCredentialControl.UpdateStorageList();
 		}

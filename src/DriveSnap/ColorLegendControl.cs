@@ -146,10 +146,11 @@ namespace DriveSnap
 				LegendColor = cd.Color;
 				StoreColor();
 			}
+			cd.Dispose();
 		}
 		/// <summary>
-		/// Writes back and saves settings only in showNameOnly mode; otherwise the choice stays on
-		/// the swatch until ApplyColorToEntry is called.
+		/// Writes back and saves settings, and tells the listeners, only in showNameOnly mode;
+		/// otherwise the choice stays on the swatch until ApplyColorToEntry is called.
 		/// </summary>
 		void StoreColor()
 		{
@@ -157,6 +158,7 @@ namespace DriveSnap
 			{
 				Entry.color = LegendColor;
 				CacheManager.Settings.Save();
+				RaiseChangeColorEvent();
 			}
 		}
 		void nearestColorToolStripMenuItem_Click(object sender, EventArgs e)

@@ -129,7 +129,10 @@ namespace DriveSnap
 		/// </summary>
 		private void ButtonManageCredentials_Click(object sender, EventArgs e)
 		{
-			new ManageCredentialsDialog().ShowDialog(this);
+			using (ManageCredentialsDialog dialog = new ManageCredentialsDialog())
+			{
+				dialog.ShowDialog(this);
+			}
 			// Credentials may have changed in the manager, so the control refreshes itself
 			// afterwards.
 			this.resourceCredentialControl.UpdateStorageList();

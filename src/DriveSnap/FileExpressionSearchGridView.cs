@@ -288,10 +288,15 @@ namespace DriveSnap
 		protected override void OnColumnHeaderMouseClick(DataGridViewCellMouseEventArgs e)
 		{
 			base.OnColumnHeaderMouseClick(e);
+			// Until a list is bound there is nothing to sort, as in the other input handlers.
+			if (entries == null)
+			{
+				return;
+			}
 			// The current item is kept so its row can be selected again after sorting moves it.
 			FileListItem selectedItem = null;
 			int selectedColumn = -1;
-			if (base.CurrentRow != null && base.CurrentRow.Index >= 0 && base.CurrentRow.Index < base.RowCount)
+			if (base.CurrentRow != null && base.CurrentRow.Index >= 0 && base.CurrentRow.Index < entries.Items.Count)
 			{
 				lock (entries)
 				{

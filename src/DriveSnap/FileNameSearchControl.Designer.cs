@@ -127,7 +127,7 @@ namespace DriveSnap
 			this.button_Refresh.Padding = new System.Windows.Forms.Padding(2, 2, 4, 4);
 			this.button_Refresh.Size = new System.Drawing.Size(23, 21);
 			this.button_Refresh.TabIndex = 0;
-			this.toolTip_Main.SetToolTip(this.button_Refresh, "Click to perform search");
+			this.toolTip_Main.SetToolTip(this.button_Refresh, "Clear");
 			this.button_Refresh.UseVisualStyleBackColor = false;
 			this.button_Refresh.Click += new System.EventHandler(this.button_Refresh_Click);
 			// 
@@ -151,7 +151,7 @@ namespace DriveSnap
 			this.button_Clear.Padding = new System.Windows.Forms.Padding(2, 2, 4, 4);
 			this.button_Clear.Size = new System.Drawing.Size(23, 21);
 			this.button_Clear.TabIndex = 0;
-			this.toolTip_Main.SetToolTip(this.button_Clear, "Clear");
+			this.toolTip_Main.SetToolTip(this.button_Clear, "Click to perform search");
 			this.button_Clear.UseVisualStyleBackColor = false;
 			this.button_Clear.Click += new System.EventHandler(this.button_Clear_Click);
 			// 

@@ -364,9 +364,9 @@ namespace DriveSnap
 			string currentSearch = cueTextBox_Search.Text.Trim();
 			if((e.KeyCode == Keys.Return) && !string.IsNullOrEmpty(currentSearch))
 			{
-				// The caret is moved before searching. Enter is suppressed so the text box does
-				// not beep.
-				cueTextBox_Search.SelectionStart = cueTextBox_Search.SelectionLength;
+				// The caret is moved to the end before searching. Enter is suppressed so the text
+				// box does not beep.
+				cueTextBox_Search.SelectionStart = cueTextBox_Search.Text.Length;
 				PrepareSearch();
 				e.SuppressKeyPress = true;
 			}

@@ -243,7 +243,7 @@ namespace DriveSnap
 						int shift = GetMinStringWidth(menuItem, e.Graphics, e.TextFont);
 						// Shortcut starts after the widest item text, and the rectangle narrows by
 						// the same shift to stay inside the item.
-						e.TextRectangle = new Rectangle(r.X + shift, r.Y, menuItem.Bounds.Width - shift, r.Height);
+						e.TextRectangle = new Rectangle(r.X + shift, r.Y, r.Width - shift, r.Height);
 					}
 				}
 				base.OnRenderItemText(e);

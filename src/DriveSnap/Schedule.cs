@@ -78,7 +78,7 @@ namespace DriveSnap
                 if (ConfigFuncs.ParseElement(s, out name, out value))
                 {
                     // The dateSchedule value is the last field written and may itself contain
-                    // FIELD_SEP, so it must stay last for this split to work.
+                    // FIELD_SEP, so it is read from its element to the end of the string.
                     if (name == StringConstants.schedule_enabled)
                         enabled = bool.Parse(value);
                     else if(name == StringConstants.schedule_wakeToRun)
@@ -98,7 +98,12 @@ namespace DriveSnap
                     else if (name == StringConstants.schedule_repeat_until_time)
                         repeatUntil = ConfigFuncs.ParseTimespan(value);
                     else if (name == StringConstants.schedule_dateSchedule)
+                    {
+                        int first = Array.IndexOf(elements, s);
+                        ConfigFuncs.ParseElement(string.Join(FIELD_SEP.ToString(), elements, first, elements.Length - first), out name, out value);
                         dateSchedule = DateSchedule.CreateFromConfigString(value);
+                        break;
+                    }
                 }
             }
         }

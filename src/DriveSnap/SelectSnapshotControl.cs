@@ -233,11 +233,11 @@ namespace DriveSnap
                     selectedIndex = 0;
                 }
 
-                // Programmatically select default as the youngest snapshot
+                // Programmatically select the matching snapshot, else the youngest one
                 if (selectedIndex >= 0)
                 {
                     // Triggers .SelectedIndexChanged, OnSnapshotChanged event.
-                    snapshotCombo.SelectedIndex = 0;
+                    snapshotCombo.SelectedIndex = selectedIndex;
                 }
                 else
                 {

@@ -473,6 +473,8 @@ namespace DriveSnap
             }
             // sortParams.bxr chooses ascending (true) or descending order.
             items = (sortParams.bxr ? items.OrderBy(keySelector).ToList<SnapItem>() : items.OrderByDescending(keySelector).ToList<SnapItem>());
+            // The rows show items by index, so every painted row is painted again.
+            Invalidate();
             if (current != null && items.Contains(current))
             {
                 int rowIndex = items.IndexOf(current);

@@ -331,10 +331,12 @@ namespace DriveSnap
         foreach(SnapItem item in items)
         {
           // Every snapshot must be claimed for use before anything is compared. The loop stops at
-          // the first one that cannot be claimed, and only one message is shown.
+          // the first one that cannot be claimed, releases those claimed before it, and only one
+          // message is shown.
           if(!item.Record.SetInUse(true))
           {
             validInputs = false;
+            items.GetRange(0, items.IndexOf(item)).ForEach(claimed => claimed.Record.SetInUse(false));
             this.OutputMessageModalDialog(UiText.DupListSnapshotInUse());
             break;
           }
@@ -349,10 +351,11 @@ namespace DriveSnap
           foreach(SnapItem item in items)
           {
             // An input whose note no longer resolves to a node in its snapshot tree cancels the
-            // whole comparison.
+            // whole comparison, and every claim is released.
             if(item.Record.Tree().FindChild(item.Note) == null)
             {
               validNodes = false;
+              items.ForEach(claimed => claimed.Record.SetInUse(false));
               this.OutputMessageModalDialog(UiText.DupListInputNotFound());
               break;
             }

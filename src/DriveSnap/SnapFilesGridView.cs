@@ -94,9 +94,8 @@ namespace DriveSnap
         }
 
         /// <summary>
-        /// Writes the header, then one line per file. The icon column is always added to the
-        /// exported set, and a null column list means only that column plus whatever
-        /// AppendColumnValue emits for it.
+        /// Writes the header, then one line per file. The list names the columns left out; the
+        /// icon column is always among them.
         /// </summary>
         internal override void ExportRows( StreamWriter writer, int[] columns = null )
         {
@@ -392,9 +391,9 @@ namespace DriveSnap
 
             SetFilterText( string.Empty );
 
+            files = new List<FileSystemNode>( p_Files );
             if ( applySavedSort )
             {
-                files = new List<FileSystemNode>( p_Files );
                 SetColumnSortParams( cidx_DefaultSort, true );
                 if ( files.Count > 0 )
                 {

@@ -201,8 +201,8 @@ namespace DriveSnap
 
         internal override void ExportRows(StreamWriter sw, int[] colsToExport = null)
         {
-            // The icon column is always part of the export list; with no list given, it is the
-            // only column exported.
+            // The list names the columns left out of the export; the icon column, which has no
+            // text, is always among them.
             if (colsToExport == null)
             {
                 colsToExport = new int[] { COL_FILE_TYPE };

@@ -284,6 +284,7 @@ namespace DriveSnap
                                                                                    Color.FromArgb(181, 237, 254),
                                                                                    LinearGradientMode.Horizontal);
                         formGraphics.FillRectangle(linGradBrush, fillRectangle);
+                        linGradBrush.Dispose();
                     }
                 }
                 // Remaining ticks times 50 ms, in whole seconds plus one; e.g. half the bar with
