@@ -10,12 +10,12 @@ namespace App.Archiving
         private static List<VolumeIdentity> volumes = new List<VolumeIdentity>();
         private static event EventHandler<EventArgs> volumesChanged;
 
-        internal static void dfn()
+        internal static void Initialize()
         {
-            dfp();
+            Refresh();
         }
 
-        internal static void dfp()
+        internal static void Refresh()
         {
             List<VolumeIdentity> found = new List<VolumeIdentity>();
             foreach (DriveInfo drive in DriveInfo.GetDrives())
@@ -28,46 +28,46 @@ namespace App.Archiving
             volumes = found;
         }
 
-        internal static void dfn(EventHandler<EventArgs> handler)
+        internal static void AddVolumesChangedHandler(EventHandler<EventArgs> handler)
         {
             volumesChanged += handler;
         }
 
-        internal static void dfo(EventHandler<EventArgs> handler)
+        internal static void RemoveVolumesChangedHandler(EventHandler<EventArgs> handler)
         {
             volumesChanged -= handler;
         }
 
-        internal static VolumeIdentity dfn(uint volumeSerial)
+        internal static VolumeIdentity Find(uint volumeSerial)
         {
-            return volumes.Find(v => v.dfv == volumeSerial);
+            return volumes.Find(v => v.VolumeSerial == volumeSerial);
         }
 
-        internal static VolumeIdentity dfn(string serialNumber, uint volumeSerial)
+        internal static VolumeIdentity Find(string serialNumber, uint volumeSerial)
         {
-            return volumes.Find(v => v.dft == serialNumber && v.dfv == volumeSerial);
+            return volumes.Find(v => v.SerialNumber == serialNumber && v.VolumeSerial == volumeSerial);
         }
 
-        internal static VolumeIdentity dfo(string volumeLabel)
+        internal static VolumeIdentity FindByLabel(string volumeLabel)
         {
-            return volumes.Find(v => v.dfu == volumeLabel);
+            return volumes.Find(v => v.VolumeLabel == volumeLabel);
         }
     }
 
     internal class VolumeIdentity
     {
-        internal string dft = string.Empty;
-        internal string dfu;
-        internal uint dfv;
+        internal string SerialNumber = string.Empty;
+        internal string VolumeLabel;
+        internal uint VolumeSerial;
         private readonly string rootPath;
 
         internal VolumeIdentity(DriveInfo drive)
         {
-            dfu = drive.VolumeLabel;
+            VolumeLabel = drive.VolumeLabel;
             rootPath = drive.Name;
         }
 
-        internal char dfw()
+        internal char GetDriveLetter()
         {
             return char.IsLetter(rootPath[0]) ? rootPath[0] : LocationBase.NullDriveLetter;
         }

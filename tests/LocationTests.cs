@@ -249,7 +249,7 @@ namespace DriveSnap.Tests
 					Assert.Equal(UiText.CredentialStoredFor() + share.FolderPath, shown);
 					Assert.Equal("Office", TestHome.Column(main.storageGrid, 2)[0]);
 				});
-				string credential = Assert.Single(CacheManager.Shortcuts).bsu();
+				string credential = Assert.Single(CacheManager.Shortcuts).Serialize();
 				home.Stop(true);
 
 				home.Start();
@@ -257,7 +257,7 @@ namespace DriveSnap.Tests
 				Assert.Equal("Office", loaded.DisplayName());
 				Assert.False(loaded.PromptToMount);
 				Assert.True(loaded.UseResourceCredentials);
-				Assert.Equal(credential, Assert.Single(CacheManager.Shortcuts).bsu());
+				Assert.Equal(credential, Assert.Single(CacheManager.Shortcuts).Serialize());
 				home.Stop(true);
 			}
 		}

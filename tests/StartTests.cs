@@ -19,7 +19,7 @@ namespace DriveSnap.Tests
 				Assert.NotNull(TestHome.Snap(share.SnapGroups[0]));
 				Assert.NotNull(TestHome.Snap(share.SnapGroups[0]));
 				Assert.NotNull(TestHome.Snap(share.SnapGroups[1]));
-				CacheManager.SaveDiagnostics();
+				CacheManager.SaveSettings();
 				home.Stop(true);
 
 				home.Start();

@@ -170,7 +170,7 @@ namespace DriveSnap
 				string autoLevels = customRoot.Substring(rootFolder.Length).Trim('\\');
 				// Only one location per share root; a second subfolder on the same root is refused
 				// here.
-				if (CacheManager.FindDriveByPath(rootFolder) != null)
+				if (CacheManager.FindFolderByPath(rootFolder) != null)
 				{
 					MessageBoxError(UiText.AddCustomRootExists() + rootFolder + UiText.AddCustomRootExists2());
 					return;

@@ -145,7 +145,7 @@ namespace DriveSnap
         internal void Save()
         {
             colorsChanged?.Invoke(this, EventArgs.Empty);
-            App.Archiving.CacheManager.SaveDiagnostics();
+            App.Archiving.CacheManager.SaveSettings();
         }
 
         internal static void AddColorsChangedListener(EventHandler<EventArgs> handler)

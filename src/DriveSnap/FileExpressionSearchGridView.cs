@@ -196,7 +196,7 @@ namespace DriveSnap
 					}
 					else if (e.ColumnIndex == snapshotDateColumn)
 					{
-						e.Value = item.Snapshot.ccx;
+						e.Value = item.Snapshot.Timestamp;
 					}
 					else if (e.ColumnIndex == directoryColumn)
 					{
@@ -253,7 +253,7 @@ namespace DriveSnap
 				FileListItem item = entries.Items[e.RowIndex];
 				if (e.ColumnIndex == snapshotDateColumn)
 				{
-					e.ToolTipText = DateFormatter.efu(item.Snapshot.ccx);
+					e.ToolTipText = DateFormatter.efu(item.Snapshot.Timestamp);
 				}
 				else if (e.ColumnIndex == iconColumn)
 				{
@@ -319,7 +319,7 @@ namespace DriveSnap
 				}
 				else if (e.ColumnIndex == snapshotDateColumn)
 				{
-					SortBy((FileListItem item) => item.Snapshot.ccx);
+					SortBy((FileListItem item) => item.Snapshot.Timestamp);
 				}
 				else if (e.ColumnIndex == directoryColumn)
 				{
@@ -581,7 +581,7 @@ namespace DriveSnap
 					StringBuilder stringBuilder = new StringBuilder(1024);
 					AppendColumnValue(stringBuilder, snapshotPathColumn, item.GetSnapshotPath(), columns, true);
 					AppendColumnValue(stringBuilder, snapshotRootColumn, item.GetSnapshotRoot(), columns, true);
-					AppendColumnValue(stringBuilder, snapshotDateColumn, item.Snapshot.cdj(), columns, true);
+					AppendColumnValue(stringBuilder, snapshotDateColumn, item.Snapshot.TimestampText(), columns, true);
 					AppendColumnValue(stringBuilder, directoryColumn, item.Directory, columns, true);
 					AppendColumnValue(stringBuilder, fileNameColumn, item.FileName, columns, true);
 					AppendColumnValue(stringBuilder, lengthColumn, FileUtil.ecu((double)item.Length, 1), columns, true);

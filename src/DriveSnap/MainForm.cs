@@ -77,7 +77,7 @@ namespace DriveSnap
 			this.storageGrid.AddRefreshRequestedHandler((s, e) => this.storageGrid.ReloadAll(false));
 			ScheduleService.SnapStarted += this.SnapStarted;
 			ScheduleService.SnapCompleted += this.SnapCompleted;
-			CacheManager.AddChangedListener(this.MessagePublished);
+			CacheManager.AddMessageListener(this.MessagePublished);
 			this.Shown += (s, e) =>
 			{
 				SplashScreen.CloseSplash();
@@ -234,7 +234,7 @@ namespace DriveSnap
 		/// </summary>
 		private void CatalogueChanged()
 		{
-			CacheManager.SaveDiagnostics();
+			CacheManager.SaveSettings();
 			this.storageGrid.ReloadAll(false);
 			foreach (View view in PreferenceStore.GetInstances<View>())
 			{
@@ -399,7 +399,7 @@ namespace DriveSnap
 		{
 			if (disposing)
 			{
-				CacheManager.RemoveChangedListener(this.MessagePublished);
+				CacheManager.RemoveMessageListener(this.MessagePublished);
 				ScheduleService.SnapStarted -= this.SnapStarted;
 				ScheduleService.SnapCompleted -= this.SnapCompleted;
 				this.notifyIcon.Dispose();

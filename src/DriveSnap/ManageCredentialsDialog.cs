@@ -51,7 +51,7 @@ namespace DriveSnap
             listCredentials.Items.Clear();
             foreach (NetworkConnection connection in CacheManager.Shortcuts)
             {
-                listCredentials.Items.Add(connection.bso);
+                listCredentials.Items.Add(connection.SharePath);
             }
         }
 

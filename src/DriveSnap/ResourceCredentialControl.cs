@@ -44,7 +44,7 @@ namespace DriveSnap
         internal void UpdateStorageList()
         {
             NetworkConnection connection = CacheManager.FindShortcutForText(path);
-            checkBoxUse.Text = (connection != null) ? UiText.CredentialStoredFor() + connection.bso : UiText.CredentialNoneStored();
+            checkBoxUse.Text = (connection != null) ? UiText.CredentialStoredFor() + connection.SharePath : UiText.CredentialNoneStored();
         }
     }
 }

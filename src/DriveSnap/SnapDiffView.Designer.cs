@@ -86,8 +86,8 @@ namespace DriveSnap
             this.SetFoldersVisible(this.GetDiffSettings().ekr);
             SetDiffFilter(this.GetDiffSettings().eks);
             SetFileEquality(this.GetDiffSettings().ekt);
-            Snapshot first = CacheManager.FindEntryByTime(this.GetDiffSettings().ekn);
-            Snapshot second = CacheManager.FindEntryByTime(this.GetDiffSettings().eko);
+            Snapshot first = CacheManager.FindSnapshotByTime(this.GetDiffSettings().ekn);
+            Snapshot second = CacheManager.FindSnapshotByTime(this.GetDiffSettings().eko);
             this.firstSnapshotSelector.SetSelectedSnapshot(first);
             UpdateAutoComplete(this.firstFolderTextBox, this.firstSnapshotSelector);
             this.firstSnapshotSelector.AddSnapshotSelected(new EventHandler<SnapshotEventArgs>(this.FirstSnapshotSelector_SnapshotSelected));

@@ -205,8 +205,8 @@ namespace DriveSnap
             SnapItem item = items[e.RowIndex];
             if (e.ColumnIndex == iconColumn)
             {
-                e.ToolTipText = new DriveTextFormatter(item.GetDrive()).cou() ?? UiText.epi();
-                if (!item.GetDrive().IsAvailable)
+                e.ToolTipText = new DriveTextFormatter(item.GetLocation()).cou() ?? UiText.epi();
+                if (!item.GetLocation().IsAvailable)
                 {
                     e.ToolTipText = string.Concat(e.ToolTipText, UiText.heo());
                 }
@@ -233,8 +233,8 @@ namespace DriveSnap
                 return;
             }
             SnapItem item = items[e.RowIndex];
-            LocationBase location = item.GetDrive();
-            SnapGroup group = item.GetVolume();
+            LocationBase location = item.GetLocation();
+            SnapGroup group = item.GetSnapGroup();
             Snapshot snapshot = item.Record;
             if (e.ColumnIndex == includeColumn)
             {
@@ -395,7 +395,7 @@ namespace DriveSnap
             }
             // After every rebuild, rows are ordered ascending by drive name.
             SetColumnSortParams(driveColumn, true);
-            SortItems((SnapItem item) => new DriveTextFormatter(item.GetDrive()).cov());
+            SortItems((SnapItem item) => new DriveTextFormatter(item.GetLocation()).cov());
             RaiseIncludedChangedEvent();
             if (selectFirst && Rows.Count > 0)
             {
@@ -424,24 +424,24 @@ namespace DriveSnap
             {
                 SortItems((SnapItem item) =>
                 {
-                    DriveTextFormatter formatter = new DriveTextFormatter(item.GetDrive());
+                    DriveTextFormatter formatter = new DriveTextFormatter(item.GetLocation());
                     return string.Concat(formatter.cot(), UiText.fgo(), formatter.cov());
                 });
                 return;
             }
             if (e.ColumnIndex == includeColumn)
             {
-                SortItems((SnapItem item) => string.Concat(includedItems.Contains(item).ToString(), UiText.fgo(), (new DriveTextFormatter(item.GetDrive())).cov()));
+                SortItems((SnapItem item) => string.Concat(includedItems.Contains(item).ToString(), UiText.fgo(), (new DriveTextFormatter(item.GetLocation())).cov()));
                 return;
             }
             if (e.ColumnIndex == driveColumn)
             {
-                SortItems((SnapItem item) => (new DriveTextFormatter(item.GetDrive())).cov());
+                SortItems((SnapItem item) => (new DriveTextFormatter(item.GetLocation())).cov());
                 return;
             }
             if (e.ColumnIndex == volumeColumn)
             {
-                SortItems((SnapItem item) => string.Concat(item.GetVolume().BasePath, UiText.fgo(), (new DriveTextFormatter(item.GetDrive())).cot()));
+                SortItems((SnapItem item) => string.Concat(item.GetSnapGroup().BasePath, UiText.fgo(), (new DriveTextFormatter(item.GetLocation())).cot()));
                 return;
             }
             if (e.ColumnIndex == subfolderColumn)
@@ -503,7 +503,7 @@ namespace DriveSnap
             {
                 foreach (SnapItem item in items)
                 {
-                    List<Snapshot> snapshots = GetSnapshotsNewestFirst(item.GetVolume());
+                    List<Snapshot> snapshots = GetSnapshotsNewestFirst(item.GetSnapGroup());
                     if (snapshots.Count <= 0 || item.Record != snapshots[0])
                     {
                         continue;
@@ -538,11 +538,11 @@ namespace DriveSnap
             HashSet<SnapGroup> groups = new HashSet<SnapGroup>();
             foreach (SnapItem item in items)
             {
-                if (groups.Contains(item.GetVolume()))
+                if (groups.Contains(item.GetSnapGroup()))
                 {
                     continue;
                 }
-                groups.Add(item.GetVolume());
+                groups.Add(item.GetSnapGroup());
             }
             return groups.Count;
         }
@@ -577,7 +577,7 @@ namespace DriveSnap
             {
                 foreach (SnapItem other in new List<SnapItem>(includedItems))
                 {
-                    if ((object)other.GetVolume() != (object)item.GetVolume())
+                    if ((object)other.GetSnapGroup() != (object)item.GetSnapGroup())
                     {
                         continue;
                     }

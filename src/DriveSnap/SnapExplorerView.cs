@@ -101,7 +101,7 @@ namespace DriveSnap
             {
                 // Restores the snapshot saved by SetViewedSnapshot. When there is no presenter,
                 // SelectedSnapshot stays as it was.
-                this.SelectedSnapshot = CacheManager.FindEntryByTime( this.GetSnapshotState().driveTreeViewSnapTime );
+                this.SelectedSnapshot = CacheManager.FindSnapshotByTime( this.GetSnapshotState().driveTreeViewSnapTime );
             }
 
             if ( this.SelectedSnapshot != null )

@@ -509,7 +509,7 @@ namespace App.Archiving
 				// Waits until at least one second has passed since the last cache access before
 				// scanning, polling once a second, so a snap does not start while the cache is
 				// being used.
-				while (CacheManager.GetLastAccessTime() > DateTime.Now.AddSeconds(-1.0))
+				while (CacheManager.GetLatestSnapshotTime() > DateTime.Now.AddSeconds(-1.0))
 				{
 					Thread.Sleep(1000);
 				}
@@ -1113,11 +1113,11 @@ namespace App.Filtering
 		{
 			if (refresh)
 			{
-				VolumeLookup.dfp();
+				VolumeLookup.Refresh();
 			}
-			VolumeIdentity volume = VolumeLookup.dfn(this.VolumeSerial);
+			VolumeIdentity volume = VolumeLookup.Find(this.VolumeSerial);
 			IsAvailable = volume != null;
-			DriveLetter = IsAvailable ? volume.dfw() : '\0';
+			DriveLetter = IsAvailable ? volume.GetDriveLetter() : '\0';
 			return IsAvailable;
 		}
 		
@@ -1144,18 +1144,18 @@ namespace App.Filtering
 				// found nothing; lookup failures are swallowed and leave the drive letter at zero.
 				if (VolumeSerial != 0)
 				{
-					VolumeIdentity bySerial = VolumeLookup.dfn(VolumeSerial);
+					VolumeIdentity bySerial = VolumeLookup.Find(VolumeSerial);
 					if (bySerial != null)
 					{
-						DriveLetter = bySerial.dfw();
+						DriveLetter = bySerial.GetDriveLetter();
 					}
 				}
 				if (DriveLetter == 0 && !string.IsNullOrWhiteSpace(VolumeLabel))
 				{
-					VolumeIdentity byLabel = VolumeLookup.dfo(VolumeLabel);
+					VolumeIdentity byLabel = VolumeLookup.FindByLabel(VolumeLabel);
 					if (byLabel != null)
 					{
-						DriveLetter = byLabel.dfw();
+						DriveLetter = byLabel.GetDriveLetter();
 					}
 				}
 				if (DriveLetter != 0)
@@ -1220,10 +1220,10 @@ namespace App.Filtering
 			// stays zero until TryConnect.
 			if (!string.IsNullOrWhiteSpace(SerialNumber))
 			{
-				VolumeIdentity volume = VolumeLookup.dfn(SerialNumber, this.VolumeSerial);
+				VolumeIdentity volume = VolumeLookup.Find(SerialNumber, this.VolumeSerial);
 				if (volume != null)
 				{
-					DriveLetter = volume.dfw();
+					DriveLetter = volume.GetDriveLetter();
 				}
 			}
 		}
@@ -1244,11 +1244,11 @@ namespace App.Filtering
 		{
 			if (refresh)
 			{
-				VolumeLookup.dfp();
+				VolumeLookup.Refresh();
 			}
-			VolumeIdentity volume = VolumeLookup.dfn(this.SerialNumber, this.VolumeSerial);
+			VolumeIdentity volume = VolumeLookup.Find(this.SerialNumber, this.VolumeSerial);
 			IsAvailable = volume != null;
-			DriveLetter = volume != null ? volume.dfw() : '\0';
+			DriveLetter = volume != null ? volume.GetDriveLetter() : '\0';
 			return IsAvailable;
 		}
 	}
@@ -1285,7 +1285,7 @@ namespace DriveSnap.Providers
 			if (!IsAvailable && UseResourceCredentials)
 			{
 				NetworkConnection connection = CacheManager.FindShortcutForText(FolderPath);
-				if (connection != null && connection.bsv(false))
+				if (connection != null && connection.Connect(false))
 				{
 					IsAvailable = Core.FileUtil.ecx(FolderPath);
 				}

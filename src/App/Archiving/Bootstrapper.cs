@@ -7,7 +7,7 @@ namespace App.Archiving
         /// <summary>
         /// Runs first in CacheManager.Initialize; nothing has to be prepared before it here.
         /// </summary>
-        internal static void ql()
+        internal static void Initialize()
         {
         }
     }

@@ -180,11 +180,11 @@ namespace App.Archiving {
         /// Despite its name this subscribes to the message event, which is raised by PublishMessage
         /// and by LogMessage with m set to true.
         /// </summary>
-        internal static void AddChangedListener(EventHandler<LogEventArgs> e) {
+        internal static void AddMessageListener(EventHandler<LogEventArgs> e) {
             messagePublished += e;
         }
 
-        internal static void RemoveChangedListener(EventHandler<LogEventArgs> e) {
+        internal static void RemoveMessageListener(EventHandler<LogEventArgs> e) {
             messagePublished -= e;
         }
 
@@ -320,8 +320,8 @@ namespace App.Archiving {
         /// errors are logged. Sources must be loaded before missing snapshots are pruned.
         /// </summary>
         internal static void Initialize() {
-            Bootstrapper.ql();
-            VolumeLookup.dfn();
+            Bootstrapper.Initialize();
+            VolumeLookup.Initialize();
             DataFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), UiText.eul());
             Directory.CreateDirectory(DataFolder);
             // Relative paths used later resolve against the data folder.
@@ -352,10 +352,10 @@ namespace App.Archiving {
 
             SessionStart = DateTime.Now;
             LogMessage(UiText.fuj() + string.Format(UiText.fuk(), global::Core.FileUtil.ecx(), IsDebugMode() ? UiText.ful() : string.Empty) + UiText.fum() + global::Core.DateTimeFormatter.FormatDateOrEmpty(Timestamp.BuildAt) + UiText.fun(), false);
-            LogMessage(UiText.fuo() + SystemInfo.dbd(), false);
+            LogMessage(UiText.fuo() + SystemInfo.GetOSVersion(), false);
             // Registers the volume-change handler. Shutdown removes the same handler, so the two
             // calls must stay in pairs.
-            VolumeLookup.dfn(new EventHandler<EventArgs>(OnVolumesChanged));
+            VolumeLookup.AddVolumesChangedHandler(new EventHandler<EventArgs>(OnVolumesChanged));
 
             if(Settings.ddg) {
                 SplashScreen.ShowSplash(Settings.ddb.eiy);
@@ -484,7 +484,7 @@ namespace App.Archiving {
         /// throws is logged and skipped, so one bad line does not stop the rest of the load.
         /// </summary>
         private static void LoadSettingsFile() {
-            String[] lines = settingsFile.dgy();
+            String[] lines = settingsFile.ReadLines();
 
             if(lines.Length == 0) {
                 return;
@@ -611,7 +611,7 @@ namespace App.Archiving {
             }
 
             foreach (NetworkConnection elem0 in Shortcuts) {
-                elems.Append(Environment.NewLine + ResourceCredentialKey + KeyValueIO.keyValueBridge + elem0.bsu());
+                elems.Append(Environment.NewLine + ResourceCredentialKey + KeyValueIO.keyValueBridge + elem0.Serialize());
             }
 
             for (int n0 = 0; n0 < SearchHistories.Length; n0++) {
@@ -629,15 +629,15 @@ namespace App.Archiving {
             return elems.ToString();
         }
 
-        internal static void SaveDiagnostics() {
-            settingsFile.dha(BuildSettingsText());
+        internal static void SaveSettings() {
+            settingsFile.Save(BuildSettingsText());
         }
 
         /// <summary>
         /// Only the innermost loop stops at a match, so if several snapshots share the timestamp,
         /// the last one found is returned.
         /// </summary>
-        internal static Snapshot FindEntryByTime(DateTime e) {
+        internal static Snapshot FindSnapshotByTime(DateTime e) {
             Snapshot m = null;
 
             foreach(LocationBase elem0 in Sources) {
@@ -668,13 +668,13 @@ namespace App.Archiving {
                 foreach(var elem in Sources) {
                     var t01 = elem as FixedVolume;
 
-                    if(t01 != null && t01.VolumeLabel == e.dfu && t01.VolumeSerial == e.dfv) {
+                    if(t01 != null && t01.VolumeLabel == e.VolumeLabel && t01.VolumeSerial == e.VolumeSerial) {
                         return elem;
                     }
 
                     var t02 = elem as RemovableVolume;
 
-                    if(t02 != null && t02.SerialNumber == e.dft && t02.VolumeLabel == e.dfu && t02.VolumeSerial == e.dfv) {
+                    if(t02 != null && t02.SerialNumber == e.SerialNumber && t02.VolumeLabel == e.VolumeLabel && t02.VolumeSerial == e.VolumeSerial) {
                         return elem;
                     }
                 }
@@ -692,7 +692,7 @@ namespace App.Archiving {
                 foreach(var t1 in Sources) {
                     var t00 = t1 as FixedVolume;
 
-                    if(t00 != null && t00.VolumeLabel == e.dfu && t00.VolumeSerial == e.dfv) {
+                    if(t00 != null && t00.VolumeLabel == e.VolumeLabel && t00.VolumeSerial == e.VolumeSerial) {
                         return t00;
                     }
                 }
@@ -710,7 +710,7 @@ namespace App.Archiving {
                 foreach(var t1 in Sources) {
                     var t01 = t1 as RemovableVolume;
 
-                    if(t01 != null && t01.SerialNumber == e.dft && t01.VolumeLabel == e.dfu && t01.VolumeSerial == e.dfv) {
+                    if(t01 != null && t01.SerialNumber == e.SerialNumber && t01.VolumeLabel == e.VolumeLabel && t01.VolumeSerial == e.VolumeSerial) {
                         return t01;
                     }
                 }
@@ -723,7 +723,7 @@ namespace App.Archiving {
         /// Matching ignores a trailing backslash on the input and on the stored path, and is
         /// case-insensitive.
         /// </summary>
-        internal static FolderLocation FindDriveByPath(string e) {
+        internal static FolderLocation FindFolderByPath(string e) {
             if(string.IsNullOrWhiteSpace(e)) {
                 return null;
             }
@@ -751,13 +751,13 @@ namespace App.Archiving {
         /// journal.
         /// </summary>
         internal static void Shutdown(bool e) {
-            VolumeLookup.dfo(new EventHandler<EventArgs>(OnVolumesChanged));
+            VolumeLookup.RemoveVolumesChangedHandler(new EventHandler<EventArgs>(OnVolumesChanged));
             ShuttingDown = true;
             global::Core.TimerService.env();
             global::Core.ScheduleService.duu(e);
 
             if(!e) {
-                SaveDiagnostics();
+                SaveSettings();
             }
 
             if(JournalWriter != null && JournalEnabled) {
@@ -786,7 +786,7 @@ namespace App.Archiving {
             int temp = 0;
 
             foreach(NetworkConnection item in Shortcuts) {
-                string value = item.bso;
+                string value = item.SharePath;
 
                 if(e.StartsWith(value, true, CultureInfo.CurrentCulture) && temp < value.Length) {
                     temp = value.Length;
@@ -799,7 +799,7 @@ namespace App.Archiving {
 
         internal static NetworkConnection FindShortcutByName(string e) {
             foreach(NetworkConnection item in Shortcuts) {
-                if(string.Compare(item.bso, e, true) == 0) {
+                if(string.Compare(item.SharePath, e, true) == 0) {
                     return item;
                 }
             }
@@ -814,7 +814,7 @@ namespace App.Archiving {
         internal static bool AddShortcut(NetworkConnection e) {
             bool m = false;
 
-            if(FindShortcutByName(e.bso) == null) {
+            if(FindShortcutByName(e.SharePath) == null) {
                 Shortcuts.Add(e);
                 m = true;
             }
@@ -836,10 +836,10 @@ namespace App.Archiving {
 
         internal static void RefreshShortcuts(bool e = false) {
             foreach(NetworkConnection item in Shortcuts) {
-                item.bsv(false);
+                item.Connect(false);
 
                 if(e) {
-                    SplashScreen.SetStatus(UiText.fvo() + item.bso + UiText.fvp());
+                    SplashScreen.SetStatus(UiText.fvo() + item.SharePath + UiText.fvp());
                 }
             }
         }
@@ -1122,7 +1122,7 @@ namespace App.Archiving {
         /// Despite its name, this returns the newest snapshot timestamp, or MinValue when there are
         /// no snapshots.
         /// </summary>
-        internal static DateTime GetLastAccessTime() {
+        internal static DateTime GetLatestSnapshotTime() {
             DateTime t01 = DateTime.MinValue;
 
             lock(Sources) {

@@ -10,13 +10,13 @@ namespace App.Archiving
     {
         private const char FieldSeparator = '^';
 
-        internal string bso;
+        internal string SharePath;
         private readonly string user;
         private readonly string password;
 
         internal NetworkConnection(string path, string user, string password)
         {
-            this.bso = path;
+            this.SharePath = path;
             this.user = user;
             this.password = password;
         }
@@ -24,22 +24,22 @@ namespace App.Archiving
         internal NetworkConnection(string text)
         {
             string[] fields = text.Split(FieldSeparator);
-            bso = Core.PairParser.DecodeBase64(fields[0]);
+            SharePath = Core.PairParser.DecodeBase64(fields[0]);
             user = Core.PairParser.DecodeBase64(fields[1]);
             password = Core.PairParser.DecodeBase64(fields[2]);
         }
 
-        internal string bsu()
+        internal string Serialize()
         {
-            return Core.PairParser.EncodeBase64(bso) + FieldSeparator + Core.PairParser.EncodeBase64(user) + FieldSeparator + Core.PairParser.EncodeBase64(password);
+            return Core.PairParser.EncodeBase64(SharePath) + FieldSeparator + Core.PairParser.EncodeBase64(user) + FieldSeparator + Core.PairParser.EncodeBase64(password);
         }
 
         /// <summary>
         /// Connects the share with the stored user and password; true when it is reachable.
         /// </summary>
-        internal bool bsv(bool interactive)
+        internal bool Connect(bool interactive)
         {
-            return ShareConnector.Connect(bso, user, password, interactive);
+            return ShareConnector.Connect(SharePath, user, password, interactive);
         }
     }
 }

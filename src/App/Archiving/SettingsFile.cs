@@ -24,12 +24,12 @@ namespace App.Archiving
         /// <summary>
         /// The lines of the file; none when it does not exist yet.
         /// </summary>
-        internal string[] dgy()
+        internal string[] ReadLines()
         {
             return File.Exists(path) ? File.ReadAllLines(path) : new string[0];
         }
 
-        internal void dha(string text)
+        internal void Save(string text)
         {
             if (File.Exists(path))
             {

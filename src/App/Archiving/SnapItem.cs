@@ -8,12 +8,12 @@ namespace App.Archiving
         internal Snapshot Record;
         internal string Note = string.Empty;
 
-        internal LocationBase GetDrive()
+        internal LocationBase GetLocation()
         {
-            return GetVolume().Location;
+            return GetSnapGroup().Location;
         }
 
-        internal SnapGroup GetVolume()
+        internal SnapGroup GetSnapGroup()
         {
             return Record.SnapGroup;
         }
@@ -24,7 +24,7 @@ namespace App.Archiving
         /// </summary>
         internal string GetDisplayKey()
         {
-            return GetDrive().DisplayName() + GetVolume().BasePath + Record.TimestampText() + Note;
+            return GetLocation().DisplayName() + GetSnapGroup().BasePath + Record.TimestampText() + Note;
         }
     }
 }

@@ -4,7 +4,7 @@ namespace App.Archiving
 {
     internal static class SystemInfo
     {
-        internal static string dbd()
+        internal static string GetOSVersion()
         {
             return Environment.OSVersion.VersionString;
         }
