@@ -28,7 +28,7 @@ namespace Core
             if (!CacheManager.ShuttingDown)
             {
                 CacheManager.UpdateNextDueTime();
-                CacheManager.ScheduleNextRefresh(DateTime.Now);
+                CacheManager.UpdateWakeTimer(DateTime.Now);
             }
         }
 

@@ -1087,7 +1087,7 @@ namespace App.Archiving {
         /// Sets the wake timer only for a rule with wakeToRun that is at least one minute away. For
         /// a sooner time it warns once per time value. Without such a rule it clears the timer.
         /// </summary>
-        internal static void ScheduleNextRefresh(DateTime e) {
+        internal static void UpdateWakeTimer(DateTime e) {
             DateTime t11 = DateTime.MaxValue;
             ScheduleRule sched;
             SnapGroup drive;
