@@ -110,8 +110,8 @@ namespace App.Archiving
 			}
 			// Files are listed even if the folder listing failed, so a folder can end up with file
 			// children only.
-			foreach (fw file in from entry in fw.cjq(directory.FullName, UiText.fgn(), SearchOption.TopDirectoryOnly)
-							   orderby entry.cjm
+			foreach (FileEntry file in from entry in FileEntry.GetFiles(directory.FullName, UiText.fgn(), SearchOption.TopDirectoryOnly)
+							   orderby entry.Name
 							   select entry)
 			{
 				if (cancel)
@@ -120,7 +120,7 @@ namespace App.Archiving
 					Children = new List<FileSystemNode>();
 				statistics.FileCount++;
 				// TotalLength counts file bytes only; folders add nothing to it.
-				statistics.TotalLength += file.cjl;
+				statistics.TotalLength += file.Length;
 				Children.Add(new FileSystemNode(file)
 				{
 					Parent = this
@@ -131,14 +131,14 @@ namespace App.Archiving
 		/// <summary>
 		/// Constructor. Look at the specified FileEntry.
 		/// </summary>
-		internal FileSystemNode(fw file)
+		internal FileSystemNode(FileEntry file)
 		{
-			Name = file.cjm;
-			LastWriteTime = file.cjr();
-			LastAccessTime = file.cjq();
-			CreationTime = file.cjp();
-			Attributes = file.cjh;
-			Length = file.cjl;
+			Name = file.Name;
+			LastWriteTime = file.LastWriteTime();
+			LastAccessTime = file.LastAccessTime();
+			CreationTime = file.CreationTime();
+			Attributes = file.Attributes;
+			Length = file.Length;
 		}
 
 		/// <summary>

@@ -8,11 +8,11 @@ namespace a
     /// <summary>
     /// A file entry found by enumerating a directory.
     /// </summary>
-    internal class fw
+    internal class FileEntry
     {
         readonly FileInfo info;
 
-        internal fw(FileInfo info)
+        internal FileEntry(FileInfo info)
         {
             this.info = info;
         }
@@ -20,11 +20,11 @@ namespace a
         /// <summary>
         /// Enumerates the files of the specified directory; an unreadable or vanished directory yields no entries.
         /// </summary>
-        internal static IEnumerable<fw> cjq(string dir, string pattern, SearchOption option)
+        internal static IEnumerable<FileEntry> GetFiles(string dir, string pattern, SearchOption option)
         {
             try
             {
-                return new DirectoryInfo(dir).GetFiles(pattern, option).Select(file => new fw(file)).ToList();
+                return new DirectoryInfo(dir).GetFiles(pattern, option).Select(file => new FileEntry(file)).ToList();
             }
             catch (UnauthorizedAccessException)
             {
@@ -32,19 +32,19 @@ namespace a
             catch (IOException)
             {
             }
-            return new List<fw>();
+            return new List<FileEntry>();
         }
 
-        internal string cjm => info.Name;
+        internal string Name => info.Name;
 
-        internal long cjl => info.Length;
+        internal long Length => info.Length;
 
-        internal FileAttributes cjh => info.Attributes;
+        internal FileAttributes Attributes => info.Attributes;
 
-        internal DateTime cjr() => info.LastWriteTime;
+        internal DateTime LastWriteTime() => info.LastWriteTime;
 
-        internal DateTime cjq() => info.LastAccessTime;
+        internal DateTime LastAccessTime() => info.LastAccessTime;
 
-        internal DateTime cjp() => info.CreationTime;
+        internal DateTime CreationTime() => info.CreationTime;
     }
 }
