@@ -33,7 +33,7 @@ namespace Core
         {
             foreach (DriveTextFormatter temp in tempItemDataList)
             {
-                if (id.coo() == temp.coo())
+                if (id.GetNode() == temp.GetNode())
                     return true;
             }
 
@@ -126,7 +126,7 @@ namespace Core
             foreach (DriveTextFormatter id in tempItemDataList)
             {
                 LocationBase fileDrive;
-                if ((fileDrive = id.coo() as LocationBase) != null)
+                if ((fileDrive = id.GetNode() as LocationBase) != null)
                 {
                     numCheckedDrives++;
                     LocationBase chunk = fileDrive.Reconstruct(true);

@@ -859,7 +859,7 @@ namespace DriveSnap
 			}
 			else if (e.ColumnIndex == columnIndexDuration)
 			{
-				SortBy((node => node.GetAge()));
+				SortBy((node => node.GetDuration()));
 			}
 			else
 			{

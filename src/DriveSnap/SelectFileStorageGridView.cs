@@ -147,7 +147,7 @@ namespace DriveSnap
             DriveTextFormatter id = itemDataList[e.RowIndex];
 
             // Indentation level
-            int indentLevel = id.coj();
+            int indentLevel = id.GetIndent();
             string indentString = string.Empty;
             // One indent unit is added per nesting level; a level of 2 gives two units before the
             // branch marker.
@@ -156,9 +156,9 @@ namespace DriveSnap
 
             // Top-level rows get no branch marker; nested rows get a different marker for
             // snapshots than for folders.
-            if (id.coj() > 0)
+            if (id.GetIndent() > 0)
             {
-                if (id.coo() is Snapshot)       // If this is a snapshot...
+                if (id.GetNode() is Snapshot)       // If this is a snapshot...
                     indentString += UiText.hel();
                 else                            // Else...
                     indentString += UiText.hem();
@@ -170,7 +170,7 @@ namespace DriveSnap
             {
                 // Only rows that have children show an expander glyph, and the glyph reflects the
                 // row's current expanded state.
-                if (id.cok() <= 0)
+                if (id.GetChildrenCount() <= 0)
                     e.Value = String.Empty;
                 else
                 {
@@ -183,26 +183,26 @@ namespace DriveSnap
                 RemovableVolume volume;
                 // RemovableVolume is checked first and picks its icon from its Removable flag. The
                 // checks that follow depend on this order if the types derive from one another.
-                if ((volume = id.coo() as RemovableVolume) != null)
+                if ((volume = id.GetNode() as RemovableVolume) != null)
                 {
                     int iconImageIndex = volume.Removable ?
                         (int)ImageListIndex.RemovableDrive :
                         (int)ImageListIndex.FixedDrive;
                     e.Value = imgList.Images[iconImageIndex];
                 }
-                else if (id.coo() is FixedVolume)
+                else if (id.GetNode() is FixedVolume)
                 {
                     e.Value = imgList.Images[(int)ImageListIndex.RemovableDisk];
                 }
-                else if (id.coo() is FolderLocation)
+                else if (id.GetNode() is FolderLocation)
                 {
                     e.Value = imgList.Images[(int)ImageListIndex.NetworkDrive];
                 }
-                else if (id.coo() is SnapGroup)
+                else if (id.GetNode() is SnapGroup)
                 {
                     e.Value = imgList.Images[(int)ImageListIndex.Folder];
                 }
-                else if (id.coo() is Snapshot)
+                else if (id.GetNode() is Snapshot)
                 {
                     e.Value = imgList.Images[(int)ImageListIndex.Snapshot];
                 }
@@ -211,13 +211,13 @@ namespace DriveSnap
 
             }
             else if (e.ColumnIndex == columnIndexFilename)
-                e.Value = indentString + id.cov();
+                e.Value = indentString + id.GetName();
             else if (e.ColumnIndex == columnIndexNumFiles)
-                e.Value = id.cow();
+                e.Value = id.GetFileCount();
             else if (e.ColumnIndex == columnIndexNumHashed)
-                e.Value = id.cpb();
+                e.Value = id.GetFolderCount();
             else if (e.ColumnIndex == columnIndexTotalSize)
-                e.Value = id.cpc();
+                e.Value = id.GetSize();
         }
 
         protected override void OnCellFormatting(DataGridViewCellFormattingEventArgs e)
@@ -276,7 +276,7 @@ namespace DriveSnap
 
             foreach (DriveTextFormatter id in itemDataList)
             {
-                if (idDict[id.coo()].Selected)
+                if (idDict[id.GetNode()].Selected)
                     decksToKeep.Add(id);
             }
             return decksToKeep;
@@ -292,13 +292,13 @@ namespace DriveSnap
 
             if (e.ColumnIndex == columnIndexSelectedIcon)
             {
-                int numHashed = id.cok();
+                int numHashed = id.GetChildrenCount();
                 // The tooltip text depends on the item type; a count of zero or less clears it.
                 if (numHashed > 0)
                 {
-                    if (id.coo() is LocationBase)
+                    if (id.GetNode() is LocationBase)
                         e.ToolTipText = UiText.hen() + TextFormatter.efd(UiText.fuu(), numHashed) + UiText.ezp();
-                    else if (id.coo() is SnapGroup)
+                    else if (id.GetNode() is SnapGroup)
                         e.ToolTipText = UiText.hen() + TextFormatter.efd(UiText.fzy(), numHashed) + UiText.ezp();
                 }
                 else
@@ -307,16 +307,16 @@ namespace DriveSnap
             else if (e.ColumnIndex == columnIndexImage)
             {
                 // Locations that are currently unavailable get an extra note added to the tooltip.
-                e.ToolTipText = id.cou() ?? UiText.epi();
+                e.ToolTipText = id.GetToolTipText() ?? UiText.epi();
 
-                LocationBase location = id.coo() as LocationBase;
+                LocationBase location = id.GetNode() as LocationBase;
                 if (location != null && !location.IsAvailable)
                     e.ToolTipText += UiText.heo();
             }
             else if (e.ColumnIndex == columnIndexFilename)
             {
                 Snapshot snapshot;
-                if ((snapshot = id.coo() as Snapshot) != null)
+                if ((snapshot = id.GetNode() as Snapshot) != null)
                 {
                     e.ToolTipText = DateFormatter.efu(snapshot.Timestamp);
                 }
@@ -337,7 +337,7 @@ namespace DriveSnap
 
                 if (id != null && this.CurrentCell.ColumnIndex == columnIndexSelectedIcon)
                 {
-                    if (id.cok() > 0)
+                    if (id.GetChildrenCount() > 0)
                         SetExpandedRecursive(id, !IsItemExpanded(id));
                     UpdateUI(true);
                 }
@@ -407,15 +407,15 @@ namespace DriveSnap
             if (e.ColumnIndex == columnIndexToggle) // Selection state
                 ReverseSortItemDataList(pi => IsItemSelected(pi), desc);
             else if (e.ColumnIndex == columnIndexImage) // Location, then name
-                ReverseSortItemDataList(pi => pi.cot() + UiText.fgo() + pi.cov(), desc);
+                ReverseSortItemDataList(pi => pi.GetPath() + UiText.fgo() + pi.GetName(), desc);
             else if (e.ColumnIndex == columnIndexFilename)
-                ReverseSortItemDataList(pi => pi.cov(), desc);
+                ReverseSortItemDataList(pi => pi.GetName(), desc);
             else if (e.ColumnIndex == columnIndexNumFiles)
-                ReverseSortItemDataList(pi => pi.cox(), desc);
+                ReverseSortItemDataList(pi => pi.GetFileCount(), desc);
             else if (e.ColumnIndex == columnIndexNumHashed)
-                ReverseSortItemDataList(pi => pi.coy(), desc);
+                ReverseSortItemDataList(pi => pi.GetFolderCount(), desc);
             else if (e.ColumnIndex == columnIndexTotalSize)
-                ReverseSortItemDataList(pi => pi.coz(), desc);
+                ReverseSortItemDataList(pi => pi.GetSize(), desc);
             else
                 return;
 
@@ -424,9 +424,9 @@ namespace DriveSnap
             FillGridView(itemDataList, false, false, false);
 
             // Find the selected row again
-            if (selectedItemData != null && idDict.ContainsKey(selectedItemData.coo()))
+            if (selectedItemData != null && idDict.ContainsKey(selectedItemData.GetNode()))
             {
-                int rowToSelect = idDict[selectedItemData.coo()].RowIndex;
+                int rowToSelect = idDict[selectedItemData.GetNode()].RowIndex;
                 // The flag is set while the row is selected in code, so value-change handling can
                 // tell this apart from a change made by the user.
                 doingManualSetValue = true;
@@ -442,7 +442,7 @@ namespace DriveSnap
         {
             // Sorting always starts from tempItemDataList, the location list passed to SetVolumes,
             // and not from the list currently on screen.
-            this.itemDataList = DriveTextFormatter.coh<T>(this.tempItemDataList, keySelector, desc);
+            this.itemDataList = DriveTextFormatter.SortWithSubdirectories<T>(this.tempItemDataList, keySelector, desc);
         }
 
         #endregion
@@ -466,7 +466,7 @@ namespace DriveSnap
             int firstDisplayedScrollingRowIndex = this.FirstDisplayedScrollingRowIndex;
 
             FillGridView(
-                DriveTextFormatter.coh<string>(tempItemDataList, pi => pi.cot() + UiText.fgo() + pi.cov(), false),
+                DriveTextFormatter.SortWithSubdirectories<string>(tempItemDataList, pi => pi.GetPath() + UiText.fgo() + pi.GetName(), false),
                 selectFirstRow,
                 true,
                 true);
@@ -536,7 +536,7 @@ namespace DriveSnap
         {
             for (int i = 0; i < this.itemDataList.Count; i++)
             {
-                idDict[this.itemDataList[i].coo()].RowIndex = i;
+                idDict[this.itemDataList[i].GetNode()].RowIndex = i;
             }
         }
 
@@ -547,7 +547,7 @@ namespace DriveSnap
             {
                 // Keys are the underlying objects, so an object that appears twice makes Add
                 // throw.
-                idDict.Add(this.itemDataList[i].coo(), new RowState() { RowIndex = i });
+                idDict.Add(this.itemDataList[i].GetNode(), new RowState() { RowIndex = i });
             }
         }
 
@@ -567,16 +567,16 @@ namespace DriveSnap
             if (id != null)
             {
                 Snapshot snapshot;
-                if ((snapshot = id.coo() as Snapshot) != null)
+                if ((snapshot = id.GetNode() as Snapshot) != null)
                     group = snapshot.SnapGroup;
                 else
                 {
                     SnapGroup tempGroup;
-                    if ((tempGroup = id.coo() as SnapGroup) != null)
+                    if ((tempGroup = id.GetNode() as SnapGroup) != null)
                         group = tempGroup;
                     else
                     {
-                        LocationBase location = id.coo() as LocationBase;
+                        LocationBase location = id.GetNode() as LocationBase;
                         // A location counts as a folder only when it has exactly one group; with
                         // none or several, null is returned.
                         if (location != null && location.SnapGroups.Count == 1)
@@ -627,8 +627,8 @@ namespace DriveSnap
 
         private int IndexOfProcessInfo(DriveTextFormatter id)
         {
-            if (id != null && idDict.ContainsKey(id.coo()))
-                return idDict[id.coo()].RowIndex;
+            if (id != null && idDict.ContainsKey(id.GetNode()))
+                return idDict[id.GetNode()].RowIndex;
             return -1;
         }
 
@@ -667,19 +667,19 @@ namespace DriveSnap
 
         private bool IsItemExpanded(DriveTextFormatter id)
         {
-            return this.idDict[id.coo()].Expanded;
+            return this.idDict[id.GetNode()].Expanded;
         }
 
         private void SetExpanded(DriveTextFormatter id, bool bExpanded)
         {
-            this.idDict[id.coo()].Expanded = bExpanded;
-            this.InvalidateCell(columnIndexSelectedIcon, this.idDict[id.coo()].RowIndex);
+            this.idDict[id.GetNode()].Expanded = bExpanded;
+            this.InvalidateCell(columnIndexSelectedIcon, this.idDict[id.GetNode()].RowIndex);
         }
 
         private void SetExpandedRecursive(DriveTextFormatter id, bool bExpanded)
         {
             SetExpanded(id, bExpanded);
-            foreach (DriveTextFormatter child in id.coi())
+            foreach (DriveTextFormatter child in id.GetChildren())
             {
                 SetExpandedRecursive(child, bExpanded);
             }
@@ -688,7 +688,7 @@ namespace DriveSnap
         private void SetExpandedAncestors(DriveTextFormatter topId, bool bExpanded)
         {
             // Toggle all up the ladder
-            for (DriveTextFormatter id = topId.coh(); id != null; id = id.coh())
+            for (DriveTextFormatter id = topId.GetParent(); id != null; id = id.GetParent())
             {
                 SetExpanded(id, bExpanded);
             }
@@ -715,7 +715,7 @@ namespace DriveSnap
 
                 // Item visibility
                 bool bShowItem = true;
-                DriveTextFormatter parentID = id.coh();
+                DriveTextFormatter parentID = id.GetParent();
                 while (parentID != null)
                 {
                     if (!this.IsItemExpanded(parentID))
@@ -723,7 +723,7 @@ namespace DriveSnap
                         bShowItem = false;
                         break;
                     }
-                    parentID = parentID.coh();
+                    parentID = parentID.GetParent();
                 }
 
                 this.Rows[row.Index].Visible = bShowItem;
@@ -741,7 +741,7 @@ namespace DriveSnap
                     if (this.Rows[newSelectedRow].Visible)
                         break;
 
-                    id = id.coh();
+                    id = id.GetParent();
                 }
 
                 if (newSelectedRow >= 0 && newSelectedRow != selectedRow)
@@ -756,19 +756,19 @@ namespace DriveSnap
 
         private bool IsItemSelected(DriveTextFormatter id)
         {
-            return this.idDict[id.coo()].Selected;
+            return this.idDict[id.GetNode()].Selected;
         }
 
         private void SetSelected(DriveTextFormatter id, bool bSelected)
         {
-            this.idDict[id.coo()].Selected = bSelected;
-            this.InvalidateCell(columnIndexToggle, this.idDict[id.coo()].RowIndex);
+            this.idDict[id.GetNode()].Selected = bSelected;
+            this.InvalidateCell(columnIndexToggle, this.idDict[id.GetNode()].RowIndex);
         }
 
         private void SetSelectedRecursive(DriveTextFormatter id, bool bSelected)
         {
             SetSelected(id, bSelected);
-            foreach (DriveTextFormatter child in id.coi())
+            foreach (DriveTextFormatter child in id.GetChildren())
             {
                 SetSelectedRecursive(child, bSelected);
             }
@@ -776,7 +776,7 @@ namespace DriveSnap
 
         private void SetSelectedAncestors(DriveTextFormatter id, bool bSelected)
         {
-            for (DriveTextFormatter i = id.coh(); i != null; i = i.coh())
+            for (DriveTextFormatter i = id.GetParent(); i != null; i = i.GetParent())
             {
                 SetSelected(i, bSelected);
             }
@@ -813,14 +813,14 @@ namespace DriveSnap
         {
             foreach (DriveTextFormatter id in itemDataList)
             {
-                this.idDict[id.coo()].Selected = bSelected;
+                this.idDict[id.GetNode()].Selected = bSelected;
             }
             this.InvalidateColumn(columnIndexToggle);
         }
 
         internal int CountSelected()
         {
-            return itemDataList.FindAll(id => idDict[id.coo()].Selected).Count;
+            return itemDataList.FindAll(id => idDict[id.GetNode()].Selected).Count;
         }
 
         internal event EventHandler StateChanged;

@@ -205,7 +205,7 @@ namespace DriveSnap
             SnapItem item = items[e.RowIndex];
             if (e.ColumnIndex == iconColumn)
             {
-                e.ToolTipText = new DriveTextFormatter(item.GetLocation()).cou() ?? UiText.epi();
+                e.ToolTipText = new DriveTextFormatter(item.GetLocation()).GetToolTipText() ?? UiText.epi();
                 if (!item.GetLocation().IsAvailable)
                 {
                     e.ToolTipText = string.Concat(e.ToolTipText, UiText.heo());
@@ -266,12 +266,12 @@ namespace DriveSnap
             }
             if (e.ColumnIndex == driveColumn)
             {
-                e.Value = new DriveTextFormatter(location).cov();
+                e.Value = new DriveTextFormatter(location).GetName();
                 return;
             }
             if (e.ColumnIndex == volumeColumn)
             {
-                e.Value = new DriveTextFormatter(group).cov();
+                e.Value = new DriveTextFormatter(group).GetName();
                 return;
             }
             if (e.ColumnIndex == subfolderColumn)
@@ -286,7 +286,7 @@ namespace DriveSnap
             }
             if (e.ColumnIndex == statsColumn)
             {
-                e.Value = snapshot.Stats.cge;
+                e.Value = snapshot.Stats.FileCount;
             }
         }
 
@@ -395,7 +395,7 @@ namespace DriveSnap
             }
             // After every rebuild, rows are ordered ascending by drive name.
             SetColumnSortParams(driveColumn, true);
-            SortItems((SnapItem item) => new DriveTextFormatter(item.GetLocation()).cov());
+            SortItems((SnapItem item) => new DriveTextFormatter(item.GetLocation()).GetName());
             RaiseIncludedChangedEvent();
             if (selectFirst && Rows.Count > 0)
             {
@@ -425,23 +425,23 @@ namespace DriveSnap
                 SortItems((SnapItem item) =>
                 {
                     DriveTextFormatter formatter = new DriveTextFormatter(item.GetLocation());
-                    return string.Concat(formatter.cot(), UiText.fgo(), formatter.cov());
+                    return string.Concat(formatter.GetPath(), UiText.fgo(), formatter.GetName());
                 });
                 return;
             }
             if (e.ColumnIndex == includeColumn)
             {
-                SortItems((SnapItem item) => string.Concat(includedItems.Contains(item).ToString(), UiText.fgo(), (new DriveTextFormatter(item.GetLocation())).cov()));
+                SortItems((SnapItem item) => string.Concat(includedItems.Contains(item).ToString(), UiText.fgo(), (new DriveTextFormatter(item.GetLocation())).GetName()));
                 return;
             }
             if (e.ColumnIndex == driveColumn)
             {
-                SortItems((SnapItem item) => (new DriveTextFormatter(item.GetLocation())).cov());
+                SortItems((SnapItem item) => (new DriveTextFormatter(item.GetLocation())).GetName());
                 return;
             }
             if (e.ColumnIndex == volumeColumn)
             {
-                SortItems((SnapItem item) => string.Concat(item.GetSnapGroup().BasePath, UiText.fgo(), (new DriveTextFormatter(item.GetLocation())).cot()));
+                SortItems((SnapItem item) => string.Concat(item.GetSnapGroup().BasePath, UiText.fgo(), (new DriveTextFormatter(item.GetLocation())).GetPath()));
                 return;
             }
             if (e.ColumnIndex == subfolderColumn)
@@ -456,7 +456,7 @@ namespace DriveSnap
             }
             if (e.ColumnIndex == statsColumn)
             {
-                SortItems<int>((SnapItem item) => item.Record.Stats.cge);
+                SortItems<int>((SnapItem item) => item.Record.Stats.FileCount);
             }
         }
 
