@@ -39,7 +39,7 @@ namespace DriveSnap.Tests
 		/// </summary>
 		private static void ClickMenu(FileStorageGridView grid, object node, string item)
 		{
-			int row = grid.EnsureNodeVisible(node is Snapshot s ? new DriveTextFormatter(s) : node is SnapGroup g ? new DriveTextFormatter(g) : new DriveTextFormatter((LocationBase)node));
+			int row = grid.EnsureNodeVisible(node is Snapshot s ? new StorageNode(s) : node is SnapGroup g ? new StorageNode(g) : new StorageNode((LocationBase)node));
 			const BindingFlags Hidden = BindingFlags.NonPublic | BindingFlags.Instance;
 			typeof(FileStorageGridView).GetMethod("OnCellMouseClick", Hidden).Invoke(grid, new object[] { new DataGridViewCellMouseEventArgs(2, row, 0, 0, new MouseEventArgs(MouseButtons.Right, 1, 0, 0, 0)) });
 			ContextMenuStrip menu = (ContextMenuStrip)typeof(FileStorageGridView).GetField("contextMenuSnapshot", Hidden).GetValue(grid);

@@ -15,10 +15,10 @@ namespace Core
     /// </summary>
     internal class ExportJob : Job
     {
-        private List<DriveTextFormatter> tempItemDataList;
+        private List<StorageNode> tempItemDataList;
 
 
-        internal void Start(List<DriveTextFormatter> itemDataList, string dirpath)
+        internal void Start(List<StorageNode> itemDataList, string dirpath)
         {
             this.tempItemDataList = itemDataList;
             this.location = dirpath;
@@ -29,9 +29,9 @@ namespace Core
         /// Entries are matched by reference on the wrapped object, so the copies built in GetData
         /// never match; only the original objects do.
         /// </summary>
-        bool isItemInList(DriveTextFormatter id)
+        bool isItemInList(StorageNode id)
         {
-            foreach (DriveTextFormatter temp in tempItemDataList)
+            foreach (StorageNode temp in tempItemDataList)
             {
                 if (id.GetNode() == temp.GetNode())
                     return true;
@@ -123,7 +123,7 @@ namespace Core
 
             hashedFilePathList = new List<string>();
             numCheckedDrives = numCheckedDecks = numHashed = 0;
-            foreach (DriveTextFormatter id in tempItemDataList)
+            foreach (StorageNode id in tempItemDataList)
             {
                 LocationBase fileDrive;
                 if ((fileDrive = id.GetNode() as LocationBase) != null)
@@ -134,7 +134,7 @@ namespace Core
                     chunk.SnapGroups = new List<SnapGroup>();
                     foreach (SnapGroup fr in fileDrive.SnapGroups)
                     {
-                        if (isItemInList(new DriveTextFormatter(fr)))
+                        if (isItemInList(new StorageNode(fr)))
                         {
                             numCheckedDecks++;
                             SnapGroup file = new SnapGroup(fr.Serialize(true));
@@ -143,7 +143,7 @@ namespace Core
                             file.Snapshots = new List<Snapshot>();
                             foreach (Snapshot fi in fr.Snapshots)
                             {
-                                if (isItemInList(new DriveTextFormatter(fi)))
+                                if (isItemInList(new StorageNode(fi)))
                                 {
                                     numHashed++;
                                     file.Snapshots.Add(fi);

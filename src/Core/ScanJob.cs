@@ -152,7 +152,7 @@ namespace Core
                 {
                     break;
                 }
-                EventVariables variables = new EventVariables(snapshot);
+                SnapshotVariables variables = new SnapshotVariables(snapshot);
                 // Snapshot-level pre-filter: file variables give Unknown, so only a rule that is
                 // surely False skips the snapshot.
                 if (condition.EvaluateTri(variables).Value != TriState.TriStateValue.False)

@@ -62,12 +62,12 @@ namespace DriveSnap
 		private EventHandler propertiesRequested;
 		private EventHandler refreshRequested;
 		private EventHandler<SnapshotEventArgs> snapshotOpened;
-		private DriveTextFormatter selectedNode;
+		private StorageNode selectedNode;
 		private bool selectionChangedFlagDisable;
 		private EventHandler<NodeEventArgs> selectionChanged;
 
 		private List<LocationBase> rootGroups = new List<LocationBase>();
-		private List<DriveTextFormatter> storageNodes = new List<DriveTextFormatter>();
+		private List<StorageNode> storageNodes = new List<StorageNode>();
 		/// <summary>
 		/// Maps each underlying node object (not its wrapper) to its row index. A freshly built
 		/// wrapper around the same group, location or snapshot therefore finds the existing row.
@@ -391,7 +391,7 @@ namespace DriveSnap
 				if (e.RowIndex >= 0)
 				{
 					int rowIndex = e.RowIndex;
-					DriveTextFormatter currentItem = storageNodes[rowIndex];
+					StorageNode currentItem = storageNodes[rowIndex];
 					// A click toggles only this node's check state. Visibility of the rows below
 					// it is then recomputed.
 					currentItem.SetChecked(!currentItem.IsChecked());
@@ -402,7 +402,7 @@ namespace DriveSnap
 
 		internal void CheckAllRows(bool checkAll)
 		{
-			foreach (DriveTextFormatter cell in storageNodes)
+			foreach (StorageNode cell in storageNodes)
 			{
 				cell.SetChildrenChecked(checkAll);
 			}
@@ -437,9 +437,9 @@ namespace DriveSnap
 			int currentColumnIndex = CurrentCell != null ? CurrentCell.ColumnIndex : -1;
 			foreach (DataGridViewRow dataGridViewRow in Rows)
 			{
-				DriveTextFormatter list = storageNodes[dataGridViewRow.Index];
+				StorageNode list = storageNodes[dataGridViewRow.Index];
 				bool visibile = true;
-				DriveTextFormatter walk = null;
+				StorageNode walk = null;
 				for (walk = list.GetParent(); walk != null; walk = walk.GetParent())
 				{
 					if (!walk.IsChecked())
@@ -452,7 +452,7 @@ namespace DriveSnap
 			}
 			if (currentRowIndex >= 0 && (!Rows[currentRowIndex].Visible))
 			{
-				DriveTextFormatter currentItem = storageNodes[currentRowIndex];
+				StorageNode currentItem = storageNodes[currentRowIndex];
 				int newCurrentIndex = -1;
 				// Climbs from the hidden current node towards the root until it reaches a visible
 				// row. A root row has no parent, so it is always visible, which makes the root the
@@ -473,9 +473,9 @@ namespace DriveSnap
 			RefreshNameColumn();
 		}
 
-		internal DriveTextFormatter GetCurrentNode()
+		internal StorageNode GetCurrentNode()
 		{
-			DriveTextFormatter currentItem = null;
+			StorageNode currentItem = null;
 			if (CurrentRow != null && CurrentRow.Index >= 0 && CurrentRow.Index < storageNodes.Count)
 			{
 				currentItem = storageNodes[CurrentRow.Index];
@@ -487,7 +487,7 @@ namespace DriveSnap
 		{
 			if (CheckCellCoords(e.RowIndex, e.ColumnIndex))
 			{
-				DriveTextFormatter currentItem = storageNodes[e.RowIndex];
+				StorageNode currentItem = storageNodes[e.RowIndex];
 				if (e.ColumnIndex == columnIndexCheck)
 				{
 					int childrenCount = currentItem.GetChildrenCount();
@@ -554,7 +554,7 @@ namespace DriveSnap
 			}
 			if (e.RowIndex >= 0 && storageNodes.Count > e.RowIndex)
 			{
-				DriveTextFormatter currentItem = GetCurrentNode();
+				StorageNode currentItem = GetCurrentNode();
 				if (currentItem != null)
 				{
 					if (currentItem.GetNode() is Snapshot snapshot)
@@ -589,7 +589,7 @@ namespace DriveSnap
 			if (CheckCellCoords(e.RowIndex, e.ColumnIndex))
 			{
 				DataGridViewCell cell = Rows[e.RowIndex].Cells[e.ColumnIndex];
-				DriveTextFormatter currentItem = storageNodes[e.RowIndex];
+				StorageNode currentItem = storageNodes[e.RowIndex];
 				int indent = currentItem.GetIndent();
 				string prefix = string.Empty;
 				// Example: an indent of 2 gives two tab indents, followed by the folder indent for
@@ -727,7 +727,7 @@ namespace DriveSnap
 				RefreshNameColumn();
 			}
 
-			int rowIndex = GetTreeNodeIndex(new DriveTextFormatter(group));
+			int rowIndex = GetTreeNodeIndex(new StorageNode(group));
 			if (rowIndex >= 0)
 			{
 				InvalidateRow(rowIndex);
@@ -743,7 +743,7 @@ namespace DriveSnap
 					return;
 				}
 
-				DriveTextFormatter storageNode = storageNodes[e.RowIndex];
+				StorageNode storageNode = storageNodes[e.RowIndex];
 				DataGridViewCell dataGridViewCell = Rows[e.RowIndex].Cells[e.ColumnIndex];
 				LocationBase location = storageNode.GetRoot().GetNode() as LocationBase;
 				// Every row under an unavailable location uses the unavailable color, which takes
@@ -820,7 +820,7 @@ namespace DriveSnap
 			// of the method.
 			SuspendDrawing();
 			base.OnColumnHeaderMouseClick(e);
-			DriveTextFormatter storageNode = null;
+			StorageNode storageNode = null;
 			int columnIndex = -1;
 			if (CurrentRow != null && CurrentRow.Index >= 0 && CurrentRow.Index < storageNodes.Count)
 			{
@@ -883,11 +883,11 @@ namespace DriveSnap
 			ResumeDrawing(true);
 		}
 
-		private void SortBy<T>(Func<DriveTextFormatter, T> keySelector)
+		private void SortBy<T>(Func<StorageNode, T> keySelector)
 		{
 			// SortWithSubdirectories takes a descending flag, hence the negation of Ascending.
 			// Children stay grouped under their parent.
-			storageNodes = DriveTextFormatter.SortWithSubdirectories(rootGroups, keySelector, !sortParams.Ascending);
+			storageNodes = StorageNode.SortWithSubdirectories(rootGroups, keySelector, !sortParams.Ascending);
 		}
 
 		internal void RefreshAllCells()
@@ -936,7 +936,7 @@ namespace DriveSnap
 		/// OnCellValueNeeded. Unless resetColumnOrder is true, the list argument is ignored and the
 		/// already sorted storageNodes is shown. SortBy must therefore run first.
 		/// </summary>
-		private void DisplayListSorted(List<DriveTextFormatter> list, bool selectFirstIndex = true, bool updateSortOrderIndex = true, bool resetColumnOrder = false)
+		private void DisplayListSorted(List<StorageNode> list, bool selectFirstIndex = true, bool updateSortOrderIndex = true, bool resetColumnOrder = false)
 		{
 			SuspendDrawing();
 			ClearTreeNodes(string.Empty);
@@ -985,8 +985,8 @@ namespace DriveSnap
 			// The scroll position and current node are captured before DisplayListSorted clears
 			// the rows, so they can be restored afterwards.
 			int currentRow = FirstDisplayedScrollingRowIndex;
-			DriveTextFormatter storageNode = GetCurrentNode();
-			DisplayListSorted(DriveTextFormatter.SortWithSubdirectories(rootGroups, node => node.GetPath() + UiText.SortKeySeparator + node.GetName(), false), selectFirstIndex, true, true);
+			StorageNode storageNode = GetCurrentNode();
+			DisplayListSorted(StorageNode.SortWithSubdirectories(rootGroups, node => node.GetPath() + UiText.SortKeySeparator + node.GetName(), false), selectFirstIndex, true, true);
 
 			if (!selectFirstIndex)
 			{
@@ -1019,7 +1019,7 @@ namespace DriveSnap
 		{
 			if (!selectionChangedFlagDisable)
 			{
-				DriveTextFormatter node = GetCurrentNode();
+				StorageNode node = GetCurrentNode();
 				if (node != null)
 				{
 					// This is a reference comparison of wrappers, so the event fires only when the
@@ -1042,7 +1042,7 @@ namespace DriveSnap
 			base.OnKeyDown(e);
 			if ((e.KeyCode == Keys.Space) && (CurrentCell != null) && (CurrentCell.ColumnIndex == columnIndexCheck) && CheckCellCoords(CurrentCell.RowIndex, CurrentCell.ColumnIndex))
 			{
-				DriveTextFormatter currentItem = GetCurrentNode();
+				StorageNode currentItem = GetCurrentNode();
 				if (currentItem != null)
 				{
 					if (currentItem.GetChildrenCount() > 0)
@@ -1070,7 +1070,7 @@ namespace DriveSnap
 					}
 					else if (e.ColumnIndex == columnIndexPath || e.ColumnIndex == indexIndex)
 					{
-						DriveTextFormatter currentItem = GetCurrentNode();
+						StorageNode currentItem = GetCurrentNode();
 						if (currentItem != null)
 						{
 							// The Update item is removed and then reinserted as the third item, so
@@ -1111,7 +1111,7 @@ namespace DriveSnap
 		internal SnapGroup GetSelectedFolder()
 		{
 			SnapGroup snapGroup = null;
-			DriveTextFormatter currentItem = GetCurrentNode();
+			StorageNode currentItem = GetCurrentNode();
 			if (currentItem != null)
 			{
 				if (currentItem.GetNode() is Snapshot snapshot)
@@ -1139,13 +1139,13 @@ namespace DriveSnap
 		/// is the first among its siblings, the parent is returned instead (null for a first root).
 		/// Returns null when nothing is current.
 		/// </summary>
-		internal DriveTextFormatter FindNextNode()
+		internal StorageNode FindNextNode()
 		{
-			DriveTextFormatter parentItem = null;
-			DriveTextFormatter currentItem = GetCurrentNode();
+			StorageNode parentItem = null;
+			StorageNode currentItem = GetCurrentNode();
 			if (currentItem != null)
 			{
-				foreach (DriveTextFormatter list in storageNodes)
+				foreach (StorageNode list in storageNodes)
 				{
 					// Two nodes are siblings when both are roots or when both parents wrap the
 					// same node object.
@@ -1171,7 +1171,7 @@ namespace DriveSnap
 		/// Returns the row index, or -1 when the node has no row, in which case nothing is changed.
 		/// A hidden row is expanded through its node and then selected.
 		/// </summary>
-		internal int EnsureNodeVisible(DriveTextFormatter target)
+		internal int EnsureNodeVisible(StorageNode target)
 		{
 			int index = GetTreeNodeIndex(target);
 			if (index >= 0)
@@ -1188,20 +1188,20 @@ namespace DriveSnap
 
 		internal int EnsureGroupVisible(LocationBase target)
 		{
-			return EnsureNodeVisible(new DriveTextFormatter(target));
+			return EnsureNodeVisible(new StorageNode(target));
 		}
 
 		internal int EnsureFolderVisible(SnapGroup target)
 		{
-			return EnsureNodeVisible(new DriveTextFormatter(target));
+			return EnsureNodeVisible(new StorageNode(target));
 		}
 
 		internal int EnsureSnapshotVisible(Snapshot target)
 		{
-			return EnsureNodeVisible(new DriveTextFormatter(target));
+			return EnsureNodeVisible(new StorageNode(target));
 		}
 
-		private int GetTreeNodeIndex(DriveTextFormatter target)
+		private int GetTreeNodeIndex(StorageNode target)
 		{
 			if ((target != null) && treeNodeMap.ContainsKey(target.GetNode()))
 			{
@@ -1233,7 +1233,7 @@ namespace DriveSnap
 
 		private void RaiseSelectionChanged(NodeEventArgs e) => selectionChanged?.Invoke(this, e);
 
-		private void RaiseSelectionChanged(DriveTextFormatter e) => RaiseSelectionChanged(new NodeEventArgs(e));
+		private void RaiseSelectionChanged(StorageNode e) => RaiseSelectionChanged(new NodeEventArgs(e));
 
 		/// <summary>
 		/// Repaints only the rows of running groups, so their highlight and reference counts
@@ -1247,7 +1247,7 @@ namespace DriveSnap
 				{
 					if (group.IsRunning)
 					{
-						int rowIndex = GetTreeNodeIndex(new DriveTextFormatter(group));
+						int rowIndex = GetTreeNodeIndex(new StorageNode(group));
 						if (rowIndex >= 0)
 						{
 							InvalidateRow(rowIndex);

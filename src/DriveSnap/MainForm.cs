@@ -170,13 +170,13 @@ namespace DriveSnap
 		/// <summary>
 		/// Selects a location, folder or snapshot in the catalogue.
 		/// </summary>
-		internal void ShowView(DriveTextFormatter node)
+		internal void ShowView(StorageNode node)
 		{
 			this.storageGrid.EnsureNodeVisible(node);
 			this.Activate();
 		}
 
-		internal void cvh(DriveTextFormatter node)
+		internal void cvh(StorageNode node)
 		{
 			this.ShowView(node);
 		}
@@ -266,7 +266,7 @@ namespace DriveSnap
 
 		private void CopySelectedPath(object sender, EventArgs e)
 		{
-			DriveTextFormatter node = this.storageGrid.GetCurrentNode();
+			StorageNode node = this.storageGrid.GetCurrentNode();
 			if (node != null)
 			{
 				Clipboard.SetText(node.GetPath());
@@ -275,7 +275,7 @@ namespace DriveSnap
 
 		private void DeleteSelected(object sender, EventArgs e)
 		{
-			DriveTextFormatter node = this.storageGrid.GetCurrentNode();
+			StorageNode node = this.storageGrid.GetCurrentNode();
 			if (node == null || !this.cvh(this, UiText.MainDeleteConfirm() + node.GetName()))
 			{
 				return;

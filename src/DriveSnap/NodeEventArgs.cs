@@ -5,14 +5,14 @@ namespace DriveSnap
 {
     internal class NodeEventArgs : EventArgs
     {
-        private readonly DriveTextFormatter node;
+        private readonly StorageNode node;
 
-        internal NodeEventArgs(DriveTextFormatter node)
+        internal NodeEventArgs(StorageNode node)
         {
             this.node = node;
         }
 
-        internal DriveTextFormatter GetNode()
+        internal StorageNode GetNode()
         {
             return node;
         }

@@ -99,9 +99,9 @@ namespace DriveSnap
             AutoSizeNameColumn();
         }
 
-        internal DriveTextFormatter GetCurrentEntry()
+        internal StorageNode GetCurrentEntry()
         {
-            DriveTextFormatter id = null;
+            StorageNode id = null;
 
             // The current row can lag behind a rebuilt list, so the index is checked against
             // itemDataList before it is used; null means no usable row.
@@ -144,7 +144,7 @@ namespace DriveSnap
                 return;
 
             DataGridViewCell cell = this.Rows[e.RowIndex].Cells[e.ColumnIndex];
-            DriveTextFormatter id = itemDataList[e.RowIndex];
+            StorageNode id = itemDataList[e.RowIndex];
 
             // Indentation level
             int indentLevel = id.GetIndent();
@@ -228,7 +228,7 @@ namespace DriveSnap
                 if (!IsValidItemDataAtIndex(e.RowIndex, e.ColumnIndex))
                     return;
 
-                DriveTextFormatter id = itemDataList[e.RowIndex];
+                StorageNode id = itemDataList[e.RowIndex];
                 DataGridViewCell cell = this.Rows[e.RowIndex].Cells[e.ColumnIndex];
 
                 // Change the color of the cell text but only if cell isn't the expander
@@ -270,11 +270,11 @@ namespace DriveSnap
         /// Returns the selected entries in the current display order; each entry must have a
         /// RowState in idDict or the lookup throws.
         /// </summary>
-        internal List<DriveTextFormatter> GetCheckedItemData()
+        internal List<StorageNode> GetCheckedItemData()
         {
-            List<DriveTextFormatter> decksToKeep = new List<DriveTextFormatter>();
+            List<StorageNode> decksToKeep = new List<StorageNode>();
 
-            foreach (DriveTextFormatter id in itemDataList)
+            foreach (StorageNode id in itemDataList)
             {
                 if (idDict[id.GetNode()].Selected)
                     decksToKeep.Add(id);
@@ -287,7 +287,7 @@ namespace DriveSnap
             if (!IsValidItemDataAtIndex(e.RowIndex, e.ColumnIndex))
                 return;
 
-            DriveTextFormatter id = itemDataList[e.RowIndex];
+            StorageNode id = itemDataList[e.RowIndex];
             DataGridViewCell cell = this.Rows[e.RowIndex].Cells[e.ColumnIndex];
 
             if (e.ColumnIndex == columnIndexSelectedIcon)
@@ -333,7 +333,7 @@ namespace DriveSnap
                 this.CurrentCell != null &&
                 IsValidItemDataAtIndex(this.CurrentCell.RowIndex, this.CurrentCell.ColumnIndex))
             {
-                DriveTextFormatter id = this.GetCurrentEntry();
+                StorageNode id = this.GetCurrentEntry();
 
                 if (id != null && this.CurrentCell.ColumnIndex == columnIndexSelectedIcon)
                 {
@@ -353,7 +353,7 @@ namespace DriveSnap
             // A negative row index is a header click and is ignored.
             if (rowIndex >= 0)
             {
-                DriveTextFormatter id = itemDataList[rowIndex];
+                StorageNode id = itemDataList[rowIndex];
 
                 if (e.ColumnIndex == columnIndexSelectedIcon)
                     ToggleExpanded(id);
@@ -390,7 +390,7 @@ namespace DriveSnap
 
             // The current entry and column are saved before sorting so the same item can be
             // selected again at its new row.
-            DriveTextFormatter selectedItemData = null;
+            StorageNode selectedItemData = null;
             int currentColumnIndex = -1;
             if (this.CurrentRow != null &&
                 this.CurrentRow.Index >= 0 &&
@@ -438,11 +438,11 @@ namespace DriveSnap
             this.UpdateUI(true);
         }
 
-        private void ReverseSortItemDataList<T>(Func<DriveTextFormatter, T> keySelector, bool desc)
+        private void ReverseSortItemDataList<T>(Func<StorageNode, T> keySelector, bool desc)
         {
             // Sorting always starts from tempItemDataList, the location list passed to SetVolumes,
             // and not from the list currently on screen.
-            this.itemDataList = DriveTextFormatter.SortWithSubdirectories<T>(this.tempItemDataList, keySelector, desc);
+            this.itemDataList = StorageNode.SortWithSubdirectories<T>(this.tempItemDataList, keySelector, desc);
         }
 
         #endregion
@@ -466,7 +466,7 @@ namespace DriveSnap
             int firstDisplayedScrollingRowIndex = this.FirstDisplayedScrollingRowIndex;
 
             FillGridView(
-                DriveTextFormatter.SortWithSubdirectories<string>(tempItemDataList, pi => pi.GetPath() + UiText.fgo() + pi.GetName(), false),
+                StorageNode.SortWithSubdirectories<string>(tempItemDataList, pi => pi.GetPath() + UiText.fgo() + pi.GetName(), false),
                 selectFirstRow,
                 true,
                 true);
@@ -490,7 +490,7 @@ namespace DriveSnap
             this.ResumeDrawing(true);
         }
 
-        private void FillGridView(List<DriveTextFormatter> entryList, bool selectFirstRow = true, bool autoSizeNameColumn = true, bool resetState = false)
+        private void FillGridView(List<StorageNode> entryList, bool selectFirstRow = true, bool autoSizeNameColumn = true, bool resetState = false)
         {
             this.SuspendDrawing();
 
@@ -563,7 +563,7 @@ namespace DriveSnap
         {
             SnapGroup group = null;
 
-            DriveTextFormatter id = this.GetCurrentEntry();
+            StorageNode id = this.GetCurrentEntry();
             if (id != null)
             {
                 Snapshot snapshot;
@@ -588,7 +588,7 @@ namespace DriveSnap
             return group;
         }
 
-        internal int ShowEntry(DriveTextFormatter id)
+        internal int ShowEntry(StorageNode id)
         {
             // The lookup uses the wrapped object as the key, so a newly created wrapper finds the
             // existing row.
@@ -612,20 +612,20 @@ namespace DriveSnap
 
         internal int ShowVolume(LocationBase location)
         {
-            return this.ShowEntry(new DriveTextFormatter(location));
+            return this.ShowEntry(new StorageNode(location));
         }
 
         internal int ShowFolder(SnapGroup folder)
         {
-            return this.ShowEntry(new DriveTextFormatter(folder));
+            return this.ShowEntry(new StorageNode(folder));
         }
 
         internal int ShowSnapshot(Snapshot snapshot)
         {
-            return this.ShowEntry(new DriveTextFormatter(snapshot));
+            return this.ShowEntry(new StorageNode(snapshot));
         }
 
-        private int IndexOfProcessInfo(DriveTextFormatter id)
+        private int IndexOfProcessInfo(StorageNode id)
         {
             if (id != null && idDict.ContainsKey(id.GetNode()))
                 return idDict[id.GetNode()].RowIndex;
@@ -645,7 +645,7 @@ namespace DriveSnap
 
         internal void SetAllExpanded(bool bExpanded)
         {
-            foreach (DriveTextFormatter id in itemDataList)
+            foreach (StorageNode id in itemDataList)
             {
                 SetExpandedRecursive(id, bExpanded);
             }
@@ -665,36 +665,36 @@ namespace DriveSnap
             }
         }
 
-        private bool IsItemExpanded(DriveTextFormatter id)
+        private bool IsItemExpanded(StorageNode id)
         {
             return this.idDict[id.GetNode()].Expanded;
         }
 
-        private void SetExpanded(DriveTextFormatter id, bool bExpanded)
+        private void SetExpanded(StorageNode id, bool bExpanded)
         {
             this.idDict[id.GetNode()].Expanded = bExpanded;
             this.InvalidateCell(columnIndexSelectedIcon, this.idDict[id.GetNode()].RowIndex);
         }
 
-        private void SetExpandedRecursive(DriveTextFormatter id, bool bExpanded)
+        private void SetExpandedRecursive(StorageNode id, bool bExpanded)
         {
             SetExpanded(id, bExpanded);
-            foreach (DriveTextFormatter child in id.GetChildren())
+            foreach (StorageNode child in id.GetChildren())
             {
                 SetExpandedRecursive(child, bExpanded);
             }
         }
 
-        private void SetExpandedAncestors(DriveTextFormatter topId, bool bExpanded)
+        private void SetExpandedAncestors(StorageNode topId, bool bExpanded)
         {
             // Toggle all up the ladder
-            for (DriveTextFormatter id = topId.GetParent(); id != null; id = id.GetParent())
+            for (StorageNode id = topId.GetParent(); id != null; id = id.GetParent())
             {
                 SetExpanded(id, bExpanded);
             }
         }
 
-        private void ToggleExpanded(DriveTextFormatter id)
+        private void ToggleExpanded(StorageNode id)
         {
             SetExpanded(id, !IsItemExpanded(id));
             UpdateUI(true);
@@ -711,11 +711,11 @@ namespace DriveSnap
             foreach (DataGridViewRow row in this.Rows)
             {
                 // A row is shown only if every ancestor up the chain is expanded.
-                DriveTextFormatter id = itemDataList[row.Index];
+                StorageNode id = itemDataList[row.Index];
 
                 // Item visibility
                 bool bShowItem = true;
-                DriveTextFormatter parentID = id.GetParent();
+                StorageNode parentID = id.GetParent();
                 while (parentID != null)
                 {
                     if (!this.IsItemExpanded(parentID))
@@ -731,7 +731,7 @@ namespace DriveSnap
 
             if (selectedRow >= 0 && !this.Rows[selectedRow].Visible)
             {
-                DriveTextFormatter id = itemDataList[selectedRow];
+                StorageNode id = itemDataList[selectedRow];
                 int newSelectedRow = -1;
                 // The loop walks up to the nearest visible ancestor. It relies on each top-level
                 // row being visible, because a top-level item has no parent to collapse it.
@@ -754,35 +754,35 @@ namespace DriveSnap
             AutoSizeNameColumn();
         }
 
-        private bool IsItemSelected(DriveTextFormatter id)
+        private bool IsItemSelected(StorageNode id)
         {
             return this.idDict[id.GetNode()].Selected;
         }
 
-        private void SetSelected(DriveTextFormatter id, bool bSelected)
+        private void SetSelected(StorageNode id, bool bSelected)
         {
             this.idDict[id.GetNode()].Selected = bSelected;
             this.InvalidateCell(columnIndexToggle, this.idDict[id.GetNode()].RowIndex);
         }
 
-        private void SetSelectedRecursive(DriveTextFormatter id, bool bSelected)
+        private void SetSelectedRecursive(StorageNode id, bool bSelected)
         {
             SetSelected(id, bSelected);
-            foreach (DriveTextFormatter child in id.GetChildren())
+            foreach (StorageNode child in id.GetChildren())
             {
                 SetSelectedRecursive(child, bSelected);
             }
         }
 
-        private void SetSelectedAncestors(DriveTextFormatter id, bool bSelected)
+        private void SetSelectedAncestors(StorageNode id, bool bSelected)
         {
-            for (DriveTextFormatter i = id.GetParent(); i != null; i = i.GetParent())
+            for (StorageNode i = id.GetParent(); i != null; i = i.GetParent())
             {
                 SetSelected(i, bSelected);
             }
         }
 
-        private void ToggleSelected(DriveTextFormatter id)
+        private void ToggleSelected(StorageNode id)
         {
             bool bSelected = !IsItemSelected(id);
             // Selecting an item also selects its ancestors and descendants, so an item is never
@@ -811,7 +811,7 @@ namespace DriveSnap
         /// </summary>
         internal void SetAllSelected(bool bSelected)
         {
-            foreach (DriveTextFormatter id in itemDataList)
+            foreach (StorageNode id in itemDataList)
             {
                 this.idDict[id.GetNode()].Selected = bSelected;
             }
@@ -841,7 +841,7 @@ namespace DriveSnap
         #region Members
 
         private List<LocationBase> tempItemDataList = new List<LocationBase>();
-        private List<DriveTextFormatter> itemDataList = new List<DriveTextFormatter>();
+        private List<StorageNode> itemDataList = new List<StorageNode>();
         private Dictionary<object, RowState> idDict = new Dictionary<object, RowState>();
         /// <summary>
         /// Set while rows are being rebuilt or selected in code, so that changes made by code can

@@ -555,7 +555,7 @@ namespace DriveSnap
         private void DriveInfoButton_Click(object sender, EventArgs e)
         {
             Messages.DialogService.HideActiveView();
-            Messages.DialogService.ShowView(new DriveTextFormatter(this.firstSnapshotSelector.SelectedSnapshot ?? this.secondSnapshotSelector.SelectedSnapshot));
+            Messages.DialogService.ShowView(new StorageNode(this.firstSnapshotSelector.SelectedSnapshot ?? this.secondSnapshotSelector.SelectedSnapshot));
         }
 
         private void CompareFoldersCheckBox_CheckedChanged(object sender, EventArgs e)

@@ -205,7 +205,7 @@ namespace DriveSnap
             SnapItem item = items[e.RowIndex];
             if (e.ColumnIndex == iconColumn)
             {
-                e.ToolTipText = new DriveTextFormatter(item.GetLocation()).GetToolTipText() ?? UiText.epi();
+                e.ToolTipText = new StorageNode(item.GetLocation()).GetToolTipText() ?? UiText.epi();
                 if (!item.GetLocation().IsAvailable)
                 {
                     e.ToolTipText = string.Concat(e.ToolTipText, UiText.heo());
@@ -266,12 +266,12 @@ namespace DriveSnap
             }
             if (e.ColumnIndex == driveColumn)
             {
-                e.Value = new DriveTextFormatter(location).GetName();
+                e.Value = new StorageNode(location).GetName();
                 return;
             }
             if (e.ColumnIndex == volumeColumn)
             {
-                e.Value = new DriveTextFormatter(group).GetName();
+                e.Value = new StorageNode(group).GetName();
                 return;
             }
             if (e.ColumnIndex == subfolderColumn)
@@ -395,7 +395,7 @@ namespace DriveSnap
             }
             // After every rebuild, rows are ordered ascending by drive name.
             SetColumnSortParams(driveColumn, true);
-            SortItems((SnapItem item) => new DriveTextFormatter(item.GetLocation()).GetName());
+            SortItems((SnapItem item) => new StorageNode(item.GetLocation()).GetName());
             RaiseIncludedChangedEvent();
             if (selectFirst && Rows.Count > 0)
             {
@@ -424,24 +424,24 @@ namespace DriveSnap
             {
                 SortItems((SnapItem item) =>
                 {
-                    DriveTextFormatter formatter = new DriveTextFormatter(item.GetLocation());
+                    StorageNode formatter = new StorageNode(item.GetLocation());
                     return string.Concat(formatter.GetPath(), UiText.fgo(), formatter.GetName());
                 });
                 return;
             }
             if (e.ColumnIndex == includeColumn)
             {
-                SortItems((SnapItem item) => string.Concat(includedItems.Contains(item).ToString(), UiText.fgo(), (new DriveTextFormatter(item.GetLocation())).GetName()));
+                SortItems((SnapItem item) => string.Concat(includedItems.Contains(item).ToString(), UiText.fgo(), (new StorageNode(item.GetLocation())).GetName()));
                 return;
             }
             if (e.ColumnIndex == driveColumn)
             {
-                SortItems((SnapItem item) => (new DriveTextFormatter(item.GetLocation())).GetName());
+                SortItems((SnapItem item) => (new StorageNode(item.GetLocation())).GetName());
                 return;
             }
             if (e.ColumnIndex == volumeColumn)
             {
-                SortItems((SnapItem item) => string.Concat(item.GetSnapGroup().BasePath, UiText.fgo(), (new DriveTextFormatter(item.GetLocation())).GetPath()));
+                SortItems((SnapItem item) => string.Concat(item.GetSnapGroup().BasePath, UiText.fgo(), (new StorageNode(item.GetLocation())).GetPath()));
                 return;
             }
             if (e.ColumnIndex == subfolderColumn)

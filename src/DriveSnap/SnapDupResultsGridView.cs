@@ -9,7 +9,7 @@ namespace DriveSnap
 {
     /// <summary>
     /// Runs the DuplicateFinder over the chosen snapshots and shows its groups in a virtual grid:
-    /// one group row (a TreeNode2 whose item has no snapshot) followed, unless folded, by a row per
+    /// one group row (a FileListNode whose item has no snapshot) followed, unless folded, by a row per
     /// file of the group.
     /// </summary>
     internal class SnapDupResultsGridView : BetterGridView
@@ -19,12 +19,12 @@ namespace DriveSnap
         /// <summary>
         /// One root node per duplicate group; its children hold the group's files.
         /// </summary>
-        private List<TreeNode2> groups = new List<TreeNode2>();
+        private List<FileListNode> groups = new List<FileListNode>();
 
         /// <summary>
         /// The nodes shown, in the grid's row order.
         /// </summary>
-        private List<TreeNode2> rows = new List<TreeNode2>();
+        private List<FileListNode> rows = new List<FileListNode>();
 
         private Predicate<string> nameFilter = SnapFilesDiffGridView.NameFilter(string.Empty, false, SnapSearchType.Normal);
 
@@ -91,7 +91,7 @@ namespace DriveSnap
         internal void Start(List<SnapItem> items, SnapFileEquality equality)
         {
             resultsCleared = false;
-            groups = new List<TreeNode2>();
+            groups = new List<FileListNode>();
             LoadRows();
             finder.Scan(items, equality);
         }
@@ -103,7 +103,7 @@ namespace DriveSnap
         {
             resultsCleared = true;
             finder.TerminateProcess();
-            groups = new List<TreeNode2>();
+            groups = new List<FileListNode>();
             LoadRows();
         }
 
@@ -112,13 +112,13 @@ namespace DriveSnap
         /// </summary>
         internal void LoadResultsFromDB(bool showHistory)
         {
-            groups = new List<TreeNode2>();
+            groups = new List<FileListNode>();
             if (showHistory)
             {
                 foreach (List<FileListItem> files in finder.candidatesByKey.Values.OrderBy(files => files[0].FileName))
                 {
-                    TreeNode2 root = new TreeNode2(new FileListItem { FileName = files[0].FileName, Length = files[0].Length });
-                    root.Children = files.Select(file => new TreeNode2(file)).ToList();
+                    FileListNode root = new FileListNode(new FileListItem { FileName = files[0].FileName, Length = files[0].Length });
+                    root.Children = files.Select(file => new FileListNode(file)).ToList();
                     groups.Add(root);
                 }
             }
@@ -149,7 +149,7 @@ namespace DriveSnap
         /// </summary>
         internal void GetNumGroupsAndDupes(out int numGroups, out int numDupes)
         {
-            List<TreeNode2> shown = groups.Where(root => nameFilter(root.Data.FileName)).ToList();
+            List<FileListNode> shown = groups.Where(root => nameFilter(root.Data.FileName)).ToList();
             numGroups = shown.Count;
             numDupes = shown.Sum(root => root.Children.Count);
         }
@@ -159,7 +159,7 @@ namespace DriveSnap
             return SnapFilesDiffGridView.GetHoveredCellText(this);
         }
 
-        internal TreeNode2 GetSelectedCell()
+        internal FileListNode GetSelectedCell()
         {
             if (CurrentCell != null && CurrentCell.RowIndex >= 0 && CurrentCell.RowIndex < rows.Count)
             {
@@ -185,8 +185,8 @@ namespace DriveSnap
             finder.ErrorPublished -= OnFinderError;
             finder.ProcessFinished -= OnFinderFinished;
             finder.TerminateProcess();
-            groups = new List<TreeNode2>();
-            rows = new List<TreeNode2>();
+            groups = new List<FileListNode>();
+            rows = new List<FileListNode>();
         }
 
         // The finder raises its events on its own thread.
@@ -207,8 +207,8 @@ namespace DriveSnap
 
         private void LoadRows()
         {
-            rows = new List<TreeNode2>();
-            foreach (TreeNode2 root in groups.Where(root => nameFilter(root.Data.FileName)))
+            rows = new List<FileListNode>();
+            foreach (FileListNode root in groups.Where(root => nameFilter(root.Data.FileName)))
             {
                 rows.Add(root);
                 if (root.IsExpanded)
@@ -226,7 +226,7 @@ namespace DriveSnap
             {
                 return;
             }
-            TreeNode2 node = rows[e.RowIndex];
+            FileListNode node = rows[e.RowIndex];
             FileListItem item = node.Data;
             if (e.ColumnIndex == colName)
             {

@@ -696,7 +696,7 @@ namespace DriveSnap
     /// <param name="e">Event parameters.</param>
     void OnLocateClicked(object sender, EventArgs e)
     {
-      TreeNode2 selNode = this.snapDupResultsGridView.GetSelectedCell();
+      FileListNode selNode = this.snapDupResultsGridView.GetSelectedCell();
       if(selNode != null)
       {
         // Locate works on the single selected cell. The grid is set to single selection of cells.

@@ -232,7 +232,7 @@ namespace DriveSnap
         private void button_RebuildCatalog_Click( object sender, EventArgs e )
         {
             Messages.DialogService.HideActiveView();
-            Messages.DialogService.ShowView( new DriveTextFormatter( this.SelectedSnapshot ) );
+            Messages.DialogService.ShowView( new StorageNode( this.SelectedSnapshot ) );
         }
 
         private void button_Refresh_Click( object sender, EventArgs e )

@@ -19,7 +19,7 @@ namespace App.Archiving {
 	/// <summary>
 	/// Members take implicit values 0 to 7 in order, so reordering changes their numbers.
 	/// </summary>
-	internal enum Stage {
+	internal enum SearchTokenKind {
 		Equal, 
 		NotEqual, 
 		Variable, 
@@ -45,7 +45,7 @@ namespace App.Archiving {
 		Value11
 	}
 	
-	internal enum Channel {
+	internal enum RuleTokenKind {
 		And, 
 		Or, 
 		Not, 

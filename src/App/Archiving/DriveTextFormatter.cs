@@ -11,7 +11,7 @@ namespace App.Archiving
     /// reference, so the grids compare and key on GetNode(). The check (expanded) state is the
     /// Expanded flag of the wrapped location or group.
     /// </summary>
-    internal class DriveTextFormatter
+    internal class StorageNode
     {
         private readonly LocationBase location;
 
@@ -19,17 +19,17 @@ namespace App.Archiving
 
         private readonly Snapshot snapshot;
 
-        internal DriveTextFormatter(LocationBase location)
+        internal StorageNode(LocationBase location)
         {
             this.location = location;
         }
 
-        internal DriveTextFormatter(SnapGroup group)
+        internal StorageNode(SnapGroup group)
         {
             this.group = group;
         }
 
-        internal DriveTextFormatter(Snapshot snapshot)
+        internal StorageNode(Snapshot snapshot)
         {
             this.snapshot = snapshot;
         }
@@ -44,24 +44,24 @@ namespace App.Archiving
         /// <summary>
         /// The wrapper of the containing group or location; null for a location.
         /// </summary>
-        internal DriveTextFormatter GetParent()
+        internal StorageNode GetParent()
         {
             if (snapshot != null)
             {
-                return new DriveTextFormatter(snapshot.SnapGroup);
+                return new StorageNode(snapshot.SnapGroup);
             }
             if (group != null)
             {
-                return new DriveTextFormatter(group.Location);
+                return new StorageNode(group.Location);
             }
             return null;
         }
 
-        internal DriveTextFormatter coh() => GetParent();
+        internal StorageNode coh() => GetParent();
 
-        internal DriveTextFormatter GetRoot()
+        internal StorageNode GetRoot()
         {
-            DriveTextFormatter root = this;
+            StorageNode root = this;
             while (root.GetParent() != null)
             {
                 root = root.GetParent();
@@ -69,20 +69,20 @@ namespace App.Archiving
             return root;
         }
 
-        internal IEnumerable<DriveTextFormatter> GetChildren()
+        internal IEnumerable<StorageNode> GetChildren()
         {
             if (location != null)
             {
-                return location.SnapGroups.Select(child => new DriveTextFormatter(child));
+                return location.SnapGroups.Select(child => new StorageNode(child));
             }
             if (group != null)
             {
-                return group.Snapshots.Select(child => new DriveTextFormatter(child));
+                return group.Snapshots.Select(child => new StorageNode(child));
             }
-            return new DriveTextFormatter[0];
+            return new StorageNode[0];
         }
 
-        internal IEnumerable<DriveTextFormatter> coi() => GetChildren();
+        internal IEnumerable<StorageNode> coi() => GetChildren();
 
         internal int GetChildrenCount()
         {
@@ -124,7 +124,7 @@ namespace App.Archiving
         internal void SetChildrenChecked(bool value)
         {
             SetChecked(value);
-            foreach (DriveTextFormatter child in GetChildren())
+            foreach (StorageNode child in GetChildren())
             {
                 child.SetChildrenChecked(value);
             }
@@ -135,7 +135,7 @@ namespace App.Archiving
         /// </summary>
         internal void SetExpanded()
         {
-            for (DriveTextFormatter parent = GetParent(); parent != null; parent = parent.GetParent())
+            for (StorageNode parent = GetParent(); parent != null; parent = parent.GetParent())
             {
                 parent.SetChecked(true);
             }
@@ -244,18 +244,18 @@ namespace App.Archiving
         /// Flattens the locations into display order: each parent before its children, siblings
         /// sorted by keySelector (descending when asked).
         /// </summary>
-        internal static List<DriveTextFormatter> SortWithSubdirectories<T>(List<LocationBase> locations, Func<DriveTextFormatter, T> keySelector, bool descending)
+        internal static List<StorageNode> SortWithSubdirectories<T>(List<LocationBase> locations, Func<StorageNode, T> keySelector, bool descending)
         {
-            List<DriveTextFormatter> result = new List<DriveTextFormatter>();
-            AddSorted(result, locations.Select(location => new DriveTextFormatter(location)), keySelector, descending);
+            List<StorageNode> result = new List<StorageNode>();
+            AddSorted(result, locations.Select(location => new StorageNode(location)), keySelector, descending);
             return result;
         }
 
-        internal static List<DriveTextFormatter> coh<T>(List<LocationBase> locations, Func<DriveTextFormatter, T> keySelector, bool descending) => SortWithSubdirectories(locations, keySelector, descending);
+        internal static List<StorageNode> coh<T>(List<LocationBase> locations, Func<StorageNode, T> keySelector, bool descending) => SortWithSubdirectories(locations, keySelector, descending);
 
-        private static void AddSorted<T>(List<DriveTextFormatter> result, IEnumerable<DriveTextFormatter> siblings, Func<DriveTextFormatter, T> keySelector, bool descending)
+        private static void AddSorted<T>(List<StorageNode> result, IEnumerable<StorageNode> siblings, Func<StorageNode, T> keySelector, bool descending)
         {
-            foreach (DriveTextFormatter node in descending ? siblings.OrderByDescending(keySelector) : siblings.OrderBy(keySelector))
+            foreach (StorageNode node in descending ? siblings.OrderByDescending(keySelector) : siblings.OrderBy(keySelector))
             {
                 result.Add(node);
                 AddSorted(result, node.GetChildren(), keySelector, descending);

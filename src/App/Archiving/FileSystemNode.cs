@@ -515,7 +515,7 @@ namespace App.Archiving
 			ImageEntry entry = GetFileType();
 			if (entry == null)
 				return null;
-			return entry.Location;
+			return entry.TypeName;
 		}
 
 		/// <summary>

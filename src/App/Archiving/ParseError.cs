@@ -2,38 +2,38 @@ using System;
 
 namespace App.Archiving
 {
-    internal class ParseError
+    internal class RuleToken
     {
-        internal Channel Kind;
-        internal string age;
+        internal RuleTokenKind Kind;
+        internal string Text;
 
-        internal ParseError(Channel kind)
+        internal RuleToken(RuleTokenKind kind)
         {
             Kind = kind;
         }
 
-        internal ParseError(Channel kind, string text)
+        internal RuleToken(RuleTokenKind kind, string text)
         {
             Kind = kind;
-            age = text;
+            Text = text;
         }
 
         public override string ToString()
         {
             switch (Kind)
             {
-                case Channel.And:
+                case RuleTokenKind.And:
                     return a.UiText.fhp();
-                case Channel.Or:
+                case RuleTokenKind.Or:
                     return a.UiText.fhq();
-                case Channel.Not:
+                case RuleTokenKind.Not:
                     return a.UiText.fhr();
-                case Channel.OpenBracket:
+                case RuleTokenKind.OpenBracket:
                     return "(";
-                case Channel.CloseBracket:
+                case RuleTokenKind.CloseBracket:
                     return ")";
             }
-            return "[" + age + "]";
+            return "[" + Text + "]";
         }
     }
 }

@@ -16,7 +16,7 @@ namespace App.Archiving
             Condition condition = null;
             if (!string.IsNullOrWhiteSpace(text))
             {
-                List<ParseError> tokens = new List<ParseError>();
+                List<RuleToken> tokens = new List<RuleToken>();
                 Tokenize(text, tokens);
                 condition = ParseExpression(tokens, caseSensitive);
                 // Any tokens left after a full expression mean the text had trailing input the
@@ -32,13 +32,13 @@ namespace App.Archiving
         /// And and or bind right to left with equal precedence, so "x and y or z" parses as x and
         /// (y or z).
         /// </summary>
-        private static Condition ParseExpression(List<ParseError> tokens, bool caseSensitive)
+        private static Condition ParseExpression(List<RuleToken> tokens, bool caseSensitive)
         {
             Condition condition = ParseTerm(tokens, caseSensitive);
             if (condition != null && tokens.Count > 0)
             {
                 // A term followed by anything other than and/or is rejected rather than ignored.
-                if (tokens[0].Kind == Channel.And)
+                if (tokens[0].Kind == RuleTokenKind.And)
                 {
                     tokens.Remove(tokens[0]);
                     Condition right = ParseExpression(tokens, caseSensitive);
@@ -51,7 +51,7 @@ namespace App.Archiving
                         ThrowError(a.UiText.fht(), tokens);
                     }
                 }
-                else if (tokens[0].Kind == Channel.Or)
+                else if (tokens[0].Kind == RuleTokenKind.Or)
                 {
                     tokens.Remove(tokens[0]);
                     Condition right = ParseExpression(tokens, caseSensitive);
@@ -71,13 +71,13 @@ namespace App.Archiving
             }
             return condition;
         }
-        private static Condition ParseTerm(List<ParseError> tokens, bool caseSensitive)
+        private static Condition ParseTerm(List<RuleToken> tokens, bool caseSensitive)
         {
             Condition condition = null;
             if (tokens.Count > 0)
             {
                 // Not applies to the next term only, and repeated nots nest.
-                if (tokens[0].Kind == Channel.Not)
+                if (tokens[0].Kind == RuleTokenKind.Not)
                 {
                     tokens.Remove(tokens[0]);
                     Condition operand = ParseTerm(tokens, caseSensitive);
@@ -90,14 +90,14 @@ namespace App.Archiving
                         ThrowError(a.UiText.fhv(), tokens);
                     }
                 }
-                else if (tokens[0].Kind == Channel.Text)
+                else if (tokens[0].Kind == RuleTokenKind.Text)
                 {
-                    string text = tokens[0].age;
+                    string text = tokens[0].Text;
                     // A quote marks the term as a search pattern; without one it is read as a
                     // comparison.
                     if (text.Contains('"'))
                     {
-                        condition = SearchParser.Parse(tokens[0].age, !caseSensitive);
+                        condition = SearchParser.Parse(tokens[0].Text, !caseSensitive);
                     }
                     else
                     {
@@ -107,7 +107,7 @@ namespace App.Archiving
                     // leaves it in the error text.
                     tokens.Remove(tokens[0]);
                 }
-                else if (tokens[0].Kind == Channel.OpenBracket)
+                else if (tokens[0].Kind == RuleTokenKind.OpenBracket)
                 {
                     // Scans for the matching close bracket by counting depth, so nested groups
                     // stay inside the inner list.
@@ -115,15 +115,15 @@ namespace App.Archiving
                     int depth = 1;
                     for (; index < tokens.Count; index++)
                     {
-                        if (tokens[index].Kind == Channel.OpenBracket)
+                        if (tokens[index].Kind == RuleTokenKind.OpenBracket)
                         {
                             depth++;
                         }
-                        else if (tokens[index].Kind == Channel.CloseBracket && --depth == 0)
+                        else if (tokens[index].Kind == RuleTokenKind.CloseBracket && --depth == 0)
                         {
                             // Tokens between the brackets, excluding both brackets; "()" yields an
                             // empty list and is rejected.
-                            List<ParseError> inner = tokens.GetRange(1, index - 1);
+                            List<RuleToken> inner = tokens.GetRange(1, index - 1);
                             if (inner.Count == 0)
                             {
                                 ThrowError(a.UiText.fhw(), tokens);
@@ -154,7 +154,7 @@ namespace App.Archiving
         /// Always throws; the remaining tokens are appended so the message shows where parsing
         /// stopped.
         /// </summary>
-        private static void ThrowError(string message, List<ParseError> tokens)
+        private static void ThrowError(string message, List<RuleToken> tokens)
         {
             string text = string.Format(a.UiText.fhn(), message);
             if (tokens != null && tokens.Count > 0)
@@ -163,10 +163,10 @@ namespace App.Archiving
             }
             throw new SyntaxException(text);
         }
-        internal static string TokensToText(List<ParseError> tokens)
+        internal static string TokensToText(List<RuleToken> tokens)
         {
             string text = a.UiText.epi();
-            foreach (ParseError token in tokens)
+            foreach (RuleToken token in tokens)
             {
                 // The separator is added before every token but the first, detected by the text
                 // still being empty.
@@ -199,7 +199,7 @@ namespace App.Archiving
             }
             return result;
         }
-        private static void Tokenize(string text, List<ParseError> tokens)
+        private static void Tokenize(string text, List<RuleToken> tokens)
         {
             if (string.IsNullOrWhiteSpace(text))
             {
@@ -216,7 +216,7 @@ namespace App.Archiving
                 !unquoted.Contains(a.UiText.fhz()) &&
                 !unquoted.Contains(a.UiText.fia()))
             {
-                tokens.Add(new ParseError(Channel.Text, trimmed));
+                tokens.Add(new RuleToken(RuleTokenKind.Text, trimmed));
                 return;
             }
             int closeIndex;
@@ -250,38 +250,38 @@ namespace App.Archiving
                     throw new SyntaxException(a.UiText.fic());
                 }
                 content = trimmed.Substring(1, closeIndex - 1);
-                tokens.Add(new ParseError(Channel.Text, content));
+                tokens.Add(new RuleToken(RuleTokenKind.Text, content));
                 // Skips the content plus both brackets and tokenizes the rest.
                 Tokenize(trimmed.Substring(content.Length + 2), tokens);
                 return;
             }
             else if (trimmed[0] == '(')
             {
-                tokens.Add(new ParseError(Channel.OpenBracket));
+                tokens.Add(new RuleToken(RuleTokenKind.OpenBracket));
                 Tokenize(trimmed.Substring(1), tokens);
                 return;
             }
             else if (trimmed[0] == ')')
             {
-                tokens.Add(new ParseError(Channel.CloseBracket));
+                tokens.Add(new RuleToken(RuleTokenKind.CloseBracket));
                 Tokenize(trimmed.Substring(1), tokens);
                 return;
             }
             else if (trimmed.ToLower().StartsWith(a.UiText.fhr()))
             {
-                tokens.Add(new ParseError(Channel.Not));
+                tokens.Add(new RuleToken(RuleTokenKind.Not));
                 Tokenize(trimmed.Substring(a.UiText.fhr().Length), tokens);
                 return;
             }
             else if (trimmed.ToLower().StartsWith(a.UiText.fhp()))
             {
-                tokens.Add(new ParseError(Channel.And));
+                tokens.Add(new RuleToken(RuleTokenKind.And));
                 Tokenize(trimmed.Substring(a.UiText.fhp().Length), tokens);
                 return;
             }
             else if (trimmed.ToLower().StartsWith(a.UiText.fhq()))
             {
-                tokens.Add(new ParseError(Channel.Or));
+                tokens.Add(new RuleToken(RuleTokenKind.Or));
                 Tokenize(trimmed.Substring(a.UiText.fhq().Length), tokens);
                 return;
             }

@@ -47,7 +47,7 @@ namespace App.Archiving
 				for (int i = 0; i < tokens.Count; i++)
 				{
 					SearchToken token = tokens[i];
-					if (token.Kind == Stage.Equal || token.Kind == Stage.NotEqual || token.Kind == Stage.Contains || token.Kind == Stage.StartsWith || token.Kind == Stage.EndsWith || token.Kind == Stage.Matches)
+					if (token.Kind == SearchTokenKind.Equal || token.Kind == SearchTokenKind.NotEqual || token.Kind == SearchTokenKind.Contains || token.Kind == SearchTokenKind.StartsWith || token.Kind == SearchTokenKind.EndsWith || token.Kind == SearchTokenKind.Matches)
 					{
 						operatorCount++;
 						operatorToken = token;
@@ -76,7 +76,7 @@ namespace App.Archiving
 				}
 				// Matches needs a quoted right side, which is compiled here. A bad pattern becomes
 				// a syntax error instead of failing later.
-				if (operatorToken.Kind == Stage.Matches)
+				if (operatorToken.Kind == SearchTokenKind.Matches)
 				{
 					if (right is QuotedCriterion quoted)
 					{
@@ -108,11 +108,11 @@ namespace App.Archiving
 			Criterion result = null;
 			if (tokens.Count == 1)
 			{
-				if (tokens[0].Kind == Stage.Variable)
+				if (tokens[0].Kind == SearchTokenKind.Variable)
 				{
 					result = new VariableCriterion(tokens[0].Text);
 				}
-				else if (tokens[0].Kind == Stage.Quoted)
+				else if (tokens[0].Kind == SearchTokenKind.Quoted)
 				{
 					result = new QuotedCriterion(tokens[0].Text);
 				}
@@ -180,7 +180,7 @@ namespace App.Archiving
 					end++;
 				}
 				string name = text.Substring(0, end);
-				tokens.Add(new SearchToken(Stage.Variable, name));
+				tokens.Add(new SearchToken(SearchTokenKind.Variable, name));
 				Tokenize(text.Substring(name.Length), tokens);
 			}
 			else if (text[0] == '"')
@@ -193,32 +193,32 @@ namespace App.Archiving
 					ThrowSyntaxError(UiText.flu(), tokens);
 				}
 				string phrase = text.Substring(1, end - 1);
-				tokens.Add(new SearchToken(Stage.Quoted, phrase));
+				tokens.Add(new SearchToken(SearchTokenKind.Quoted, phrase));
 				Tokenize(text.Substring(end + 1), tokens);
 			}
 			else if (text.StartsWith(UiText.fgr()))
 			{
-				tokens.Add(new SearchToken(Stage.Equal));
+				tokens.Add(new SearchToken(SearchTokenKind.Equal));
 				Tokenize(text.Substring(UiText.fgr().Length), tokens);
 			}
 			else if (text.StartsWith(UiText.fgs()))
 			{
-				tokens.Add(new SearchToken(Stage.NotEqual));
+				tokens.Add(new SearchToken(SearchTokenKind.NotEqual));
 				Tokenize(text.Substring(UiText.fgs().Length), tokens);
 			}
 			else if (text.ToLower().StartsWith(UiText.fln()))
 			{
-				tokens.Add(new SearchToken(Stage.Contains));
+				tokens.Add(new SearchToken(SearchTokenKind.Contains));
 				Tokenize(text.Substring(UiText.fln().Length), tokens);
 			}
 			else if (text.ToLower().StartsWith(UiText.flo()))
 			{
-				tokens.Add(new SearchToken(Stage.StartsWith));
+				tokens.Add(new SearchToken(SearchTokenKind.StartsWith));
 				Tokenize(text.Substring(UiText.flo().Length), tokens);
 			}
 			else if (text.ToLower().StartsWith(UiText.flp()))
 			{
-				tokens.Add(new SearchToken(Stage.EndsWith));
+				tokens.Add(new SearchToken(SearchTokenKind.EndsWith));
 				Tokenize(text.Substring(UiText.flp().Length), tokens);
 			}
 			else
@@ -227,7 +227,7 @@ namespace App.Archiving
 				{
 					throw new SyntaxException(string.Format(UiText.flv(), text));
 				}
-				tokens.Add(new SearchToken(Stage.Matches));
+				tokens.Add(new SearchToken(SearchTokenKind.Matches));
 				Tokenize(text.Substring(UiText.flq().Length), tokens);
 			}
 		}

@@ -6,16 +6,16 @@ namespace App.Archiving
 	/// </summary>
 	internal class SearchToken
 	{
-		internal Stage Kind;
+		internal SearchTokenKind Kind;
 
 		internal string Text;
 
-		internal SearchToken(Stage kind)
+		internal SearchToken(SearchTokenKind kind)
 		{
 			Kind = kind;
 		}
 
-		internal SearchToken(Stage kind, string text)
+		internal SearchToken(SearchTokenKind kind, string text)
 		{
 			Kind = kind;
 			Text = text;
@@ -24,33 +24,33 @@ namespace App.Archiving
 		/// <summary>
 		/// Unknown kinds fall back to the default text set just above.
 		/// </summary>
-		internal static string KindToKeyword(Stage kind)
+		internal static string KindToKeyword(SearchTokenKind kind)
 		{
 			string result = UiText.epi();
 			switch (kind)
 			{
-			case Stage.Equal:
+			case SearchTokenKind.Equal:
 				result = UiText.fgr();
 				break;
-			case Stage.NotEqual:
+			case SearchTokenKind.NotEqual:
 				result = UiText.fgs();
 				break;
-			case Stage.Variable:
+			case SearchTokenKind.Variable:
 				result = UiText.fgw();
 				break;
-			case Stage.Quoted:
+			case SearchTokenKind.Quoted:
 				result = UiText.flm();
 				break;
-			case Stage.Contains:
+			case SearchTokenKind.Contains:
 				result = UiText.fln();
 				break;
-			case Stage.StartsWith:
+			case SearchTokenKind.StartsWith:
 				result = UiText.flo();
 				break;
-			case Stage.EndsWith:
+			case SearchTokenKind.EndsWith:
 				result = UiText.flp();
 				break;
-			case Stage.Matches:
+			case SearchTokenKind.Matches:
 				result = UiText.flq();
 				break;
 			}

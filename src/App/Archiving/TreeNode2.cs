@@ -1,16 +1,16 @@
 namespace App.Archiving
 {
-    internal class TreeNode2
+    internal class FileListNode
     {
         internal FileListItem Data;
-        internal System.Collections.Generic.List<TreeNode2> Children = new System.Collections.Generic.List<TreeNode2>();
+        internal System.Collections.Generic.List<FileListNode> Children = new System.Collections.Generic.List<FileListNode>();
         internal bool IsExpanded = true;
         /// <summary>
         /// -1 means no position assigned yet.
         /// </summary>
         internal int Position = -1;
 
-        internal TreeNode2(FileListItem e)
+        internal FileListNode(FileListItem e)
         {
             Data = e;
         }
@@ -20,7 +20,7 @@ namespace App.Archiving
             return Data.Snapshot == null;
         }
 
-        internal TreeNode2 GetRootChild()
+        internal FileListNode GetRootChild()
         {
             // Returns the first child whose item has no snapshot, or null when there is none; if
             // several qualify, list order decides.

@@ -5,7 +5,7 @@ namespace App.Archiving {
 
     internal class ImageEntry {
         internal Image Image = null;
-        internal string Location = string.Empty;
+        internal string TypeName = string.Empty;
     }
 
     /// <summary>
@@ -28,7 +28,7 @@ namespace App.Archiving {
                 else {
                     ImageEntry t = new ImageEntry();
                     t.Image = global::Core.FileUtil.ecu(s, false, true);
-                    t.Location = global::Core.FileUtil.edd(s);
+                    t.TypeName = global::Core.FileUtil.edd(s);
                     m = t;
                     entries.Add(s, m);
                 }

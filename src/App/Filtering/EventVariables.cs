@@ -8,10 +8,10 @@ namespace App.Filtering
     /// <summary>
     /// Resolves snapshot-level variables only; file-level names cannot be answered here.
     /// </summary>
-    internal class EventVariables : VariableBase
+    internal class SnapshotVariables : VariableBase
     {
         private Snapshot snapshot;
-        internal EventVariables(Snapshot snapshot)
+        internal SnapshotVariables(Snapshot snapshot)
         {
             this.snapshot = snapshot;
         }

@@ -82,7 +82,7 @@ namespace App.Filtering
             }
             else if (name == SnapFolder)
             {
-                // The base path is prefixed the same way as in EventVariables, so both give the
+                // The base path is prefixed the same way as in SnapshotVariables, so both give the
                 // same text.
                 value = UiText.fal() + snapshot.SnapGroup.BasePath;
             }

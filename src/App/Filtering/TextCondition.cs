@@ -12,7 +12,7 @@ namespace App.Filtering
     {
         #region CONSTRUCTORS
 
-        internal TextCondition(Criterion leftExpression, Stage oper, Criterion rightExpression, bool caseInsensitive)
+        internal TextCondition(Criterion leftExpression, SearchTokenKind oper, Criterion rightExpression, bool caseInsensitive)
         {
             Left = leftExpression;
             Operator = oper;
@@ -26,7 +26,7 @@ namespace App.Filtering
 
         internal Criterion Left;
         internal Criterion Right;
-        internal Stage Operator;
+        internal SearchTokenKind Operator;
 
         #endregion FIELDS
 
@@ -52,28 +52,28 @@ namespace App.Filtering
             var oper = Operator;
             switch (oper)
             {
-                case Stage.Equal:
+                case SearchTokenKind.Equal:
                     result = string.Compare(Left.ResolveValue(resolver), Right.ResolveValue(resolver), caseInsensitive) == 0;
                     break;
-                case Stage.NotEqual:
+                case SearchTokenKind.NotEqual:
                     result = string.Compare(Left.ResolveValue(resolver), Right.ResolveValue(resolver), caseInsensitive) != 0;
                     break;
-                case Stage.Contains:
+                case SearchTokenKind.Contains:
                     result = caseInsensitive
                         ? Left.ResolveValue(resolver).ToLower().Contains(Right.ResolveValue(resolver).ToLower())
                         : Left.ResolveValue(resolver).Contains(Right.ResolveValue(resolver));
                     break;
-                case Stage.StartsWith:
+                case SearchTokenKind.StartsWith:
                     result = caseInsensitive
                         ? Left.ResolveValue(resolver).ToLower().StartsWith(Right.ResolveValue(resolver).ToLower())
                         : Left.ResolveValue(resolver).StartsWith(Right.ResolveValue(resolver));
                     break;
-                case Stage.EndsWith:
+                case SearchTokenKind.EndsWith:
                     result = caseInsensitive
                         ? Left.ResolveValue(resolver).ToLower().EndsWith(Right.ResolveValue(resolver).ToLower())
                         : Left.ResolveValue(resolver).EndsWith(Right.ResolveValue(resolver));
                     break;
-                case Stage.Matches:
+                case SearchTokenKind.Matches:
                     if (Right is RegexCriterion regex)
                     {
                         result = regex.Pattern.IsMatch(Left.ResolveValue(resolver));
