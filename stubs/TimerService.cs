@@ -5,17 +5,17 @@ namespace Core
 {
     internal static class TimerService
     {
-        internal static DateTime enu()
+        internal static DateTime GetWakeTime()
         {
             return DateTime.MinValue;
         }
 
-        internal static bool env()
+        internal static bool CancelWakeTimer()
         {
             return false;
         }
 
-        internal static bool env(DateTime time)
+        internal static bool SetWakeTimer(DateTime time)
         {
             return false;
         }

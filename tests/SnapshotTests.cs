@@ -195,7 +195,7 @@ namespace DriveSnap.Tests
 				SnapGroup group = home.Share("host/share", "docs").SnapGroups[0];
 				foreach (int days in new[] { 30, 20, 19, 0 })
 				{
-					group.Snapshots.Add(new Snapshot("timestamp" + KeyValueIO.keyValueBridge + PairParser.eem(DateTime.Now.AddDays(-days))) { SnapGroup = group });
+					group.Snapshots.Add(new Snapshot("timestamp" + KeyValueIO.keyValueBridge + PairParser.FormatFileTime(DateTime.Now.AddDays(-days))) { SnapGroup = group });
 				}
 				SnapRetentionRule rule = kind == "All" ? new AllSnapRetentionRule() : kind == "Count" ? new CountSnapRetentionRule { MaxCount = limit } : (SnapRetentionRule)new TimeSnapRetentionRule { MaxDays = limit };
 				group.RetentionRule = rule.Clone();

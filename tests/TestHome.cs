@@ -33,7 +33,7 @@ namespace DriveSnap.Tests
 			CacheManager.Shortcuts.Clear();
 			CacheManager.Settings = null;
 			CacheManager.ShuttingDown = false;
-			Core.PreferenceStore.ehc(string.Empty);
+			Core.PreferenceStore.Deserialize(string.Empty);
 			CacheManager.Initialize();
 			// The splash fades out on a UI thread of its own. Two UI threads on one X display take
 			// each other's events under Mono, so the test goes on once the splash has ended.
@@ -97,7 +97,7 @@ namespace DriveSnap.Tests
 		internal static Snapshot Snap(SnapGroup group)
 		{
 			int before = group.Snapshots.Count;
-			Core.ScheduleService.duv(group);
+			Core.ScheduleService.Enqueue(group);
 			for (int i = 0; i < 600 && group.IsRunning; i++)
 			{
 				Application.DoEvents();

@@ -22,7 +22,7 @@ namespace Core
         {
             this.tempItemDataList = itemDataList;
             this.location = dirpath;
-            base.abp();
+            base.StartProcess();
         }
 
         /// <summary>
@@ -70,7 +70,7 @@ namespace Core
                 {
                     // Cancellation is checked before each file; the archive is still closed, and
                     // the partial file is then deleted.
-                    cancelled = this.abo();
+                    cancelled = this.MustStopProcess();
                     if (cancelled)
                         break;
 
@@ -81,24 +81,24 @@ namespace Core
 
                 if (!cancelled)
                 {
-                    abk(UiText.hep() + Environment.NewLine +
+                    MethodEnd(UiText.hep() + Environment.NewLine +
                         UiText.fju() + this.location + UiText.fto() + Environment.NewLine +
-                        UiText.heq() + TextFormatter.efd(UiText.fut(), numCheckedDrives) + UiText.eqf() +
-                        TextFormatter.efd(UiText.fuu(), numCheckedDecks) + UiText.eqf() +
-                        TextFormatter.efd(UiText.flb(), numHashed) + UiText.ezp());
+                        UiText.heq() + TextFormatter.FormatCount(UiText.fut(), numCheckedDrives) + UiText.eqf() +
+                        TextFormatter.FormatCount(UiText.fuu(), numCheckedDecks) + UiText.eqf() +
+                        TextFormatter.FormatCount(UiText.flb(), numHashed) + UiText.ezp());
                 }
                 else
                 {
-                    vm(UiText.her() + Environment.NewLine +
+                    MethodError(UiText.her() + Environment.NewLine +
                         UiText.fju() + this.location + UiText.fto() + Environment.NewLine +
                         UiText.hdw());
 
-                    FileUtil.ecu(this.location, true);
+                    FileUtil.DeleteFile(this.location, true);
                 }
             }
             catch (Exception ex)
             {
-                vm(UiText.hes() + this.location + UiText.gzd() + ex.Message);
+                MethodError(UiText.hes() + this.location + UiText.gzd() + ex.Message);
                 // A file that could not be added leaves the archive open; it is closed all the same.
                 archive?.Close();
             }
@@ -109,7 +109,7 @@ namespace Core
         private void OnProgress(object sender, ArchiveFile.ArchiveMessageArgs e)
         {
             CacheManager.LogMessage(e.GetMessage(), false);
-            vm(e.GetMessage());
+            MethodError(e.GetMessage());
         }
 
         /// <summary>

@@ -37,13 +37,13 @@ namespace Core
                 // though Run also lowercases the name.
                 try { cm = new System.Text.RegularExpressions.Regex(sr, (wc ? System.Text.RegularExpressions.RegexOptions.None : System.Text.RegularExpressions.RegexOptions.IgnoreCase)); } catch (System.Exception e)
                 {
-                    vm(UiText.fjt() + Environment.NewLine + UiText.fju() + e.Message);
+                    MethodError(UiText.fjt() + Environment.NewLine + UiText.fju() + e.Message);
                     return;
                 }
             }
             if (string.IsNullOrEmpty(sr))
             {
-                vm(UiText.fjs()); return;
+                MethodError(UiText.fjs()); return;
             }
             SearchDrive = (rs);
             SearchRoot = (rm);
@@ -51,12 +51,12 @@ namespace Core
             wCase = wc;
             type = ss;
             reo = cm;
-            abp();
+            StartProcess();
         }
 
         internal void ResetSearch()
         {
-            abq();
+            TerminateProcess();
             SearchDrive = null;
             SearchRoot = null;
             str = string.Empty;
@@ -84,7 +84,7 @@ namespace Core
         void Run(FileSystemNode dr)
         {
             // Checked on every node, so a cancelled search stops between nodes.
-            if (abo()) { return; }
+            if (MustStopProcess()) { return; }
 
             if (!dr.IsDirectory())
             {
@@ -100,7 +100,7 @@ namespace Core
                 }
                 else if (type == SnapSearchType.WildCards)
                 {
-                    isR = WildcardMatcher.clk(sr, srn);
+                    isR = WildcardMatcher.IsMatch(sr, srn);
                 }
                 else if (type == SnapSearchType.Regex)
                 {

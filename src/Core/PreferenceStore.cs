@@ -22,7 +22,7 @@ namespace Core
         /// Registers a view: it takes a remembered closed state of its type (or a new one) unless
         /// it already has one, and its document text (when it has a document) is recorded.
         /// </summary>
-        internal static void ehc(View view)
+        internal static void Register(View view)
         {
             lock (states)
             {
@@ -50,7 +50,7 @@ namespace Core
         /// <summary>
         /// A view was closed by the user: its state is kept as the last closed one of its type.
         /// </summary>
-        internal static void ehd(SessionState state)
+        internal static void RememberClosed(SessionState state)
         {
             lock (states)
             {
@@ -62,7 +62,7 @@ namespace Core
         /// <summary>
         /// A view was activated: its state becomes the most recent one.
         /// </summary>
-        internal static void ehf(SessionState state)
+        internal static void MarkActivated(SessionState state)
         {
             lock (states)
             {
@@ -100,7 +100,7 @@ namespace Core
             return GetInstances<T>();
         }
 
-        internal static void ehc(string text)
+        internal static void Deserialize(string text)
         {
             lock (states)
             {
@@ -120,7 +120,7 @@ namespace Core
             }
         }
 
-        internal static string ehc()
+        internal static string Serialize()
         {
             lock (states)
             {

@@ -43,7 +43,7 @@ namespace Core
             // Empty text is reported and the job is not started.
             if (string.IsNullOrEmpty(text))
             {
-                vm(a.UiText.fjs());
+                MethodError(a.UiText.fjs());
                 return;
             }
             searchText = text;
@@ -57,7 +57,7 @@ namespace Core
             {
                 matches.Items = new List<FileListItem>();
             }
-            abp();
+            StartProcess();
         }
         internal override void Reset()
         {
@@ -85,11 +85,11 @@ namespace Core
             }
             catch (SyntaxException ex)
             {
-                vm(a.UiText.hev() + ex.Detail);
+                MethodError(a.UiText.hev() + ex.Detail);
             }
             catch (Exception ex)
             {
-                vm(a.UiText.hev() + ex.Message);
+                MethodError(a.UiText.hev() + ex.Message);
             }
             // Runs after both success and failure so memory from a large scan is released either
             // way.
@@ -98,14 +98,14 @@ namespace Core
         }
         internal override void Finish()
         {
-            base.abk();
+            base.MethodEnd();
             matches = null;
             GC.Collect();
         }
         /// <summary>
         /// Stops on a cancel request or once the match limit is reached.
         /// </summary>
-        private bool IsStopRequested { get { bool stop = abo(); if (!stop) { lock (matches) { stop = stop || !(matches.Items.Count < CacheManager.Settings.ddx); } }return stop; } }
+        private bool IsStopRequested { get { bool stop = MustStopProcess(); if (!stop) { lock (matches) { stop = stop || !(matches.Items.Count < CacheManager.Settings.ddx); } }return stop; } }
         private void Search()
         {
             CacheManager.LogMessage(a.UiText.hew() + searchText + a.UiText.hex() + ignoreCase.ToString() + a.UiText.hey() + latestOnly.ToString() + a.UiText.ezp(), false);
@@ -170,11 +170,11 @@ namespace Core
                 count = matches.Items.Count;
             }
             // The limit message is logged only when the limit, not a cancel, ended the search.
-            if (count >= CacheManager.Settings.ddx && !abo())
+            if (count >= CacheManager.Settings.ddx && !MustStopProcess())
             {
                 CacheManager.LogMessage(a.UiText.hez(), false);
             }
-            CacheManager.LogMessage(a.UiText.hfa() + (IsStopRequested ? a.UiText.hfc() : a.UiText.hfb()) + a.UiText.ftp() + TextFormatter.efd(a.UiText.hfd(), Progress) + a.UiText.hfe() + TextFormatter.efd(a.UiText.hfd(), count) + a.UiText.hff() + DateTimeFormatter.FormatShortDuration(Elapsed, false), false);
+            CacheManager.LogMessage(a.UiText.hfa() + (IsStopRequested ? a.UiText.hfc() : a.UiText.hfb()) + a.UiText.ftp() + TextFormatter.FormatCount(a.UiText.hfd(), Progress) + a.UiText.hfe() + TextFormatter.FormatCount(a.UiText.hfd(), count) + a.UiText.hff() + DateTimeFormatter.FormatShortDuration(Elapsed, false), false);
         }
         private void ScanNode(Snapshot snapshot, FileSystemNode node)
         {

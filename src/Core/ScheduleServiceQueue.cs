@@ -17,7 +17,7 @@ namespace Core
         /// <summary>
         ///     Starts the jobs queue and the timer that starts the scheduled snapshots when they come due
         /// </summary>
-        internal static void duw()
+        internal static void Start()
         {
             Initialize();
             refreshTimer = new Timer(OnRefreshTimer, null, RefreshPeriod, RefreshPeriod);
@@ -42,9 +42,9 @@ namespace Core
 
         /// <summary>
         ///     Stops the timer and the jobs queue, so that no worker thread keeps the process alive.
-        ///     Shutdown also runs after a start-up that failed before duw, so either may not exist.
+        ///     Shutdown also runs after a start-up that failed before Start, so either may not exist.
         /// </summary>
-        internal static void duu(bool immediate)
+        internal static void Shutdown(bool immediate)
         {
             if (refreshTimer != null)
                 refreshTimer.Dispose();

@@ -3,22 +3,22 @@ using App.Archiving;
 
 namespace Core
 {
-	#region SnapshotEventArgs
+	#region ScheduleRuleEventArgs
     /// <summary>
     /// Carries the selected item; it may be null, which both controls use to mean nothing is
     /// selected.
     /// </summary>
-    internal class SnapshotEventArgs : EventArgs
+    internal class ScheduleRuleEventArgs : EventArgs
     {
         private ScheduleRule item;
 
-        internal SnapshotEventArgs(ScheduleRule hardlink)
+        internal ScheduleRuleEventArgs(ScheduleRule hardlink)
         {
             // The item is set only at construction, so handlers all see the same value.
             SetSnapshotItem(hardlink);
         }
 
-        internal ScheduleRule GetSnapshotItem()
+        internal ScheduleRule GetScheduleRule()
         {
             return item;
         }

@@ -139,7 +139,7 @@ namespace Core
 
 		internal static string Truncate(this string text, int length)
 		{
-			return FileUtil.ecv(text, length);
+			return FileUtil.Truncate(text, length);
 		}
 
 		/// <summary>

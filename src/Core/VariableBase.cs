@@ -52,7 +52,7 @@ namespace Core
                     {
                         date = (System.DateTime.ParseExact(datePart, dateFormat, CultureInfo.InvariantCulture)).Date;
                     }
-                    value = DateFormatter.eft(date);
+                    value = DateFormatter.ToTotalSeconds(date);
                 }
                 catch
                 {
@@ -67,7 +67,7 @@ namespace Core
             }
             else if (name == Now)
             {
-                value = DateFormatter.eft(System.DateTime.Now);
+                value = DateFormatter.ToTotalSeconds(System.DateTime.Now);
             }
             else if (name.StartsWith(DaysPrefix))
             {
@@ -106,7 +106,7 @@ namespace Core
                 }
                 try
                 {
-                    value = PairParser.eem(spanText, format).TotalSeconds;
+                    value = PairParser.TryParseTimeSpan(spanText, format).TotalSeconds;
                 }
                 catch
                 {

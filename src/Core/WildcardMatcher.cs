@@ -8,7 +8,7 @@ namespace Core
         /// '*' matches any run of characters (also none) and '?' exactly one; other characters
         /// must match exactly, over the whole text.
         /// </summary>
-        internal static bool clk(string pattern, string text)
+        internal static bool IsMatch(string pattern, string text)
         {
             int p = 0, t = 0, star = -1, mark = 0;
             while (t < text.Length)

@@ -64,7 +64,7 @@ namespace DriveSnap
 		private void EditNetworkShareDialog_Load(object sender, EventArgs e)
 		{
 			// Runs on Load, so Share must be set before the dialog is shown.
-			FileUtil.ecu(this);
+			FileUtil.SetDarkTitleBar(this);
 			Text = UiText.hmh() + this.Share.DisplayName();
 			this.checkBoxPromptToMount.Checked = this.Share.PromptToMount;
 			this.resourceCredentialControl.SetUsesCredentials(this.Share.UseResourceCredentials);

@@ -44,7 +44,7 @@ namespace DriveSnap
 			this.Controls.Add(this.messages);
 			browseButton.Click += this.Browse;
 			this.startButton.Click += this.StartExport;
-			this.stopButton.Click += (s, e) => this.job.abq();
+			this.stopButton.Click += (s, e) => this.job.TerminateProcess();
 			this.job.MessagePublished += this.Publish;
 			this.job.ErrorPublished += this.Publish;
 			this.job.ProcessFinished += (s, e) => this.BeginInvoke(new Action(() => this.SetRunning(false)));
@@ -84,7 +84,7 @@ namespace DriveSnap
 		/// </summary>
 		protected override void OnFormClosing(FormClosingEventArgs e)
 		{
-			this.job.abq();
+			this.job.TerminateProcess();
 			base.OnFormClosing(e);
 		}
 	}

@@ -253,7 +253,7 @@ namespace DriveSnap
 				FileListItem item = entries.Items[e.RowIndex];
 				if (e.ColumnIndex == snapshotDateColumn)
 				{
-					e.ToolTipText = DateFormatter.efu(item.Snapshot.Timestamp);
+					e.ToolTipText = DateFormatter.ToFriendlyString(item.Snapshot.Timestamp);
 				}
 				else if (e.ColumnIndex == iconColumn)
 				{
@@ -265,19 +265,19 @@ namespace DriveSnap
 				}
 				else if (e.ColumnIndex == creationTimeColumn)
 				{
-					e.ToolTipText = DateFormatter.efu(item.CreationTime);
+					e.ToolTipText = DateFormatter.ToFriendlyString(item.CreationTime);
 				}
 				else if (e.ColumnIndex == lastAccessTimeColumn)
 				{
-					e.ToolTipText = DateFormatter.efu(item.LastAccessTime);
+					e.ToolTipText = DateFormatter.ToFriendlyString(item.LastAccessTime);
 				}
 				else if (e.ColumnIndex == lastWriteTimeColumn)
 				{
-					e.ToolTipText = DateFormatter.efu(item.LastWriteTime);
+					e.ToolTipText = DateFormatter.ToFriendlyString(item.LastWriteTime);
 				}
 				else if (e.ColumnIndex == attributesColumn)
 				{
-					e.ToolTipText = FileUtil.ecv(item.Attributes);
+					e.ToolTipText = FileUtil.AttributeStringExpanded(item.Attributes);
 				}
 			}
 			// The base handler is called after the text is set, and also when the column has no
@@ -351,7 +351,7 @@ namespace DriveSnap
 				}
 				else if (e.ColumnIndex == attributesColumn)
 				{
-					SortBy((FileListItem item) => FileUtil.ecu(item.Attributes));
+					SortBy((FileListItem item) => FileUtil.AttributeString(item.Attributes));
 				}
 				else
 				{
@@ -494,7 +494,7 @@ namespace DriveSnap
 				sizeWidth = (int)graphics.MeasureString(UiText.hio(), Font).Width;
 				// The widest date value is measured so date columns never clip any real date.
 				DateTime value = new DateTime(9999, 12, 31, 23, 59, 59);
-				dateWidth = (int)graphics.MeasureString(UiText.gog() + DateFormatter.efv(value) + UiText.gog(), Font).Width;
+				dateWidth = (int)graphics.MeasureString(UiText.gog() + DateFormatter.ToFriendlyString(value) + UiText.gog(), Font).Width;
 				attributesWidth = (int)graphics.MeasureString(UiText.hip(), Font).Width;
 			}
 			// The snapshot date column is always shown at date width, whatever visibleColumns
@@ -538,18 +538,18 @@ namespace DriveSnap
 				{
 					// The cell value is a boxed long, so it has to be unboxed as long before the
 					// cast to double.
-					e.Value = FileUtil.ecu((double)(long)e.Value, 1);
+					e.Value = FileUtil.FormatByteSize((double)(long)e.Value, 1);
 					e.FormattingApplied = true;
 				}
 				else if (e.ColumnIndex == snapshotDateColumn || e.ColumnIndex == lastWriteTimeColumn || e.ColumnIndex == creationTimeColumn || e.ColumnIndex == lastAccessTimeColumn)
 				{
 					DateTime dateTime = (DateTime)e.Value;
-					e.Value = DateFormatter.efv(dateTime);
+					e.Value = DateFormatter.ToFriendlyString(dateTime);
 					e.FormattingApplied = true;
 				}
 				else if (e.ColumnIndex == attributesColumn)
 				{
-					e.Value = FileUtil.ecu((FileAttributes)e.Value);
+					e.Value = FileUtil.AttributeString((FileAttributes)e.Value);
 					e.FormattingApplied = true;
 				}
 			}
@@ -584,12 +584,12 @@ namespace DriveSnap
 					AppendColumnValue(stringBuilder, snapshotDateColumn, item.Snapshot.TimestampText(), columns, true);
 					AppendColumnValue(stringBuilder, directoryColumn, item.Directory, columns, true);
 					AppendColumnValue(stringBuilder, fileNameColumn, item.FileName, columns, true);
-					AppendColumnValue(stringBuilder, lengthColumn, FileUtil.ecu((double)item.Length, 1), columns, true);
-					AppendColumnValue(stringBuilder, lastWriteTimeColumn, DateFormatter.efv(item.LastWriteTime), columns, true);
-					AppendColumnValue(stringBuilder, creationTimeColumn, DateFormatter.efv(item.CreationTime), columns, true);
-					AppendColumnValue(stringBuilder, lastAccessTimeColumn, DateFormatter.efv(item.LastAccessTime), columns, true);
+					AppendColumnValue(stringBuilder, lengthColumn, FileUtil.FormatByteSize((double)item.Length, 1), columns, true);
+					AppendColumnValue(stringBuilder, lastWriteTimeColumn, DateFormatter.ToFriendlyString(item.LastWriteTime), columns, true);
+					AppendColumnValue(stringBuilder, creationTimeColumn, DateFormatter.ToFriendlyString(item.CreationTime), columns, true);
+					AppendColumnValue(stringBuilder, lastAccessTimeColumn, DateFormatter.ToFriendlyString(item.LastAccessTime), columns, true);
 					// The last column passes false, apparently so no separator follows it.
-					AppendColumnValue(stringBuilder, attributesColumn, FileUtil.ecu(item.Attributes), columns, false);
+					AppendColumnValue(stringBuilder, attributesColumn, FileUtil.AttributeString(item.Attributes), columns, false);
 					writer.WriteLine(stringBuilder.ToString());
 				}
 			}

@@ -213,7 +213,7 @@ namespace DriveSnap
 		/// </summary>
 		internal void OpenView(View view)
 		{
-			PreferenceStore.ehc(view);
+			PreferenceStore.Register(view);
 			view.Show();
 		}
 
@@ -259,7 +259,7 @@ namespace DriveSnap
 			{
 				foreach (SnapGroup group in location.SnapGroups)
 				{
-					ScheduleService.duv(group);
+					ScheduleService.Enqueue(group);
 				}
 			}
 		}

@@ -20,7 +20,7 @@ namespace DriveSnap
         {
             InitializeComponent();
             Icon = Icon.ExtractAssociatedIcon(Application.ExecutablePath);
-            FileUtil.ecu(this);
+            FileUtil.SetDarkTitleBar(this);
         }
 
         /// <summary>

@@ -253,10 +253,10 @@ namespace DriveSnap
                 }
                 else if (e.ColumnIndex == columnIndexTotalSize)
                 {
-                    // Sizes go through FileUtil.ecu with one decimal place. A negative size, or a
+                    // Sizes go through FileUtil.FormatByteSize with one decimal place. A negative size, or a
                     // value that is not a long, shows as blank.
                     if (e.Value is long && (long)e.Value >= 0)
-                        e.Value = FileUtil.ecu((double)(long)e.Value, 1);
+                        e.Value = FileUtil.FormatByteSize((double)(long)e.Value, 1);
                     else
                         e.Value = String.Empty;
                     e.FormattingApplied = true;
@@ -297,9 +297,9 @@ namespace DriveSnap
                 if (numHashed > 0)
                 {
                     if (id.GetNode() is LocationBase)
-                        e.ToolTipText = UiText.hen() + TextFormatter.efd(UiText.fuu(), numHashed) + UiText.ezp();
+                        e.ToolTipText = UiText.hen() + TextFormatter.FormatCount(UiText.fuu(), numHashed) + UiText.ezp();
                     else if (id.GetNode() is SnapGroup)
-                        e.ToolTipText = UiText.hen() + TextFormatter.efd(UiText.fzy(), numHashed) + UiText.ezp();
+                        e.ToolTipText = UiText.hen() + TextFormatter.FormatCount(UiText.fzy(), numHashed) + UiText.ezp();
                 }
                 else
                     e.ToolTipText = String.Empty;
@@ -318,7 +318,7 @@ namespace DriveSnap
                 Snapshot snapshot;
                 if ((snapshot = id.GetNode() as Snapshot) != null)
                 {
-                    e.ToolTipText = DateFormatter.efu(snapshot.Timestamp);
+                    e.ToolTipText = DateFormatter.ToFriendlyString(snapshot.Timestamp);
                 }
             }
         }

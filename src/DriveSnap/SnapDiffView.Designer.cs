@@ -150,7 +150,7 @@ namespace DriveSnap
             if (snapshot != null)
             {
                 SnapGroup group = snapshot.SnapGroup;
-                if (group.Location.WaitUntilAvailable(true, false) && !FileUtil.ecz(System.IO.Path.Combine(group.FullPath(), e.Entry().GetTree().RelativePath())))
+                if (group.Location.WaitUntilAvailable(true, false) && !FileUtil.ShowInExplorer(System.IO.Path.Combine(group.FullPath(), e.Entry().GetTree().RelativePath())))
                 {
                     CacheManager.PlayWarningBeep(false);
                     return;
@@ -315,8 +315,8 @@ namespace DriveSnap
             Snapshot first = this.firstSnapshotSelector.SelectedSnapshot;
             Snapshot second = this.secondSnapshotSelector.SelectedSnapshot;
             bool canCompare = first != null && second != null && first != second;
-            FileUtil.ecu(this.compareButton, !isBusy && hasFilter && canCompare, System.Drawing.Color.LimeGreen);
-            FileUtil.ecu(this.cancelButton, isBusy, System.Drawing.Color.Coral);
+            FileUtil.SetButtonEnabled(this.compareButton, !isBusy && hasFilter && canCompare, System.Drawing.Color.LimeGreen);
+            FileUtil.SetButtonEnabled(this.cancelButton, isBusy, System.Drawing.Color.Coral);
             this.searchControl.SetControlsEnabled(!isBusy);
         }
 
@@ -621,7 +621,7 @@ namespace DriveSnap
 
         private void RefreshAllDiffViews()
         {
-            foreach (SnapDiffView view in PreferenceStore.ehj<SnapDiffView>())
+            foreach (SnapDiffView view in PreferenceStore.GetInstances<SnapDiffView>())
             {
                 view.abq();
             }

@@ -183,7 +183,7 @@ namespace DriveSnap
                     if (obj is DateTime)
                     {
                         DateTime dateTime = (DateTime)e.Value;
-                        e.Value = DateFormatter.efv(dateTime);
+                        e.Value = DateFormatter.ToFriendlyString(dateTime);
                         e.FormattingApplied = true;
                     }
                 }
@@ -213,7 +213,7 @@ namespace DriveSnap
             }
             else if (e.ColumnIndex == dateColumn)
             {
-                e.ToolTipText = DateFormatter.efu(item.Record.Timestamp);
+                e.ToolTipText = DateFormatter.ToFriendlyString(item.Record.Timestamp);
             }
             else if (e.ColumnIndex == subfolderColumn)
             {

@@ -390,7 +390,7 @@ namespace DriveSnap
                 TreeNode root = SelectedNode;
                 if (root != null)
                 {
-                    ControlRedraw.efa(this);
+                    ControlRedraw.SuspendRedraw(this);
 
                     root.Expand();
 
@@ -402,7 +402,7 @@ namespace DriveSnap
                         }
                     }
 
-                    ControlRedraw.efb(this);
+                    ControlRedraw.ResumeRedraw(this);
                 }
             }
         }
@@ -497,26 +497,26 @@ namespace DriveSnap
         {
             if (SelectedNode != null)
             {
-                ControlRedraw.efa(this);
+                ControlRedraw.SuspendRedraw(this);
 
                 SelectedNode.ExpandAll();
                 SelectedNode.EnsureVisible();
                 EnsureScrollbarVisibility();
 
-                ControlRedraw.efb(this);
+                ControlRedraw.ResumeRedraw(this);
             }
         }
         void Tree_OnMenu_Collapse(object s, EventArgs a)
         {
             if (SelectedNode != null)
             {
-                ControlRedraw.efa(this);
+                ControlRedraw.SuspendRedraw(this);
 
                 SelectedNode.Collapse(false);
                 SelectedNode.EnsureVisible();
                 EnsureScrollbarVisibility();
 
-                ControlRedraw.efb(this);
+                ControlRedraw.ResumeRedraw(this);
             }
         }
 

@@ -89,7 +89,7 @@ namespace DriveSnap
             string pattern = matchCase ? text : text.ToLower();
             if (type == SnapSearchType.WildCards)
             {
-                return name => WildcardMatcher.clk(pattern, matchCase ? name : name.ToLower());
+                return name => WildcardMatcher.IsMatch(pattern, matchCase ? name : name.ToLower());
             }
             return name => (matchCase ? name : name.ToLower()).Contains(pattern);
         }

@@ -80,8 +80,8 @@ namespace DriveSnap {
 			Options = options;
 
 			splitContainer.doh();
-			FileUtil.ecu(btnGoUp, true, Color.LemonChiffon);
-			FileUtil.ecu(btnSearch, true, Color.LemonChiffon);
+			FileUtil.SetButtonEnabled(btnGoUp, true, Color.LemonChiffon);
+			FileUtil.SetButtonEnabled(btnSearch, true, Color.LemonChiffon);
 			btnAdvancedMode.ImageIndex = 0;
 			advancedMode = false;
 			menuButtonList.AddDropDownOpeningHandler(new EventHandler<EventArgs>(pathHistory_SelectionChange));
@@ -353,7 +353,7 @@ namespace DriveSnap {
 
 		void btnClear_refresh() {
 			bool hasFilter = !string.IsNullOrEmpty(txtSearchFilter.Text.Trim());
-			FileUtil.ecu(btnClear, hasFilter, Color.Coral);
+			FileUtil.SetButtonEnabled(btnClear, hasFilter, Color.Coral);
 		}
 
 

@@ -78,13 +78,13 @@ namespace DriveSnap
 
 		private void View_FormClosed(object sender, FormClosedEventArgs e)
 		{
-			PreferenceStore.ehc(this);
-			// Only a user close clears viewState.ejf and passes the state to PreferenceStore.ehd;
+			PreferenceStore.Register(this);
+			// Only a user close clears viewState.ejf and passes the state to PreferenceStore.RememberClosed;
 			// ForceClose skips both.
 			if (!this.programClosing)
 			{
 				this.viewState.ejf = null;
-				PreferenceStore.ehd(this.viewState);
+				PreferenceStore.RememberClosed(this.viewState);
 			}
 		}
 
@@ -107,12 +107,12 @@ namespace DriveSnap
 
 		internal virtual void SetBusy(bool busy)
 		{
-			FileUtil.ecu(this, busy);
+			FileUtil.SetWaitCursor(this, busy);
 		}
 
 		internal virtual void ApplyDefaults()
 		{
-			FileUtil.ecu(this);
+			FileUtil.SetDarkTitleBar(this);
 		}
 
 		internal virtual void OnActivating()
@@ -121,7 +121,7 @@ namespace DriveSnap
 
 		private void View_KeyDown(object sender, KeyEventArgs e)
 		{
-			FileUtil.ecu(this, e);
+			FileUtil.HandleSharedKeys(this, e);
 		}
 
 		internal virtual void OnInitialize()
@@ -130,7 +130,7 @@ namespace DriveSnap
 
 		private void View_Activated(object sender, EventArgs e)
 		{
-			PreferenceStore.ehf(this.viewState);
+			PreferenceStore.MarkActivated(this.viewState);
 		}
 
 		internal virtual void ShowError(string message)

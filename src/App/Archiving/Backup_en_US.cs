@@ -59,7 +59,7 @@ namespace App.Archiving
 		
 		internal List<SnapGroup> GetSnapGroups()
 		{
-			return Core.CollectionHelper<SnapGroup>.efx(SnapGroups);
+			return Core.CollectionHelper<SnapGroup>.Snapshot(SnapGroups);
 		}
 		
 		internal virtual bool TryConnect(bool refresh)
@@ -102,14 +102,14 @@ namespace App.Archiving
 		
 		internal virtual string Serialize(bool includeGroups = true)
 		{
-			string text = (CreationTimeKey + KeyValueIO.keyValueBridge + Core.PairParser.eem(CreationTime));
-			text = text + FieldSeparator + TimeAddedKey + KeyValueIO.keyValueBridge + Core.PairParser.eem(TimeAdded);
+			string text = (CreationTimeKey + KeyValueIO.keyValueBridge + Core.PairParser.FormatFileTime(CreationTime));
+			text = text + FieldSeparator + TimeAddedKey + KeyValueIO.keyValueBridge + Core.PairParser.FormatFileTime(TimeAdded);
 			text = text + FieldSeparator + UseResourceCredentialsKey + KeyValueIO.keyValueBridge + UseResourceCredentials.ToString();
 			text = text + FieldSeparator + PromptToMountKey + KeyValueIO.keyValueBridge + PromptToMount.ToString();
 			text = text + FieldSeparator + ExpandedKey + KeyValueIO.keyValueBridge + Expanded.ToString();
 			if (!string.IsNullOrWhiteSpace(Name))
 			{
-				text = text + FieldSeparator + NameKey + KeyValueIO.keyValueBridge + Core.PairParser.eey(Name);
+				text = text + FieldSeparator + NameKey + KeyValueIO.keyValueBridge + Core.PairParser.EncodeBase64(Name);
 			}
 			if (includeGroups)
 			{
@@ -128,19 +128,19 @@ namespace App.Archiving
 			{
 				string key;
 				string value;
-				if (Core.PairParser.eel(field, out key, out value))
+				if (Core.PairParser.SplitFirstWord(field, out key, out value))
 				{
 					if (key == NameKey)
 					{
-						Name = Core.PairParser.eew(value);
+						Name = Core.PairParser.DecodeBase64(value);
 					}
 					else if (key == CreationTimeKey)
 					{
-						CreationTime = Core.PairParser.ees(value);
+						CreationTime = Core.PairParser.ParseFileTime(value);
 					}
 					else if (key == TimeAddedKey)
 					{
-						TimeAdded = Core.PairParser.ees(value);
+						TimeAdded = Core.PairParser.ParseFileTime(value);
 					}
 					else if (key == UseResourceCredentialsKey)
 					{
@@ -242,7 +242,7 @@ namespace App.Archiving
 			}
 			if (save)
 			{
-				Core.ScheduleService.duv(group);
+				Core.ScheduleService.Enqueue(group);
 			}
 			return group;
 		}
@@ -263,7 +263,7 @@ namespace App.Archiving
 			// Refreshes once before the first check; each pass waits up to 1000 ms for the path,
 			// and without prompting one failed check ends the loop and returns false.
 			TryConnect(true);
-			while (!Core.FileUtil.ecx(LocationPath(), 1000))
+			while (!Core.FileUtil.IsValidFolder(LocationPath(), 1000))
 			{
 				if (!prompt)
 				{
@@ -352,7 +352,7 @@ namespace App.Archiving
 		
 		internal List<Snapshot> GetSnapshots()
 		{
-			return Core.CollectionHelper<Snapshot>.efx(Snapshots);
+			return Core.CollectionHelper<Snapshot>.Snapshot(Snapshots);
 		}
 		
 		/** @en_US The latest snap in this object's <see cref="Snapshots" />. */
@@ -403,15 +403,15 @@ namespace App.Archiving
 			{
 				string key;
 				string value;
-				if (Core.PairParser.eel(field, out key, out value))
+				if (Core.PairParser.SplitFirstWord(field, out key, out value))
 				{
 					if (key == BasePathKey)
 					{
-						BasePath = Core.PairParser.eew(value);
+						BasePath = Core.PairParser.DecodeBase64(value);
 					}
 					else if (key == LastRunKey)
 					{
-						LastRun = Core.PairParser.eel(value);
+						LastRun = Core.PairParser.ParseDateTime(value);
 					}
 					else if (key == ExpandedKey)
 					{
@@ -436,8 +436,8 @@ namespace App.Archiving
 							snapshot.SnapGroup = this;
 							lock (Snapshots)
 							{
-								long timestampHash = Core.DateFormatter.eft(snapshot.Timestamp);
-								if (Snapshots.Find(existing => Core.DateFormatter.eft(existing.Timestamp) == timestampHash) == null)
+								long timestampHash = Core.DateFormatter.ToTotalSeconds(snapshot.Timestamp);
+								if (Snapshots.Find(existing => Core.DateFormatter.ToTotalSeconds(existing.Timestamp) == timestampHash) == null)
 								{
 									Snapshots.Add(snapshot);
 								}
@@ -456,8 +456,8 @@ namespace App.Archiving
 		internal string Serialize(bool includeSnapshots = true)
 		{
 			string text = string.Empty;
-			text = text + FieldSeparator + BasePathKey + KeyValueIO.keyValueBridge + Core.PairParser.eey(BasePath);
-			text = text + FieldSeparator + LastRunKey + KeyValueIO.keyValueBridge + Core.PairParser.eel(LastRun);
+			text = text + FieldSeparator + BasePathKey + KeyValueIO.keyValueBridge + Core.PairParser.EncodeBase64(BasePath);
+			text = text + FieldSeparator + LastRunKey + KeyValueIO.keyValueBridge + Core.PairParser.FormatDateTime(LastRun);
 			text = text + FieldSeparator + ExpandedKey + KeyValueIO.keyValueBridge + Expanded.ToString();
 			text = text + FieldSeparator + RetentionRuleKey + KeyValueIO.keyValueBridge + RetentionRule.Serialize();
 			text = text + FieldSeparator + ApplyRetentionRuleKey + KeyValueIO.keyValueBridge + ApplyRetentionRuleAfterSnap.ToString();
@@ -501,7 +501,7 @@ namespace App.Archiving
 				}
 				// Gives up if the location cannot be reached (optionally after prompting the user)
 				// or the group's own folder does not appear within 2000 ms.
-				if (!Location.WaitUntilAvailable(Location.PromptToMount, true) || !Core.FileUtil.ecx(FullPath(), 2000))
+				if (!Location.WaitUntilAvailable(Location.PromptToMount, true) || !Core.FileUtil.IsValidFolder(FullPath(), 2000))
 				{
 					CacheManager.LogMessage(a.UiText.fwj() + Location.EscapedDisplayName() + a.UiText.fxd() + EscapedPath() + a.UiText.fxf(), true);
 					return this.EndSnapshot(null);
@@ -545,7 +545,7 @@ namespace App.Archiving
 						int pruned = CountSnapshotsToPrune(false);
 						if (pruned > 0)
 						{
-							CacheManager.LogMessage(a.UiText.fxj() + Core.TextFormatter.efd(a.UiText.flb(), pruned) + a.UiText.fxk() + RetentionRule.GetDescription() + a.UiText.ftg(), false);
+							CacheManager.LogMessage(a.UiText.fxj() + Core.TextFormatter.FormatCount(a.UiText.flb(), pruned) + a.UiText.fxk() + RetentionRule.GetDescription() + a.UiText.ftg(), false);
 						}
 					}
 					SnapCompleted = true;
@@ -659,7 +659,7 @@ namespace App.Archiving
 		/** @en_US Returns a string with the current date/time that this snap object was created */
 		internal string TimestampText()
 		{
-			return Core.DateFormatter.efv(Timestamp);
+			return Core.DateFormatter.ToFriendlyString(Timestamp);
 		}
 		
 		internal DateTime ccx => Timestamp;
@@ -710,7 +710,7 @@ namespace App.Archiving
 							// length and bytes; a mismatch is logged and the loaded tree is
 							// discarded rather than used.
 							int length = this.BlobHash.Length;
-							if (hash.Length != length || !Core.FileUtil.ecu(hash, this.BlobHash, length))
+							if (hash.Length != length || !Core.FileUtil.BytesEqual(hash, this.BlobHash, length))
 							{
 								CacheManager.LogMessage(a.UiText.fxw() + loaded.GetNamePath() + a.UiText.fmh() + TimestampText() + a.UiText.fxx(), false);
 							}
@@ -749,7 +749,7 @@ namespace App.Archiving
 			if (fileSize < 0L)
 			{
 				string path = FilePath();
-				if (Core.FileUtil.ecy(path, 500))
+				if (Core.FileUtil.IsValidFile(path, 500))
 				{
 					try
 					{
@@ -869,15 +869,15 @@ namespace App.Archiving
 			{
 				string key;
 				string value;
-				if (Core.PairParser.eel(field, out key, out value))
+				if (Core.PairParser.SplitFirstWord(field, out key, out value))
 				{
 					if (key == TimestampKey)
 					{
-						Timestamp = Core.PairParser.ees(value);
+						Timestamp = Core.PairParser.ParseFileTime(value);
 					}
 					else if (key == BlobHashKey)
 					{
-						BlobHash = Core.PairParser.eev(value);
+						BlobHash = Core.PairParser.ParseBase64(value);
 					}
 					else if (key == StatsKey)
 					{
@@ -889,7 +889,7 @@ namespace App.Archiving
 		
 		internal string Serialize()
 		{
-			return string.Empty + TimestampKey + KeyValueIO.keyValueBridge + Core.PairParser.eem(Timestamp) + FieldSeparator + BlobHashKey + KeyValueIO.keyValueBridge + Core.PairParser.eel(BlobHash) + FieldSeparator + StatsKey + KeyValueIO.keyValueBridge + Stats.Serialize();
+			return string.Empty + TimestampKey + KeyValueIO.keyValueBridge + Core.PairParser.FormatFileTime(Timestamp) + FieldSeparator + BlobHashKey + KeyValueIO.keyValueBridge + Core.PairParser.FormatBase64(BlobHash) + FieldSeparator + StatsKey + KeyValueIO.keyValueBridge + Stats.Serialize();
 		}
 		
 		/** @en_US Whether saving to disk is currently in progress or scheduled */
@@ -941,7 +941,7 @@ namespace App.Archiving
 						{
 							// The snapshot is removed from its group only after its file was
 							// deleted, so a failed file delete leaves the entry listed.
-							deleted = Core.FileUtil.ecu(FilePath(), true);
+							deleted = Core.FileUtil.DeleteFile(FilePath(), true);
 							if (deleted)
 							{
 								deleted = SnapGroup.Snapshots.Remove(this);
@@ -1059,7 +1059,7 @@ namespace DriveSnap.Providers
 			{
 				string key;
 				string value;
-				if (Core.PairParser.eel(field, out key, out value))
+				if (Core.PairParser.SplitFirstWord(field, out key, out value))
 				{
 					if (key == VolumeLabelKey)
 					{
@@ -1204,7 +1204,7 @@ namespace App.Filtering
 			{
 				string key;
 				string value;
-				if (Core.PairParser.eel(field, out key, out value))
+				if (Core.PairParser.SplitFirstWord(field, out key, out value))
 				{
 					if (key == RemovableKey)
 					{
@@ -1279,7 +1279,7 @@ namespace DriveSnap.Providers
 		
 		internal override bool TryConnect(bool refresh = true)
 		{
-			IsAvailable = Core.FileUtil.ecx(FolderPath);
+			IsAvailable = Core.FileUtil.IsValidFolder(FolderPath);
 			// When the folder is not reachable and stored credentials are allowed, a matching
 			// connection is opened and availability is checked once more.
 			if (!IsAvailable && UseResourceCredentials)
@@ -1287,7 +1287,7 @@ namespace DriveSnap.Providers
 				NetworkConnection connection = CacheManager.FindShortcutForText(FolderPath);
 				if (connection != null && connection.Connect(false))
 				{
-					IsAvailable = Core.FileUtil.ecx(FolderPath);
+					IsAvailable = Core.FileUtil.IsValidFolder(FolderPath);
 				}
 			}
 			return IsAvailable;
@@ -1304,7 +1304,7 @@ namespace DriveSnap.Providers
 			{
 				text = (text + FieldSeparator);
 			}
-			text = text + PathKey + KeyValueIO.keyValueBridge + Core.PairParser.eey(FolderPath);
+			text = text + PathKey + KeyValueIO.keyValueBridge + Core.PairParser.EncodeBase64(FolderPath);
 			return text;
 		}
 		
@@ -1314,11 +1314,11 @@ namespace DriveSnap.Providers
 			{
 				string key;
 				string value;
-				if (Core.PairParser.eel(field, out key, out value))
+				if (Core.PairParser.SplitFirstWord(field, out key, out value))
 				{
 					if (key == PathKey)
 					{
-						FolderPath = Core.PairParser.eew(value);
+						FolderPath = Core.PairParser.DecodeBase64(value);
 					}
 				}
 			}

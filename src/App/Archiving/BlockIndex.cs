@@ -202,7 +202,7 @@ namespace App.Archiving
 
             internal void DeleteFile()
             {
-                FileUtil.ecu(GetFilePath(), true);
+                FileUtil.DeleteFile(GetFilePath(), true);
             }
         }
     }

@@ -50,7 +50,7 @@ namespace App.Archiving {
         /// Returns a copy from the helper, so callers can enumerate it without holding a lock on
         /// Sources.
         /// </summary>
-        internal static List<LocationBase> GetSources() { return global::Core.CollectionHelper<LocationBase>.efx(Sources); }
+        internal static List<LocationBase> GetSources() { return global::Core.CollectionHelper<LocationBase>.Snapshot(Sources); }
 
         /// <summary>
         /// Calls to this method are removed from release builds by the Conditional attribute, so
@@ -336,7 +336,7 @@ namespace App.Archiving {
             CreateSubfolder(ref tempFolder, UiText.fuf());
             CreateSubfolder(ref snapshotFolder, UiText.fug());
             DeleteTemporaryFiles();
-            JournalPath = Path.Combine(GetJournalFolder(), UiText.fuh() + global::Core.FileUtil.ecw() + UiText.fui());
+            JournalPath = Path.Combine(GetJournalFolder(), UiText.fuh() + global::Core.FileUtil.JournalDateStamp() + UiText.fui());
             // Opens the journal in append mode, so a file that already exists is extended rather
             // than replaced.
             JournalWriter = new StreamWriter(JournalPath, true);
@@ -351,7 +351,7 @@ namespace App.Archiving {
             }
 
             SessionStart = DateTime.Now;
-            LogMessage(UiText.fuj() + string.Format(UiText.fuk(), global::Core.FileUtil.ecx(), IsDebugMode() ? UiText.ful() : string.Empty) + UiText.fum() + global::Core.DateTimeFormatter.FormatDateOrEmpty(Timestamp.BuildAt) + UiText.fun(), false);
+            LogMessage(UiText.fuj() + string.Format(UiText.fuk(), global::Core.FileUtil.ProgramVersion(), IsDebugMode() ? UiText.ful() : string.Empty) + UiText.fum() + global::Core.DateTimeFormatter.FormatDateOrEmpty(Timestamp.BuildAt) + UiText.fun(), false);
             LogMessage(UiText.fuo() + SystemInfo.GetOSVersion(), false);
             // Registers the volume-change handler. Shutdown removes the same handler, so the two
             // calls must stay in pairs.
@@ -362,7 +362,7 @@ namespace App.Archiving {
             }
 
             SplashScreen.SetStatus(UiText.fup());
-            global::Core.ScheduleService.duw();
+            global::Core.ScheduleService.Start();
             // Runs after the schedule service starts and before shortcuts refresh, so the
             // catalogue and the folder agree before any UI use.
             RemoveMissingSnapshots();
@@ -387,7 +387,7 @@ namespace App.Archiving {
                     continue;
                 }
 
-                global::Core.FileUtil.ecu(file, true);
+                global::Core.FileUtil.DeleteFile(file, true);
             }
         }
 
@@ -438,7 +438,7 @@ namespace App.Archiving {
                 // the journal.
                 if(!found) {
                     LogMessage(UiText.fur() + file + UiText.ezp(), false);
-                    global::Core.FileUtil.ecu(file, true);
+                    global::Core.FileUtil.DeleteFile(file, true);
                 }
             }
         }
@@ -476,7 +476,7 @@ namespace App.Archiving {
                 }
             }
 
-            LogMessage(UiText.fus() + global::Core.TextFormatter.efd(UiText.fut(), t) + UiText.eqf() + global::Core.TextFormatter.efd(UiText.fuu(), st) + UiText.eqf() + global::Core.TextFormatter.efd(UiText.flb(), dt) + UiText.ezp(), false);
+            LogMessage(UiText.fus() + global::Core.TextFormatter.FormatCount(UiText.fut(), t) + UiText.eqf() + global::Core.TextFormatter.FormatCount(UiText.fuu(), st) + UiText.eqf() + global::Core.TextFormatter.FormatCount(UiText.flb(), dt) + UiText.ezp(), false);
         }
 
         /// <summary>
@@ -493,52 +493,52 @@ namespace App.Archiving {
             foreach(var l in lines) {
                 try {
                     if(l.StartsWith(FileVersionKey)) {
-                        string storedVersion = global::Core.PairParser.een(l, FileVersionKey);
+                        string storedVersion = global::Core.PairParser.RemovePrefix(l, FileVersionKey);
 
                         // versionChanged starts true and is cleared only when the stored version
                         // equals the running one.
-                        if(storedVersion == global::Core.FileUtil.ecx().ToString()) {
+                        if(storedVersion == global::Core.FileUtil.ProgramVersion().ToString()) {
                             versionChanged = false;
                         }
 
                         continue;
                     }
                     else if(l.StartsWith(SplashScreenKey)) {
-                        SplashScreen.LoadSettings(global::Core.PairParser.een(l, SplashScreenKey));
+                        SplashScreen.LoadSettings(global::Core.PairParser.RemovePrefix(l, SplashScreenKey));
 
                         continue;
                     }
                     else if(l.StartsWith(ProgramSettingsKey)) {
                         // If the file holds several settings lines, the last one wins.
-                        Settings = new AppEvents(global::Core.PairParser.een(l, ProgramSettingsKey));
+                        Settings = new AppEvents(global::Core.PairParser.RemovePrefix(l, ProgramSettingsKey));
 
                         continue;
                     }
                     else if(l.StartsWith(ViewManagerKey)) {
-                        global::Core.PreferenceStore.ehc(global::Core.PairParser.een(l, ViewManagerKey));
+                        global::Core.PreferenceStore.Deserialize(global::Core.PairParser.RemovePrefix(l, ViewManagerKey));
 
                         continue;
                     }
                     else if(l.StartsWith(DriveLabel)) {
-                        RemovableVolume station = new RemovableVolume(global::Core.PairParser.een(l, DriveLabel));
+                        RemovableVolume station = new RemovableVolume(global::Core.PairParser.RemovePrefix(l, DriveLabel));
                         Sources.Add(station);
 
                         continue;
                     }
                     else if(l.StartsWith(NetworkShareLabel)) {
-                        FolderLocation station = new FolderLocation(global::Core.PairParser.een(l, NetworkShareLabel));
+                        FolderLocation station = new FolderLocation(global::Core.PairParser.RemovePrefix(l, NetworkShareLabel));
                         Sources.Add(station);
 
                         continue;
                     }
                     else if(l.StartsWith(OpticalDiskLabel)) {
-                        FixedVolume station = new FixedVolume(global::Core.PairParser.een(l, OpticalDiskLabel));
+                        FixedVolume station = new FixedVolume(global::Core.PairParser.RemovePrefix(l, OpticalDiskLabel));
                         Sources.Add(station);
 
                         continue;
                     }
                     else if(l.StartsWith(ResourceCredentialKey)) {
-                        NetworkConnection item = new NetworkConnection(global::Core.PairParser.een(l, ResourceCredentialKey));
+                        NetworkConnection item = new NetworkConnection(global::Core.PairParser.RemovePrefix(l, ResourceCredentialKey));
                         Shortcuts.Add(item);
 
                         continue;
@@ -548,7 +548,7 @@ namespace App.Archiving {
                         // separator. An index outside 0 to 15 skips the line. An index from 3 to
                         // 15 passes this check but would index past the three collections; that
                         // throws and is logged by the catch.
-                        string e1 = global::Core.PairParser.een(l, ExplorerSearchKey);
+                        string e1 = global::Core.PairParser.RemovePrefix(l, ExplorerSearchKey);
                         string[] items = e1.Split(HistorySeparator);
 
                         if(items.Length == 0) {
@@ -587,10 +587,10 @@ namespace App.Archiving {
         private static string BuildSettingsText() {
             StringBuilder elems = new StringBuilder();
 
-            elems.Append(FileVersionKey + KeyValueIO.keyValueBridge + global::Core.FileUtil.ecx().ToString());
+            elems.Append(FileVersionKey + KeyValueIO.keyValueBridge + global::Core.FileUtil.ProgramVersion().ToString());
             elems.Append(Environment.NewLine + ProgramSettingsKey + KeyValueIO.keyValueBridge + Settings.dfg());
             elems.Append(Environment.NewLine + SplashScreenKey + KeyValueIO.keyValueBridge + SplashScreen.SerializeSettings());
-            elems.Append(Environment.NewLine + ViewManagerKey + KeyValueIO.keyValueBridge + global::Core.PreferenceStore.ehc());
+            elems.Append(Environment.NewLine + ViewManagerKey + KeyValueIO.keyValueBridge + global::Core.PreferenceStore.Serialize());
 
             foreach (LocationBase elem0 in Sources) {
                 elems.Append(Environment.NewLine);
@@ -753,8 +753,8 @@ namespace App.Archiving {
         internal static void Shutdown(bool e) {
             VolumeLookup.RemoveVolumesChangedHandler(new EventHandler<EventArgs>(OnVolumesChanged));
             ShuttingDown = true;
-            global::Core.TimerService.env();
-            global::Core.ScheduleService.duu(e);
+            global::Core.TimerService.CancelWakeTimer();
+            global::Core.ScheduleService.Shutdown(e);
 
             if(!e) {
                 SaveSettings();
@@ -1014,7 +1014,7 @@ namespace App.Archiving {
             }
 
             foreach (SnapGroup elem in CollectDueItems(now)) {
-                global::Core.ScheduleService.duv(elem);
+                global::Core.ScheduleService.Enqueue(elem);
             }
 
             return tmBkup;
@@ -1097,9 +1097,9 @@ namespace App.Archiving {
             }
 
             if(t11 < DateTime.MaxValue && sched.wakeToRun) {
-                if(global::Core.TimerService.enu() != t11) {
+                if(global::Core.TimerService.GetWakeTime() != t11) {
                     if(t11 >= DateTime.Now.AddMinutes(1)) {
-                        if(global::Core.TimerService.env(t11)) {
+                        if(global::Core.TimerService.SetWakeTimer(t11)) {
                             LogMessage(UiText.fvt() + global::Core.DateTimeFormatter.FormatDate(t11) + UiText.ezp(), false);
                         }
                     }
@@ -1112,7 +1112,7 @@ namespace App.Archiving {
                 }
             }
             else {
-                if(global::Core.TimerService.env()) {
+                if(global::Core.TimerService.CancelWakeTimer()) {
                     LogMessage(UiText.fvw(), false);
                 }
             }
@@ -1161,7 +1161,7 @@ namespace App.Archiving {
         /// One autocomplete collection for each search type, indexed by the enum value, three in
         /// all.
         /// </summary>
-        internal static AutoCompleteStringCollection[] SearchHistories = global::Core.ArrayFactory.efw<AutoCompleteStringCollection>(3);
+        internal static AutoCompleteStringCollection[] SearchHistories = global::Core.ArrayFactory.CreateArray<AutoCompleteStringCollection>(3);
         internal static DateTime NextDueTime = DateTime.MinValue;
         private static DateTime lastWakeWarning = DateTime.MinValue;
 

@@ -374,7 +374,7 @@ namespace App.Archiving
 					WriteTo(writer, ids, ref lastId);
 					// Flush before hashing so the buffered bytes are in the stream.
 					writer.Flush();
-					hash = FileUtil.ecu(writer.BaseStream);
+					hash = FileUtil.ComputeHash(writer.BaseStream);
 				}
 			}
 		}
@@ -388,7 +388,7 @@ namespace App.Archiving
 			using (BinaryReader reader = new BinaryReader(File.OpenRead(path)))
 			{
 				// The hash is taken right after opening, before any record is read.
-				hash = FileUtil.ecu(reader.BaseStream);
+				hash = FileUtil.ComputeHash(reader.BaseStream);
 				Dictionary<int, FileSystemNode> nodes = new Dictionary<int, FileSystemNode>();
 				if (reader.ReadInt32() != 1)
 					return null;

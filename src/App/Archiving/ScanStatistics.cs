@@ -56,7 +56,7 @@ namespace App.Archiving
 			while (index < parts.Length)
 			{
 				string part = parts[index];
-				if (PairParser.eel(part, out key, out value))
+				if (PairParser.SplitFirstWord(part, out key, out value))
 				{
 					if (key == UiText.fyn())
 					{
@@ -74,7 +74,7 @@ namespace App.Archiving
 					}
 					else if (key == UiText.fyq())
 					{
-						ElapsedTime = PairParser.eeo(value);
+						ElapsedTime = PairParser.ParseTimeSpan(value);
 					}
 				}
 				index++;
@@ -98,7 +98,7 @@ namespace App.Archiving
 				"$" + UiText.fyp() + KeyValueIO.keyValueBridge,
 				TotalLength.ToString(),
 				"$" + UiText.fyq() + KeyValueIO.keyValueBridge,
-				PairParser.een(ElapsedTime)
+				PairParser.FormatTimeSpan(ElapsedTime)
 			});
 			return result;
 		}

@@ -187,7 +187,7 @@ namespace App.Archiving
         internal bool ExtractFile(string shortPath, string longPath, string fullPath)
         {
             var result = false;
-            if (FileUtil.ecy(fullPath, 500))
+            if (FileUtil.IsValidFile(fullPath, 500))
             {
                 RaiseFormatted(UiText.fmc(), longPath, shortPath, ArchivePath(), fullPath);
             }
@@ -203,10 +203,10 @@ namespace App.Archiving
                         {
                             using (var ds = new DeflateStream(stream, CompressionMode.Decompress, true))
                             {
-                                FileUtil.ecu(ds, fs, nodeDir.Size);
+                                FileUtil.CopyBytes(ds, fs, nodeDir.Size);
                             }
                         }
-                        else FileUtil.ecu(stream, fs, nodeDir.Size);
+                        else FileUtil.CopyBytes(stream, fs, nodeDir.Size);
                     }
                     File.SetCreationTime(fullPath, nodeDir.CreationTime);
                     File.SetLastWriteTime(fullPath, nodeDir.LastWriteTime);
@@ -266,10 +266,10 @@ namespace App.Archiving
                     {
                         using (var ds = new DeflateStream(stream, CompressionMode.Decompress, true))
                         {
-                            FileUtil.ecu(ds, ms, nodeDir.Size);
+                            FileUtil.CopyBytes(ds, ms, nodeDir.Size);
                         }
                     }
-                    else FileUtil.ecu(stream, ms, nodeDir.Size);
+                    else FileUtil.CopyBytes(stream, ms, nodeDir.Size);
                 }
                 result = true;
             }
@@ -291,10 +291,10 @@ namespace App.Archiving
                 {
                     using (var deflate = new DeflateStream(stream, CompressionMode.Decompress, true))
                     {
-                        result = FileUtil.ecv(outStream, deflate, nodeDir.Size) ? ExtractResult.Succeeded : ExtractResult.Failed;
+                        result = FileUtil.CopyExactly(outStream, deflate, nodeDir.Size) ? ExtractResult.Succeeded : ExtractResult.Failed;
                     }
                 }
-                else result = FileUtil.ecv(outStream, stream, nodeDir.Size) ? ExtractResult.Succeeded : ExtractResult.Failed;
+                else result = FileUtil.CopyExactly(outStream, stream, nodeDir.Size) ? ExtractResult.Succeeded : ExtractResult.Failed;
             }
             return result;
         }
@@ -318,7 +318,7 @@ namespace App.Archiving
         private bool LoadIndexBackup()
         {
             var loaded = false;
-            if (FileUtil.ecy(IndexBackupPath(), 500))
+            if (FileUtil.IsValidFile(IndexBackupPath(), 500))
             {
                 var allInfo = File.ReadAllText(IndexBackupPath(), Encoding.UTF8);
                 index = new ArchiveIndex(allInfo);
@@ -329,7 +329,7 @@ namespace App.Archiving
 
         private void RemoveIndexBackup()
         {
-            FileUtil.ecu(IndexBackupPath(), true);
+            FileUtil.DeleteFile(IndexBackupPath(), true);
         }
 
         private static void RaiseMessage(string message)
@@ -444,11 +444,11 @@ namespace App.Archiving
             var nodeFiles = dataString.Split(Separator);
             foreach (var t in nodeFiles)
             {
-                if (PairParser.eel(t, out tmpHeader, out tmpInfo))
+                if (PairParser.SplitFirstWord(t, out tmpHeader, out tmpInfo))
                 {
                     if (tmpHeader == UiText.fmx())
                     {
-                        FileName = PairParser.eew(tmpInfo);
+                        FileName = PairParser.DecodeBase64(tmpInfo);
                     }
                     else if (tmpHeader == UiText.fmy())
                     {
@@ -456,11 +456,11 @@ namespace App.Archiving
                     }
                     else if (tmpHeader == UiText.fmz())
                     {
-                        CreationTime = PairParser.eel(tmpInfo);
+                        CreationTime = PairParser.ParseDateTime(tmpInfo);
                     }
                     else if (tmpHeader == UiText.fna())
                     {
-                        LastWriteTime = PairParser.eel(tmpInfo);
+                        LastWriteTime = PairParser.ParseDateTime(tmpInfo);
                     }
                     else if (tmpHeader == UiText.fnb())
                     {
@@ -493,15 +493,15 @@ namespace App.Archiving
         internal string Serialize()
         {
             var allInfo = string.Empty 
-                          + PairParser.eet(UiText.fmx(), PairParser.eey(FileName))
-                          + UiText.eto() + PairParser.eel(UiText.fmy(), FolderIndex) + UiText.eto() 
-                          + PairParser.eet(UiText.fmz(), PairParser.eel(CreationTime)) + UiText.eto() 
-                          + PairParser.eet(UiText.fna(), PairParser.eel(LastWriteTime)) + UiText.eto() 
-                          + PairParser.eel(UiText.fnb(), (int) Attributes) + UiText.eto() 
-                          + PairParser.eel(UiText.fnc(), Size) 
-                          + UiText.eto() + PairParser.eel(UiText.fnd(), Compressed) 
-                          + UiText.eto() + PairParser.eel(UiText.fne(), DataOffset) 
-                          + UiText.eto() + PairParser.eel(UiText.fnf(), StartOffset);
+                          + PairParser.AppendText(UiText.fmx(), PairParser.EncodeBase64(FileName))
+                          + UiText.eto() + PairParser.AppendLong(UiText.fmy(), FolderIndex) + UiText.eto() 
+                          + PairParser.AppendText(UiText.fmz(), PairParser.FormatDateTime(CreationTime)) + UiText.eto() 
+                          + PairParser.AppendText(UiText.fna(), PairParser.FormatDateTime(LastWriteTime)) + UiText.eto() 
+                          + PairParser.AppendLong(UiText.fnb(), (int) Attributes) + UiText.eto() 
+                          + PairParser.AppendLong(UiText.fnc(), Size) 
+                          + UiText.eto() + PairParser.AppendValue(UiText.fnd(), Compressed) 
+                          + UiText.eto() + PairParser.AppendLong(UiText.fne(), DataOffset) 
+                          + UiText.eto() + PairParser.AppendLong(UiText.fnf(), StartOffset);
             return allInfo;
         }
         #endregion METHODS
@@ -543,11 +543,11 @@ namespace App.Archiving
             var nodeFiles = dataString.Split(RecordSeparator);
             foreach (var t in nodeFiles)
             {
-                if (PairParser.eel(t, out tmpHeader, out tmpInfo))
+                if (PairParser.SplitFirstWord(t, out tmpHeader, out tmpInfo))
                 {
                     if (tmpHeader == UiText.fmp())
                     {
-                        var dir = PairParser.eew(tmpInfo);
+                        var dir = PairParser.DecodeBase64(tmpInfo);
                         folders.Add(dir);
                         folderLookup.Add(dir, folders.Count - 1);
                     }
@@ -558,7 +558,7 @@ namespace App.Archiving
                         {
                             string tmp1;
                             string tmp2;
-                            if (PairParser.eel(n, out tmp1, out tmp2))
+                            if (PairParser.SplitFirstWord(n, out tmp1, out tmp2))
                             {
                                 if (tmp1 == UiText.fmr())
                                 {
@@ -645,7 +645,7 @@ namespace App.Archiving
                 {
                     sb.Append(RecordSeparator);
                 }
-                sb.Append(UiText.fmt() + PairParser.eey(d));
+                sb.Append(UiText.fmt() + PairParser.EncodeBase64(d));
             }
             result += sb.ToString();
             n = 0;

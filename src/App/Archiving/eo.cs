@@ -27,8 +27,8 @@ namespace App.Archiving {
                 }
                 else {
                     ImageEntry t = new ImageEntry();
-                    t.Image = global::Core.FileUtil.ecu(s, false, true);
-                    t.TypeName = global::Core.FileUtil.edd(s);
+                    t.Image = global::Core.FileUtil.GetFileIcon(s, false, true);
+                    t.TypeName = global::Core.FileUtil.GetFileTypeName(s);
                     m = t;
                     entries.Add(s, m);
                 }

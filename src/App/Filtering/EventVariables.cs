@@ -30,7 +30,7 @@ namespace App.Filtering
             }
             if (name == SnapTimestamp)
             {
-                value = DateFormatter.eft(snapshot.Timestamp);
+                value = DateFormatter.ToTotalSeconds(snapshot.Timestamp);
             }
             else
             {

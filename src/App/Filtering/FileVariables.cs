@@ -25,15 +25,15 @@ namespace App.Filtering
             FileSystemNode file = node;
             if (name == FileLastWriteTime)
             {
-                value = DateFormatter.eft(file.LastWriteTime);
+                value = DateFormatter.ToTotalSeconds(file.LastWriteTime);
             }
             else if (name == FileLastAccessTime)
             {
-                value = DateFormatter.eft(file.LastAccessTime);
+                value = DateFormatter.ToTotalSeconds(file.LastAccessTime);
             }
             else if (name == FileCreationTime)
             {
-                value = DateFormatter.eft(file.CreationTime);
+                value = DateFormatter.ToTotalSeconds(file.CreationTime);
             }
             else if (name == FileSize)
             {
@@ -41,7 +41,7 @@ namespace App.Filtering
             }
             else if (name == SnapTimestamp)
             {
-                value = DateFormatter.eft(snapshot.Timestamp);
+                value = DateFormatter.ToTotalSeconds(snapshot.Timestamp);
             }
             else
             {
@@ -74,7 +74,7 @@ namespace App.Filtering
             }
             else if (name == FileAttributes)
             {
-                value = FileUtil.ecu(file.Attributes);
+                value = FileUtil.AttributeString(file.Attributes);
             }
             else if (name == DiskName)
             {

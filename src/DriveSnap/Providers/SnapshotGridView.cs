@@ -4,7 +4,7 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Drawing;
 using App.Archiving;
-using SnapshotEventArgs = Core.SnapshotEventArgs;
+using ScheduleRuleEventArgs = Core.ScheduleRuleEventArgs;
 using a;
 
 namespace DriveSnap.Providers
@@ -50,13 +50,13 @@ namespace DriveSnap.Providers
         }
 
         // An event to notify the main panel whenever we change which rule is selected.
-        internal event EventHandler<SnapshotEventArgs> SnapshotSelected;
+        internal event EventHandler<ScheduleRuleEventArgs> SnapshotSelected;
 
-        protected void RaiseSnapshotSelected(SnapshotEventArgs e)
+        protected void RaiseSnapshotSelected(ScheduleRuleEventArgs e)
         {
             // Copy the delegate first so a handler unsubscribing between the null test and the
             // call cannot cause a null invocation.
-            EventHandler<SnapshotEventArgs> r = SnapshotSelected;
+            EventHandler<ScheduleRuleEventArgs> r = SnapshotSelected;
             if (r != null) r(this, e);
         }
 
@@ -65,7 +65,7 @@ namespace DriveSnap.Providers
         {
             // A null rule is wrapped as well, so listeners receive args whose item is null when
             // nothing is selected.
-            RaiseSnapshotSelected(new SnapshotEventArgs(e));
+            RaiseSnapshotSelected(new ScheduleRuleEventArgs(e));
         }
 
         // Setup the GridView
@@ -211,7 +211,7 @@ namespace DriveSnap.Providers
                     }
                     else
                     {
-                        RaiseSnapshotSelected(new SnapshotEventArgs(null));
+                        RaiseSnapshotSelected(new ScheduleRuleEventArgs(null));
                     }
 
                     // Leaving the loop here stops the foreach from going on after the collection
@@ -290,14 +290,14 @@ namespace DriveSnap.Providers
                         : string.Empty);
 
                     // Description, with a suffix when repeating
-                    string fullpath = hardlink.frequency.abq();
+                    string fullpath = hardlink.frequency.GetPrefix();
                     // The suffix marks repeating rules in the description; the repeat details
                     // appear only in the value column tooltip.
                     if (hardlink.repeatEnabled)
                         fullpath += UiText.hol();
                     bxb(rowIndex, DescriptionColumn, fullpath);
 
-                    bxb(rowIndex, DetailColumn, hardlink.frequency.abk());
+                    bxb(rowIndex, DetailColumn, hardlink.frequency.Describe());
 
                     suppressValueEvents = false;
                 }
