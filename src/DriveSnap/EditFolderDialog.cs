@@ -35,7 +35,7 @@ namespace DriveSnap
 		private void HandleLoad(object sender, EventArgs e)
 		{
 			// Apply the resources to this form and its children
-			FileUtil.ApplyCustomResourceManagerToControlAndChildren(this);
+			FileUtil.SetDarkTitleBar(this);
 
 			// Set our caption
 			this.Text = UiText.EditFolderCaption1() + folderSettings.BasePath + UiText.EditFolderCaption2() + folderSettings.Location.DriveLetter();

@@ -271,7 +271,7 @@ namespace DriveSnap
 		{
 			// The name is inverted: the value is true when the box holds non-blank text.
 			bool isEmpty = !string.IsNullOrEmpty(cueTextBox_Search.Text.Trim());
-			FileUtil.SetImageForCriterionButton(button_Refresh, isEmpty, Color.Coral);
+			FileUtil.SetButtonEnabled(button_Refresh, isEmpty, Color.Coral);
 		}
 
 		private void StoreSearch()

@@ -633,15 +633,15 @@ namespace DriveSnap
                     }
                     else if ( e.ColumnIndex == cidx_DateCreated )
                     {
-                        e.ToolTipText = DateFormatter.FriendlyStringFromISO8601( fi.CreationTime );
+                        e.ToolTipText = DateFormatter.ToDisplayString( fi.CreationTime );
                     }
                     else if ( e.ColumnIndex == cidx_DateAccessed )
                     {
-                        e.ToolTipText = DateFormatter.FriendlyStringFromISO8601( fi.LastAccessTime );
+                        e.ToolTipText = DateFormatter.ToDisplayString( fi.LastAccessTime );
                     }
                     else if ( e.ColumnIndex == cidx_DateModified )
                     {
-                        e.ToolTipText = DateFormatter.FriendlyStringFromISO8601( fi.LastWriteTime );
+                        e.ToolTipText = DateFormatter.ToDisplayString( fi.LastWriteTime );
                     }
                     else if ( e.ColumnIndex == cidx_Attributes )
                     {

@@ -30,7 +30,7 @@ namespace DriveSnap {
 			if (keyValues.Length > 0) {
 				string v, w;
 				// Input without a ruleType first field yields null, not an exception.
-				if (Core.PairParser.toTuple(keyValues[0], out v, out w) && v == FIELD_RULE_TYPE) {
+				if (Core.PairParser.SplitFirstWord(keyValues[0], out v, out w) && v == FIELD_RULE_TYPE) {
 					string ruleType = w;
 					string ruleString = key.Contains(FIELD_SEP) ? key.Substring(key.IndexOf(FIELD_SEP) + 1) : string.Empty;
 
@@ -83,7 +83,7 @@ namespace DriveSnap {
 		internal CountSnapRetentionRule(string countRule) {
             foreach (string s in countRule.Split(FIELD_SEP)) {
 				string v, w;
-				if (Core.PairParser.toTuple(s, out v, out w)) {
+				if (Core.PairParser.SplitFirstWord(s, out v, out w)) {
 					if (v == FIELD_SNAP_FILES_COUNT)
 						MaxCount = int.Parse(w);
 				}
@@ -121,7 +121,7 @@ namespace DriveSnap {
 		internal TimeSnapRetentionRule(string rule) {
             foreach (string s in rule.Split(FIELD_SEP)) {
 				string v, w;
-				if (Core.PairParser.toTuple(s, out v, out w)) {
+				if (Core.PairParser.SplitFirstWord(s, out v, out w)) {
 					if (v == FIELD_DAYS_OLD)
 						MaxDays = int.Parse(w);
 				}
@@ -171,7 +171,7 @@ namespace DriveSnap {
 		internal SpaceLimit(string rule) {
             foreach (string s in rule.Split(SPACE_RULE_SEP)) {
 				string v, w;
-				if (Core.PairParser.toTuple(s, out v, out w)) {
+				if (Core.PairParser.SplitFirstWord(s, out v, out w)) {
 					if (v == FIELD_SPACE_UNIT_COUNT)
 						Amount = int.Parse(w);
 					else if (v == FIELD_SPACE_UNIT)
@@ -212,7 +212,7 @@ namespace DriveSnap {
 		internal SpaceSnapRetentionRule(string rule) {
             foreach (string s in rule.Split(FIELD_SEP)) {
 				string v, w;
-				if (Core.PairParser.toTuple(s, out v, out w)) {
+				if (Core.PairParser.SplitFirstWord(s, out v, out w)) {
 					if (v == FIELD_SPACE_LIMIT)
 						Limit = new SpaceLimit(w);
 				}

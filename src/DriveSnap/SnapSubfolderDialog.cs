@@ -35,7 +35,7 @@ namespace DriveSnap
 
         private void Snap_Subfolder_Dialog_Load(object s, EventArgs e)
         {
-            FileUtil.SetWindowsFormsFlatStyle(this);
+            FileUtil.SetDarkTitleBar(this);
             TB_Subfolder_Name.AutoCompleteSource = AutoCompleteSource.CustomSource;
             TB_Subfolder_Name.AutoCompleteMode = AutoCompleteMode.SuggestAppend;
             // Replaces the designer's file-system source, so suggestions and the later check both
