@@ -139,7 +139,7 @@ namespace DriveSnap
 
         internal void bxa(int rowIndex, int columnIndex, bool selected) => SelectCell(rowIndex, columnIndex, selected);
 
-        internal void bxb(int rowIndex, int columnIndex, object value)
+        internal void SetCellValue(int rowIndex, int columnIndex, object value)
         {
             Rows[rowIndex].Cells[columnIndex].Value = value;
         }
@@ -147,7 +147,7 @@ namespace DriveSnap
         /// <summary>
         /// Reads a check box cell; an empty cell counts as unchecked.
         /// </summary>
-        internal bool bxa(DataGridViewRow row, int columnIndex)
+        internal bool IsCellChecked(DataGridViewRow row, int columnIndex)
         {
             return true.Equals(row.Cells[columnIndex].Value);
         }

@@ -111,11 +111,11 @@ namespace DriveSnap
 			base.VirtualMode = true;
 			base.Rows.Clear();
 			base.Columns.Clear();
-			snapshotPathColumn = bxa(UiText.gsb(), 100, UiText.hiy());
+			snapshotPathColumn = AddColumn(UiText.gsb(), 100, UiText.hiy());
 			base.Columns[snapshotPathColumn].MinimumWidth = 60;
-			snapshotRootColumn = bxa(UiText.hiz(), 100, UiText.hja());
+			snapshotRootColumn = AddColumn(UiText.hiz(), 100, UiText.hja());
 			base.Columns[snapshotRootColumn].MinimumWidth = 60;
-			snapshotDateColumn = bxa(UiText.hjb(), 100, UiText.hjc());
+			snapshotDateColumn = AddColumn(UiText.hjb(), 100, UiText.hjc());
 			// The GridColumnExtensions helpers store the new column's index through the ref
 			// argument. Later code compares against these fields, so the order of adds sets the
 			// column order.
@@ -129,11 +129,11 @@ namespace DriveSnap
 			GridColumnExtensions.AddThirdDataColumn(this, ref creationTimeColumn);
 			GridColumnExtensions.AddFourthDataColumn(this, ref lastAccessTimeColumn);
 			GridColumnExtensions.AddFifthDataColumn(this, ref attributesColumn);
-			bxh(snapshotPathColumn);
-			bxh(snapshotRootColumn);
-			bxh(directoryColumn);
-			bxh(fileNameColumn);
-			bxa(true);
+			EnableColumnSorting(snapshotPathColumn);
+			EnableColumnSorting(snapshotRootColumn);
+			EnableColumnSorting(directoryColumn);
+			EnableColumnSorting(fileNameColumn);
+			ShowSortGlyphs(true);
 			AdjustColumnWidths();
 		}
 
@@ -360,7 +360,7 @@ namespace DriveSnap
 					return;
 				}
 			}
-			if (!sortParams.bxr)
+			if (!sortParams.IsAscendingSort)
 			{
 				lock (entries)
 				{
@@ -432,7 +432,7 @@ namespace DriveSnap
 			{
 				CurrentCell = ((!keepCurrent || currentCell == null) ? base.Rows[base.RowCount - 1].Cells[GetDefaultColumnIndex()] : currentCell);
 			}
-			bxg();
+			ApplySortParams();
 		}
 
 		internal void SelectRow(int rowIndex, int columnIndex = -1)
@@ -441,7 +441,7 @@ namespace DriveSnap
 			{
 				columnIndex = GetDefaultColumnIndex();
 			}
-			bxa(rowIndex, columnIndex, true);
+			SelectCell(rowIndex, columnIndex, true);
 		}
 
 		protected override void OnCurrentCellChanged(EventArgs e)

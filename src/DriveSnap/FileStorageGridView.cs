@@ -258,8 +258,8 @@ namespace DriveSnap
 			GridColumnExtensions.AddThirdNarrowColumn(this, ref columnIndexFilesChangedSize);
 			columnIndexDuration = AddColumn(UiText.fgcgvcgDuration, 200, UiText.fgcgvcgDurationToolTip, DataGridViewContentAlignment.MiddleCenter);
 			// The initial sort is ascending by the path column.
-			SetSortParams(columnIndexPath);
-			SortByColumn(true);
+			EnableColumnSorting(columnIndexPath);
+			ShowSortGlyphs(true);
 			RefreshNameColumn();
 		}
 
@@ -887,7 +887,7 @@ namespace DriveSnap
 		{
 			// SortWithSubdirectories takes a descending flag, hence the negation of Ascending.
 			// Children stay grouped under their parent.
-			storageNodes = StorageNode.SortWithSubdirectories(rootGroups, keySelector, !sortParams.Ascending);
+			storageNodes = StorageNode.SortWithSubdirectories(rootGroups, keySelector, !sortParams.IsAscendingSort);
 		}
 
 		internal void RefreshAllCells()
@@ -939,7 +939,7 @@ namespace DriveSnap
 		private void DisplayListSorted(List<StorageNode> list, bool selectFirstIndex = true, bool updateSortOrderIndex = true, bool resetColumnOrder = false)
 		{
 			SuspendDrawing();
-			ClearTreeNodes(string.Empty);
+			SetFilterText(string.Empty);
 			this.selectionChangedFlagDisable = true;
 			Rows.Clear();
 
@@ -1097,7 +1097,7 @@ namespace DriveSnap
 			}
 			if (rowIndex >= 0)
 			{
-				base.SetCellSelectionState(rowIndex, columnIndex, true);
+				base.SelectCell(rowIndex, columnIndex, true);
 				if (!selectionChangedFlagDisable)
 				{
 					// Clearing selectedNode makes OnSelectionChanged raise the event even when the

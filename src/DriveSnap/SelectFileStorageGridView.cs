@@ -66,26 +66,26 @@ namespace DriveSnap
             this.Columns.Clear();
             // Columns are rebuilt from scratch and their indices kept in fields, so handlers
             // compare against these fields instead of fixed numbers.
-            columnIndexToggle = bxa(
+            columnIndexToggle = AddColumn(
                 UiText.heh(),
                 30,
                 UiText.hei(),
                 true);
 
-            columnIndexSelectedIcon = bxa(UiText.epi());
+            columnIndexSelectedIcon = AddColumn(UiText.epi());
 
             // Image column
-            columnIndexImage = bxa(
+            columnIndexImage = AddColumn(
                 String.Empty,
                 24,
                 DataGridViewImageCellLayout.Zoom);
 
-            bxa(columnIndexImage, false);
+            AddToolTip(columnIndexImage, false);
             // The icon column stays at a fixed width so the zoomed 24-pixel icons keep their size.
             this.Columns[columnIndexImage].Resizable = DataGridViewTriState.False; // Prevent users from resizing the column
 
             // Filename column
-            columnIndexFilename = bxa(
+            columnIndexFilename = AddColumn(
                 UiText.hej(),
                 200,
                 UiText.hek());
@@ -233,7 +233,7 @@ namespace DriveSnap
 
                 // Change the color of the cell text but only if cell isn't the expander
                 if (e.ColumnIndex != columnIndexSelectedIcon)
-                    cell.Style.ForeColor = bwr;
+                    cell.Style.ForeColor = textColor;
 
                 // Convert negative values to empty string
                 if (e.ColumnIndex == columnIndexNumFiles ||
@@ -556,7 +556,7 @@ namespace DriveSnap
             // A column of -1 means select the row with the name column as the current cell.
             if (columnIndex == -1)
                 columnIndex = FilenameColumnIndex;
-            base.bxa(rowIndex, columnIndex, true);
+            base.SelectCell(rowIndex, columnIndex, true);
         }
 
         internal SnapGroup GetCurrentFolder()
@@ -634,7 +634,7 @@ namespace DriveSnap
 
         internal void AutoSizeNameColumn()
         {
-            bxa(columnIndexFilename);
+            RecalculateColSize(columnIndexFilename);
         }
 
         protected override void OnSizeChanged(EventArgs e)
@@ -749,7 +749,7 @@ namespace DriveSnap
             }
 
             if (bInvalidate)
-                bxg();
+                ApplySortParams();
 
             AutoSizeNameColumn();
         }

@@ -106,7 +106,7 @@ namespace DriveSnap
             this.diffGridView.bmy(this.GetDiffSettings().ekx);
             this.diffGridView.bmy(new EventHandler(this.DiffGridView_RowsChanged));
             this.diffGridView.bna(new EventHandler(this.DiffGridView_FilterChanged));
-            this.diffGridView.bxa(new EventHandler<BetterGridView.CellEventArgs>(this.DiffGridView_CellHover));
+            this.diffGridView.AddCellEventHandler(new EventHandler<BetterGridView.CellEventArgs>(this.DiffGridView_CellHover));
             this.diffGridView.bmy(new EventHandler<EntryEventArgs>(this.DiffGridView_EntryOpened));
             this.diffGridView.bmy(new EventHandler<EventArgs>(this.DiffGridView_ComparisonCompleted));
             base.Visible = true;
@@ -331,7 +331,7 @@ namespace DriveSnap
             this.diffGridView.bnd();
             this.diffGridView.bmz(new EventHandler(this.DiffGridView_RowsChanged));
             this.diffGridView.bnb(new EventHandler(this.DiffGridView_FilterChanged));
-            this.diffGridView.bxb(new EventHandler<BetterGridView.CellEventArgs>(this.DiffGridView_CellHover));
+            this.diffGridView.RemoveCellEventHandler(new EventHandler<BetterGridView.CellEventArgs>(this.DiffGridView_CellHover));
             this.diffGridView.bmz(new EventHandler<EntryEventArgs>(this.DiffGridView_EntryOpened));
             this.diffGridView.bmz(new EventHandler<EventArgs>(this.DiffGridView_ComparisonCompleted));
             AppEvents.dfg(new EventHandler<EventArgs>(this.OnAppSettingsChanged));
@@ -344,7 +344,7 @@ namespace DriveSnap
 
         private void DiffGridView_CellHover(object sender, BetterGridView.CellEventArgs e)
         {
-            this.SetStatusText(e.bxp());
+            this.SetStatusText(e.GetCellText());
         }
 
         private void CompareButton_Click(object sender, EventArgs e)
@@ -599,7 +599,7 @@ namespace DriveSnap
                 {
                     using (System.IO.StreamWriter streamWriter = new System.IO.StreamWriter(fileName, false, System.Text.Encoding.UTF8, 65536))
                     {
-                        this.diffGridView.bxa(streamWriter, null);
+                        this.diffGridView.ExportRows(streamWriter, null);
                         this.SetSummaryText(string.Concat(new string[]
                         {
                             TextFormatter.FormatCount(a.UiText.gwz(), this.diffGridView.RowCount),

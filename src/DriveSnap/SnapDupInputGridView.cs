@@ -83,14 +83,14 @@ namespace DriveSnap
             Columns.Clear();
             // Column indices are set here, and all other handlers compare against them.
             // BuildColumns must run before rows are built.
-            includeColumn = bxa(UiText.heh(), 30, UiText.hho(), true);
-            iconColumn = bxa(string.Empty, 24, DataGridViewImageCellLayout.Zoom);
-            bxa(iconColumn, false);
+            includeColumn = AddColumn(UiText.heh(), 30, UiText.hho(), true);
+            iconColumn = AddColumn(string.Empty, 24, DataGridViewImageCellLayout.Zoom);
+            AddToolTip(iconColumn, false);
             Columns[iconColumn].Resizable = DataGridViewTriState.False;
-            driveColumn = bxa(UiText.gsb(), 200, UiText.hhp());
-            volumeColumn = bxa(UiText.gse(), 200, UiText.hhq());
-            subfolderColumn = bxa(UiText.hhr(), 200, string.Concat(UiText.hhs(), Environment.NewLine, UiText.hht()));
-            dateColumn = bxa(UiText.gsh(), 100, UiText.hhu());
+            driveColumn = AddColumn(UiText.gsb(), 200, UiText.hhp());
+            volumeColumn = AddColumn(UiText.gse(), 200, UiText.hhq());
+            subfolderColumn = AddColumn(UiText.hhr(), 200, string.Concat(UiText.hhs(), Environment.NewLine, UiText.hht()));
+            dateColumn = AddColumn(UiText.gsh(), 100, UiText.hhu());
             GridColumnExtensions.AddFirstNarrowColumn(this, ref statsColumn);
             AutoSizeNameColumn();
         }
@@ -471,8 +471,8 @@ namespace DriveSnap
                 current = items[CurrentRow.Index];
                 columnIndex = CurrentCell.ColumnIndex;
             }
-            // sortParams.bxr chooses ascending (true) or descending order.
-            items = (sortParams.bxr ? items.OrderBy(keySelector).ToList<SnapItem>() : items.OrderByDescending(keySelector).ToList<SnapItem>());
+            // sortParams.IsAscendingSort chooses ascending (true) or descending order.
+            items = (sortParams.IsAscendingSort ? items.OrderBy(keySelector).ToList<SnapItem>() : items.OrderByDescending(keySelector).ToList<SnapItem>());
             // The rows show items by index, so every painted row is painted again.
             Invalidate();
             if (current != null && items.Contains(current))
@@ -553,12 +553,12 @@ namespace DriveSnap
             {
                 columnIndex = GetDefaultSortColumn();
             }
-            base.bxa(rowIndex, columnIndex, true);
+            base.SelectCell(rowIndex, columnIndex, true);
         }
 
         internal void AutoSizeNameColumn()
         {
-            bxa(driveColumn);
+            RecalculateColSize(driveColumn);
         }
 
         /// <summary>

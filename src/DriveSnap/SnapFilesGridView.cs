@@ -87,9 +87,9 @@ namespace DriveSnap
             GridColumnExtensions.AddFourthDataColumn( this, ref cidx_DateAccessed );
             GridColumnExtensions.AddFifthDataColumn( this, ref cidx_Attributes );
 
-            DoSort_OnCol( cidx_Name );
+            EnableColumnSorting( cidx_Name );
 
-            ShowColumns_AdjustWidths( true );
+            ShowSortGlyphs( true );
             AdjustColWidths();
         }
 

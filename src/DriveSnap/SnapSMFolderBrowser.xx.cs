@@ -338,7 +338,7 @@ namespace DriveSnap
 
                 if (handled)
                 {
-                    if (!sortParams.ascending)
+                    if (!sortParams.IsAscendingSort)
                     {
                         // Descending order comes from reversing the ascending sort, so rows with
                         // equal keys also end up in reversed order.

@@ -16,10 +16,10 @@ namespace App.Archiving
 		{
 			// Returns the new column's index through the ref argument so callers can refer to it
 			// later.
-			column = grid.bxa(string.Empty, 20, DataGridViewImageCellLayout.Normal);
+			column = grid.AddColumn(string.Empty, 20, DataGridViewImageCellLayout.Normal);
 			// The icon column is fixed at 20 pixels with no header text.
-			grid.bxa(column, false);
-			grid.bxb(column, UiText.fyv());
+			grid.AddToolTip(column, false);
+			grid.SetColumnHeaderText(column, UiText.fyv());
 		}
 
 		/// <summary>
@@ -29,7 +29,7 @@ namespace App.Archiving
 		{
 			// Data columns take a header, a width in pixels, a format and an optional alignment;
 			// these centred ones are usually short values.
-			column = grid.bxa(UiText.fcs(), 100, UiText.fyw(), DataGridViewContentAlignment.MiddleCenter);
+			column = grid.AddColumn(UiText.fcs(), 100, UiText.fyw(), DataGridViewContentAlignment.MiddleCenter);
 		}
 
 		/// <summary>
@@ -37,7 +37,7 @@ namespace App.Archiving
 		/// </summary>
 		internal static void AddSecondDataColumn(this BetterGridView grid, ref int column)
 		{
-			column = grid.bxa(UiText.fct(), 100, UiText.fyx());
+			column = grid.AddColumn(UiText.fct(), 100, UiText.fyx());
 		}
 
 		/// <summary>
@@ -45,7 +45,7 @@ namespace App.Archiving
 		/// </summary>
 		internal static void AddThirdDataColumn(this BetterGridView grid, ref int column)
 		{
-			column = grid.bxa(UiText.fcu(), 100, UiText.fyy());
+			column = grid.AddColumn(UiText.fcu(), 100, UiText.fyy());
 		}
 
 		/// <summary>
@@ -53,7 +53,7 @@ namespace App.Archiving
 		/// </summary>
 		internal static void AddFourthDataColumn(this BetterGridView grid, ref int column)
 		{
-			column = grid.bxa(UiText.fcv(), 100, UiText.fyz());
+			column = grid.AddColumn(UiText.fcv(), 100, UiText.fyz());
 		}
 
 		/// <summary>
@@ -61,7 +61,7 @@ namespace App.Archiving
 		/// </summary>
 		internal static void AddFifthDataColumn(this BetterGridView grid, ref int column)
 		{
-			column = grid.bxa(UiText.fcw(), 100, UiText.fza());
+			column = grid.AddColumn(UiText.fcw(), 100, UiText.fza());
 		}
 
 		/// <summary>
@@ -71,7 +71,7 @@ namespace App.Archiving
 		{
 			// The narrow columns are 60 pixels wide against 100 for the data columns and are all
 			// centred.
-			column = grid.bxa(UiText.fzb(), 60, UiText.fzc(), DataGridViewContentAlignment.MiddleCenter);
+			column = grid.AddColumn(UiText.fzb(), 60, UiText.fzc(), DataGridViewContentAlignment.MiddleCenter);
 		}
 
 		/// <summary>
@@ -79,7 +79,7 @@ namespace App.Archiving
 		/// </summary>
 		internal static void AddSecondNarrowColumn(this BetterGridView grid, ref int column)
 		{
-			column = grid.bxa(UiText.fzd(), 60, UiText.fze(), DataGridViewContentAlignment.MiddleCenter);
+			column = grid.AddColumn(UiText.fzd(), 60, UiText.fze(), DataGridViewContentAlignment.MiddleCenter);
 		}
 
 		/// <summary>
@@ -87,7 +87,7 @@ namespace App.Archiving
 		/// </summary>
 		internal static void AddThirdNarrowColumn(this BetterGridView grid, ref int column)
 		{
-			column = grid.bxa(UiText.fzf(), 60, UiText.fzg(), DataGridViewContentAlignment.MiddleCenter);
+			column = grid.AddColumn(UiText.fzf(), 60, UiText.fzg(), DataGridViewContentAlignment.MiddleCenter);
 		}
 
 		/// <summary>
@@ -95,7 +95,7 @@ namespace App.Archiving
 		/// </summary>
 		internal static void AddSixthDataColumn(this BetterGridView grid, ref int column)
 		{
-			column = grid.bxa(UiText.fzh(), 100, UiText.fzi());
+			column = grid.AddColumn(UiText.fzh(), 100, UiText.fzi());
 		}
 
 		/// <summary>
@@ -103,7 +103,7 @@ namespace App.Archiving
 		/// </summary>
 		internal static void AddSeventhDataColumn(this BetterGridView grid, ref int column)
 		{
-			column = grid.bxa(UiText.fzj(), 100, UiText.fzk());
+			column = grid.AddColumn(UiText.fzj(), 100, UiText.fzk());
 		}
 	}
 }

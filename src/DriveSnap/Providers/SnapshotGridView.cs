@@ -14,7 +14,7 @@ namespace DriveSnap.Providers
     internal class SnapshotGridView : DriveSnap.BetterGridView
     {
         /// <summary>
-        /// Column indexes returned by bxa during SetupColumns; they stay unset until SetupColumns
+        /// Column indexes returned by AddColumn during SetupColumns; they stay unset until SetupColumns
         /// runs, and every cell access below depends on them.
         /// </summary>
         internal int FirstFlagColumn;
@@ -87,15 +87,15 @@ namespace DriveSnap.Providers
             Columns.Clear();
 
             // Add the columns
-            FirstFlagColumn = bxa(UiText.gpl(), 60, UiText.hoc(), true);
+            FirstFlagColumn = AddColumn(UiText.gpl(), 60, UiText.hoc(), true);
 
-            SecondFlagColumn = bxa(UiText.ggl(), 60, UiText.hod(), true);
-            ValueColumn = bxa(UiText.grh(), 60, UiText.hoe(), DataGridViewContentAlignment.MiddleCenter); ;
-            DescriptionColumn = bxa(UiText.hof(), 200, UiText.hog(), DataGridViewContentAlignment.MiddleLeft);
-            DetailColumn = bxa(UiText.hoh(), 200, UiText.hoi());
+            SecondFlagColumn = AddColumn(UiText.ggl(), 60, UiText.hod(), true);
+            ValueColumn = AddColumn(UiText.grh(), 60, UiText.hoe(), DataGridViewContentAlignment.MiddleCenter); ;
+            DescriptionColumn = AddColumn(UiText.hof(), 200, UiText.hog(), DataGridViewContentAlignment.MiddleLeft);
+            DetailColumn = AddColumn(UiText.hoh(), 200, UiText.hoi());
 
             // Adjust some columns
-            bxb();
+            ApplySortParams();
 
             // Reposition the columns
             RedrawGrid();
@@ -123,7 +123,7 @@ namespace DriveSnap.Providers
         {
             // Only DetailColumn is passed, so it is the column sized to the space the others
             // leave.
-            bxa(DetailColumn);
+            RecalculateColSize(DetailColumn);
 
             // Update all
             Invalidate();
@@ -253,7 +253,7 @@ namespace DriveSnap.Providers
                     suppressSelectionEvents = true;
 
                     // Select the first cell in the row
-                    base.bxa(rowIndex, 0, true);
+                    base.SelectCell(rowIndex, 0, true);
 
                     suppressSelectionEvents = false;
 
@@ -279,9 +279,9 @@ namespace DriveSnap.Providers
                     suppressValueEvents = true;
 
                     // Add grid items
-                    bxb(rowIndex, FirstFlagColumn, hardlink.enabled);
-                    bxb(rowIndex, SecondFlagColumn, hardlink.wakeToRun);
-                    bxb(rowIndex, ValueColumn, hardlink.startTime.ToString(UiText.gzb()));
+                    SetCellValue(rowIndex, FirstFlagColumn, hardlink.enabled);
+                    SetCellValue(rowIndex, SecondFlagColumn, hardlink.wakeToRun);
+                    SetCellValue(rowIndex, ValueColumn, hardlink.startTime.ToString(UiText.gzb()));
 
                     // Describe the repeat settings in the tooltip
                     Rows[rowIndex].Cells[ValueColumn].ToolTipText =
@@ -295,9 +295,9 @@ namespace DriveSnap.Providers
                     // appear only in the value column tooltip.
                     if (hardlink.repeatEnabled)
                         fullpath += UiText.hol();
-                    bxb(rowIndex, DescriptionColumn, fullpath);
+                    SetCellValue(rowIndex, DescriptionColumn, fullpath);
 
-                    bxb(rowIndex, DetailColumn, hardlink.frequency.Describe());
+                    SetCellValue(rowIndex, DetailColumn, hardlink.frequency.Describe());
 
                     suppressValueEvents = false;
                 }
@@ -408,7 +408,7 @@ namespace DriveSnap.Providers
                             bool changed;
 
                             // Get new value
-                            changed = base.bxa(CurrentRow, FirstFlagColumn);
+                            changed = base.IsCellChecked(CurrentRow, FirstFlagColumn);
                             // If new value is different from old value
                             if (changed != hardlink.enabled)
                             {
@@ -420,7 +420,7 @@ namespace DriveSnap.Providers
                             }
 
                             // Get new value
-                            changed = base.bxa(CurrentRow, SecondFlagColumn);
+                            changed = base.IsCellChecked(CurrentRow, SecondFlagColumn);
                             // If new value is different from old value
                             if (changed != hardlink.wakeToRun)
                             {
