@@ -84,12 +84,12 @@ namespace DriveSnap.Tests
 			TestHome.Field<CheckBox>(view, "lastWriteTimeCheckBox").Checked = writeTime;
 			Assert.Null(Click(TestHome.Field<Button>(view, "compareButton")));
 			SnapFilesDiffGridView grid = TestHome.Field<SnapFilesDiffGridView>(view, "diffGridView");
-			for (int i = 0; i < 200 && grid.bnb(); i++)
+			for (int i = 0; i < 200 && grid.IsComparing(); i++)
 			{
 				Application.DoEvents();
 				System.Threading.Thread.Sleep(20);
 			}
-			Assert.False(grid.bnb());
+			Assert.False(grid.IsComparing());
 			return grid;
 		}
 
@@ -118,7 +118,7 @@ namespace DriveSnap.Tests
 						"sub/in.txt DiffStateIdentical", "touched.txt DiffStateDifferent",
 					}, Marks(grid));
 					int firstOnly, secondOnly, firstMoved, secondMoved, different, identical;
-					grid.bmy(out firstOnly, out secondOnly, out firstMoved, out secondMoved, out different, out identical);
+					grid.CountByState(out firstOnly, out secondOnly, out firstMoved, out secondMoved, out different, out identical);
 					Assert.Equal(new[] { 1, 2, 0, 0, 2, 4 }, new[] { firstOnly, secondOnly, firstMoved, secondMoved, different, identical });
 				});
 				home.Stop(true);

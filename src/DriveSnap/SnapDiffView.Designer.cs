@@ -102,13 +102,13 @@ namespace DriveSnap
             this.searchControl.SetMatchCase(this.GetDiffSettings().ekw);
             this.searchControl.AddSearchRequested(new EventHandler<FileNameSearchControl.SearchRequestedEventArgs>(this.SearchControl_SearchRequested));
             this.searchCheckBox.Checked = this.GetDiffSettings().eku;
-            this.diffGridView.bmy(this.GetDiffSettings());
-            this.diffGridView.bmy(this.GetDiffSettings().ekx);
-            this.diffGridView.bmy(new EventHandler(this.DiffGridView_RowsChanged));
-            this.diffGridView.bna(new EventHandler(this.DiffGridView_FilterChanged));
+            this.diffGridView.SetSettings(this.GetDiffSettings());
+            this.diffGridView.SetVisibleColumns(this.GetDiffSettings().ekx);
+            this.diffGridView.AddRowsChangedHandler(new EventHandler(this.DiffGridView_RowsChanged));
+            this.diffGridView.AddFilterChangedHandler(new EventHandler(this.DiffGridView_FilterChanged));
             this.diffGridView.AddCellEventHandler(new EventHandler<BetterGridView.CellEventArgs>(this.DiffGridView_CellHover));
-            this.diffGridView.bmy(new EventHandler<EntryEventArgs>(this.DiffGridView_EntryOpened));
-            this.diffGridView.bmy(new EventHandler<EventArgs>(this.DiffGridView_ComparisonCompleted));
+            this.diffGridView.AddEntryOpenedHandler(new EventHandler<EntryEventArgs>(this.DiffGridView_EntryOpened));
+            this.diffGridView.AddComparisonCompletedHandler(new EventHandler<EventArgs>(this.DiffGridView_ComparisonCompleted));
             base.Visible = true;
             this.UpdateSummary();
             this.abq();
@@ -165,7 +165,7 @@ namespace DriveSnap
         internal void SetSummaryText(string text)
         {
             this.summaryText = text;
-            if (string.IsNullOrEmpty(this.diffGridView.bxl()))
+            if (string.IsNullOrEmpty(this.diffGridView.GetHoveredCellText()))
             {
                 this.statusTextBox.Text = this.summaryText;
             }
@@ -258,7 +258,7 @@ namespace DriveSnap
         {
             this.GetDiffSettings().ekv = e.GetSearchType();
             this.GetDiffSettings().ekw = e.IsMatchCase();
-            this.diffGridView.bmy(e.GetSearchText(), e.IsMatchCase(), e.GetSearchType());
+            this.diffGridView.ApplyNameSearch(e.GetSearchText(), e.IsMatchCase(), e.GetSearchType());
             this.UpdateSummary();
         }
 
@@ -310,7 +310,7 @@ namespace DriveSnap
 
         private void UpdateButtons()
         {
-            bool isBusy = this.diffGridView.bnb();
+            bool isBusy = this.diffGridView.IsComparing();
             bool hasFilter = this.GetDiffFilter() != SnapFileDiffFilter.None;
             Snapshot first = this.firstSnapshotSelector.SelectedSnapshot;
             Snapshot second = this.secondSnapshotSelector.SelectedSnapshot;
@@ -328,12 +328,12 @@ namespace DriveSnap
 
         private void SnapDiffView_FormClosed(object sender, FormClosedEventArgs e)
         {
-            this.diffGridView.bnd();
-            this.diffGridView.bmz(new EventHandler(this.DiffGridView_RowsChanged));
-            this.diffGridView.bnb(new EventHandler(this.DiffGridView_FilterChanged));
+            this.diffGridView.StopAndClear();
+            this.diffGridView.RemoveRowsChangedHandler(new EventHandler(this.DiffGridView_RowsChanged));
+            this.diffGridView.RemoveFilterChangedHandler(new EventHandler(this.DiffGridView_FilterChanged));
             this.diffGridView.RemoveCellEventHandler(new EventHandler<BetterGridView.CellEventArgs>(this.DiffGridView_CellHover));
-            this.diffGridView.bmz(new EventHandler<EntryEventArgs>(this.DiffGridView_EntryOpened));
-            this.diffGridView.bmz(new EventHandler<EventArgs>(this.DiffGridView_ComparisonCompleted));
+            this.diffGridView.RemoveEntryOpenedHandler(new EventHandler<EntryEventArgs>(this.DiffGridView_EntryOpened));
+            this.diffGridView.RemoveComparisonCompletedHandler(new EventHandler<EventArgs>(this.DiffGridView_ComparisonCompleted));
             AppEvents.dfg(new EventHandler<EventArgs>(this.OnAppSettingsChanged));
             this.firstSnapshotSelector.RemoveSnapshotSelected(new EventHandler<SnapshotEventArgs>(this.FirstSnapshotSelector_SnapshotSelected));
             this.secondSnapshotSelector.RemoveSnapshotSelected(new EventHandler<SnapshotEventArgs>(this.SecondSnapshotSelector_SnapshotSelected));
@@ -399,10 +399,10 @@ namespace DriveSnap
                     this.secondSnapshot = second;
                     this.firstSnapshot.UpdateReferenceCount(true);
                     this.secondSnapshot.UpdateReferenceCount(true);
-                    this.diffGridView.bne();
+                    this.diffGridView.ClearResults();
                     previousFirst?.UpdateReferenceCount(false);
                     previousSecond?.UpdateReferenceCount(false);
-                    this.diffGridView.bnk();
+                    this.diffGridView.ClearNameSearch();
                     this.searchControl.ResetSearch();
                     this.GetDiffSettings().ekn = this.firstSnapshot.Timestamp;
                     this.GetDiffSettings().eko = this.secondSnapshot.Timestamp;
@@ -412,7 +412,7 @@ namespace DriveSnap
                     this.GetDiffSettings().eks = filter;
                     this.GetDiffSettings().ekt = this.GetFileEquality();
                     this.comparisonCancelled = false;
-                    this.diffGridView.bmy(firstNode, secondNode);
+                    this.diffGridView.StartComparison(firstNode, secondNode);
                     this.UpdateButtons();
                     this.SetSummaryText(a.UiText.icj());
                 }
@@ -423,7 +423,7 @@ namespace DriveSnap
         {
             BusyScope busyScope = new BusyScope(base.FindForm());
             this.comparisonCancelled = true;
-            this.diffGridView.bng();
+            this.diffGridView.CancelComparison();
             busyScope.End();
         }
 
@@ -435,7 +435,7 @@ namespace DriveSnap
             int impedingMatchCount2;
             int differentCount;
             int identicalCount;
-            this.diffGridView.bmy(out firstOnlyCount, out secondOnlyCount, out impedingMatchCount, out impedingMatchCount2, out differentCount, out identicalCount);
+            this.diffGridView.CountByState(out firstOnlyCount, out secondOnlyCount, out impedingMatchCount, out impedingMatchCount2, out differentCount, out identicalCount);
             string text = string.Empty;
             SnapFileDiffFilter filter = this.GetDiffFilter();
             if ((filter & SnapFileDiffFilter.FirstOnly) != SnapFileDiffFilter.None)
@@ -640,7 +640,7 @@ namespace DriveSnap
         private void FileColumnsButton_FileColumnsChanged(object sender, FileColumnsEventArgs e)
         {
             this.GetDiffSettings().ekx = this.fileColumnsButton.selectedColumns;
-            this.diffGridView.bmy(this.GetDiffSettings().ekx);
+            this.diffGridView.SetVisibleColumns(this.GetDiffSettings().ekx);
         }
 
         private void FileColumnsButton_FileColumnsNeeded(object sender, EventArgs e)

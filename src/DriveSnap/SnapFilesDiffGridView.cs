@@ -105,17 +105,17 @@ namespace DriveSnap
             return hit.RowIndex >= 0 && hit.ColumnIndex >= 0 ? Convert.ToString(grid.Rows[hit.RowIndex].Cells[hit.ColumnIndex].FormattedValue) : string.Empty;
         }
 
-        internal string bxl()
+        internal string GetHoveredCellText()
         {
             return GetHoveredCellText(this);
         }
 
-        internal void bmy(DiffViewSettings diffSettings)
+        internal void SetSettings(DiffViewSettings diffSettings)
         {
             settings = diffSettings;
         }
 
-        internal void bmy(FileColumns columns)
+        internal void SetVisibleColumns(FileColumns columns)
         {
             for (int i = 0; i < DataColumns.Length; i++)
             {
@@ -123,19 +123,19 @@ namespace DriveSnap
             }
         }
 
-        internal void bmy(EventHandler handler) { rowsChanged += handler; }
-        internal void bmz(EventHandler handler) { rowsChanged -= handler; }
-        internal void bna(EventHandler handler) { filterChanged += handler; }
-        internal void bnb(EventHandler handler) { filterChanged -= handler; }
-        internal void bmy(EventHandler<EntryEventArgs> handler) { entryOpened += handler; }
-        internal void bmz(EventHandler<EntryEventArgs> handler) { entryOpened -= handler; }
-        internal void bmy(EventHandler<EventArgs> handler) { comparisonCompleted += handler; }
-        internal void bmz(EventHandler<EventArgs> handler) { comparisonCompleted -= handler; }
+        internal void AddRowsChangedHandler(EventHandler handler) { rowsChanged += handler; }
+        internal void RemoveRowsChangedHandler(EventHandler handler) { rowsChanged -= handler; }
+        internal void AddFilterChangedHandler(EventHandler handler) { filterChanged += handler; }
+        internal void RemoveFilterChangedHandler(EventHandler handler) { filterChanged -= handler; }
+        internal void AddEntryOpenedHandler(EventHandler<EntryEventArgs> handler) { entryOpened += handler; }
+        internal void RemoveEntryOpenedHandler(EventHandler<EntryEventArgs> handler) { entryOpened -= handler; }
+        internal void AddComparisonCompletedHandler(EventHandler<EventArgs> handler) { comparisonCompleted += handler; }
+        internal void RemoveComparisonCompletedHandler(EventHandler<EventArgs> handler) { comparisonCompleted -= handler; }
 
         /// <summary>
         /// Applies the file-name search to the rows.
         /// </summary>
-        internal void bmy(string text, bool matchCase, SnapSearchType type)
+        internal void ApplyNameSearch(string text, bool matchCase, SnapSearchType type)
         {
             nameFilter = NameFilter(text, matchCase, type);
             LoadRows();
@@ -145,7 +145,7 @@ namespace DriveSnap
         /// <summary>
         /// Returns true while a comparison runs.
         /// </summary>
-        internal bool bnb()
+        internal bool IsComparing()
         {
             return worker != null;
         }
@@ -153,16 +153,16 @@ namespace DriveSnap
         /// <summary>
         /// Stops any comparison and lets go of the results, for a closing view.
         /// </summary>
-        internal void bnd()
+        internal void StopAndClear()
         {
-            bng();
-            bne();
+            CancelComparison();
+            ClearResults();
         }
 
         /// <summary>
         /// Drops the results, so the compared trees are no longer referenced.
         /// </summary>
-        internal void bne()
+        internal void ClearResults()
         {
             entries = new List<EntryBase>();
             movedEntries = new HashSet<EntryBase>();
@@ -172,7 +172,7 @@ namespace DriveSnap
         /// <summary>
         /// Clears the file-name search.
         /// </summary>
-        internal void bnk()
+        internal void ClearNameSearch()
         {
             nameFilter = NameFilter(string.Empty, false, SnapSearchType.Normal);
         }
@@ -180,7 +180,7 @@ namespace DriveSnap
         /// <summary>
         /// Starts comparing the two folders with the filter and equality fields of the settings.
         /// </summary>
-        internal void bmy(FileSystemNode first, FileSystemNode second)
+        internal void StartComparison(FileSystemNode first, FileSystemNode second)
         {
             filter = settings.eks;
             equality = settings.ekt;
@@ -193,7 +193,7 @@ namespace DriveSnap
         /// <summary>
         /// Asks the running comparison to stop.
         /// </summary>
-        internal void bng()
+        internal void CancelComparison()
         {
             cancelRequested = true;
         }
@@ -331,7 +331,7 @@ namespace DriveSnap
         /// Counts the entries that pass the file-name search, by state; moved one-side entries are
         /// counted apart from the other one-side entries.
         /// </summary>
-        internal void bmy(out int firstOnly, out int secondOnly, out int firstMoved, out int secondMoved, out int different, out int identical)
+        internal void CountByState(out int firstOnly, out int secondOnly, out int firstMoved, out int secondMoved, out int different, out int identical)
         {
             firstOnly = secondOnly = firstMoved = secondMoved = different = identical = 0;
             foreach (EntryBase entry in entries.Where(entry => nameFilter(entry.GetTree().Name)))
