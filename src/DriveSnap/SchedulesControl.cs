@@ -135,7 +135,7 @@ namespace DriveSnap
         {
             // Nothing selected removes nothing.
             ScheduleRule.Remove(entries, grid.GetSelectedItem());
-            grid.RefreshCurrentRow();
+            grid.RemoveCurrentRow();
         }
 
         private void MoveSelected(Action<List<ScheduleRule>, ScheduleRule> move)

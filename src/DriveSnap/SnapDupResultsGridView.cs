@@ -63,7 +63,7 @@ namespace DriveSnap
         /// <summary>
         /// Shows the data columns whose flag is set.
         /// </summary>
-        internal void SetHiddenColumns(FileColumns columns)
+        internal void SetVisibleColumns(FileColumns columns)
         {
             for (int i = 0; i < DataColumns.Length; i++)
             {
@@ -110,7 +110,7 @@ namespace DriveSnap
         /// <summary>
         /// Shows the groups the finder holds from its last run, or an empty grid.
         /// </summary>
-        internal void LoadResultsFromDB(bool showHistory)
+        internal void LoadResults(bool showHistory)
         {
             groups = new List<FileListNode>();
             if (showHistory)
@@ -129,7 +129,7 @@ namespace DriveSnap
         /// <summary>
         /// Applies the file-name search to the groups.
         /// </summary>
-        internal void RefreshTableList(string text, bool matchCase, SnapSearchType type)
+        internal void ApplyNameSearch(string text, bool matchCase, SnapSearchType type)
         {
             nameFilter = SnapFilesDiffGridView.NameFilter(text, matchCase, type);
             LoadRows();
@@ -138,7 +138,7 @@ namespace DriveSnap
         /// <summary>
         /// Folds (hides the files of) or unfolds every group.
         /// </summary>
-        internal void SetShouldHideFolds(bool hide)
+        internal void SetAllFolded(bool hide)
         {
             groups.ForEach(root => root.IsExpanded = !hide);
             LoadRows();
@@ -154,12 +154,12 @@ namespace DriveSnap
             numDupes = shown.Sum(root => root.Children.Count);
         }
 
-        internal string GetCurrentCellText()
+        internal string GetHoveredCellText()
         {
             return SnapFilesDiffGridView.GetHoveredCellText(this);
         }
 
-        internal FileListNode GetSelectedCell()
+        internal FileListNode GetCurrentNode()
         {
             if (CurrentCell != null && CurrentCell.RowIndex >= 0 && CurrentCell.RowIndex < rows.Count)
             {
@@ -171,7 +171,7 @@ namespace DriveSnap
         /// <summary>
         /// Gives the name column the width the grid's new size leaves free.
         /// </summary>
-        internal void MarkWidthsAndHeights()
+        internal void AutoSizeNameColumn()
         {
             RecalculateColSize(colName);
         }
@@ -202,7 +202,7 @@ namespace DriveSnap
 
         private void OnFinderFinished(object sender, EventArgs e)
         {
-            BeginInvoke(new Action(() => LoadResultsFromDB(!resultsCleared)));
+            BeginInvoke(new Action(() => LoadResults(!resultsCleared)));
         }
 
         private void LoadRows()

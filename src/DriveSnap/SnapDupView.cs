@@ -119,7 +119,7 @@ namespace DriveSnap
       this.snapDupResultsGridView.Initialize();
       // The hidden columns are applied right after Initialize so the grid never shows the stored
       // hidden columns, even briefly.
-      this.snapDupResultsGridView.SetHiddenColumns(this.GetDocument().PrefsHiddenGridColumns);
+      this.snapDupResultsGridView.SetVisibleColumns(this.GetDocument().PrefsHiddenGridColumns);
       this.snapDupResultsGridView.AddChangedHandler(new EventHandler<EventArgs>(this.OnGridChanged));
       this.snapDupResultsGridView.AddCellEventHandler(new EventHandler<BetterGridView.CellEventArgs>(this.OnCellEvent));
       this.snapDupResultsGridView.AddStatusTextHandler(new EventHandler<StringValue>(this.OnShowStatusText));
@@ -186,7 +186,7 @@ namespace DriveSnap
       {
         // Refiltering changes the visible groups, so the count in the status bar is recomputed
         // right after.
-        this.snapDupResultsGridView.RefreshTableList(e.GetSearchText(), e.IsMatchCase(), e.GetSearchType());
+        this.snapDupResultsGridView.ApplyNameSearch(e.GetSearchText(), e.IsMatchCase(), e.GetSearchType());
         this.OutputEntryCountOnCellSelectionClear();
         return;
       }
@@ -474,7 +474,7 @@ namespace DriveSnap
       if (!this.mSuppressHistoryLoad)
       {
         BusyScope busy = new BusyScope((Form)this);
-        this.snapDupResultsGridView.LoadResultsFromDB(this.chkShowHistory.Checked);
+        this.snapDupResultsGridView.LoadResults(this.chkShowHistory.Checked);
         busy.End();
       }
     }
@@ -487,7 +487,7 @@ namespace DriveSnap
     /// <param name="e">Event parameters.</param>
     void OnCollapseResults(object sender, EventArgs e)
     {
-      this.snapDupResultsGridView.SetShouldHideFolds(true);
+      this.snapDupResultsGridView.SetAllFolded(true);
     }
 
 
@@ -498,7 +498,7 @@ namespace DriveSnap
     /// <param name="e">Event parameters.</param>
     void OnExpandResults(object sender, EventArgs e)
     {
-      this.snapDupResultsGridView.SetShouldHideFolds(false);
+      this.snapDupResultsGridView.SetAllFolded(false);
     }
 
     /// <summary>
@@ -563,7 +563,7 @@ namespace DriveSnap
       this.mPrevStatusBarText = text;
       // A cell's text has priority in the status bar. The new default is stored and shown only
       // when no cell text is current, and SetStatusText brings it back later.
-      if (string.IsNullOrEmpty(this.snapDupResultsGridView.GetCurrentCellText()))
+      if (string.IsNullOrEmpty(this.snapDupResultsGridView.GetHoveredCellText()))
       {
         this.statusTextBox.Text = this.mPrevStatusBarText;
       }
@@ -696,7 +696,7 @@ namespace DriveSnap
     /// <param name="e">Event parameters.</param>
     void OnLocateClicked(object sender, EventArgs e)
     {
-      FileListNode selNode = this.snapDupResultsGridView.GetSelectedCell();
+      FileListNode selNode = this.snapDupResultsGridView.GetCurrentNode();
       if(selNode != null)
       {
         // Locate works on the single selected cell. The grid is set to single selection of cells.
@@ -731,7 +731,7 @@ namespace DriveSnap
       // The hidden columns are stored in the document first and then applied to the grid from
       // there, so the preference and the grid show the same set.
       this.GetDocument().PrefsHiddenGridColumns = this.fileColumnsButton.selectedColumns;
-      this.snapDupResultsGridView.SetHiddenColumns(this.GetDocument().PrefsHiddenGridColumns);
+      this.snapDupResultsGridView.SetVisibleColumns(this.GetDocument().PrefsHiddenGridColumns);
     }
 
 
@@ -778,7 +778,7 @@ namespace DriveSnap
 
       // Hiding or showing the panels changes the grid's visible area, so its sizes are recorded
       // again.
-      this.snapDupResultsGridView.MarkWidthsAndHeights();
+      this.snapDupResultsGridView.AutoSizeNameColumn();
     }
 
 

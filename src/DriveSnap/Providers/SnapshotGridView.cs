@@ -101,7 +101,7 @@ namespace DriveSnap.Providers
             RedrawGrid();
         }
 
-        internal void RefreshCurrentRow()
+        internal void RemoveCurrentRow()
         {
             // Remove the rule of the current row (if any)
             if (CurrentRow != null &&
