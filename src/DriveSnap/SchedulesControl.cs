@@ -46,7 +46,7 @@ namespace DriveSnap
             buttonRemove.Click += ButtonRemove_Click;
             buttonUp.Click += (s, e) => MoveSelected(ScheduleRule.MoveUp);
             buttonDown.Click += (s, e) => MoveSelected(ScheduleRule.MoveDown);
-            grid.SnapshotSelected += (s, e) => ShowRule(e.GetScheduleRule());
+            grid.RuleSelected += (s, e) => ShowRule(e.GetScheduleRule());
             startTime.ValueChanged += (s, e) => Change(rule => rule.startTime = startTime.Value.TimeOfDay);
             frequency.SelectedIndexChanged += (s, e) => Change(rule =>
             {

@@ -25,7 +25,7 @@ namespace DriveSnap.Providers
 
         /// <summary>
         /// Raised around programmatic row selection and removal so OnSelectionChanged does not fire
-        /// SnapshotSelected a second time.
+        /// RuleSelected a second time.
         /// </summary>
         private bool suppressSelectionEvents;
         /// <summary>
@@ -50,22 +50,22 @@ namespace DriveSnap.Providers
         }
 
         // An event to notify the main panel whenever we change which rule is selected.
-        internal event EventHandler<ScheduleRuleEventArgs> SnapshotSelected;
+        internal event EventHandler<ScheduleRuleEventArgs> RuleSelected;
 
-        protected void RaiseSnapshotSelected(ScheduleRuleEventArgs e)
+        protected void RaiseRuleSelected(ScheduleRuleEventArgs e)
         {
             // Copy the delegate first so a handler unsubscribing between the null test and the
             // call cannot cause a null invocation.
-            EventHandler<ScheduleRuleEventArgs> r = SnapshotSelected;
+            EventHandler<ScheduleRuleEventArgs> r = RuleSelected;
             if (r != null) r(this, e);
         }
 
         // Notify listeners of the given rule
-        private void RaiseSnapshotSelected(ScheduleRule e)
+        private void RaiseRuleSelected(ScheduleRule e)
         {
             // A null rule is wrapped as well, so listeners receive args whose item is null when
             // nothing is selected.
-            RaiseSnapshotSelected(new ScheduleRuleEventArgs(e));
+            RaiseRuleSelected(new ScheduleRuleEventArgs(e));
         }
 
         // Setup the GridView
@@ -211,7 +211,7 @@ namespace DriveSnap.Providers
                     }
                     else
                     {
-                        RaiseSnapshotSelected(new ScheduleRuleEventArgs(null));
+                        RaiseRuleSelected(new ScheduleRuleEventArgs(null));
                     }
 
                     // Leaving the loop here stops the foreach from going on after the collection
@@ -257,7 +257,7 @@ namespace DriveSnap.Providers
 
                     suppressSelectionEvents = false;
 
-                    RaiseSnapshotSelected(hardlink);
+                    RaiseRuleSelected(hardlink);
                 }
             }
         }
@@ -317,7 +317,7 @@ namespace DriveSnap.Providers
         }
 
         /// <summary>
-        /// An empty list still raises SnapshotSelected with a null rule, so listeners clear
+        /// An empty list still raises RuleSelected with a null rule, so listeners clear
         /// whatever they showed for the previous list.
         /// </summary>
         internal void SetItems(List<ScheduleRule> hardlinks)
@@ -337,7 +337,7 @@ namespace DriveSnap.Providers
             }
             else
             {
-                RaiseSnapshotSelected(null as ScheduleRule);
+                RaiseRuleSelected(null as ScheduleRule);
             }
         }
 
@@ -353,7 +353,7 @@ namespace DriveSnap.Providers
                 ScheduleRule current = GetSelectedItem();
                 if (current != null)
                 {
-                    RaiseSnapshotSelected(current);
+                    RaiseRuleSelected(current);
                 }
             }
         }
@@ -416,7 +416,7 @@ namespace DriveSnap.Providers
                                 hardlink.enabled = changed;
                                 // The rule object is edited in place, so everything else holding
                                 // the same rule sees the new value.
-                                RaiseSnapshotSelected(hardlink);
+                                RaiseRuleSelected(hardlink);
                             }
 
                             // Get new value
@@ -426,7 +426,7 @@ namespace DriveSnap.Providers
                             {
                                 // Update underlying object
                                 hardlink.wakeToRun = changed;
-                                RaiseSnapshotSelected(hardlink);
+                                RaiseRuleSelected(hardlink);
                             }
                         }
                     }
