@@ -28,7 +28,7 @@ namespace Core
             {
                 if (view.viewState == null)
                 {
-                    view.viewState = states.FirstOrDefault(s => s.ejf == null && s.TypeName == view.GetType().Name) ?? new SessionState { TypeName = view.GetType().Name };
+                    view.viewState = states.FirstOrDefault(s => s.OpenedView == null && s.TypeName == view.GetType().Name) ?? new SessionState { TypeName = view.GetType().Name };
                 }
                 if (!states.Contains(view.viewState))
                 {
@@ -39,7 +39,7 @@ namespace Core
                     // A shown view (registered again at its close) records its window.
                     view.SaveState();
                 }
-                view.viewState.ejf = view;
+                view.viewState.OpenedView = view;
                 if (view.Parameters != null)
                 {
                     view.viewState.Document = view.Parameters.ToString();
@@ -54,7 +54,7 @@ namespace Core
         {
             lock (states)
             {
-                states.RemoveAll(s => s.ejf == null && s.TypeName == state.TypeName);
+                states.RemoveAll(s => s.OpenedView == null && s.TypeName == state.TypeName);
                 states.Add(state);
             }
         }
@@ -80,7 +80,7 @@ namespace Core
         {
             lock (states)
             {
-                return states.Select(s => s.ejf).OfType<T>().ToList();
+                return states.Select(s => s.OpenedView).OfType<T>().ToList();
             }
         }
 
@@ -91,7 +91,7 @@ namespace Core
         {
             lock (states)
             {
-                return states.Where(s => s.WasOpen && s.ejf == null).ToList();
+                return states.Where(s => s.WasOpen && s.OpenedView == null).ToList();
             }
         }
 
@@ -111,9 +111,9 @@ namespace Core
                     SessionState state = new SessionState();
                     state.TypeName = fields[0];
                     state.WasOpen = bool.Parse(fields[1]);
-                    state.eje.Bounds = new System.Drawing.Rectangle(PairParser.ParseInt(fields[2]), PairParser.ParseInt(fields[3]), PairParser.ParseInt(fields[4]), PairParser.ParseInt(fields[5]));
-                    state.eje.WindowState = (FormWindowState)PairParser.ParseInt(fields[6]);
-                    state.eje.Visible = bool.Parse(fields[7]);
+                    state.Geometry.Bounds = new System.Drawing.Rectangle(PairParser.ParseInt(fields[2]), PairParser.ParseInt(fields[3]), PairParser.ParseInt(fields[4]), PairParser.ParseInt(fields[5]));
+                    state.Geometry.WindowState = (FormWindowState)PairParser.ParseInt(fields[6]);
+                    state.Geometry.Visible = bool.Parse(fields[7]);
                     state.Document = PairParser.DecodeBase64(fields[8]);
                     states.Add(state);
                 }
@@ -124,9 +124,9 @@ namespace Core
         {
             lock (states)
             {
-                return string.Join(StateSeparator.ToString(), states.Select(s => string.Join(FieldSeparator.ToString(), s.TypeName, (s.ejf != null).ToString(),
-                    PairParser.FormatInt(s.eje.Bounds.X), PairParser.FormatInt(s.eje.Bounds.Y), PairParser.FormatInt(s.eje.Bounds.Width), PairParser.FormatInt(s.eje.Bounds.Height),
-                    PairParser.FormatInt((int)s.eje.WindowState), s.eje.Visible.ToString(), PairParser.EncodeBase64(s.Document))));
+                return string.Join(StateSeparator.ToString(), states.Select(s => string.Join(FieldSeparator.ToString(), s.TypeName, (s.OpenedView != null).ToString(),
+                    PairParser.FormatInt(s.Geometry.Bounds.X), PairParser.FormatInt(s.Geometry.Bounds.Y), PairParser.FormatInt(s.Geometry.Bounds.Width), PairParser.FormatInt(s.Geometry.Bounds.Height),
+                    PairParser.FormatInt((int)s.Geometry.WindowState), s.Geometry.Visible.ToString(), PairParser.EncodeBase64(s.Document))));
             }
         }
     }

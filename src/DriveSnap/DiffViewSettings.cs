@@ -10,24 +10,24 @@ namespace DriveSnap
     internal class DiffViewSettings
     {
         /// <summary>First and second snapshot time.</summary>
-        internal DateTime ekn = DateTime.MinValue;
-        internal DateTime eko = DateTime.MinValue;
+        internal DateTime FirstSnapshotTime = DateTime.MinValue;
+        internal DateTime SecondSnapshotTime = DateTime.MinValue;
 
-        /// <summary>First and second subfolder, used when ekr (compare subfolders) is set.</summary>
-        internal string ekp = string.Empty;
-        internal string ekq = string.Empty;
-        internal bool ekr;
+        /// <summary>First and second subfolder, used when CompareFolders (compare subfolders) is set.</summary>
+        internal string FirstFolder = string.Empty;
+        internal string SecondFolder = string.Empty;
+        internal bool CompareFolders;
 
-        internal SnapFileDiffFilter eks = SnapFileDiffFilter.FirstOnly | SnapFileDiffFilter.SecondOnly | SnapFileDiffFilter.Different;
-        internal SnapFileEquality ekt = SnapFileEquality.LastWriteTime;
+        internal SnapFileDiffFilter DiffFilter = SnapFileDiffFilter.FirstOnly | SnapFileDiffFilter.SecondOnly | SnapFileDiffFilter.Different;
+        internal SnapFileEquality FileEquality = SnapFileEquality.LastWriteTime;
 
-        /// <summary>File-name search shown (eku), its type (ekv) and match case (ekw).</summary>
-        internal bool eku;
-        internal SnapSearchType ekv;
-        internal bool ekw;
+        /// <summary>File-name search shown (ShowFileNameSearch), its type (FileNameSearchType) and match case (FileNameSearchMatchCase).</summary>
+        internal bool ShowFileNameSearch;
+        internal SnapSearchType FileNameSearchType;
+        internal bool FileNameSearchMatchCase;
 
         /// <summary>Shown file columns.</summary>
-        internal FileColumns ekx = FileColumns.All;
+        internal FileColumns ShownColumns = FileColumns.All;
 
         internal DiffViewSettings()
         {
@@ -36,22 +36,22 @@ namespace DriveSnap
         internal DiffViewSettings(string text)
         {
             string[] f = SearchOptions.SplitFields(text);
-            this.ekn = new DateTime(PairParser.ParseLong(f[0]));
-            this.eko = new DateTime(PairParser.ParseLong(f[1]));
-            this.ekp = f[2];
-            this.ekq = f[3];
-            this.ekr = bool.Parse(f[4]);
-            this.eks = PairParser.ParseEnum<SnapFileDiffFilter>(f[5]);
-            this.ekt = PairParser.ParseEnum<SnapFileEquality>(f[6]);
-            this.eku = bool.Parse(f[7]);
-            this.ekv = PairParser.ParseEnum<SnapSearchType>(f[8]);
-            this.ekw = bool.Parse(f[9]);
-            this.ekx = PairParser.ParseEnum<FileColumns>(f[10]);
+            this.FirstSnapshotTime = new DateTime(PairParser.ParseLong(f[0]));
+            this.SecondSnapshotTime = new DateTime(PairParser.ParseLong(f[1]));
+            this.FirstFolder = f[2];
+            this.SecondFolder = f[3];
+            this.CompareFolders = bool.Parse(f[4]);
+            this.DiffFilter = PairParser.ParseEnum<SnapFileDiffFilter>(f[5]);
+            this.FileEquality = PairParser.ParseEnum<SnapFileEquality>(f[6]);
+            this.ShowFileNameSearch = bool.Parse(f[7]);
+            this.FileNameSearchType = PairParser.ParseEnum<SnapSearchType>(f[8]);
+            this.FileNameSearchMatchCase = bool.Parse(f[9]);
+            this.ShownColumns = PairParser.ParseEnum<FileColumns>(f[10]);
         }
 
         public override string ToString()
         {
-            return SearchOptions.JoinFields(PairParser.FormatLong(this.ekn.Ticks), PairParser.FormatLong(this.eko.Ticks), this.ekp, this.ekq, this.ekr, this.eks, this.ekt, this.eku, this.ekv, this.ekw, this.ekx);
+            return SearchOptions.JoinFields(PairParser.FormatLong(this.FirstSnapshotTime.Ticks), PairParser.FormatLong(this.SecondSnapshotTime.Ticks), this.FirstFolder, this.SecondFolder, this.CompareFolders, this.DiffFilter, this.FileEquality, this.ShowFileNameSearch, this.FileNameSearchType, this.FileNameSearchMatchCase, this.ShownColumns);
         }
     }
 }

@@ -11,7 +11,7 @@ namespace DriveSnap
     internal class DupSelection
     {
         /// <summary>Only the latest snapshot of each group is listed as input.</summary>
-        internal bool eka;
+        internal bool LatestOnly;
 
         /// <summary>Keys of the included input snapshots.</summary>
         internal List<string> InputDrives = new List<string>();
@@ -22,7 +22,7 @@ namespace DriveSnap
         internal bool PrefsShowFileNameSearch;
         internal FileColumns PrefsHiddenGridColumns = FileColumns.All;
 
-        internal List<string> ekf
+        internal List<string> InputDriveKeys
         {
             get { return this.InputDrives; }
             set { this.InputDrives = value; }
@@ -35,7 +35,7 @@ namespace DriveSnap
         internal DupSelection(string text)
         {
             string[] f = SearchOptions.SplitFields(text);
-            this.eka = bool.Parse(f[0]);
+            this.LatestOnly = bool.Parse(f[0]);
             this.InputDrives = PairParser.SplitList(f[1], true);
             this.PrefsCurrentEquality = PairParser.ParseEnum<SnapFileEquality>(f[2]);
             this.FileNameSearchType = PairParser.ParseEnum<SnapSearchType>(f[3]);
@@ -46,7 +46,7 @@ namespace DriveSnap
 
         public override string ToString()
         {
-            return SearchOptions.JoinFields(this.eka, PairParser.JoinList(this.InputDrives, true), this.PrefsCurrentEquality, this.FileNameSearchType, this.FileNameSearchMatchCase, this.PrefsShowFileNameSearch, this.PrefsHiddenGridColumns);
+            return SearchOptions.JoinFields(this.LatestOnly, PairParser.JoinList(this.InputDrives, true), this.PrefsCurrentEquality, this.FileNameSearchType, this.FileNameSearchMatchCase, this.PrefsShowFileNameSearch, this.PrefsHiddenGridColumns);
         }
     }
 }

@@ -7,7 +7,7 @@ namespace DriveSnap
     /// </summary>
     public class NumberedView : View
     {
-        internal object egq => this.Parameters;
+        internal object Document => this.Parameters;
 
         /// <summary>
         /// Applies the program settings to the view, after load and when they change.
@@ -27,7 +27,7 @@ namespace DriveSnap
             this.ShowError(text);
         }
 
-        internal void egs(string text)
+        internal void ReportError(string text)
         {
             this.OutputMessageModalDialog(text);
         }

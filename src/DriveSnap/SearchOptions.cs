@@ -14,10 +14,10 @@ namespace DriveSnap
         internal DateTime driveTreeViewSnapTime = DateTime.MinValue;
 
         /// <summary>Filter type of the navigation bar.</summary>
-        internal SnapSearchType ejr;
+        internal SnapSearchType FilterSearchType;
 
         /// <summary>Match case of the navigation bar.</summary>
-        internal bool ejs;
+        internal bool FilterMatchCase;
 
         internal SearchOptions()
         {
@@ -27,13 +27,13 @@ namespace DriveSnap
         {
             string[] f = SplitFields(text);
             this.driveTreeViewSnapTime = new DateTime(PairParser.ParseLong(f[0]));
-            this.ejr = PairParser.ParseEnum<SnapSearchType>(f[1]);
-            this.ejs = bool.Parse(f[2]);
+            this.FilterSearchType = PairParser.ParseEnum<SnapSearchType>(f[1]);
+            this.FilterMatchCase = bool.Parse(f[2]);
         }
 
         public override string ToString()
         {
-            return JoinFields(PairParser.FormatLong(this.driveTreeViewSnapTime.Ticks), this.ejr, this.ejs);
+            return JoinFields(PairParser.FormatLong(this.driveTreeViewSnapTime.Ticks), this.FilterSearchType, this.FilterMatchCase);
         }
 
         /// <summary>

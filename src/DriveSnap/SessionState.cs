@@ -6,7 +6,7 @@ namespace DriveSnap
 {
     /// <summary>
     /// What is kept of one view between runs: its type, its document text, whether it was open,
-    /// and its window geometry (eje). ejf is the open view, null once the user closed it.
+    /// and its window geometry (Geometry). OpenedView is the open view, null once the user closed it.
     /// </summary>
     internal class SessionState
     {
@@ -19,7 +19,7 @@ namespace DriveSnap
             internal FormWindowState WindowState = FormWindowState.Normal;
             internal bool Visible = true;
 
-            internal void ejb(View view)
+            internal void ApplyTo(View view)
             {
                 if (Bounds != Rectangle.Empty)
                 {
@@ -29,7 +29,7 @@ namespace DriveSnap
                 view.WindowState = WindowState;
             }
 
-            internal void ejb(View view, bool visible)
+            internal void RecordFrom(View view, bool visible)
             {
                 Bounds = view.WindowState == FormWindowState.Normal ? view.Bounds : view.RestoreBounds;
                 WindowState = view.WindowState == FormWindowState.Minimized ? FormWindowState.Normal : view.WindowState;
@@ -39,8 +39,8 @@ namespace DriveSnap
 
         internal string TypeName;
         internal string Document = string.Empty;
-        internal WindowGeometry eje = new WindowGeometry();
-        internal View ejf;
+        internal WindowGeometry Geometry = new WindowGeometry();
+        internal View OpenedView;
         /// <summary>
         /// Read from the settings file: the view was still open when the program ended.
         /// </summary>

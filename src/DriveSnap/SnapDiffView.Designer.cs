@@ -72,7 +72,7 @@ namespace DriveSnap
         [global::System.Runtime.CompilerServices.SpecialName]
         internal DiffViewSettings GetDiffSettings()
         {
-            return (base.egq as DiffViewSettings);
+            return (base.Document as DiffViewSettings);
         }
 
         private void SnapDiffView_Load(object sender, EventArgs e)
@@ -80,14 +80,14 @@ namespace DriveSnap
             this.Parameters = this.Parameters ?? (string.IsNullOrEmpty(this.viewState.Document) ? new DiffViewSettings() : new DiffViewSettings(this.viewState.Document));
             SetCueText(this.firstFolderTextBox);
             SetCueText(this.secondFolderTextBox);
-            this.firstFolderTextBox.Text = this.GetDiffSettings().ekp;
-            this.secondFolderTextBox.Text = this.GetDiffSettings().ekq;
-            this.compareFoldersCheckBox.Checked = this.GetDiffSettings().ekr;
-            this.SetFoldersVisible(this.GetDiffSettings().ekr);
-            SetDiffFilter(this.GetDiffSettings().eks);
-            SetFileEquality(this.GetDiffSettings().ekt);
-            Snapshot first = CacheManager.FindSnapshotByTime(this.GetDiffSettings().ekn);
-            Snapshot second = CacheManager.FindSnapshotByTime(this.GetDiffSettings().eko);
+            this.firstFolderTextBox.Text = this.GetDiffSettings().FirstFolder;
+            this.secondFolderTextBox.Text = this.GetDiffSettings().SecondFolder;
+            this.compareFoldersCheckBox.Checked = this.GetDiffSettings().CompareFolders;
+            this.SetFoldersVisible(this.GetDiffSettings().CompareFolders);
+            SetDiffFilter(this.GetDiffSettings().DiffFilter);
+            SetFileEquality(this.GetDiffSettings().FileEquality);
+            Snapshot first = CacheManager.FindSnapshotByTime(this.GetDiffSettings().FirstSnapshotTime);
+            Snapshot second = CacheManager.FindSnapshotByTime(this.GetDiffSettings().SecondSnapshotTime);
             this.firstSnapshotSelector.SetSelectedSnapshot(first);
             UpdateAutoComplete(this.firstFolderTextBox, this.firstSnapshotSelector);
             this.firstSnapshotSelector.AddSnapshotSelected(new EventHandler<SnapshotEventArgs>(this.FirstSnapshotSelector_SnapshotSelected));
@@ -98,12 +98,12 @@ namespace DriveSnap
             this.secondColorLegend.BindEntry(CacheManager.Settings.deb, true, a.UiText.icd());
             AppEvents.dff(new EventHandler<EventArgs>(this.OnAppSettingsChanged));
             this.searchControl.Initialize();
-            this.searchControl.SetSearchType(this.GetDiffSettings().ekv);
-            this.searchControl.SetMatchCase(this.GetDiffSettings().ekw);
+            this.searchControl.SetSearchType(this.GetDiffSettings().FileNameSearchType);
+            this.searchControl.SetMatchCase(this.GetDiffSettings().FileNameSearchMatchCase);
             this.searchControl.AddSearchRequested(new EventHandler<FileNameSearchControl.SearchRequestedEventArgs>(this.SearchControl_SearchRequested));
-            this.searchCheckBox.Checked = this.GetDiffSettings().eku;
+            this.searchCheckBox.Checked = this.GetDiffSettings().ShowFileNameSearch;
             this.diffGridView.SetSettings(this.GetDiffSettings());
-            this.diffGridView.SetVisibleColumns(this.GetDiffSettings().ekx);
+            this.diffGridView.SetVisibleColumns(this.GetDiffSettings().ShownColumns);
             this.diffGridView.AddRowsChangedHandler(new EventHandler(this.DiffGridView_RowsChanged));
             this.diffGridView.AddFilterChangedHandler(new EventHandler(this.DiffGridView_FilterChanged));
             this.diffGridView.AddCellEventHandler(new EventHandler<BetterGridView.CellEventArgs>(this.DiffGridView_CellHover));
@@ -256,8 +256,8 @@ namespace DriveSnap
 
         private void SearchControl_SearchRequested(object sender, FileNameSearchControl.SearchRequestedEventArgs e)
         {
-            this.GetDiffSettings().ekv = e.GetSearchType();
-            this.GetDiffSettings().ekw = e.IsMatchCase();
+            this.GetDiffSettings().FileNameSearchType = e.GetSearchType();
+            this.GetDiffSettings().FileNameSearchMatchCase = e.IsMatchCase();
             this.diffGridView.ApplyNameSearch(e.GetSearchText(), e.IsMatchCase(), e.GetSearchType());
             this.UpdateSummary();
         }
@@ -367,15 +367,15 @@ namespace DriveSnap
             }
             if (first == null || second == null)
             {
-                this.egs(a.UiText.ice());
+                this.ReportError(a.UiText.ice());
             }
             else if (first == second)
             {
-                this.egs(a.UiText.icf());
+                this.ReportError(a.UiText.icf());
             }
             else if (filter == SnapFileDiffFilter.None)
             {
-                this.egs(a.UiText.icg());
+                this.ReportError(a.UiText.icg());
             }
             else
             {
@@ -385,11 +385,11 @@ namespace DriveSnap
                 busyScope.End();
                 if (firstNode == null)
                 {
-                    this.egs(a.UiText.ich());
+                    this.ReportError(a.UiText.ich());
                 }
                 else if (secondNode == null)
                 {
-                    this.egs(a.UiText.ici());
+                    this.ReportError(a.UiText.ici());
                 }
                 else
                 {
@@ -404,13 +404,13 @@ namespace DriveSnap
                     previousSecond?.UpdateReferenceCount(false);
                     this.diffGridView.ClearNameSearch();
                     this.searchControl.ResetSearch();
-                    this.GetDiffSettings().ekn = this.firstSnapshot.Timestamp;
-                    this.GetDiffSettings().eko = this.secondSnapshot.Timestamp;
-                    this.GetDiffSettings().ekr = this.compareFoldersCheckBox.Checked;
-                    this.GetDiffSettings().ekp = firstFolder;
-                    this.GetDiffSettings().ekq = secondFolder;
-                    this.GetDiffSettings().eks = filter;
-                    this.GetDiffSettings().ekt = this.GetFileEquality();
+                    this.GetDiffSettings().FirstSnapshotTime = this.firstSnapshot.Timestamp;
+                    this.GetDiffSettings().SecondSnapshotTime = this.secondSnapshot.Timestamp;
+                    this.GetDiffSettings().CompareFolders = this.compareFoldersCheckBox.Checked;
+                    this.GetDiffSettings().FirstFolder = firstFolder;
+                    this.GetDiffSettings().SecondFolder = secondFolder;
+                    this.GetDiffSettings().DiffFilter = filter;
+                    this.GetDiffSettings().FileEquality = this.GetFileEquality();
                     this.comparisonCancelled = false;
                     this.diffGridView.StartComparison(firstNode, secondNode);
                     this.UpdateButtons();
@@ -576,7 +576,7 @@ namespace DriveSnap
 
         private void SearchCheckBox_CheckedChanged(object sender, EventArgs e)
         {
-            this.searchControl.Visible = (this.GetDiffSettings().eku = this.searchCheckBox.Checked);
+            this.searchControl.Visible = (this.GetDiffSettings().ShowFileNameSearch = this.searchCheckBox.Checked);
             if (!this.searchCheckBox.Checked)
             {
                 this.searchControl.ResetSearch();
@@ -612,7 +612,7 @@ namespace DriveSnap
                 }
                 catch (Exception ex)
                 {
-                    this.egs(a.UiText.hss() + ex.Message + a.UiText.ezp());
+                    this.ReportError(a.UiText.hss() + ex.Message + a.UiText.ezp());
                 }
                 System.GC.Collect();
                 busyScope.End();
@@ -639,13 +639,13 @@ namespace DriveSnap
 
         private void FileColumnsButton_FileColumnsChanged(object sender, FileColumnsEventArgs e)
         {
-            this.GetDiffSettings().ekx = this.fileColumnsButton.selectedColumns;
-            this.diffGridView.SetVisibleColumns(this.GetDiffSettings().ekx);
+            this.GetDiffSettings().ShownColumns = this.fileColumnsButton.selectedColumns;
+            this.diffGridView.SetVisibleColumns(this.GetDiffSettings().ShownColumns);
         }
 
         private void FileColumnsButton_FileColumnsNeeded(object sender, EventArgs e)
         {
-            this.fileColumnsButton.selectedColumns = this.GetDiffSettings().ekx;
+            this.fileColumnsButton.selectedColumns = this.GetDiffSettings().ShownColumns;
         }
 
         protected override void Dispose(bool disposing)

@@ -39,9 +39,9 @@ namespace DriveSnap
             selection = value;
             // Changing Checked fires OnLatestOnlyChanged, which rebuilds the grid. Returning here
             // avoids a second rebuild.
-            if (latestOnlyCheckBox.Checked != selection.eka)
+            if (latestOnlyCheckBox.Checked != selection.LatestOnly)
             {
-                latestOnlyCheckBox.Checked = selection.eka;
+                latestOnlyCheckBox.Checked = selection.LatestOnly;
                 return;
             }
             grid.RebuildRows(latestOnlyCheckBox.Checked, true, true);
@@ -89,7 +89,7 @@ namespace DriveSnap
         {
             // Saves the inclusion as display keys, so it can be restored with SetItemKeys after
             // rows are rebuilt.
-            GetSelection().ekf = GetItemKeys();
+            GetSelection().InputDriveKeys = GetItemKeys();
             UpdateSummary();
         }
 
@@ -116,7 +116,7 @@ namespace DriveSnap
 
         private void OnLatestOnlyChanged(object sender, EventArgs e)
         {
-            selection.eka = latestOnlyCheckBox.Checked;
+            selection.LatestOnly = latestOnlyCheckBox.Checked;
             grid.RebuildRows(latestOnlyCheckBox.Checked, true, true);
         }
 

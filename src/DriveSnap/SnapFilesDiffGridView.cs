@@ -182,8 +182,8 @@ namespace DriveSnap
         /// </summary>
         internal void StartComparison(FileSystemNode first, FileSystemNode second)
         {
-            filter = settings.eks;
-            equality = settings.ekt;
+            filter = settings.DiffFilter;
+            equality = settings.FileEquality;
             cancelRequested = false;
             worker = new Thread(() => Compare(first, second));
             worker.IsBackground = true;

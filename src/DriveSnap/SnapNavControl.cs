@@ -421,7 +421,7 @@ namespace DriveSnap {
 				txtSearchFilter.Text = string.Empty;
 				searchType = value;
 				// Options must be bound first, because this line dereferences Options.
-				Options.ejr = searchType;
+				Options.FilterSearchType = searchType;
 				cbWildcards.Checked = searchType == SnapSearchType.WildCards;
 				cbRegEx.Checked = searchType == SnapSearchType.Regex;
 
@@ -443,7 +443,7 @@ namespace DriveSnap {
 
 
 		void cbMatchCase_CheckedChanged(object sender, EventArgs m) {
-			Options.ejs = IsMatchCase();
+			Options.FilterMatchCase = IsMatchCase();
 
 			// A case change re-runs the filter only when there is text, which avoids the
 			// empty-filter error dialog.
@@ -511,14 +511,14 @@ namespace DriveSnap {
 
 		#region Add Session to Cache
 
-		internal void AddAdvancedModeChangedHandler(EventHandler<EventArgs> handler) {
+		internal void AddAddToCacheHandler(EventHandler<EventArgs> handler) {
 			// These overloads share one name across all four events. The handler's argument type
 			// decides which event it is attached to.
 			dcAddToCache += handler;
 		}
 
 
-		internal void RemoveAdvancedModeChangedHandler(EventHandler<EventArgs> handler) {
+		internal void RemoveAddToCacheHandler(EventHandler<EventArgs> handler) {
 			dcAddToCache -= handler;
 		}
 
@@ -540,12 +540,12 @@ namespace DriveSnap {
 
 		#region Search Event
 
-		internal void AddAdvancedModeChangedHandler(EventHandler<SearchSubmittedEventArgs> handler) {
+		internal void AddSearchHandler(EventHandler<SearchSubmittedEventArgs> handler) {
 			dcSearch += handler;
 		}
 
 
-		internal void RemoveAdvancedModeChangedHandler(EventHandler<SearchSubmittedEventArgs> handler) {
+		internal void RemoveSearchHandler(EventHandler<SearchSubmittedEventArgs> handler) {
 			dcSearch -= handler;
 		}
 
@@ -567,12 +567,12 @@ namespace DriveSnap {
 
 		#region Path Changed Event
 
-		internal void AddAdvancedModeChangedHandler(EventHandler<PathChangedEventArgs> handler) {
+		internal void AddPathChangedHandler(EventHandler<PathChangedEventArgs> handler) {
 			dcPathChanged += handler;
 		}
 
 
-		internal void RemoveAdvancedModeChangedHandler(EventHandler<PathChangedEventArgs> handler) {
+		internal void RemovePathChangedHandler(EventHandler<PathChangedEventArgs> handler) {
 			dcPathChanged -= handler;
 		}
 

@@ -47,9 +47,9 @@ namespace DriveSnap
             this.filesGrid.AddItemSelected(this.FilesGrid_FolderOpened);
             this.filesGrid.AddItemActivated(this.Grid_FileOpened);
             this.searchGrid.AddFileOpenedHandler(this.Grid_FileOpened);
-            this.navControl.AddAdvancedModeChangedHandler(new EventHandler<SnapNavControl.PathChangedEventArgs>(this.NavControl_PathChanged));
-            this.navControl.AddAdvancedModeChangedHandler(new EventHandler<SnapNavControl.SearchSubmittedEventArgs>(this.NavControl_Search));
-            this.navControl.AddAdvancedModeChangedHandler(new EventHandler<EventArgs>(this.NavControl_AddToCache));
+            this.navControl.AddPathChangedHandler(new EventHandler<SnapNavControl.PathChangedEventArgs>(this.NavControl_PathChanged));
+            this.navControl.AddSearchHandler(new EventHandler<SnapNavControl.SearchSubmittedEventArgs>(this.NavControl_Search));
+            this.navControl.AddAddToCacheHandler(new EventHandler<EventArgs>(this.NavControl_AddToCache));
             this.fileSearch.ProcessFinished += this.FileSearch_ProcessFinished;
             // The search grid reads its search as soon as its handle exists.
             this.searchGrid.SetResults(this.fileSearch);
@@ -61,8 +61,8 @@ namespace DriveSnap
         internal void SetGridDisplayColumns(SearchOptions options)
         {
             this.navControl.BindOptions(options);
-            this.navControl.SetSearchType(options.ejr);
-            this.navControl.SetMatchCase(options.ejs);
+            this.navControl.SetSearchType(options.FilterSearchType);
+            this.navControl.SetMatchCase(options.FilterMatchCase);
             this.filesGrid.ConfigureGrid();
             this.searchGrid.ConfigureColumns();
         }

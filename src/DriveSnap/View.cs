@@ -43,7 +43,7 @@ namespace DriveSnap
 		{
 			if (this.viewState != null)
 			{
-				this.viewState.eje.ejb(this);
+				this.viewState.Geometry.ApplyTo(this);
 			}
 		}
 
@@ -52,7 +52,7 @@ namespace DriveSnap
 		/// </summary>
 		protected void SaveWindowGeometry(bool visible)
 		{
-			this.viewState.eje.ejb(this, visible);
+			this.viewState.Geometry.RecordFrom(this, visible);
 		}
 
 		internal virtual void SaveState()
@@ -79,11 +79,11 @@ namespace DriveSnap
 		private void View_FormClosed(object sender, FormClosedEventArgs e)
 		{
 			PreferenceStore.Register(this);
-			// Only a user close clears viewState.ejf and passes the state to PreferenceStore.RememberClosed;
+			// Only a user close clears viewState.OpenedView and passes the state to PreferenceStore.RememberClosed;
 			// ForceClose skips both.
 			if (!this.programClosing)
 			{
-				this.viewState.ejf = null;
+				this.viewState.OpenedView = null;
 				PreferenceStore.RememberClosed(this.viewState);
 			}
 		}
