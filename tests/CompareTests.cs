@@ -243,7 +243,7 @@ namespace DriveSnap.Tests
 				});
 				home.Stop(true);
 				home.Start();
-				Assert.Equal(Color.Red.ToArgb(), CacheManager.Settings.dea.color.ToArgb());
+				Assert.Equal(Color.Red.ToArgb(), CacheManager.Settings.FirstColor.color.ToArgb());
 				home.Stop(true);
 			}
 		}

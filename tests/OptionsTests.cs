@@ -136,7 +136,7 @@ namespace DriveSnap.Tests
 			using (TestHome home = new TestHome())
 			{
 				home.Start();
-				string before = CacheManager.Settings.dfg();
+				string before = CacheManager.Settings.Serialize();
 				TestHome.InMainWindow(main =>
 				{
 					Options(main, dialog =>
@@ -149,7 +149,7 @@ namespace DriveSnap.Tests
 					}, false);
 					Assert.True(main.storageGrid.ShowCellToolTips);
 				});
-				Assert.Equal(before, CacheManager.Settings.dfg());
+				Assert.Equal(before, CacheManager.Settings.Serialize());
 				home.Stop(true);
 			}
 		}
@@ -169,7 +169,7 @@ namespace DriveSnap.Tests
 						dialog.ActiveControl = dialog.btnOk;
 					});
 				});
-				Assert.Equal(100, CacheManager.Settings.ddx);
+				Assert.Equal(100, CacheManager.Settings.MaxSearchResults);
 				home.Stop(true);
 			}
 		}

@@ -114,7 +114,7 @@ namespace DriveSnap.Tests
 		[Fact]
 		public void MatchLimitStopsTheSearch()
 		{
-			CacheManager.Settings.ddx = 2;
+			CacheManager.Settings.MaxSearchResults = 2;
 			ScanJob job = Run("[$filename fln \".\"]", false, out string message);
 			Assert.Null(message);
 			Assert.Equal(2, Found().Length);

@@ -105,7 +105,7 @@ namespace Core
         /// <summary>
         /// Stops on a cancel request or once the match limit is reached.
         /// </summary>
-        private bool IsStopRequested { get { bool stop = MustStopProcess(); if (!stop) { lock (matches) { stop = stop || !(matches.Items.Count < CacheManager.Settings.ddx); } }return stop; } }
+        private bool IsStopRequested { get { bool stop = MustStopProcess(); if (!stop) { lock (matches) { stop = stop || !(matches.Items.Count < CacheManager.Settings.MaxSearchResults); } }return stop; } }
         private void Search()
         {
             CacheManager.LogMessage(a.UiText.hew() + searchText + a.UiText.hex() + ignoreCase.ToString() + a.UiText.hey() + latestOnly.ToString() + a.UiText.ezp(), false);
@@ -170,7 +170,7 @@ namespace Core
                 count = matches.Items.Count;
             }
             // The limit message is logged only when the limit, not a cancel, ended the search.
-            if (count >= CacheManager.Settings.ddx && !MustStopProcess())
+            if (count >= CacheManager.Settings.MaxSearchResults && !MustStopProcess())
             {
                 CacheManager.LogMessage(a.UiText.hez(), false);
             }
@@ -214,7 +214,7 @@ namespace Core
                 {
                     // Rechecked under the lock because the limit can be reached between the stop
                     // check and this add.
-                    if (matches.Items.Count < CacheManager.Settings.ddx)
+                    if (matches.Items.Count < CacheManager.Settings.MaxSearchResults)
                     {
                         matches.Items.Add(new FileListItem(snapshot, node));
                     }

@@ -34,11 +34,11 @@ namespace DriveSnap
         private static event EventHandler<EventArgs> colorsChanged;
 
         /// <summary>
-        /// The place of the splash window: it opens on the screen holding eiy.
+        /// The place of the splash window: it opens on the screen holding ScreenPoint.
         /// </summary>
         internal class SplashPlacement
         {
-            internal Point eiy;
+            internal Point ScreenPoint;
         }
 
         internal bool ShowToolTips = true;
@@ -50,7 +50,7 @@ namespace DriveSnap
         /// <summary>
         /// The most matches an expression search collects.
         /// </summary>
-        internal int ddx = 10000;
+        internal int MaxSearchResults = 10000;
         internal float HelpFontSize = 8.25f;
         internal bool HelpSearchVisible = true;
         internal bool HelpCaseSensitive = false;
@@ -58,23 +58,23 @@ namespace DriveSnap
         /// <summary>
         /// Plays the success and warning sounds.
         /// </summary>
-        internal bool ddf = true;
+        internal bool PlaySounds = true;
         /// <summary>
         /// Shows the splash window at start.
         /// </summary>
-        internal bool ddg = true;
-        internal SplashPlacement ddb = new SplashPlacement();
+        internal bool ShowSplash = true;
+        internal SplashPlacement Splash = new SplashPlacement();
         /// <summary>
         /// Default of a new folder group: apply its retention rule after each snapshot.
         /// </summary>
-        internal bool ddd = true;
+        internal bool ApplyRetentionRule = true;
         /// <summary>
         /// Default retention rule of a new folder group.
         /// </summary>
-        internal SnapRetentionRule ddc = new AllSnapRetentionRule();
+        internal SnapRetentionRule RetentionRule = new AllSnapRetentionRule();
         internal LegendEntry DuplicateColor = new LegendEntry(Color.LightSalmon, UiText.ColorLegendGroupText(), UiText.DuplicateColorToolTip());
-        internal LegendEntry dea = new LegendEntry(Color.LightGreen, UiText.icc(), UiText.FirstSnapshotColorToolTip());
-        internal LegendEntry deb = new LegendEntry(Color.LightSkyBlue, UiText.icd(), UiText.SecondSnapshotColorToolTip());
+        internal LegendEntry FirstColor = new LegendEntry(Color.LightGreen, UiText.icc(), UiText.FirstSnapshotColorToolTip());
+        internal LegendEntry SecondColor = new LegendEntry(Color.LightSkyBlue, UiText.icd(), UiText.SecondSnapshotColorToolTip());
 
         internal bool ShowTooltips => ShowToolTips;
         internal bool showToolTip => ShowToolTips;
@@ -97,20 +97,20 @@ namespace DriveSnap
                     if (key == ShowToolTipsKey) ShowToolTips = bool.Parse(value);
                     else if (key == MaxConcurrentSnapsKey) MaxConcurrentSnaps = PairParser.ParseInt(value);
                     else if (key == MemoryLimitKey) MemoryLimit = PairParser.ParseLong(value);
-                    else if (key == MaxSearchResultsKey) ddx = PairParser.ParseInt(value);
+                    else if (key == MaxSearchResultsKey) MaxSearchResults = PairParser.ParseInt(value);
                     else if (key == HelpFontSizeKey) HelpFontSize = PairParser.ParseFloat(value);
                     else if (key == HelpSearchVisibleKey) HelpSearchVisible = bool.Parse(value);
                     else if (key == HelpCaseSensitiveKey) HelpCaseSensitive = bool.Parse(value);
                     else if (key == WantsDelayKey) WantsDelay = bool.Parse(value);
-                    else if (key == SoundKey) ddf = bool.Parse(value);
-                    else if (key == ShowSplashKey) ddg = bool.Parse(value);
-                    else if (key == SplashXKey) ddb.eiy.X = PairParser.ParseInt(value);
-                    else if (key == SplashYKey) ddb.eiy.Y = PairParser.ParseInt(value);
-                    else if (key == ApplyRetentionRuleKey) ddd = bool.Parse(value);
-                    else if (key == RetentionRuleKey) ddc = SnapRetentionRule.Parse(PairParser.DecodeBase64(value)) ?? ddc;
+                    else if (key == SoundKey) PlaySounds = bool.Parse(value);
+                    else if (key == ShowSplashKey) ShowSplash = bool.Parse(value);
+                    else if (key == SplashXKey) Splash.ScreenPoint.X = PairParser.ParseInt(value);
+                    else if (key == SplashYKey) Splash.ScreenPoint.Y = PairParser.ParseInt(value);
+                    else if (key == ApplyRetentionRuleKey) ApplyRetentionRule = bool.Parse(value);
+                    else if (key == RetentionRuleKey) RetentionRule = SnapRetentionRule.Parse(PairParser.DecodeBase64(value)) ?? RetentionRule;
                     else if (key == DuplicateColorKey) DuplicateColor.FromConfigString(value);
-                    else if (key == FirstColorKey) dea.FromConfigString(value);
-                    else if (key == SecondColorKey) deb.FromConfigString(value);
+                    else if (key == FirstColorKey) FirstColor.FromConfigString(value);
+                    else if (key == SecondColorKey) SecondColor.FromConfigString(value);
                 }
             }
         }
@@ -118,25 +118,25 @@ namespace DriveSnap
         /// <summary>
         /// The settings text that the string constructor reads back.
         /// </summary>
-        internal string dfg()
+        internal string Serialize()
         {
             return ShowToolTipsKey + KeyValueIO.keyValueBridge + ShowToolTips.ToString()
                 + FieldSeparator + MaxConcurrentSnapsKey + KeyValueIO.keyValueBridge + PairParser.FormatInt(MaxConcurrentSnaps)
                 + FieldSeparator + MemoryLimitKey + KeyValueIO.keyValueBridge + PairParser.FormatLong(MemoryLimit)
-                + FieldSeparator + MaxSearchResultsKey + KeyValueIO.keyValueBridge + PairParser.FormatInt(ddx)
+                + FieldSeparator + MaxSearchResultsKey + KeyValueIO.keyValueBridge + PairParser.FormatInt(MaxSearchResults)
                 + FieldSeparator + HelpFontSizeKey + KeyValueIO.keyValueBridge + PairParser.FormatFloat(HelpFontSize)
                 + FieldSeparator + HelpSearchVisibleKey + KeyValueIO.keyValueBridge + HelpSearchVisible.ToString()
                 + FieldSeparator + HelpCaseSensitiveKey + KeyValueIO.keyValueBridge + HelpCaseSensitive.ToString()
                 + FieldSeparator + WantsDelayKey + KeyValueIO.keyValueBridge + WantsDelay.ToString()
-                + FieldSeparator + SoundKey + KeyValueIO.keyValueBridge + ddf.ToString()
-                + FieldSeparator + ShowSplashKey + KeyValueIO.keyValueBridge + ddg.ToString()
-                + FieldSeparator + SplashXKey + KeyValueIO.keyValueBridge + PairParser.FormatInt(ddb.eiy.X)
-                + FieldSeparator + SplashYKey + KeyValueIO.keyValueBridge + PairParser.FormatInt(ddb.eiy.Y)
-                + FieldSeparator + ApplyRetentionRuleKey + KeyValueIO.keyValueBridge + ddd.ToString()
-                + FieldSeparator + RetentionRuleKey + KeyValueIO.keyValueBridge + PairParser.EncodeBase64(ddc.Serialize())
+                + FieldSeparator + SoundKey + KeyValueIO.keyValueBridge + PlaySounds.ToString()
+                + FieldSeparator + ShowSplashKey + KeyValueIO.keyValueBridge + ShowSplash.ToString()
+                + FieldSeparator + SplashXKey + KeyValueIO.keyValueBridge + PairParser.FormatInt(Splash.ScreenPoint.X)
+                + FieldSeparator + SplashYKey + KeyValueIO.keyValueBridge + PairParser.FormatInt(Splash.ScreenPoint.Y)
+                + FieldSeparator + ApplyRetentionRuleKey + KeyValueIO.keyValueBridge + ApplyRetentionRule.ToString()
+                + FieldSeparator + RetentionRuleKey + KeyValueIO.keyValueBridge + PairParser.EncodeBase64(RetentionRule.Serialize())
                 + FieldSeparator + DuplicateColorKey + KeyValueIO.keyValueBridge + DuplicateColor.ToConfigString()
-                + FieldSeparator + FirstColorKey + KeyValueIO.keyValueBridge + dea.ToConfigString()
-                + FieldSeparator + SecondColorKey + KeyValueIO.keyValueBridge + deb.ToConfigString();
+                + FieldSeparator + FirstColorKey + KeyValueIO.keyValueBridge + FirstColor.ToConfigString()
+                + FieldSeparator + SecondColorKey + KeyValueIO.keyValueBridge + SecondColor.ToConfigString();
         }
 
         /// <summary>
@@ -163,7 +163,7 @@ namespace DriveSnap
             AddColorsChangedListener(handler);
         }
 
-        internal static void dfg(EventHandler<EventArgs> handler)
+        internal static void Serialize(EventHandler<EventArgs> handler)
         {
             RemoveColorsChangedListener(handler);
         }

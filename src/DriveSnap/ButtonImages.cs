@@ -10,8 +10,8 @@ namespace DriveSnap
     {
         internal static Image MenuArrow() => new Bitmap(16, 16);
 
-        internal static Image eob() => new Bitmap(16, 16);
+        internal static Image BackArrow() => new Bitmap(16, 16);
 
-        internal static Image eoc() => new Bitmap(16, 16);
+        internal static Image ForwardArrow() => new Bitmap(16, 16);
     }
 }

@@ -127,10 +127,10 @@ namespace DriveSnap
 					menuButton_Refine.InsertItem(item, toolTip, ToolStripItemClick, String.Empty);
 				}
 			}
-			menuButton_Refine.SearchType = MenuButtonControl.MenuButtonStyle.All;
+			menuButton_Refine.MenuStyle = MenuButtonControl.MenuButtonStyle.All;
 			if(CacheManager.Settings.ShowToolTips)
 			{
-				menuButton_Refine.InsertItem(toolTip_Main, toolTip_Main.GetToolTip(menuButton_Refine));
+				menuButton_Refine.SetButtonToolTip(toolTip_Main, toolTip_Main.GetToolTip(menuButton_Refine));
 			}
 			return;
 		}

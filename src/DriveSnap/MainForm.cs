@@ -17,9 +17,9 @@ namespace DriveSnap
 	internal class MainForm : Form
 	{
 		/// <summary>
-		/// The one main window; read from worker threads, so cvh and cvi marshal to the UI thread.
+		/// The one main window; read from worker threads, so AskYesNo and ShowBalloon marshal to the UI thread.
 		/// </summary>
-		internal static MainForm csm;
+		internal static MainForm Instance;
 
 		internal readonly FileStorageGridView storageGrid;
 
@@ -88,42 +88,42 @@ namespace DriveSnap
 					this.OpenView(view);
 				}
 			};
-			csm = this;
+			Instance = this;
 		}
 
 		/// <summary>
 		/// Whether the notification balloon may show: only once the main window exists.
 		/// </summary>
-		internal static bool cwb()
+		internal static bool CanShowBalloon()
 		{
-			return csm != null && !csm.IsDisposed;
+			return Instance != null && !Instance.IsDisposed;
 		}
 
 		/// <summary>
 		/// Asks yes or no, for example whether to retry after connecting a device.
 		/// </summary>
-		internal bool cvh(Form owner, string text)
+		internal bool AskYesNo(Form owner, string text)
 		{
 			if (this.InvokeRequired)
 			{
-				return (bool)this.Invoke(new Func<Form, string, bool>(this.cvh), owner, text);
+				return (bool)this.Invoke(new Func<Form, string, bool>(this.AskYesNo), owner, text);
 			}
 			return MessageBox.Show(owner, text, this.Text, MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes;
 		}
 
-		internal bool cvh(View owner, string text, bool unused)
+		internal bool AskYesNo(View owner, string text, bool unused)
 		{
-			return this.cvh((Form)owner, text);
+			return this.AskYesNo((Form)owner, text);
 		}
 
 		/// <summary>
 		/// Shows the tray balloon.
 		/// </summary>
-		internal void cvi(string text, ToolTipIcon icon, bool unused)
+		internal void ShowBalloon(string text, ToolTipIcon icon, bool unused)
 		{
 			if (this.InvokeRequired)
 			{
-				this.BeginInvoke(new Action<string, ToolTipIcon, bool>(this.cvi), text, icon, unused);
+				this.BeginInvoke(new Action<string, ToolTipIcon, bool>(this.ShowBalloon), text, icon, unused);
 				return;
 			}
 			this.notifyIcon.ShowBalloonTip(5000, this.Text, text, icon);
@@ -144,7 +144,7 @@ namespace DriveSnap
 			this.ShowMessage(owner, text, icon, unused);
 		}
 
-		internal void cvh(IWin32Window owner, string text, MessageBoxIcon icon, bool unused)
+		internal void AskYesNo(IWin32Window owner, string text, MessageBoxIcon icon, bool unused)
 		{
 			this.ShowMessage(owner, text, icon, unused);
 		}
@@ -176,7 +176,7 @@ namespace DriveSnap
 			this.Activate();
 		}
 
-		internal void cvh(StorageNode node)
+		internal void AskYesNo(StorageNode node)
 		{
 			this.ShowView(node);
 		}
@@ -276,7 +276,7 @@ namespace DriveSnap
 		private void DeleteSelected(object sender, EventArgs e)
 		{
 			StorageNode node = this.storageGrid.GetCurrentNode();
-			if (node == null || !this.cvh(this, UiText.MainDeleteConfirm() + node.GetName()))
+			if (node == null || !this.AskYesNo(this, UiText.MainDeleteConfirm() + node.GetName()))
 			{
 				return;
 			}

@@ -39,7 +39,7 @@ namespace DriveSnap
             set { menuButton.Text = value; }
         }
 
-        internal MenuButtonStyle SearchType { get; set; }
+        internal MenuButtonStyle MenuStyle { get; set; }
 
         /// <summary>
         /// Removes every item, so the menu can be rebuilt.
@@ -66,7 +66,7 @@ namespace DriveSnap
         /// <summary>
         /// Shows the given tooltip text on the button itself.
         /// </summary>
-        internal void InsertItem(ToolTip toolTip, string text)
+        internal void SetButtonToolTip(ToolTip toolTip, string text)
         {
             toolTip.SetToolTip(menuButton, text);
         }
@@ -75,12 +75,12 @@ namespace DriveSnap
         {
             foreach (ToolStripItem item in dropDownMenu.Items)
             {
-                if (item is ToolStripMenuItem menuItem && SearchType == MenuButtonStyle.All)
+                if (item is ToolStripMenuItem menuItem && MenuStyle == MenuButtonStyle.All)
                 {
                     menuItem.ShortcutKeyDisplayString = menuItem.ToolTipText;
                 }
             }
-            dropDownMenu.ShowItemToolTips = SearchType == MenuButtonStyle.DropDown;
+            dropDownMenu.ShowItemToolTips = MenuStyle == MenuButtonStyle.DropDown;
             dropDownMenu.Font = Font;
             // One pixel up so the menu overlaps the button's bottom border.
             dropDownMenu.Show(menuButton, new Point(0, menuButton.Height - 1));

@@ -8,12 +8,12 @@ namespace DriveSnap
 	/// </summary>
 	internal static class Messages
 	{
-		internal static MainForm DialogService => MainForm.csm;
+		internal static MainForm DialogService => MainForm.Instance;
 
 		/// <summary>
 		/// Whether a beep is held back besides the Sounds setting: nothing holds one back.
 		/// </summary>
-		internal static bool cwb()
+		internal static bool IsBeepSuppressed()
 		{
 			return false;
 		}
@@ -22,7 +22,7 @@ namespace DriveSnap
 		/// A view that loads: each view applies the program's settings (UpdateToolTipState) itself at
 		/// the end of its own Load, once its legends are bound; View_Load runs before that.
 		/// </summary>
-		internal static void cvh(View view)
+		internal static void OnViewLoaded(View view)
 		{
 		}
 	}

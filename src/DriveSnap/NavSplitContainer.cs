@@ -9,7 +9,7 @@ namespace DriveSnap
         /// Keeps the splitter out of the tab order, so tabbing moves between the navigation bar's
         /// controls instead of stopping on the splitter.
         /// </summary>
-        internal void doh()
+        internal void DisableTabStop()
         {
             TabStop = false;
         }

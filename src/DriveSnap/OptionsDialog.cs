@@ -32,13 +32,13 @@ namespace DriveSnap
 			InitializeComponent();
 			AppEvents settings = CacheManager.Settings;
 			chkToolTips.Checked = settings.ShowToolTips;
-			chkSounds.Checked = settings.ddf;
-			chkSplash.Checked = settings.ddg;
+			chkSounds.Checked = settings.PlaySounds;
+			chkSplash.Checked = settings.ShowSplash;
 			numMemoryLimit.Value = settings.MemoryLimit;
-			numMaxMatches.Value = settings.ddx;
+			numMaxMatches.Value = settings.MaxSearchResults;
 			numMaxSnaps.Value = settings.MaxConcurrentSnaps;
-			retentionPanel.LoadRule(settings.ddc, false);
-			chkApplyRetention.Checked = settings.ddd;
+			retentionPanel.LoadRule(settings.RetentionRule, false);
+			chkApplyRetention.Checked = settings.ApplyRetentionRule;
 		}
 
 		private void Handle_Form_Load(object sender, EventArgs e)
@@ -54,13 +54,13 @@ namespace DriveSnap
 		{
 			AppEvents settings = CacheManager.Settings;
 			settings.ShowToolTips = chkToolTips.Checked;
-			settings.ddf = chkSounds.Checked;
-			settings.ddg = chkSplash.Checked;
+			settings.PlaySounds = chkSounds.Checked;
+			settings.ShowSplash = chkSplash.Checked;
 			settings.MemoryLimit = (long)numMemoryLimit.Value;
-			settings.ddx = (int)numMaxMatches.Value;
+			settings.MaxSearchResults = (int)numMaxMatches.Value;
 			settings.MaxConcurrentSnaps = (int)numMaxSnaps.Value;
-			settings.ddc = retentionPanel.BuildRule();
-			settings.ddd = chkApplyRetention.Checked;
+			settings.RetentionRule = retentionPanel.BuildRule();
+			settings.ApplyRetentionRule = chkApplyRetention.Checked;
 			settings.Save();
 		}
 

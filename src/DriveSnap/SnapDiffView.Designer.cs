@@ -91,12 +91,12 @@ namespace DriveSnap
             this.firstSnapshotSelector.SetSelectedSnapshot(first);
             UpdateAutoComplete(this.firstFolderTextBox, this.firstSnapshotSelector);
             this.firstSnapshotSelector.AddSnapshotSelected(new EventHandler<SnapshotEventArgs>(this.FirstSnapshotSelector_SnapshotSelected));
-            this.firstColorLegend.BindEntry(CacheManager.Settings.dea, true, a.UiText.icc());
+            this.firstColorLegend.BindEntry(CacheManager.Settings.FirstColor, true, a.UiText.icc());
             this.secondSnapshotSelector.SetSelectedSnapshot(second);
             UpdateAutoComplete(this.secondFolderTextBox, this.secondSnapshotSelector);
             this.secondSnapshotSelector.AddSnapshotSelected(new EventHandler<SnapshotEventArgs>(this.SecondSnapshotSelector_SnapshotSelected));
-            this.secondColorLegend.BindEntry(CacheManager.Settings.deb, true, a.UiText.icd());
-            AppEvents.dff(new EventHandler<EventArgs>(this.OnAppSettingsChanged));
+            this.secondColorLegend.BindEntry(CacheManager.Settings.SecondColor, true, a.UiText.icd());
+            AppEvents.AddColorsChangedListener(new EventHandler<EventArgs>(this.OnAppSettingsChanged));
             this.searchControl.Initialize();
             this.searchControl.SetSearchType(this.GetDiffSettings().FileNameSearchType);
             this.searchControl.SetMatchCase(this.GetDiffSettings().FileNameSearchMatchCase);
@@ -334,7 +334,7 @@ namespace DriveSnap
             this.diffGridView.RemoveCellEventHandler(new EventHandler<BetterGridView.CellEventArgs>(this.DiffGridView_CellHover));
             this.diffGridView.RemoveEntryOpenedHandler(new EventHandler<EntryEventArgs>(this.DiffGridView_EntryOpened));
             this.diffGridView.RemoveComparisonCompletedHandler(new EventHandler<EventArgs>(this.DiffGridView_ComparisonCompleted));
-            AppEvents.dfg(new EventHandler<EventArgs>(this.OnAppSettingsChanged));
+            AppEvents.RemoveColorsChangedListener(new EventHandler<EventArgs>(this.OnAppSettingsChanged));
             this.firstSnapshotSelector.RemoveSnapshotSelected(new EventHandler<SnapshotEventArgs>(this.FirstSnapshotSelector_SnapshotSelected));
             this.secondSnapshotSelector.RemoveSnapshotSelected(new EventHandler<SnapshotEventArgs>(this.SecondSnapshotSelector_SnapshotSelected));
             this.searchControl.RemoveSearchRequested(new EventHandler<FileNameSearchControl.SearchRequestedEventArgs>(this.SearchControl_SearchRequested));

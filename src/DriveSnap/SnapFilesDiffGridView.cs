@@ -425,7 +425,7 @@ namespace DriveSnap
             base.OnCellFormatting(e);
             if (e.RowIndex >= 0 && e.RowIndex < rows.Count && !rows[e.RowIndex].IsComparison())
             {
-                e.CellStyle.BackColor = rows[e.RowIndex].IsLeftSide() ? CacheManager.Settings.dea.color : CacheManager.Settings.deb.color;
+                e.CellStyle.BackColor = rows[e.RowIndex].IsLeftSide() ? CacheManager.Settings.FirstColor.color : CacheManager.Settings.SecondColor.color;
             }
         }
 

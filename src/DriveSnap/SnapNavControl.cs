@@ -79,7 +79,7 @@ namespace DriveSnap {
 		internal void BindOptions(SearchOptions options) {
 			Options = options;
 
-			splitContainer.doh();
+			splitContainer.DisableTabStop();
 			FileUtil.SetButtonEnabled(btnGoUp, true, Color.LemonChiffon);
 			FileUtil.SetButtonEnabled(btnSearch, true, Color.LemonChiffon);
 			btnAdvancedMode.ImageIndex = 0;
@@ -635,9 +635,9 @@ namespace DriveSnap {
 					btnRegexHelp.InsertItem(text, hint, new EventHandler(regexHelpItem_Click), UiText.epi());
 				}
 			}
-			btnRegexHelp.SearchType = MenuButtonControl.MenuButtonStyle.DropDown;
+			btnRegexHelp.MenuStyle = MenuButtonControl.MenuButtonStyle.DropDown;
 			if (CacheManager.Settings.ShowToolTips) {
-				btnRegexHelp.InsertItem(toolTip, toolTip.GetToolTip(btnRegexHelp));
+				btnRegexHelp.SetButtonToolTip(toolTip, toolTip.GetToolTip(btnRegexHelp));
 			}
 		}
 
@@ -906,7 +906,7 @@ namespace DriveSnap {
 			// btnGoBack
 			// 
 			this.btnGoBack.BackColor = Color.LemonChiffon;
-			this.btnGoBack.BackgroundImage = ButtonImages.eob();
+			this.btnGoBack.BackgroundImage = ButtonImages.BackArrow();
 			this.btnGoBack.BackgroundImageLayout = ImageLayout.Center;
 			this.btnGoBack.FlatStyle = FlatStyle.Flat;
 			this.btnGoBack.ImageAlign = ContentAlignment.MiddleRight;
@@ -922,7 +922,7 @@ namespace DriveSnap {
 			// btnGoForward
 			// 
 			this.btnGoForward.BackColor = Color.LemonChiffon;
-			this.btnGoForward.BackgroundImage = ButtonImages.eoc();
+			this.btnGoForward.BackgroundImage = ButtonImages.ForwardArrow();
 			this.btnGoForward.BackgroundImageLayout = ImageLayout.Center;
 			this.btnGoForward.FlatStyle = FlatStyle.Flat;
 			this.btnGoForward.ImageAlign = ContentAlignment.MiddleRight;

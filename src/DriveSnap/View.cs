@@ -63,14 +63,14 @@ namespace DriveSnap
 		private void View_Load(object sender, EventArgs e)
 		{
 			this.LoadWindowGeometry();
-			Messages.cvh(this);
+			Messages.OnViewLoaded(this);
 		}
 
 		private void View_FormClosing(object sender, FormClosingEventArgs e)
 		{
 			// ForceClose skips the prompt. The prompt appears only when a subclass makes
 			// ShouldConfirmClose return true, and declining it cancels the close.
-			if (!this.programClosing && this.ShouldConfirmClose() && !Messages.DialogService.cvh(this, UiText.hax(), false))
+			if (!this.programClosing && this.ShouldConfirmClose() && !Messages.DialogService.AskYesNo(this, UiText.hax(), false))
 			{
 				e.Cancel = true;
 			}
@@ -135,7 +135,7 @@ namespace DriveSnap
 
 		internal virtual void ShowError(string message)
 		{
-			Messages.DialogService.cvh(this.FindForm(), message, MessageBoxIcon.Hand, false);
+			Messages.DialogService.ShowMessage(this.FindForm(), message, MessageBoxIcon.Hand, false);
 		}
 
 		/// <summary>

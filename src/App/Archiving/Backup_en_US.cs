@@ -233,8 +233,8 @@ namespace App.Archiving
 			SnapGroup newGroup = new SnapGroup();
 			newGroup.Location = this;
 			newGroup.BasePath = basePath;
-			newGroup.ApplyRetentionRuleAfterSnap = CacheManager.Settings.ddd;
-			newGroup.RetentionRule = CacheManager.Settings.ddc.Clone();
+			newGroup.ApplyRetentionRuleAfterSnap = CacheManager.Settings.ApplyRetentionRule;
+			newGroup.RetentionRule = CacheManager.Settings.RetentionRule.Clone();
 			SnapGroup group = newGroup;
 			lock (SnapGroups)
 			{
@@ -271,7 +271,7 @@ namespace App.Archiving
 					break;
 				}
 				string message = a.UiText.fwj() + EscapedDisplayName() + a.UiText.fwk();
-				if (!MainForm.csm.cvh((Form)MainForm.csm, message))
+				if (!MainForm.Instance.AskYesNo((Form)MainForm.Instance, message))
 				{
 					available = false;
 					if (!log)
@@ -495,9 +495,9 @@ namespace App.Archiving
 					return this.EndSnapshot(null);
 				}
 				CacheManager.LogMessage(a.UiText.fxa() + (IsManual ? a.UiText.fxb() : a.UiText.epi()) + a.UiText.fxc() + Location.EscapedDisplayName() + a.UiText.fxd() + EscapedPath() + a.UiText.ezp(), true);
-				if (MainForm.cwb() && IsManual)
+				if (MainForm.CanShowBalloon() && IsManual)
 				{
-					MainForm.csm.cvi(a.UiText.fxe() + Environment.NewLine + a.UiText.fju() + Location.DisplayName() + a.UiText.fal() + BasePath, ToolTipIcon.Info, false);
+					MainForm.Instance.ShowBalloon(a.UiText.fxe() + Environment.NewLine + a.UiText.fju() + Location.DisplayName() + a.UiText.fal() + BasePath, ToolTipIcon.Info, false);
 				}
 				// Gives up if the location cannot be reached (optionally after prompting the user)
 				// or the group's own folder does not appear within 2000 ms.
@@ -562,9 +562,9 @@ namespace App.Archiving
 		private Snapshot EndSnapshot(Snapshot snapshot)
 		{
 			IsRunning = false;
-			if (MainForm.cwb() && IsManual)
+			if (MainForm.CanShowBalloon() && IsManual)
 			{
-				MainForm.csm.cvi(a.UiText.fxm() + (SnapCompleted ? a.UiText.fxo() : a.UiText.fxn()) + a.UiText.fxp() + Environment.NewLine + a.UiText.fju() + Location.DisplayName() + a.UiText.fal() + BasePath, ToolTipIcon.Info, false);
+				MainForm.Instance.ShowBalloon(a.UiText.fxm() + (SnapCompleted ? a.UiText.fxo() : a.UiText.fxn()) + a.UiText.fxp() + Environment.NewLine + a.UiText.fju() + Location.DisplayName() + a.UiText.fal() + BasePath, ToolTipIcon.Info, false);
 			}
 			return snapshot;
 		}

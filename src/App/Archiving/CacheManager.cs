@@ -279,14 +279,14 @@ namespace App.Archiving {
         /// false. Since &amp;&amp; binds tighter than ||, the force flag alone is enough.
         /// </summary>
         internal static void PlaySuccessBeep(bool e = false) {
-            if(e || Settings.ddf && !Messages.cwb()) {
+            if(e || Settings.PlaySounds && !Messages.IsBeepSuppressed()) {
                 Console.Beep(800, 200);
                 Console.Beep(1000, 200);
             }
         }
 
         internal static void PlayWarningBeep(bool e = false) {
-            if(e || Settings.ddf && !Messages.cwb()) {
+            if(e || Settings.PlaySounds && !Messages.IsBeepSuppressed()) {
                 Console.Beep(700, 200);
             }
         }
@@ -357,8 +357,8 @@ namespace App.Archiving {
             // calls must stay in pairs.
             VolumeLookup.AddVolumesChangedHandler(new EventHandler<EventArgs>(OnVolumesChanged));
 
-            if(Settings.ddg) {
-                SplashScreen.ShowSplash(Settings.ddb.eiy);
+            if(Settings.ShowSplash) {
+                SplashScreen.ShowSplash(Settings.Splash.ScreenPoint);
             }
 
             SplashScreen.SetStatus(UiText.fup());
@@ -588,7 +588,7 @@ namespace App.Archiving {
             StringBuilder elems = new StringBuilder();
 
             elems.Append(FileVersionKey + KeyValueIO.keyValueBridge + global::Core.FileUtil.ProgramVersion().ToString());
-            elems.Append(Environment.NewLine + ProgramSettingsKey + KeyValueIO.keyValueBridge + Settings.dfg());
+            elems.Append(Environment.NewLine + ProgramSettingsKey + KeyValueIO.keyValueBridge + Settings.Serialize());
             elems.Append(Environment.NewLine + SplashScreenKey + KeyValueIO.keyValueBridge + SplashScreen.SerializeSettings());
             elems.Append(Environment.NewLine + ViewManagerKey + KeyValueIO.keyValueBridge + global::Core.PreferenceStore.Serialize());
 
