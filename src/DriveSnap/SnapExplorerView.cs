@@ -183,7 +183,7 @@ namespace DriveSnap
 
         internal override void UpdateToolTipState()
         {
-            this.snapshotControl1.PopulateOptions();
+            this.snapshotControl1.RefreshTooltips();
             this.toolTip1.Active = CacheManager.Settings.ShowToolTips;
         }
 

@@ -114,7 +114,7 @@ namespace DriveSnap
             this.filesGrid.AdjustColWidths();
         }
 
-        internal void PopulateOptions()
+        internal void RefreshTooltips()
         {
             this.navControl.RefreshTooltips();
         }
