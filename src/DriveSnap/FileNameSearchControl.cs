@@ -113,7 +113,7 @@ namespace DriveSnap
 			};
 			// Existing items are invalidated before rebuilding, since this runs again on every
 			// font change.
-			menuButton_Refine.InvalidateItems();
+			menuButton_Refine.ClearItems();
 			for(int i = 0; i < menuItems.GetLength(0); i++)
 			{
 				string item = menuItems[i, 0];

@@ -44,7 +44,7 @@ namespace DriveSnap
         /// <summary>
         /// Removes every item, so the menu can be rebuilt.
         /// </summary>
-        internal void InvalidateItems()
+        internal void ClearItems()
         {
             dropDownMenu.Items.Clear();
         }

@@ -624,7 +624,7 @@ namespace DriveSnap {
 				{ UiText.fjm(), UiText.fjn() },
 			};
 
-			btnRegexHelp.InvalidateItems();
+			btnRegexHelp.ClearItems();
 			for (int i = 0; i < items.GetLength(0); i++) {
 				string text = items[i, 0];
 				string hint = items[i, 1];
