@@ -662,10 +662,6 @@ namespace App.Archiving
 			return Core.DateFormatter.ToFriendlyString(Timestamp);
 		}
 		
-		internal DateTime ccx => Timestamp;
-		
-		internal string cdj() => TimestampText();
-		
 		/** @en_US Returns the file name of this snap. */
 		internal string FileName()
 		{
