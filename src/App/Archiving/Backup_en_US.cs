@@ -230,12 +230,11 @@ namespace App.Archiving
 		
 		internal SnapGroup AddSnapGroup(string basePath, bool save)
 		{
-			SnapGroup newGroup = new SnapGroup();
-			newGroup.Location = this;
-			newGroup.BasePath = basePath;
-			newGroup.ApplyRetentionRuleAfterSnap = CacheManager.Settings.ApplyRetentionRule;
-			newGroup.RetentionRule = CacheManager.Settings.RetentionRule.Clone();
-			SnapGroup group = newGroup;
+			SnapGroup group = new SnapGroup();
+			group.Location = this;
+			group.BasePath = basePath;
+			group.ApplyRetentionRuleAfterSnap = CacheManager.Settings.ApplyRetentionRule;
+			group.RetentionRule = CacheManager.Settings.RetentionRule.Clone();
 			lock (SnapGroups)
 			{
 				SnapGroups.Add(group);
