@@ -1036,7 +1036,7 @@ namespace DriveSnap.Providers
 		
 		internal override string LocationPath()
 		{
-			if (DriveLetter == 0)
+			if (DriveLetter == NullDriveLetter)
 			{
 				return string.Empty;
 			}
@@ -1112,7 +1112,7 @@ namespace App.Filtering
 			}
 			VolumeIdentity volume = VolumeLookup.Find(this.VolumeSerial);
 			IsAvailable = volume != null;
-			DriveLetter = IsAvailable ? volume.GetDriveLetter() : '\0';
+			DriveLetter = IsAvailable ? volume.GetDriveLetter() : NullDriveLetter;
 			return IsAvailable;
 		}
 		
@@ -1134,7 +1134,7 @@ namespace App.Filtering
 		{
 			try
 			{
-				DriveLetter = '\0';
+				DriveLetter = NullDriveLetter;
 				// Looks up the drive first by serial and falls back to the label only when that
 				// found nothing; lookup failures are swallowed and leave the drive letter at zero.
 				if (VolumeSerial != 0)
@@ -1145,7 +1145,7 @@ namespace App.Filtering
 						DriveLetter = bySerial.GetDriveLetter();
 					}
 				}
-				if (DriveLetter == 0 && !string.IsNullOrWhiteSpace(VolumeLabel))
+				if (DriveLetter == NullDriveLetter && !string.IsNullOrWhiteSpace(VolumeLabel))
 				{
 					VolumeIdentity byLabel = VolumeLookup.FindByLabel(VolumeLabel);
 					if (byLabel != null)
@@ -1153,7 +1153,7 @@ namespace App.Filtering
 						DriveLetter = byLabel.GetDriveLetter();
 					}
 				}
-				if (DriveLetter != 0)
+				if (DriveLetter != NullDriveLetter)
 				{
 					CreationTime = File.GetCreationTime(LocationPath());
 				}
@@ -1243,7 +1243,7 @@ namespace App.Filtering
 			}
 			VolumeIdentity volume = VolumeLookup.Find(this.SerialNumber, this.VolumeSerial);
 			IsAvailable = volume != null;
-			DriveLetter = volume != null ? volume.GetDriveLetter() : '\0';
+			DriveLetter = volume != null ? volume.GetDriveLetter() : NullDriveLetter;
 			return IsAvailable;
 		}
 	}
