@@ -505,7 +505,7 @@ namespace App.Archiving
 					CacheManager.LogMessage(a.UiText.fwj() + Location.EscapedDisplayName() + a.UiText.fxd() + EscapedPath() + a.UiText.fxf(), true);
 					return this.EndSnapshot(null);
 				}
-				// Waits until at least one second has passed since the last cache access before
+				// Waits until at least one second has passed since the latest snapshot time before
 				// scanning, polling once a second, so a snap does not start while the cache is
 				// being used.
 				while (CacheManager.GetLatestSnapshotTime() > DateTime.Now.AddSeconds(-1.0))

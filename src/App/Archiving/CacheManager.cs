@@ -177,7 +177,7 @@ namespace App.Archiving {
         }
 
         /// <summary>
-        /// Despite its name this subscribes to the message event, which is raised by PublishMessage
+        /// Subscribes to the message event, which is raised by PublishMessage
         /// and by LogMessage with m set to true.
         /// </summary>
         internal static void AddMessageListener(EventHandler<LogEventArgs> e) {
@@ -1119,7 +1119,7 @@ namespace App.Archiving {
         }
 
         /// <summary>
-        /// Despite its name, this returns the newest snapshot timestamp, or MinValue when there are
+        /// Returns the newest snapshot timestamp, or MinValue when there are
         /// no snapshots.
         /// </summary>
         internal static DateTime GetLatestSnapshotTime() {
