@@ -193,14 +193,14 @@ namespace App.Archiving {
         }
 
         /// <summary>
-        /// Despite its name this subscribes to the event that is raised for every line actually
+        /// Subscribes to the event that is raised for every line actually
         /// written to the journal.
         /// </summary>
-        internal static void AddWarningListener(EventHandler<LogEventArgs> e) {
+        internal static void AddLineLoggedListener(EventHandler<LogEventArgs> e) {
             lineLogged += e;
         }
 
-        internal static void RemoveWarningListener(EventHandler<LogEventArgs> e) {
+        internal static void RemoveLineLoggedListener(EventHandler<LogEventArgs> e) {
             lineLogged -= e;
         }
 
@@ -701,7 +701,7 @@ namespace App.Archiving {
             return null;
         }
 
-        internal static RemovableVolume FindShareSource(VolumeIdentity e) {
+        internal static RemovableVolume FindDriveSource(VolumeIdentity e) {
             if(e == null) {
                 return null;
             }
@@ -768,7 +768,7 @@ namespace App.Archiving {
             }
         }
 
-        internal static void ActivateDriveSources() {
+        internal static void ConnectNetworkShareSources() {
             foreach(var elem in GetSources()) {
                 if(elem is FolderLocation nr) {
                     nr.TryConnect(true);
