@@ -65,16 +65,16 @@ namespace App.Archiving {
             return debugMode;
         }
 
-        private static void SetDebugMode(bool e) {
-            debugMode = e;
+        private static void SetDebugMode(bool enabled) {
+            debugMode = enabled;
         }
 
         internal static string GetUserFolder() {
             return userFolder;
         }
 
-        private static void SetUserFolder(string e) {
-            userFolder = e;
+        private static void SetUserFolder(string folder) {
+            userFolder = folder;
         }
 
         private static string GetSettingsPath() {
@@ -92,9 +92,9 @@ namespace App.Archiving {
         internal static int CountActiveItems() {
             int result = 0;
 
-            foreach(LocationBase elem in Sources) {
-                foreach(SnapGroup driver in elem.SnapGroups) {
-                    if(driver.IsRunning) {
+            foreach(LocationBase location in Sources) {
+                foreach(SnapGroup group in location.SnapGroups) {
+                    if(group.IsRunning) {
                         result++;
                     }
                 }
@@ -123,27 +123,27 @@ namespace App.Archiving {
         /// The format string follows string.Format rules, so literal braces in it must be doubled
         /// or the call throws a FormatException.
         /// </summary>
-        internal static void LogFormatted(string e, params object[] args) {
-            LogMessage(string.Format(e, args), false);
+        internal static void LogFormatted(string format, params object[] args) {
+            LogMessage(string.Format(format, args), false);
         }
 
         /// <summary>
-        /// Writes one line to the journal and, when m is true, also raises the message event for
+        /// Writes one line to the journal and, when publish is true, also raises the message event for
         /// the UI. The event gets the cleaned text without the timestamp.
         /// </summary>
-        internal static void LogMessage(string e, bool m = false) {
+        internal static void LogMessage(string text, bool publish = false) {
             // Normalises the text before it is stamped, so the duplicate check further down
             // compares cleaned text.
-            e = e.Replace(UiText.ftl(), UiText.epi()).Replace(UiText.ept(), UiText.epi()).Replace(UiText.ftm(), UiText.epi());
-            e = Regex.Replace(e, UiText.ftn(), UiText.fto());
-            if(m) {
-                OnMessagePublished(new LogEventArgs(e));
+            text = text.Replace(UiText.ftl(), UiText.epi()).Replace(UiText.ept(), UiText.epi()).Replace(UiText.ftm(), UiText.epi());
+            text = Regex.Replace(text, UiText.ftn(), UiText.fto());
+            if(publish) {
+                OnMessagePublished(new LogEventArgs(text));
             }
 
             // The timestamp is part of the compared line, so the same message repeated in a later
             // timestamp unit is written again. Only a repeat that produces an identical line is
             // dropped.
-            var line = global::Core.DateTimeFormatter.FormatDate(DateTime.Now) + UiText.ftp() + e;
+            var line = global::Core.DateTimeFormatter.FormatDate(DateTime.Now) + UiText.ftp() + text;
 
             // lastLogLine is checked and set outside the lock, so two threads logging at once can
             // both pass this check.
@@ -172,20 +172,20 @@ namespace App.Archiving {
             }
         }
 
-        internal static void PublishMessage(string e) {
-            OnMessagePublished(new LogEventArgs(e));
+        internal static void PublishMessage(string text) {
+            OnMessagePublished(new LogEventArgs(text));
         }
 
         /// <summary>
         /// Subscribes to the message event, which is raised by PublishMessage
-        /// and by LogMessage with m set to true.
+        /// and by LogMessage with publish set to true.
         /// </summary>
-        internal static void AddMessageListener(EventHandler<LogEventArgs> e) {
-            messagePublished += e;
+        internal static void AddMessageListener(EventHandler<LogEventArgs> handler) {
+            messagePublished += handler;
         }
 
-        internal static void RemoveMessageListener(EventHandler<LogEventArgs> e) {
-            messagePublished -= e;
+        internal static void RemoveMessageListener(EventHandler<LogEventArgs> handler) {
+            messagePublished -= handler;
         }
 
         private static void OnMessagePublished(LogEventArgs e) {
@@ -196,12 +196,12 @@ namespace App.Archiving {
         /// Subscribes to the event that is raised for every line actually
         /// written to the journal.
         /// </summary>
-        internal static void AddLineLoggedListener(EventHandler<LogEventArgs> e) {
-            lineLogged += e;
+        internal static void AddLineLoggedListener(EventHandler<LogEventArgs> handler) {
+            lineLogged += handler;
         }
 
-        internal static void RemoveLineLoggedListener(EventHandler<LogEventArgs> e) {
-            lineLogged -= e;
+        internal static void RemoveLineLoggedListener(EventHandler<LogEventArgs> handler) {
+            lineLogged -= handler;
         }
 
         private static void OnLineLogged(LogEventArgs e) {
@@ -278,40 +278,40 @@ namespace App.Archiving {
         /// Plays only when forced, or when sound is on in settings and the Messages check returns
         /// false. Since &amp;&amp; binds tighter than ||, the force flag alone is enough.
         /// </summary>
-        internal static void PlaySuccessBeep(bool e = false) {
-            if(e || Settings.PlaySounds && !Messages.IsBeepSuppressed()) {
+        internal static void PlaySuccessBeep(bool force = false) {
+            if(force || Settings.PlaySounds && !Messages.IsBeepSuppressed()) {
                 Console.Beep(800, 200);
                 Console.Beep(1000, 200);
             }
         }
 
-        internal static void PlayWarningBeep(bool e = false) {
-            if(e || Settings.PlaySounds && !Messages.IsBeepSuppressed()) {
+        internal static void PlayWarningBeep(bool force = false) {
+            if(force || Settings.PlaySounds && !Messages.IsBeepSuppressed()) {
                 Console.Beep(700, 200);
             }
         }
 
         /// <summary>
-        /// e selects the success tone pair or the single warning tone. m forces the sound past the
+        /// success selects the success tone pair or the single warning tone. force forces the sound past the
         /// settings check.
         /// </summary>
-        internal static void PlayBeep(bool e, bool m = false) {
-            if(e) {
-                PlaySuccessBeep(m);
+        internal static void PlayBeep(bool success, bool force = false) {
+            if(success) {
+                PlaySuccessBeep(force);
 
                 return;
             }
 
-            PlayWarningBeep(m);
+            PlayWarningBeep(force);
         }
 
         /// <summary>
         /// Sets the field passed by ref to DataFolder plus the subfolder, and creates it. Creating
         /// a folder that already exists does nothing.
         /// </summary>
-        private static void CreateSubfolder(ref string e, string m) {
-            e = Path.Combine(DataFolder, m);
-            Directory.CreateDirectory(e);
+        private static void CreateSubfolder(ref string folder, string name) {
+            folder = Path.Combine(DataFolder, name);
+            Directory.CreateDirectory(folder);
         }
 
         /// <summary>
@@ -399,15 +399,15 @@ namespace App.Archiving {
             List<Snapshot> tempList;
 
 
-            foreach(LocationBase stationElem in Sources) {
-                foreach(SnapGroup elem in stationElem.SnapGroups) {
-                    tempList = elem.Snapshots;
+            foreach(LocationBase location in Sources) {
+                foreach(SnapGroup group in location.SnapGroups) {
+                    tempList = group.Snapshots;
                     lock(tempList) {
                         // Loops over a copy of the list so that removing from the real list does
                         // not break the loop.
-                        foreach(Snapshot fileElem in new List<Snapshot>(elem.Snapshots)) {
-                            if(!File.Exists(Path.Combine(GetFilesFolder(), fileElem.FileName()))) {
-                                elem.Snapshots.Remove(fileElem);
+                        foreach(Snapshot snapshot in new List<Snapshot>(group.Snapshots)) {
+                            if(!File.Exists(Path.Combine(GetFilesFolder(), snapshot.FileName()))) {
+                                group.Snapshots.Remove(snapshot);
                             }
                         }
                     }
@@ -419,12 +419,12 @@ namespace App.Archiving {
             foreach(var file in Directory.GetFiles(GetFilesFolder())) {
                 bool found = false;
 
-                foreach(LocationBase stationElem in Sources) {
-                    foreach(SnapGroup elem in stationElem.SnapGroups) {
-                        tempList = elem.Snapshots;
+                foreach(LocationBase location in Sources) {
+                    foreach(SnapGroup group in location.SnapGroups) {
+                        tempList = group.Snapshots;
                         lock(tempList) {
-                            foreach(Snapshot fileElem in elem.Snapshots) {
-                                if(fileElem.FileName() == Path.GetFileName(file)) {
+                            foreach(Snapshot snapshot in group.Snapshots) {
+                                if(snapshot.FileName() == Path.GetFileName(file)) {
                                     found = true;
 
                                     break;
@@ -443,7 +443,7 @@ namespace App.Archiving {
             }
         }
 
-        private static void OnVolumesChanged(object e, EventArgs m) {
+        private static void OnVolumesChanged(object sender, EventArgs e) {
             ReconnectVolumes();
         }
 
@@ -452,31 +452,31 @@ namespace App.Archiving {
         /// the list may change during the loop.
         /// </summary>
         private static void ReconnectVolumes() {
-            foreach(LocationBase elem in GetSources()) {
-                if(elem is VolumeLocation volume) {
+            foreach(LocationBase location in GetSources()) {
+                if(location is VolumeLocation volume) {
                     volume.TryConnect(false);
                 }
             }
         }
 
         internal static void LogStatistics() {
-            int t = 0;
-            int st = 0;
-            int dt = 0;
+            int locationCount = 0;
+            int groupCount = 0;
+            int snapshotCount = 0;
 
-            foreach(LocationBase elem in Sources) {
-                t++;
+            foreach(LocationBase location in Sources) {
+                locationCount++;
 
-                foreach(SnapGroup group in elem.SnapGroups) {
-                    st++;
+                foreach(SnapGroup group in location.SnapGroups) {
+                    groupCount++;
 
-                    foreach(Snapshot ds in group.Snapshots) {
-                        dt++;
+                    foreach(Snapshot snapshot in group.Snapshots) {
+                        snapshotCount++;
                     }
                 }
             }
 
-            LogMessage(UiText.fus() + global::Core.TextFormatter.FormatCount(UiText.fut(), t) + UiText.eqf() + global::Core.TextFormatter.FormatCount(UiText.fuu(), st) + UiText.eqf() + global::Core.TextFormatter.FormatCount(UiText.flb(), dt) + UiText.ezp(), false);
+            LogMessage(UiText.fus() + global::Core.TextFormatter.FormatCount(UiText.fut(), locationCount) + UiText.eqf() + global::Core.TextFormatter.FormatCount(UiText.fuu(), groupCount) + UiText.eqf() + global::Core.TextFormatter.FormatCount(UiText.flb(), snapshotCount) + UiText.ezp(), false);
         }
 
         /// <summary>
@@ -490,10 +490,10 @@ namespace App.Archiving {
                 return;
             }
 
-            foreach(var l in lines) {
+            foreach(var line in lines) {
                 try {
-                    if(l.StartsWith(FileVersionKey)) {
-                        string storedVersion = global::Core.PairParser.RemovePrefix(l, FileVersionKey);
+                    if(line.StartsWith(FileVersionKey)) {
+                        string storedVersion = global::Core.PairParser.RemovePrefix(line, FileVersionKey);
 
                         // versionChanged starts true and is cleared only when the stored version
                         // equals the running one.
@@ -503,65 +503,65 @@ namespace App.Archiving {
 
                         continue;
                     }
-                    else if(l.StartsWith(SplashScreenKey)) {
-                        SplashScreen.LoadSettings(global::Core.PairParser.RemovePrefix(l, SplashScreenKey));
+                    else if(line.StartsWith(SplashScreenKey)) {
+                        SplashScreen.LoadSettings(global::Core.PairParser.RemovePrefix(line, SplashScreenKey));
 
                         continue;
                     }
-                    else if(l.StartsWith(ProgramSettingsKey)) {
+                    else if(line.StartsWith(ProgramSettingsKey)) {
                         // If the file holds several settings lines, the last one wins.
-                        Settings = new AppEvents(global::Core.PairParser.RemovePrefix(l, ProgramSettingsKey));
+                        Settings = new AppEvents(global::Core.PairParser.RemovePrefix(line, ProgramSettingsKey));
 
                         continue;
                     }
-                    else if(l.StartsWith(ViewManagerKey)) {
-                        global::Core.PreferenceStore.Deserialize(global::Core.PairParser.RemovePrefix(l, ViewManagerKey));
+                    else if(line.StartsWith(ViewManagerKey)) {
+                        global::Core.PreferenceStore.Deserialize(global::Core.PairParser.RemovePrefix(line, ViewManagerKey));
 
                         continue;
                     }
-                    else if(l.StartsWith(DriveLabel)) {
-                        RemovableVolume station = new RemovableVolume(global::Core.PairParser.RemovePrefix(l, DriveLabel));
-                        Sources.Add(station);
+                    else if(line.StartsWith(DriveLabel)) {
+                        RemovableVolume location = new RemovableVolume(global::Core.PairParser.RemovePrefix(line, DriveLabel));
+                        Sources.Add(location);
 
                         continue;
                     }
-                    else if(l.StartsWith(NetworkShareLabel)) {
-                        FolderLocation station = new FolderLocation(global::Core.PairParser.RemovePrefix(l, NetworkShareLabel));
-                        Sources.Add(station);
+                    else if(line.StartsWith(NetworkShareLabel)) {
+                        FolderLocation location = new FolderLocation(global::Core.PairParser.RemovePrefix(line, NetworkShareLabel));
+                        Sources.Add(location);
 
                         continue;
                     }
-                    else if(l.StartsWith(OpticalDiskLabel)) {
-                        FixedVolume station = new FixedVolume(global::Core.PairParser.RemovePrefix(l, OpticalDiskLabel));
-                        Sources.Add(station);
+                    else if(line.StartsWith(OpticalDiskLabel)) {
+                        FixedVolume location = new FixedVolume(global::Core.PairParser.RemovePrefix(line, OpticalDiskLabel));
+                        Sources.Add(location);
 
                         continue;
                     }
-                    else if(l.StartsWith(ResourceCredentialKey)) {
-                        NetworkConnection item = new NetworkConnection(global::Core.PairParser.RemovePrefix(l, ResourceCredentialKey));
+                    else if(line.StartsWith(ResourceCredentialKey)) {
+                        NetworkConnection item = new NetworkConnection(global::Core.PairParser.RemovePrefix(line, ResourceCredentialKey));
                         Shortcuts.Add(item);
 
                         continue;
                     }
-                    else if(l.StartsWith(ExplorerSearchKey)) {
+                    else if(line.StartsWith(ExplorerSearchKey)) {
                         // Search history format: a type index, then the entries, all split by the
                         // separator. An index outside 0 to 15 skips the line. An index from 3 to
                         // 15 passes this check but would index past the three collections; that
                         // throws and is logged by the catch.
-                        string e1 = global::Core.PairParser.RemovePrefix(l, ExplorerSearchKey);
-                        string[] items = e1.Split(HistorySeparator);
+                        string value = global::Core.PairParser.RemovePrefix(line, ExplorerSearchKey);
+                        string[] items = value.Split(HistorySeparator);
 
                         if(items.Length == 0) {
                             continue;
                         }
 
-                        int firstInt = -1;
+                        int typeIndex = -1;
 
-                        if(!int.TryParse(items[0], out firstInt) || firstInt < 0 || firstInt >= MaxHistoryItems) {
+                        if(!int.TryParse(items[0], out typeIndex) || typeIndex < 0 || typeIndex >= MaxHistoryItems) {
                             continue;
                         }
 
-                        AutoCompleteStringCollection a1 = SearchHistories[firstInt];
+                        AutoCompleteStringCollection history = SearchHistories[typeIndex];
 
                         for(int i = 1; i < items.Length; i++) {
                             string item = items[i];
@@ -570,12 +570,12 @@ namespace App.Archiving {
                                 continue;
                             }
 
-                            a1.Add(item);
+                            history.Add(item);
                         }
                     }
                 }
-                catch(Exception e2) {
-                    LogMessage(UiText.fvb() + l + UiText.fvc() + e2.Message + UiText.fqt(), false);
+                catch(Exception ex) {
+                    LogMessage(UiText.fvb() + line + UiText.fvc() + ex.Message + UiText.fqt(), false);
                 }
             }
         }
@@ -637,14 +637,14 @@ namespace App.Archiving {
         /// Only the innermost loop stops at a match, so if several snapshots share the timestamp,
         /// the last one found is returned.
         /// </summary>
-        internal static Snapshot FindSnapshotByTime(DateTime e) {
-            Snapshot m = null;
+        internal static Snapshot FindSnapshotByTime(DateTime time) {
+            Snapshot found = null;
 
-            foreach(LocationBase elem0 in Sources) {
-                foreach(SnapGroup elem1 in elem0.SnapGroups) {
-                    foreach(Snapshot elem2 in elem1.GetSnapshots()) {
-                        if(elem2.Timestamp == e) {
-                            m = elem2;
+            foreach(LocationBase location in Sources) {
+                foreach(SnapGroup group in location.SnapGroups) {
+                    foreach(Snapshot snapshot in group.GetSnapshots()) {
+                        if(snapshot.Timestamp == time) {
+                            found = snapshot;
 
                             break;
                         }
@@ -652,48 +652,30 @@ namespace App.Archiving {
                 }
             }
 
-            return m;
+            return found;
         }
 
         /// <summary>
         /// A fixed volume matches on label and volume serial. A removable volume must also match
         /// its own serial number. The first match in list order wins.
         /// </summary>
-        internal static LocationBase FindSource(VolumeIdentity e) {
-            if(e == null) {
+        internal static LocationBase FindSource(VolumeIdentity volume) {
+            if(volume == null) {
                 return null;
             }
 
             lock(Sources) {
-                foreach(var elem in Sources) {
-                    var t01 = elem as FixedVolume;
+                foreach(var location in Sources) {
+                    var fixedVolume = location as FixedVolume;
 
-                    if(t01 != null && t01.VolumeLabel == e.VolumeLabel && t01.VolumeSerial == e.VolumeSerial) {
-                        return elem;
+                    if(fixedVolume != null && fixedVolume.VolumeLabel == volume.VolumeLabel && fixedVolume.VolumeSerial == volume.VolumeSerial) {
+                        return location;
                     }
 
-                    var t02 = elem as RemovableVolume;
+                    var removableVolume = location as RemovableVolume;
 
-                    if(t02 != null && t02.SerialNumber == e.SerialNumber && t02.VolumeLabel == e.VolumeLabel && t02.VolumeSerial == e.VolumeSerial) {
-                        return elem;
-                    }
-                }
-            }
-
-            return null;
-        }
-
-        internal static FixedVolume FindOpticalDiskSource(VolumeIdentity e) {
-            if(e == null) {
-                return null;
-            }
-
-            lock(Sources) {
-                foreach(var t1 in Sources) {
-                    var t00 = t1 as FixedVolume;
-
-                    if(t00 != null && t00.VolumeLabel == e.VolumeLabel && t00.VolumeSerial == e.VolumeSerial) {
-                        return t00;
+                    if(removableVolume != null && removableVolume.SerialNumber == volume.SerialNumber && removableVolume.VolumeLabel == volume.VolumeLabel && removableVolume.VolumeSerial == volume.VolumeSerial) {
+                        return location;
                     }
                 }
             }
@@ -701,17 +683,35 @@ namespace App.Archiving {
             return null;
         }
 
-        internal static RemovableVolume FindDriveSource(VolumeIdentity e) {
-            if(e == null) {
+        internal static FixedVolume FindOpticalDiskSource(VolumeIdentity volume) {
+            if(volume == null) {
                 return null;
             }
 
             lock(Sources) {
-                foreach(var t1 in Sources) {
-                    var t01 = t1 as RemovableVolume;
+                foreach(var location in Sources) {
+                    var fixedVolume = location as FixedVolume;
 
-                    if(t01 != null && t01.SerialNumber == e.SerialNumber && t01.VolumeLabel == e.VolumeLabel && t01.VolumeSerial == e.VolumeSerial) {
-                        return t01;
+                    if(fixedVolume != null && fixedVolume.VolumeLabel == volume.VolumeLabel && fixedVolume.VolumeSerial == volume.VolumeSerial) {
+                        return fixedVolume;
+                    }
+                }
+            }
+
+            return null;
+        }
+
+        internal static RemovableVolume FindDriveSource(VolumeIdentity volume) {
+            if(volume == null) {
+                return null;
+            }
+
+            lock(Sources) {
+                foreach(var location in Sources) {
+                    var removableVolume = location as RemovableVolume;
+
+                    if(removableVolume != null && removableVolume.SerialNumber == volume.SerialNumber && removableVolume.VolumeLabel == volume.VolumeLabel && removableVolume.VolumeSerial == volume.VolumeSerial) {
+                        return removableVolume;
                     }
                 }
             }
@@ -723,22 +723,22 @@ namespace App.Archiving {
         /// Matching ignores a trailing backslash on the input and on the stored path, and is
         /// case-insensitive.
         /// </summary>
-        internal static FolderLocation FindFolderByPath(string e) {
-            if(string.IsNullOrWhiteSpace(e)) {
+        internal static FolderLocation FindFolderByPath(string path) {
+            if(string.IsNullOrWhiteSpace(path)) {
                 return null;
             }
 
-            string s = e.TrimEnd('\\').ToLower();
+            string normalizedPath = path.TrimEnd('\\').ToLower();
 
             lock(Sources) {
-                foreach(LocationBase elem in Sources) {
-                    FolderLocation station = elem as FolderLocation;
+                foreach(LocationBase location in Sources) {
+                    FolderLocation folder = location as FolderLocation;
 
-                    if(station == null || station.FolderPath.TrimEnd('\\').ToLower() != s) {
+                    if(folder == null || folder.FolderPath.TrimEnd('\\').ToLower() != normalizedPath) {
                         continue;
                     }
 
-                    return station;
+                    return folder;
                 }
             }
 
@@ -746,17 +746,17 @@ namespace App.Archiving {
         }
 
         /// <summary>
-        /// e is passed to the schedule service, and when it is set the settings are not saved. The
+        /// skipSave is passed to the schedule service, and when it is set the settings are not saved. The
         /// shutdown line is logged before JournalEnabled is cleared, so it is the last line in the
         /// journal.
         /// </summary>
-        internal static void Shutdown(bool e) {
+        internal static void Shutdown(bool skipSave) {
             VolumeLookup.RemoveVolumesChangedHandler(new EventHandler<EventArgs>(OnVolumesChanged));
             ShuttingDown = true;
             global::Core.TimerService.CancelWakeTimer();
-            global::Core.ScheduleService.Shutdown(e);
+            global::Core.ScheduleService.Shutdown(skipSave);
 
-            if(!e) {
+            if(!skipSave) {
                 SaveSettings();
             }
 
@@ -769,9 +769,9 @@ namespace App.Archiving {
         }
 
         internal static void ConnectNetworkShareSources() {
-            foreach(var elem in GetSources()) {
-                if(elem is FolderLocation nr) {
-                    nr.TryConnect(true);
+            foreach(var location in GetSources()) {
+                if(location is FolderLocation folder) {
+                    folder.TryConnect(true);
                 }
             }
         }
@@ -781,25 +781,25 @@ namespace App.Archiving {
         /// text. For example, with "\\srv" and "\\srv\data", the text "\\srv\data\x" picks the
         /// second. Returns null when none match.
         /// </summary>
-        internal static NetworkConnection FindShortcutForText(string e) {
-            NetworkConnection ret = null;
-            int temp = 0;
+        internal static NetworkConnection FindShortcutForText(string text) {
+            NetworkConnection best = null;
+            int bestLength = 0;
 
             foreach(NetworkConnection item in Shortcuts) {
                 string value = item.SharePath;
 
-                if(e.StartsWith(value, true, CultureInfo.CurrentCulture) && temp < value.Length) {
-                    temp = value.Length;
-                    ret = item;
+                if(text.StartsWith(value, true, CultureInfo.CurrentCulture) && bestLength < value.Length) {
+                    bestLength = value.Length;
+                    best = item;
                 }
             }
 
-            return ret;
+            return best;
         }
 
-        internal static NetworkConnection FindShortcutByName(string e) {
+        internal static NetworkConnection FindShortcutByName(string name) {
             foreach(NetworkConnection item in Shortcuts) {
-                if(string.Compare(item.SharePath, e, true) == 0) {
+                if(string.Compare(item.SharePath, name, true) == 0) {
                     return item;
                 }
             }
@@ -811,34 +811,34 @@ namespace App.Archiving {
         /// Refuses a shortcut whose name already exists, compared without case. Returns true only
         /// when it was added.
         /// </summary>
-        internal static bool AddShortcut(NetworkConnection e) {
-            bool m = false;
+        internal static bool AddShortcut(NetworkConnection connection) {
+            bool added = false;
 
-            if(FindShortcutByName(e.SharePath) == null) {
-                Shortcuts.Add(e);
-                m = true;
+            if(FindShortcutByName(connection.SharePath) == null) {
+                Shortcuts.Add(connection);
+                added = true;
             }
 
-            return m;
+            return added;
         }
 
-        internal static bool RemoveShortcut(string e) {
-            bool m = false;
-            NetworkConnection item = FindShortcutByName(e);
+        internal static bool RemoveShortcut(string name) {
+            bool removed = false;
+            NetworkConnection item = FindShortcutByName(name);
 
             if(item != null) {
                 Shortcuts.Remove(item);
-                m = true;
+                removed = true;
             }
 
-            return m;
+            return removed;
         }
 
-        internal static void RefreshShortcuts(bool e = false) {
+        internal static void RefreshShortcuts(bool showStatus = false) {
             foreach(NetworkConnection item in Shortcuts) {
                 item.Connect(false);
 
-                if(e) {
+                if(showStatus) {
                     SplashScreen.SetStatus(UiText.fvo() + item.SharePath + UiText.fvp());
                 }
             }
@@ -849,50 +849,50 @@ namespace App.Archiving {
         /// entries that are prefixes of the text are replaced by it. For example, "ab" is removed
         /// when "abc" is added.
         /// </summary>
-        internal static void AddSearchHistory(string e, SnapSearchType m) {
-            AutoCompleteStringCollection s = SearchHistories[(int)m];
+        internal static void AddSearchHistory(string text, SnapSearchType type) {
+            AutoCompleteStringCollection history = SearchHistories[(int)type];
 
-            if(!string.IsNullOrWhiteSpace(e) && !ContainsSearchHistory(e, m, false)) {
-                List<string> ls = new List<string>();
+            if(!string.IsNullOrWhiteSpace(text) && !ContainsSearchHistory(text, type, false)) {
+                List<string> prefixes = new List<string>();
 
                 bool exists = false;
 
-                foreach(string item in s) {
-                    if(e != item && e.StartsWith(item, false, CultureInfo.CurrentCulture)) {
-                        ls.Add(item);
+                foreach(string item in history) {
+                    if(text != item && text.StartsWith(item, false, CultureInfo.CurrentCulture)) {
+                        prefixes.Add(item);
                     }
 
                     // A stored item that already starts with the text makes it redundant, so the
                     // text is not added. For example, "ab" is not added when "abc" is stored.
-                    if(item.StartsWith(e, false, CultureInfo.CurrentCulture)) {
+                    if(item.StartsWith(text, false, CultureInfo.CurrentCulture)) {
                         exists = true;
                     }
                 }
 
-                foreach(string item in ls) {
-                    s.Remove(item);
+                foreach(string item in prefixes) {
+                    history.Remove(item);
                 }
 
                 if(!exists) {
                     // The oldest entry is removed only when the count is over 16, so the list can
                     // hold 17 entries after the add.
-                    if(s.Count > MaxHistoryItems) {
-                        s.RemoveAt(0);
+                    if(history.Count > MaxHistoryItems) {
+                        history.RemoveAt(0);
                     }
 
-                    s.Add(e);
+                    history.Add(text);
                 }
             }
         }
 
-        private static bool ContainsSearchHistory(string e, SnapSearchType m, bool s) {
+        private static bool ContainsSearchHistory(string text, SnapSearchType type, bool ignoreCase) {
             bool exact = false;
 
-            if(!string.IsNullOrWhiteSpace(e)) {
-                e = e.Trim();
+            if(!string.IsNullOrWhiteSpace(text)) {
+                text = text.Trim();
 
-                foreach(var value in SearchHistories[(int)m]) {
-                    if(string.Compare((string)value, e, s) == 0) {
+                foreach(var value in SearchHistories[(int)type]) {
+                    if(string.Compare((string)value, text, ignoreCase) == 0) {
                         exact = true;
 
                         break;
@@ -909,21 +909,21 @@ namespace App.Archiving {
         /// fits. For example, a setting of 200 gives a limit of 209,715,200 bytes.
         /// </summary>
         internal static void TrimMemoryCache() {
-            var noSpace = false;
+            var unloaded = false;
             var totalSize = 0L;
-            List<Snapshot> files = new List<Snapshot>();
+            List<Snapshot> snapshots = new List<Snapshot>();
 
             lock(Sources) {
-                foreach(var station in Sources) {
-                    lock(station.SnapGroups) {
-                        foreach(var driver in station.SnapGroups) {
-                            lock(driver.Snapshots) {
-                                foreach(Snapshot file in driver.Snapshots) {
-                                    if(file.IsTreeLoaded()) {
-                                        totalSize += file.EstimatedMemorySize();
+                foreach(var location in Sources) {
+                    lock(location.SnapGroups) {
+                        foreach(var group in location.SnapGroups) {
+                            lock(group.Snapshots) {
+                                foreach(Snapshot snapshot in group.Snapshots) {
+                                    if(snapshot.IsTreeLoaded()) {
+                                        totalSize += snapshot.EstimatedMemorySize();
                                     }
 
-                                    files.Add(file);
+                                    snapshots.Add(snapshot);
                                 }
                             }
                         }
@@ -931,20 +931,20 @@ namespace App.Archiving {
                 }
             }
 
-            var NoSpaceThresholdBytes = Settings.MemoryLimit * 1024L * 1024L;
+            var limitBytes = Settings.MemoryLimit * 1024L * 1024L;
 
-            if(totalSize > NoSpaceThresholdBytes) {
-                foreach (Snapshot snapshot in files.OrderBy(s => s.LastAccess())) {
+            if(totalSize > limitBytes) {
+                foreach (Snapshot snapshot in snapshots.OrderBy(s => s.LastAccess())) {
                     // Trees that are still referenced stay loaded, even when that leaves the total
                     // over the limit.
                     if(snapshot.IsTreeLoaded() && !snapshot.IsReferenced()) {
                         snapshot.UnloadTree(false);
-                        noSpace = true;
+                        unloaded = true;
                         // The size is read after the unload, so this assumes the estimate still
                         // returns the loaded size.
                         totalSize -= snapshot.EstimatedMemorySize();
 
-                        if(totalSize <= NoSpaceThresholdBytes) {
+                        if(totalSize <= limitBytes) {
                             break;
                         }
                     }
@@ -953,35 +953,35 @@ namespace App.Archiving {
 
             // A full collection runs only when something was unloaded, so the freed trees are
             // actually released.
-            if(noSpace) {
+            if(unloaded) {
                 GC.Collect();
             }
         }
 
         /// <summary>
-        /// Picks the enabled rule with the earliest next run after e, together with its group. Ties
+        /// Picks the enabled rule with the earliest next run after time, together with its group. Ties
         /// keep the first found. It returns false when no rule is enabled.
         /// </summary>
-        internal static bool TryGetNextDueItem(DateTime e, out ScheduleRule m, out SnapGroup s) {
-            m = null;
-            s = null;
+        internal static bool TryGetNextDueItem(DateTime time, out ScheduleRule nextRule, out SnapGroup nextGroup) {
+            nextRule = null;
+            nextGroup = null;
 
-            foreach(LocationBase stElem in Sources) {
-                foreach(SnapGroup drElem in stElem.SnapGroups) {
-                    foreach(ScheduleRule scElem in drElem.Schedules) {
-                        if(!scElem.enabled) { continue; }
+            foreach(LocationBase location in Sources) {
+                foreach(SnapGroup group in location.SnapGroups) {
+                    foreach(ScheduleRule schedule in group.Schedules) {
+                        if(!schedule.enabled) { continue; }
 
-                        DateTime forSched = scElem.NextRunAfter(e);
+                        DateTime nextRun = schedule.NextRunAfter(time);
 
-                        if(m == null || forSched < m.NextRunAfter(e)) {
-                            m = scElem;
-                            s = drElem;
+                        if(nextRule == null || nextRun < nextRule.NextRunAfter(time)) {
+                            nextRule = schedule;
+                            nextGroup = group;
                         }
                     }
                 }
             }
 
-            return m != null;
+            return nextRule != null;
         }
 
         /// <summary>
@@ -989,35 +989,35 @@ namespace App.Archiving {
         /// last two minutes. The returned value is always false.
         /// </summary>
         internal static bool UpdateNextDueTime() {
-            bool tmBkup = false;
+            bool result = false;
             DateTime now = DateTime.Now;
-            ScheduleRule skTmp;
-            SnapGroup seTmp;
+            ScheduleRule rule;
+            SnapGroup group;
             DateTime nextBackup = DateTime.MinValue;
 
-            if(TryGetNextDueItem(now, out skTmp, out seTmp)) {
-                nextBackup = skTmp.NextRunAfter(now);
+            if(TryGetNextDueItem(now, out rule, out group)) {
+                nextBackup = rule.NextRunAfter(now);
             }
 
             if(nextBackup != NextDueTime) {
                 NextDueTime = nextBackup;
                 RaiseChanged();
 
-                // When NextDueTime changes to MinValue, no rule was found, so seTmp is null. This
-                // branch is the only one that dereferences seTmp.
+                // When NextDueTime changes to MinValue, no rule was found, so group is null. This
+                // branch is the only one that dereferences group.
                 if(NextDueTime != DateTime.MinValue && NextDueTime != DateTime.MaxValue) {
-                    LogMessage(UiText.fvq() + global::Core.DateTimeFormatter.FormatDate(NextDueTime) + UiText.fvr() + seTmp.Location.EscapedDisplayName() + UiText.fal() + seTmp.BasePath + UiText.ezp(), false);
+                    LogMessage(UiText.fvq() + global::Core.DateTimeFormatter.FormatDate(NextDueTime) + UiText.fvr() + group.Location.EscapedDisplayName() + UiText.fal() + group.BasePath + UiText.ezp(), false);
                 }
                 else {
                     LogMessage(UiText.fvs(), false);
                 }
             }
 
-            foreach (SnapGroup elem in CollectDueItems(now)) {
-                global::Core.ScheduleService.Enqueue(elem);
+            foreach (SnapGroup dueGroup in CollectDueItems(now)) {
+                global::Core.ScheduleService.Enqueue(dueGroup);
             }
 
-            return tmBkup;
+            return result;
         }
 
         internal static void AddChangedListener(EventHandler<EventArgs> e) {
@@ -1037,31 +1037,31 @@ namespace App.Archiving {
         /// now. LastRun records the slot that was started, so the same slot never starts twice.
         /// Each group is added at most once.
         /// </summary>
-        private static List<SnapGroup> CollectDueItems(DateTime e) {
+        private static List<SnapGroup> CollectDueItems(DateTime now) {
             List<SnapGroup> items = new List<SnapGroup>();
-            DateTime elapsed = e.AddMinutes(-2);
+            DateTime windowStart = now.AddMinutes(-2);
 
-            foreach(LocationBase stElem in Sources) {
-                foreach(SnapGroup elem in stElem.SnapGroups) {
-                    if(elem.IsRunning) {
+            foreach(LocationBase location in Sources) {
+                foreach(SnapGroup group in location.SnapGroups) {
+                    if(group.IsRunning) {
                         continue;
                     }
 
-                    foreach(ScheduleRule schedule in elem.Schedules) {
+                    foreach(ScheduleRule schedule in group.Schedules) {
                         if(!schedule.enabled) {
                             continue;
                         }
 
-                        DateTime dt = schedule.NextRunAfter(elapsed);
+                        DateTime due = schedule.NextRunAfter(windowStart);
 
-                        if(dt >= e || elapsed >= dt || elem.LastRun == dt) {
+                        if(due >= now || windowStart >= due || group.LastRun == due) {
                             continue;
                         }
 
-                        elem.LastRun = dt;
-                        elem.IsManual = true;
+                        group.LastRun = due;
+                        group.IsManual = true;
                         RaiseChanged();
-                        items.Add(elem);
+                        items.Add(group);
 
                         break;
                     }
@@ -1071,42 +1071,42 @@ namespace App.Archiving {
             return items;
         }
 
-        internal static DateTime GetNextDueTime(DateTime e) {
-            DateTime dt = DateTime.MinValue;
+        internal static DateTime GetNextDueTime(DateTime time) {
+            DateTime next = DateTime.MinValue;
             ScheduleRule schedule;
-            SnapGroup drive;
+            SnapGroup group;
 
-            if(TryGetNextDueItem(e, out schedule, out drive)) {
-                dt = schedule.NextRunAfter(e);
+            if(TryGetNextDueItem(time, out schedule, out group)) {
+                next = schedule.NextRunAfter(time);
             }
 
-            return dt;
+            return next;
         }
 
         /// <summary>
         /// Sets the wake timer only for a rule with wakeToRun that is at least one minute away. For
         /// a sooner time it warns once per time value. Without such a rule it clears the timer.
         /// </summary>
-        internal static void UpdateWakeTimer(DateTime e) {
-            DateTime t11 = DateTime.MaxValue;
+        internal static void UpdateWakeTimer(DateTime time) {
+            DateTime next = DateTime.MaxValue;
             ScheduleRule sched;
-            SnapGroup drive;
+            SnapGroup group;
 
-            if(TryGetNextDueItem(e, out sched, out drive)) {
-                t11 = sched.NextRunAfter(e);
+            if(TryGetNextDueItem(time, out sched, out group)) {
+                next = sched.NextRunAfter(time);
             }
 
-            if(t11 < DateTime.MaxValue && sched.wakeToRun) {
-                if(global::Core.TimerService.GetWakeTime() != t11) {
-                    if(t11 >= DateTime.Now.AddMinutes(1)) {
-                        if(global::Core.TimerService.SetWakeTimer(t11)) {
-                            LogMessage(UiText.fvt() + global::Core.DateTimeFormatter.FormatDate(t11) + UiText.ezp(), false);
+            if(next < DateTime.MaxValue && sched.wakeToRun) {
+                if(global::Core.TimerService.GetWakeTime() != next) {
+                    if(next >= DateTime.Now.AddMinutes(1)) {
+                        if(global::Core.TimerService.SetWakeTimer(next)) {
+                            LogMessage(UiText.fvt() + global::Core.DateTimeFormatter.FormatDate(next) + UiText.ezp(), false);
                         }
                     }
                     else {
-                        if(t11 != lastWakeWarning) {
-                            LogMessage(UiText.fvu() + global::Core.DateTimeFormatter.FormatDate(t11) + UiText.fvv(), false);
-                            lastWakeWarning = t11;
+                        if(next != lastWakeWarning) {
+                            LogMessage(UiText.fvu() + global::Core.DateTimeFormatter.FormatDate(next) + UiText.fvv(), false);
+                            lastWakeWarning = next;
                         }
                     }
                 }
@@ -1123,16 +1123,16 @@ namespace App.Archiving {
         /// no snapshots.
         /// </summary>
         internal static DateTime GetLatestSnapshotTime() {
-            DateTime t01 = DateTime.MinValue;
+            DateTime latest = DateTime.MinValue;
 
             lock(Sources) {
-                foreach(var t0 in Sources) {
-                    lock(t0.SnapGroups) {
-                        foreach(var t1 in t0.SnapGroups) {
-                            lock(t1.Snapshots) {
-                                foreach(var t2 in t1.Snapshots) {
-                                    if(t2.Timestamp > t01) {
-                                        t01 = t2.Timestamp;
+                foreach(var location in Sources) {
+                    lock(location.SnapGroups) {
+                        foreach(var group in location.SnapGroups) {
+                            lock(group.Snapshots) {
+                                foreach(var snapshot in group.Snapshots) {
+                                    if(snapshot.Timestamp > latest) {
+                                        latest = snapshot.Timestamp;
                                     }
                                 }
                             }
@@ -1141,7 +1141,7 @@ namespace App.Archiving {
                 }
             }
 
-            return t01;
+            return latest;
         }
 
         internal static DateTime SessionStart = DateTime.Now;
