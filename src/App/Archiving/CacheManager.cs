@@ -585,48 +585,48 @@ namespace App.Archiving {
         /// is written per search type, even when it is empty.
         /// </summary>
         private static string BuildSettingsText() {
-            StringBuilder elems = new StringBuilder();
+            StringBuilder builder = new StringBuilder();
 
-            elems.Append(FileVersionKey + KeyValueIO.keyValueBridge + global::Core.FileUtil.ProgramVersion().ToString());
-            elems.Append(Environment.NewLine + ProgramSettingsKey + KeyValueIO.keyValueBridge + Settings.Serialize());
-            elems.Append(Environment.NewLine + SplashScreenKey + KeyValueIO.keyValueBridge + SplashScreen.SerializeSettings());
-            elems.Append(Environment.NewLine + ViewManagerKey + KeyValueIO.keyValueBridge + global::Core.PreferenceStore.Serialize());
+            builder.Append(FileVersionKey + KeyValueIO.keyValueBridge + global::Core.FileUtil.ProgramVersion().ToString());
+            builder.Append(Environment.NewLine + ProgramSettingsKey + KeyValueIO.keyValueBridge + Settings.Serialize());
+            builder.Append(Environment.NewLine + SplashScreenKey + KeyValueIO.keyValueBridge + SplashScreen.SerializeSettings());
+            builder.Append(Environment.NewLine + ViewManagerKey + KeyValueIO.keyValueBridge + global::Core.PreferenceStore.Serialize());
 
-            foreach (LocationBase elem0 in Sources) {
-                elems.Append(Environment.NewLine);
+            foreach (LocationBase location in Sources) {
+                builder.Append(Environment.NewLine);
 
                 // A source of any other type is written with no prefix, so the loader would not
                 // read it back.
-                if(elem0 is RemovableVolume) {
-                    elems.Append(DriveLabel + KeyValueIO.keyValueBridge);
+                if(location is RemovableVolume) {
+                    builder.Append(DriveLabel + KeyValueIO.keyValueBridge);
                 }
-                else if(elem0 is FolderLocation) {
-                    elems.Append(NetworkShareLabel + KeyValueIO.keyValueBridge);
+                else if(location is FolderLocation) {
+                    builder.Append(NetworkShareLabel + KeyValueIO.keyValueBridge);
                 }
-                else if(elem0 is FixedVolume) {
-                    elems.Append(OpticalDiskLabel + KeyValueIO.keyValueBridge);
+                else if(location is FixedVolume) {
+                    builder.Append(OpticalDiskLabel + KeyValueIO.keyValueBridge);
                 }
 
-                elems.Append(elem0.Serialize(true));
+                builder.Append(location.Serialize(true));
             }
 
-            foreach (NetworkConnection elem0 in Shortcuts) {
-                elems.Append(Environment.NewLine + ResourceCredentialKey + KeyValueIO.keyValueBridge + elem0.Serialize());
+            foreach (NetworkConnection connection in Shortcuts) {
+                builder.Append(Environment.NewLine + ResourceCredentialKey + KeyValueIO.keyValueBridge + connection.Serialize());
             }
 
-            for (int n0 = 0; n0 < SearchHistories.Length; n0++) {
-                elems.Append(Environment.NewLine + ExplorerSearchKey + KeyValueIO.keyValueBridge + n0.ToString());
+            for (int type = 0; type < SearchHistories.Length; type++) {
+                builder.Append(Environment.NewLine + ExplorerSearchKey + KeyValueIO.keyValueBridge + type.ToString());
 
-                foreach (string elem0 in SearchHistories[n0]) {
+                foreach (string entry in SearchHistories[type]) {
                     // Entries that contain the separator are left out, because they would split
                     // into extra entries on load.
-                    if(!elem0.Contains(HistorySeparator)) {
-                        elems.Append(HistorySeparator + elem0);
+                    if(!entry.Contains(HistorySeparator)) {
+                        builder.Append(HistorySeparator + entry);
                     }
                 }
             }
 
-            return elems.ToString();
+            return builder.ToString();
         }
 
         internal static void SaveSettings() {
