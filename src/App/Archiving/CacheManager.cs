@@ -396,13 +396,9 @@ namespace App.Archiving {
         /// entries whose file is gone. The second pass deletes files that no entry refers to.
         /// </summary>
         private static void RemoveMissingSnapshots() {
-            List<Snapshot> tempList;
-
-
             foreach(LocationBase location in Sources) {
                 foreach(SnapGroup group in location.SnapGroups) {
-                    tempList = group.Snapshots;
-                    lock(tempList) {
+                    lock(group.Snapshots) {
                         // Loops over a copy of the list so that removing from the real list does
                         // not break the loop.
                         foreach(Snapshot snapshot in new List<Snapshot>(group.Snapshots)) {
@@ -421,8 +417,7 @@ namespace App.Archiving {
 
                 foreach(LocationBase location in Sources) {
                     foreach(SnapGroup group in location.SnapGroups) {
-                        tempList = group.Snapshots;
-                        lock(tempList) {
+                        lock(group.Snapshots) {
                             foreach(Snapshot snapshot in group.Snapshots) {
                                 if(snapshot.FileName() == Path.GetFileName(file)) {
                                     found = true;
