@@ -6,8 +6,8 @@ namespace App.Archiving {
     /// construction.
     /// </summary>
     internal class LogEventArgs : EventArgs {
-        internal LogEventArgs(string e) {
-            text = e;
+        internal LogEventArgs(string message) {
+            text = message;
         }
 
         internal string GetText() {
