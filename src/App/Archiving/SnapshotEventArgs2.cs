@@ -6,25 +6,25 @@ namespace App.Archiving
 	/// <summary>
 	/// Event data carrying a volume.
 	/// </summary>
-	internal class SnapshotEventArgs2 : EventArgs
+	internal class RemovableVolumeEventArgs : EventArgs
 	{
-		private readonly RemovableVolume snapshot;
+		private readonly RemovableVolume volume;
 
 		/// <summary>
 		/// Constructor.
 		/// </summary>
-		internal SnapshotEventArgs2(RemovableVolume snapshot)
+		internal RemovableVolumeEventArgs(RemovableVolume volume)
 		{
 			// The volume is stored as given and may be null.
-			this.snapshot = snapshot;
+			this.volume = volume;
 		}
 
 		/// <summary>
 		/// Gets the volume.
 		/// </summary>
-		internal RemovableVolume GetSnapshot()
+		internal RemovableVolume Volume()
 		{
-			return snapshot;
+			return volume;
 		}
 	}
 }
