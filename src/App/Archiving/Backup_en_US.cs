@@ -270,7 +270,7 @@ namespace App.Archiving
 					break;
 				}
 				string message = a.UiText.fwj() + EscapedDisplayName() + a.UiText.fwk();
-				if (!MainForm.Instance.AskYesNo((Form)MainForm.Instance, message))
+				if (!MainForm.Instance.AskYesNo(MainForm.Instance, message))
 				{
 					available = false;
 					if (!log)
