@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 
-namespace a
+namespace App.Archiving
 {
     /// <summary>
     /// A file entry found by enumerating a directory.
