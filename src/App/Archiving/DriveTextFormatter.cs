@@ -39,8 +39,6 @@ namespace App.Archiving
             return (object)location ?? (object)group ?? snapshot;
         }
 
-        internal object coo() => GetNode();
-
         /// <summary>
         /// The wrapper of the containing group or location; null for a location.
         /// </summary>
@@ -56,8 +54,6 @@ namespace App.Archiving
             }
             return null;
         }
-
-        internal StorageNode coh() => GetParent();
 
         internal StorageNode GetRoot()
         {
@@ -82,14 +78,10 @@ namespace App.Archiving
             return new StorageNode[0];
         }
 
-        internal IEnumerable<StorageNode> coi() => GetChildren();
-
         internal int GetChildrenCount()
         {
             return GetChildren().Count();
         }
-
-        internal int cok() => GetChildrenCount();
 
         /// <summary>
         /// 0 for a location, 1 for a group and 2 for a snapshot.
@@ -98,8 +90,6 @@ namespace App.Archiving
         {
             return GetParent() == null ? 0 : GetParent().GetIndent() + 1;
         }
-
-        internal int coj() => GetIndent();
 
         internal bool IsChecked()
         {
@@ -146,14 +136,10 @@ namespace App.Archiving
             return location != null ? location.DisplayName() : group != null ? group.BasePath : snapshot.TimestampText();
         }
 
-        internal string cov() => GetName();
-
         internal string GetPath()
         {
             return location != null ? location.LocationPath() : group != null ? group.FullPath() : snapshot.FilePath();
         }
-
-        internal string cot() => GetPath();
 
         /// <summary>
         /// Null when the node has no tooltip of its own.
@@ -162,8 +148,6 @@ namespace App.Archiving
         {
             return snapshot != null ? null : GetPath();
         }
-
-        internal string cou() => GetToolTipText();
 
         /// <summary>
         /// The statistics shown in the count columns: those of the snapshot, or of the group's
@@ -184,20 +168,12 @@ namespace App.Archiving
 
         internal int GetFileChangedCount() => GetFileCount();
 
-        internal int cow() => GetFileCount();
-
-        internal int cox() => GetFileCount();
-
         internal int GetFolderCount()
         {
             return GetStats()?.FolderCount ?? -1;
         }
 
         internal int GetFolderChangedCount() => GetFolderCount();
-
-        internal int cpb() => GetFolderCount();
-
-        internal int coy() => GetFolderCount();
 
         internal long GetSize()
         {
@@ -206,10 +182,6 @@ namespace App.Archiving
 
         internal long GetFilesChangedSize() => GetSize();
 
-        internal long cpc() => GetSize();
-
-        internal long coz() => GetSize();
-
         /// <summary>
         /// The time a snapshot took; TimeSpan.MinValue for anything else.
         /// </summary>
@@ -217,8 +189,6 @@ namespace App.Archiving
         {
             return snapshot?.Stats?.ElapsedTime ?? TimeSpan.MinValue;
         }
-
-        internal TimeSpan GetAge() => GetDuration();
 
         /// <summary>
         /// The snapshot time or the group's last run; DateTime.MaxValue when there is none.
@@ -250,8 +220,6 @@ namespace App.Archiving
             AddSorted(result, locations.Select(location => new StorageNode(location)), keySelector, descending);
             return result;
         }
-
-        internal static List<StorageNode> coh<T>(List<LocationBase> locations, Func<StorageNode, T> keySelector, bool descending) => SortWithSubdirectories(locations, keySelector, descending);
 
         private static void AddSorted<T>(List<StorageNode> result, IEnumerable<StorageNode> siblings, Func<StorageNode, T> keySelector, bool descending)
         {

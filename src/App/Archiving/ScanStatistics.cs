@@ -21,11 +21,6 @@ namespace App.Archiving
 		internal Int32 FolderCount;
 
 		/// <summary>
-		/// Total files recorded (same as FileCount).
-		/// </summary>
-		internal Int32 cge => FileCount;
-
-		/// <summary>
 		/// Total space used by recorded files (BYTES).
 		/// </summary>
 		internal Int64 TotalLength;
