@@ -28,9 +28,9 @@ namespace App.Archiving
             IEnumerable<int> sortedKeys = from key in Blocks.Keys
                          orderby key
                          select key;
-            foreach (int num in sortedKeys)
+            foreach (int key in sortedKeys)
             {
-                BlockIndex.IndexBlock item = Blocks[num];
+                BlockIndex.IndexBlock item = Blocks[key];
                 if (value <= item.MaxKey)
                 {
                     block = item;
@@ -89,29 +89,29 @@ namespace App.Archiving
             // split point divides the values in order.
             block.LoadAndMerge();
             // Starts at the middle, then moves past any run equal to the value just below, so
-            // equal values never end up in both halves. For example, 1,000,001 values give num =
+            // equal values never end up in both halves. For example, 1,000,001 values give splitIndex =
             // 500,000.
-            int num = block.Values.Count / 2;
-            while (num < block.Values.Count - 1 && block.Values[num - 1] == block.Values[num])
+            int splitIndex = block.Values.Count / 2;
+            while (splitIndex < block.Values.Count - 1 && block.Values[splitIndex - 1] == block.Values[splitIndex])
             {
-                num++;
+                splitIndex++;
             }
             // If no split point exists, the block stays whole. All its values are now in memory
             // and its file has been emptied.
-            if (num >= block.Values.Count - 1)
+            if (splitIndex >= block.Values.Count - 1)
             {
                 return;
             }
             BlockIndex.IndexBlock lower = new BlockIndex.IndexBlock()
             {
-                MaxKey = block.Values[num - 1]
+                MaxKey = block.Values[splitIndex - 1]
             };
-            lower.Values = block.Values.GetRange(0, num);
+            lower.Values = block.Values.GetRange(0, splitIndex);
             BlockIndex.IndexBlock upper = new BlockIndex.IndexBlock()
             {
                 MaxKey = block.Values.Last<int>()
             };
-            upper.Values = block.Values.GetRange(num, block.Values.Count - num);
+            upper.Values = block.Values.GetRange(splitIndex, block.Values.Count - splitIndex);
             // The old key must be removed before the halves are added. The upper half usually
             // keeps the same MaxKey, and Add throws on a duplicate key.
             Blocks.Remove(block.MaxKey);
@@ -150,8 +150,8 @@ namespace App.Archiving
 
             internal List<int> LoadAndMerge()
             {
-                List<int> array = ReadAndClear();
-                Values.AddRange(array);
+                List<int> stored = ReadAndClear();
+                Values.AddRange(stored);
                 Values.Sort();
                 return Values;
             }
@@ -183,9 +183,9 @@ namespace App.Archiving
             {
                 using (BinaryWriter binaryWriter = new BinaryWriter(File.Create(GetFilePath())))
                 {
-                    foreach (int num in Values)
+                    foreach (int value in Values)
                     {
-                        binaryWriter.Write(num);
+                        binaryWriter.Write(value);
                     }
                 }
             }

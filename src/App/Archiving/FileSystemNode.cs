@@ -224,12 +224,12 @@ namespace App.Archiving
 		/// </summary>
 		private void FillAutoComplete(AutoCompleteStringCollection source)
 		{
-			string text = UiText.ezp();
-			string text2 = this.RelativePath();
+			string path = UiText.ezp();
+			string relativePath = this.RelativePath();
 			// The root adds only the base text, and no separator is appended for it.
-			if (!string.IsNullOrEmpty(text2))
-				text = text + UiText.fal() + text2;
-			source.Add(text);
+			if (!string.IsNullOrEmpty(relativePath))
+				path = path + UiText.fal() + relativePath;
+			source.Add(path);
 			if (Children == null)
 				return;
 			// Only folders are offered for auto-completion; files are skipped.

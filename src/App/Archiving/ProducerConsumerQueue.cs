@@ -150,11 +150,11 @@ namespace App.Archiving {
 		/// Each thread gets its own CancellationTokenSource. Cancelling it ends the consuming loop
 		/// with OperationCanceledException.
 		/// </summary>
-		void consumer(object obj) {
-			CancellationTokenSource token = (CancellationTokenSource)obj;
+		void consumer(object state) {
+			CancellationTokenSource tokenSource = (CancellationTokenSource)state;
 			
 			try {
-				foreach (T t in workList.GetConsumingEnumerable(token.Token)) {
+				foreach (T t in workList.GetConsumingEnumerable(tokenSource.Token)) {
 					// Once stopping, remaining items are still taken off the queue but skipped,
 					// with no events raised.
 					if (!IsStopping) {
@@ -163,14 +163,14 @@ namespace App.Archiving {
 
 						// Reads the processor per item, so SetProcessor takes effect on the next
 						// item. A null processor still raises Started and Completed.
-						Action<T> a = GetProcessor();
-						if (a != null) {
+						Action<T> processor = GetProcessor();
+						if (processor != null) {
 							lock (processingList)
 								processingList.Add(t);
 							// An item whose processor throws still ends as completed, and the thread
 							// goes on with the next item.
 							try {
-								a(t);
+								processor(t);
 							}
 							catch (Exception) {
 							}
@@ -182,14 +182,14 @@ namespace App.Archiving {
 						OnItemCompleted(t);
 					}
 				}
-                if (token != null)
-				    token.Dispose();
+                if (tokenSource != null)
+				    tokenSource.Dispose();
 			}
 			catch (ObjectDisposedException) {
 			}
 			catch (OperationCanceledException) {
-				if (token != null)
-					token.Dispose();
+				if (tokenSource != null)
+					tokenSource.Dispose();
 			}
 			catch (Exception) {
 			}

@@ -81,20 +81,20 @@ namespace App.Archiving
         private void LoadIndex()
         {
             var trailerLength = 16 + Trailer.Length;
-            var bytesTmp = new byte[trailerLength];
+            var trailerBytes = new byte[trailerLength];
             stream.Seek(-trailerLength, SeekOrigin.End);
-            stream.Read(bytesTmp, 0, trailerLength);
-            var stringTmp = Encoding.UTF8.GetString(bytesTmp);
-            if (stringTmp.EndsWith(Trailer))
+            stream.Read(trailerBytes, 0, trailerLength);
+            var trailerText = Encoding.UTF8.GetString(trailerBytes);
+            if (trailerText.EndsWith(Trailer))
             {
-                var sizeInfo = stringTmp.Substring(0, trailerLength - Trailer.Length);
-                var lengthSizeInfo = long.Parse(sizeInfo, NumberStyles.HexNumber, CultureInfo.InvariantCulture);
-                var bytesInfoTmp = new byte[lengthSizeInfo];
-                stream.Seek(-lengthSizeInfo - trailerLength, SeekOrigin.End);
-                stream.Read(bytesInfoTmp, 0, (int) lengthSizeInfo);
-                stream.Seek(-lengthSizeInfo - trailerLength, SeekOrigin.End);
-                var infoTmp = Encoding.UTF8.GetString(bytesInfoTmp);
-                index = new ArchiveIndex(infoTmp);
+                var indexLengthText = trailerText.Substring(0, trailerLength - Trailer.Length);
+                var indexLength = long.Parse(indexLengthText, NumberStyles.HexNumber, CultureInfo.InvariantCulture);
+                var indexBytes = new byte[indexLength];
+                stream.Seek(-indexLength - trailerLength, SeekOrigin.End);
+                stream.Read(indexBytes, 0, (int) indexLength);
+                stream.Seek(-indexLength - trailerLength, SeekOrigin.End);
+                var indexText = Encoding.UTF8.GetString(indexBytes);
+                index = new ArchiveIndex(indexText);
                 if (Mode == ArchiveMode.Update)
                 {
                     SaveIndexBackup();
@@ -158,13 +158,13 @@ namespace App.Archiving
             {
                 throw new ApplicationException(string.Format(UiText.fma(), ArchivePath()));
             }
-            var myLongPath = longPath;
+            var relativePath = longPath;
             if (rootPath != string.Empty)
             {
-                myLongPath = myLongPath.Substring(rootPath.Length + 1);
+                relativePath = relativePath.Substring(rootPath.Length + 1);
             }
             // Entries are kept under the path relative to rootPath, so that is the path looked up.
-            if (index.FindEntry(shortPath, myLongPath) != null)
+            if (index.FindEntry(shortPath, relativePath) != null)
             {
                 throw new ApplicationException(string.Format(UiText.fmb(), longPath, ArchivePath()));
             }
@@ -181,7 +181,7 @@ namespace App.Archiving
                 else fs.CopyTo(stream);
             }
             var length = stream.Position - start;
-            index.CreateFileEntry(shortPath, longPath, myLongPath, length, start, compressed);
+            index.CreateFileEntry(shortPath, longPath, relativePath, length, start, compressed);
         }
 
         internal bool ExtractFile(string shortPath, string longPath, string fullPath)
@@ -193,24 +193,24 @@ namespace App.Archiving
             }
             else
             {
-                var nodeDir = index.FindEntry(shortPath, longPath);
-                if (nodeDir != null)
+                var entry = index.FindEntry(shortPath, longPath);
+                if (entry != null)
                 {
                     using (var fs = new FileStream(fullPath, FileMode.CreateNew, FileAccess.Write))
                     {
-                        stream.Seek(nodeDir.DataOffset, SeekOrigin.Begin);
-                        if (nodeDir.Compressed)
+                        stream.Seek(entry.DataOffset, SeekOrigin.Begin);
+                        if (entry.Compressed)
                         {
                             using (var ds = new DeflateStream(stream, CompressionMode.Decompress, true))
                             {
-                                FileUtil.CopyBytes(ds, fs, nodeDir.Size);
+                                FileUtil.CopyBytes(ds, fs, entry.Size);
                             }
                         }
-                        else FileUtil.CopyBytes(stream, fs, nodeDir.Size);
+                        else FileUtil.CopyBytes(stream, fs, entry.Size);
                     }
-                    File.SetCreationTime(fullPath, nodeDir.CreationTime);
-                    File.SetLastWriteTime(fullPath, nodeDir.LastWriteTime);
-                    File.SetAttributes(fullPath, nodeDir.Attributes);
+                    File.SetCreationTime(fullPath, entry.CreationTime);
+                    File.SetLastWriteTime(fullPath, entry.LastWriteTime);
+                    File.SetAttributes(fullPath, entry.Attributes);
                     result = true;
                 }
                 else
@@ -255,21 +255,21 @@ namespace App.Archiving
         {
             var result = false;
             bytes = null;
-            var nodeDir = index.FindEntry(date, fullPath);
-            if (nodeDir != null)
+            var entry = index.FindEntry(date, fullPath);
+            if (entry != null)
             {
-                bytes = new byte[nodeDir.Size];
+                bytes = new byte[entry.Size];
                 using (var ms = new MemoryStream(bytes, true))
                 {
-                    stream.Seek(nodeDir.DataOffset, SeekOrigin.Begin);
-                    if (nodeDir.Compressed)
+                    stream.Seek(entry.DataOffset, SeekOrigin.Begin);
+                    if (entry.Compressed)
                     {
                         using (var ds = new DeflateStream(stream, CompressionMode.Decompress, true))
                         {
-                            FileUtil.CopyBytes(ds, ms, nodeDir.Size);
+                            FileUtil.CopyBytes(ds, ms, entry.Size);
                         }
                     }
-                    else FileUtil.CopyBytes(stream, ms, nodeDir.Size);
+                    else FileUtil.CopyBytes(stream, ms, entry.Size);
                 }
                 result = true;
             }
@@ -283,18 +283,18 @@ namespace App.Archiving
         internal ExtractResult ExtractToStream(Stream outStream, string date, string fullPath)
         {
             var result = ExtractResult.NotFound;
-            var nodeDir = index.FindEntry(date, fullPath);
-            if (nodeDir != null)
+            var entry = index.FindEntry(date, fullPath);
+            if (entry != null)
             {
-                stream.Seek(nodeDir.DataOffset, SeekOrigin.Begin);
-                if (nodeDir.Compressed)
+                stream.Seek(entry.DataOffset, SeekOrigin.Begin);
+                if (entry.Compressed)
                 {
                     using (var deflate = new DeflateStream(stream, CompressionMode.Decompress, true))
                     {
-                        result = FileUtil.CopyExactly(outStream, deflate, nodeDir.Size) ? ExtractResult.Succeeded : ExtractResult.Failed;
+                        result = FileUtil.CopyExactly(outStream, deflate, entry.Size) ? ExtractResult.Succeeded : ExtractResult.Failed;
                     }
                 }
-                else result = FileUtil.CopyExactly(outStream, stream, nodeDir.Size) ? ExtractResult.Succeeded : ExtractResult.Failed;
+                else result = FileUtil.CopyExactly(outStream, stream, entry.Size) ? ExtractResult.Succeeded : ExtractResult.Failed;
             }
             return result;
         }
@@ -320,8 +320,8 @@ namespace App.Archiving
             var loaded = false;
             if (FileUtil.IsValidFile(IndexBackupPath(), 500))
             {
-                var allInfo = File.ReadAllText(IndexBackupPath(), Encoding.UTF8);
-                index = new ArchiveIndex(allInfo);
+                var indexText = File.ReadAllText(IndexBackupPath(), Encoding.UTF8);
+                index = new ArchiveIndex(indexText);
                 loaded = true;
             }
             return loaded;
@@ -439,48 +439,48 @@ namespace App.Archiving
 
         internal ArchiveEntry(string dataString)
         {
-            string tmpHeader;
-            string tmpInfo;
-            var nodeFiles = dataString.Split(Separator);
-            foreach (var t in nodeFiles)
+            string key;
+            string value;
+            var fields = dataString.Split(Separator);
+            foreach (var field in fields)
             {
-                if (PairParser.SplitFirstWord(t, out tmpHeader, out tmpInfo))
+                if (PairParser.SplitFirstWord(field, out key, out value))
                 {
-                    if (tmpHeader == UiText.fmx())
+                    if (key == UiText.fmx())
                     {
-                        FileName = PairParser.DecodeBase64(tmpInfo);
+                        FileName = PairParser.DecodeBase64(value);
                     }
-                    else if (tmpHeader == UiText.fmy())
+                    else if (key == UiText.fmy())
                     {
-                        FolderIndex = int.Parse(tmpInfo, NumberStyles.None, CultureInfo.InvariantCulture);
+                        FolderIndex = int.Parse(value, NumberStyles.None, CultureInfo.InvariantCulture);
                     }
-                    else if (tmpHeader == UiText.fmz())
+                    else if (key == UiText.fmz())
                     {
-                        CreationTime = PairParser.ParseDateTime(tmpInfo);
+                        CreationTime = PairParser.ParseDateTime(value);
                     }
-                    else if (tmpHeader == UiText.fna())
+                    else if (key == UiText.fna())
                     {
-                        LastWriteTime = PairParser.ParseDateTime(tmpInfo);
+                        LastWriteTime = PairParser.ParseDateTime(value);
                     }
-                    else if (tmpHeader == UiText.fnb())
+                    else if (key == UiText.fnb())
                     {
-                        Attributes = (FileAttributes) int.Parse(tmpInfo, NumberStyles.None, CultureInfo.InvariantCulture);
+                        Attributes = (FileAttributes) int.Parse(value, NumberStyles.None, CultureInfo.InvariantCulture);
                     }
-                    else if (tmpHeader == UiText.fnc())
+                    else if (key == UiText.fnc())
                     {
-                        Size = long.Parse(tmpInfo, NumberStyles.None, CultureInfo.InvariantCulture);
+                        Size = long.Parse(value, NumberStyles.None, CultureInfo.InvariantCulture);
                     }
-                    else if (tmpHeader == UiText.fnd())
+                    else if (key == UiText.fnd())
                     {
-                        Compressed = bool.Parse(tmpInfo);
+                        Compressed = bool.Parse(value);
                     }
-                    else if (tmpHeader == UiText.fne())
+                    else if (key == UiText.fne())
                     {
-                        DataOffset = long.Parse(tmpInfo, NumberStyles.None, CultureInfo.InvariantCulture);
+                        DataOffset = long.Parse(value, NumberStyles.None, CultureInfo.InvariantCulture);
                     }
-                    else if (tmpHeader == UiText.fnf())
+                    else if (key == UiText.fnf())
                     {
-                        StartOffset = long.Parse(tmpInfo, NumberStyles.None, CultureInfo.InvariantCulture);
+                        StartOffset = long.Parse(value, NumberStyles.None, CultureInfo.InvariantCulture);
                     }
                 }
             }
@@ -537,37 +537,37 @@ namespace App.Archiving
 
         internal ArchiveIndex(string dataString)
         {
-            string tmpHeader;
-            string tmpInfo;
-            var tmpDirectory = string.Empty;
-            var nodeFiles = dataString.Split(RecordSeparator);
-            foreach (var t in nodeFiles)
+            string key;
+            string value;
+            var date = string.Empty;
+            var records = dataString.Split(RecordSeparator);
+            foreach (var record in records)
             {
-                if (PairParser.SplitFirstWord(t, out tmpHeader, out tmpInfo))
+                if (PairParser.SplitFirstWord(record, out key, out value))
                 {
-                    if (tmpHeader == UiText.fmp())
+                    if (key == UiText.fmp())
                     {
-                        var dir = PairParser.DecodeBase64(tmpInfo);
+                        var dir = PairParser.DecodeBase64(value);
                         folders.Add(dir);
                         folderLookup.Add(dir, folders.Count - 1);
                     }
-                    else if (tmpHeader == UiText.fmq())
+                    else if (key == UiText.fmq())
                     {
-                        var nodeAttrs = tmpInfo.Split(FieldSeparator);
-                        foreach (var n in nodeAttrs)
+                        var fields = value.Split(FieldSeparator);
+                        foreach (var field in fields)
                         {
-                            string tmp1;
-                            string tmp2;
-                            if (PairParser.SplitFirstWord(n, out tmp1, out tmp2))
+                            string fieldKey;
+                            string fieldValue;
+                            if (PairParser.SplitFirstWord(field, out fieldKey, out fieldValue))
                             {
-                                if (tmp1 == UiText.fmr())
+                                if (fieldKey == UiText.fmr())
                                 {
-                                    tmpDirectory = tmp2;
+                                    date = fieldValue;
                                 }
-                                else if (tmp1 == UiText.fms())
+                                else if (fieldKey == UiText.fms())
                                 {
-                                    var nd = new ArchiveEntry(tmp2);
-                                    AddEntry(tmpDirectory, nd);
+                                    var entry = new ArchiveEntry(fieldValue);
+                                    AddEntry(date, entry);
                                 }
                             }
                         }
@@ -633,12 +633,12 @@ namespace App.Archiving
         internal string Serialize()
         {
             var result = string.Empty;
-            var n = 0;
+            var capacity = 0;
             foreach (var d in folders)
             {
-                n += UiText.fmt().Length + d.Length + 1;
+                capacity += UiText.fmt().Length + d.Length + 1;
             }
-            var sb = new StringBuilder(string.Empty, n);
+            var sb = new StringBuilder(string.Empty, capacity);
             foreach (var d in folders)
             {
                 if (sb.Length > 0)
@@ -648,15 +648,15 @@ namespace App.Archiving
                 sb.Append(UiText.fmt() + PairParser.EncodeBase64(d));
             }
             result += sb.ToString();
-            n = 0;
+            capacity = 0;
             foreach (var t in entries.Keys)
             {
                 foreach (var d in entries[t].Keys)
                 {
-                    n += UiText.fmu().Length + entries[t][d].Count * 100 + 1;
+                    capacity += UiText.fmu().Length + entries[t][d].Count * 100 + 1;
                 }
             }
-            sb = new StringBuilder(string.Empty, n);
+            sb = new StringBuilder(string.Empty, capacity);
             foreach (var t in entries.Keys)
             {
                 sb.Append(RecordSeparator);
@@ -665,11 +665,11 @@ namespace App.Archiving
                 sb.Append(t);
                 foreach (var d in entries[t].Keys)
                 {
-                    foreach (var nd in entries[t][d])
+                    foreach (var entry in entries[t][d])
                     {
                         sb.Append(FieldSeparator);
                         sb.Append(UiText.fmw());
-                        sb.Append(nd.Serialize());
+                        sb.Append(entry.Serialize());
                     }
                 }
             }
@@ -695,13 +695,13 @@ namespace App.Archiving
                 }
                 if (dirIndex > -1 && files.ContainsKey(dirIndex))
                 {
-                    var dirNodeFiles = files[dirIndex];
-                    if (dirNodeFiles != null)
+                    var folderEntries = files[dirIndex];
+                    if (folderEntries != null)
                     {
-                        var fName = Path.GetFileName(longPath);
-                        foreach (var entry in dirNodeFiles)
+                        var fileName = Path.GetFileName(longPath);
+                        foreach (var entry in folderEntries)
                         {
-                            if (string.Compare(entry.FileName, fName, true) == 0)
+                            if (string.Compare(entry.FileName, fileName, true) == 0)
                             {
                                 result = entry;
                                 break;
@@ -725,9 +725,9 @@ namespace App.Archiving
             {
                 foreach (var d in entries[t].Keys)
                 {
-                    foreach (var nd in entries[t][d])
+                    foreach (var entry in entries[t][d])
                     {
-                        var fullPath = Path.Combine(folders[nd.FolderIndex], nd.FileName);
+                        var fullPath = Path.Combine(folders[entry.FolderIndex], entry.FileName);
                         result.Add(fullPath);
                     }
                 }
@@ -737,36 +737,36 @@ namespace App.Archiving
 
         internal ArchiveEntry CreateFileEntry(string shortPath, string longPath, string name, long length, long offset, bool compressed)
         {
-            FileInfo tmpFileInfo = null;
+            FileInfo fileInfo = null;
             try
             {
-                tmpFileInfo = new FileInfo(longPath);
+                fileInfo = new FileInfo(longPath);
             }
             catch (Exception ex)
             {
                 ArchiveFile.RaiseFormatted(UiText.fmn(), longPath, ex.Message);
                 return null;
             }
-            var nodeDir = new ArchiveEntry
+            var entry = new ArchiveEntry
                           {
                               FileName = Path.GetFileName(longPath),
                               FolderIndex = GetOrAddFolder(Path.GetDirectoryName(name)),
-                              CreationTime = tmpFileInfo.CreationTime,
-                              LastWriteTime = tmpFileInfo.LastWriteTime,
-                              Attributes = tmpFileInfo.Attributes,
-                              Size = tmpFileInfo.Length,
+                              CreationTime = fileInfo.CreationTime,
+                              LastWriteTime = fileInfo.LastWriteTime,
+                              Attributes = fileInfo.Attributes,
+                              Size = fileInfo.Length,
                               StartOffset = length,
                               DataOffset = offset,
                               Compressed = compressed
                           };
-            AddEntry(shortPath, nodeDir);
-            return nodeDir;
+            AddEntry(shortPath, entry);
+            return entry;
         }
 
         internal ArchiveEntry CreateEntry(string date, string shortPath, long length,
             long offset, long offsetFiles, bool compressed)
         {
-            var nodeDir = new ArchiveEntry
+            var entry = new ArchiveEntry
                           {
                               FileName = Path.GetFileName(shortPath),
                               FolderIndex = GetOrAddFolder(Path.GetDirectoryName(shortPath)),
@@ -777,9 +777,9 @@ namespace App.Archiving
                               DataOffset = offsetFiles,
                               Compressed = compressed
                           };
-            nodeDir.LastWriteTime = nodeDir.CreationTime;
-            AddEntry(date, nodeDir);
-            return nodeDir;
+            entry.LastWriteTime = entry.CreationTime;
+            AddEntry(date, entry);
+            return entry;
         }
 
         #endregion METHODS

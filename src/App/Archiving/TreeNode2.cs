@@ -10,9 +10,9 @@ namespace App.Archiving
         /// </summary>
         internal int Position = -1;
 
-        internal FileListNode(FileListItem e)
+        internal FileListNode(FileListItem item)
         {
-            Data = e;
+            Data = item;
         }
 
         internal bool IsRoot()

@@ -15,26 +15,26 @@ namespace App.Archiving {
     internal class ImageCache {
         private Dictionary<string, ImageEntry> entries = new Dictionary<string, ImageEntry>();
 
-        internal ImageEntry GetEntry(string e) {
-            ImageEntry m = null;
-            string s = e.ToLower();
+        internal ImageEntry GetEntry(string extension) {
+            ImageEntry entry = null;
+            string key = extension.ToLower();
 
             // Blank keys return null and are not cached. A failed load is cached all the same, so
             // it is not retried.
-            if(!string.IsNullOrWhiteSpace(s)) {
-                if(entries.ContainsKey(s)) {
-                    m = entries[s];
+            if(!string.IsNullOrWhiteSpace(key)) {
+                if(entries.ContainsKey(key)) {
+                    entry = entries[key];
                 }
                 else {
-                    ImageEntry t = new ImageEntry();
-                    t.Image = global::Core.FileUtil.GetFileIcon(s, false, true);
-                    t.TypeName = global::Core.FileUtil.GetFileTypeName(s);
-                    m = t;
-                    entries.Add(s, m);
+                    ImageEntry newEntry = new ImageEntry();
+                    newEntry.Image = global::Core.FileUtil.GetFileIcon(key, false, true);
+                    newEntry.TypeName = global::Core.FileUtil.GetFileTypeName(key);
+                    entry = newEntry;
+                    entries.Add(key, entry);
                 }
             }
 
-            return m;
+            return entry;
         }
     }
 }
