@@ -14,8 +14,7 @@ namespace App.Archiving
     internal class BlockIndex
     {
         /// <summary>
-        /// A block splits once it holds more than this many values. AddToBlock repeats the literal
-        /// rather than using this name.
+        /// A block splits once it holds more than this many values.
         /// </summary>
         private const int MaxBlockValues = 1000000;
         internal Dictionary<int, BlockIndex.IndexBlock> Blocks = new Dictionary<int, BlockIndex.IndexBlock>();
@@ -81,7 +80,7 @@ namespace App.Archiving
         private void AddToBlock(BlockIndex.IndexBlock block, int value)
         {
             block.Values.Add(value);
-            if (block.Values.Count <= 1000000)
+            if (block.Values.Count <= MaxBlockValues)
             {
                 return;
             }
