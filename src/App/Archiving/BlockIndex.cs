@@ -149,8 +149,7 @@ namespace App.Archiving
 
             internal List<int> LoadAndMerge()
             {
-                List<int> stored = ReadAndClear();
-                Values.AddRange(stored);
+                Values.AddRange(ReadAndClear());
                 Values.Sort();
                 return Values;
             }

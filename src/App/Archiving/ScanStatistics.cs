@@ -83,7 +83,7 @@ namespace App.Archiving
 		{
 			// This must produce the keys the string constructor looks for, so both sides have to
 			// change together.
-			string result = string.Concat(new string[]
+			return string.Concat(new string[]
 			{
 				string.Empty,
 				UiText.fyn() + KeyValueIO.keyValueBridge,
@@ -95,7 +95,6 @@ namespace App.Archiving
 				"$" + UiText.fyq() + KeyValueIO.keyValueBridge,
 				PairParser.FormatTimeSpan(ElapsedTime)
 			});
-			return result;
 		}
 	}
 }

@@ -93,8 +93,7 @@ namespace App.Archiving
                 stream.Seek(-indexLength - trailerLength, SeekOrigin.End);
                 stream.Read(indexBytes, 0, (int) indexLength);
                 stream.Seek(-indexLength - trailerLength, SeekOrigin.End);
-                var indexText = Encoding.UTF8.GetString(indexBytes);
-                index = new ArchiveIndex(indexText);
+                index = new ArchiveIndex(Encoding.UTF8.GetString(indexBytes));
                 if (Mode == ArchiveMode.Update)
                 {
                     SaveIndexBackup();
@@ -129,8 +128,7 @@ namespace App.Archiving
                     {
                         var sizeInfo = Encoding.UTF8.GetByteCount(stringInfo);
                         sw.Write(stringInfo);
-                        var hexInfo = sizeInfo.ToString(UiText.fly(), CultureInfo.InvariantCulture);
-                        sw.Write(hexInfo);
+                        sw.Write(sizeInfo.ToString(UiText.fly(), CultureInfo.InvariantCulture));
                         sw.Write(Trailer);
                         if (Mode == ArchiveMode.Update)
                         {
@@ -311,8 +309,7 @@ namespace App.Archiving
 
         private void SaveIndexBackup()
         {
-            var allSnapInfo = index.Serialize();
-            File.WriteAllText(IndexBackupPath(), allSnapInfo, Encoding.UTF8);
+            File.WriteAllText(IndexBackupPath(), index.Serialize(), Encoding.UTF8);
         }
 
         private bool LoadIndexBackup()
@@ -320,8 +317,7 @@ namespace App.Archiving
             var loaded = false;
             if (FileUtil.IsValidFile(IndexBackupPath(), 500))
             {
-                var indexText = File.ReadAllText(IndexBackupPath(), Encoding.UTF8);
-                index = new ArchiveIndex(indexText);
+                index = new ArchiveIndex(File.ReadAllText(IndexBackupPath(), Encoding.UTF8));
                 loaded = true;
             }
             return loaded;
@@ -492,7 +488,7 @@ namespace App.Archiving
 
         internal string Serialize()
         {
-            var allInfo = string.Empty 
+            return string.Empty 
                           + PairParser.AppendText(UiText.fmx(), PairParser.EncodeBase64(FileName))
                           + UiText.eto() + PairParser.AppendLong(UiText.fmy(), FolderIndex) + UiText.eto() 
                           + PairParser.AppendText(UiText.fmz(), PairParser.FormatDateTime(CreationTime)) + UiText.eto() 
@@ -502,7 +498,6 @@ namespace App.Archiving
                           + UiText.eto() + PairParser.AppendValue(UiText.fnd(), Compressed) 
                           + UiText.eto() + PairParser.AppendLong(UiText.fne(), DataOffset) 
                           + UiText.eto() + PairParser.AppendLong(UiText.fnf(), StartOffset);
-            return allInfo;
         }
         #endregion METHODS
         #region FIELDS
@@ -566,8 +561,7 @@ namespace App.Archiving
                                 }
                                 else if (fieldKey == UiText.fms())
                                 {
-                                    var entry = new ArchiveEntry(fieldValue);
-                                    AddEntry(date, entry);
+                                    AddEntry(date, new ArchiveEntry(fieldValue));
                                 }
                             }
                         }

@@ -49,8 +49,7 @@ namespace App.Filtering
         internal override bool Evaluate(VariableResolver resolver)
         {
             var result = false;
-            var oper = Operator;
-            switch (oper)
+            switch (Operator)
             {
                 case SearchTokenKind.Equal:
                     result = string.Compare(Left.ResolveValue(resolver), Right.ResolveValue(resolver), caseInsensitive) == 0;
