@@ -212,7 +212,7 @@ namespace App.Archiving {
 				OnItemEnqueued(t);
 			}
 		}
-		internal void CompleteAdding2() {
+		internal void CompleteAdding() {
 			if (workList != null)
 				workList.CompleteAdding();
 		}
