@@ -5,7 +5,7 @@ namespace Core
 {
 	internal static class DateFormatter
 	{
-		internal static long ToUnixSeconds(this DateTime value)
+		internal static long ToTotalSeconds(this DateTime value)
 		{
 			// Whole seconds since 0001-01-01, not since 1970, truncated toward zero. Kind is
 			// ignored.
@@ -22,7 +22,7 @@ namespace Core
 			return DateTimeFormatter.FormatDateOrEmpty(value);
 		}
 
-		internal static long eft(DateTime value) => ToUnixSeconds(value);
+		internal static long eft(DateTime value) => ToTotalSeconds(value);
 
 		internal static string FriendlyString(DateTime value) => ToFriendlyString(value);
 
