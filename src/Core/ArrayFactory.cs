@@ -15,7 +15,5 @@ namespace Core
 			}
 			return array;
 		}
-
-		internal static T[] efw<T>(int count) where T : new() => CreateArray<T>(count);
 	}
 }

@@ -50,8 +50,6 @@ namespace Core
 
 		internal void Stop() => End();
 
-		internal void egf() => End();
-
 		internal void End()
 		{
 			try

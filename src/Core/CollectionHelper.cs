@@ -20,7 +20,5 @@ namespace Core
 			}
 			return result;
 		}
-
-		internal static List<T> efx(List<T> source) => Snapshot(source);
 	}
 }

@@ -27,10 +27,6 @@ namespace Core
 			control.Refresh();
 		}
 
-		internal static void efa(Control control) => SuspendRedraw(control);
-
-		internal static void efb(Control control) => ResumeRedraw(control);
-
 		internal static void SetRedraw(Control control, bool enabled)
 		{
 			if (enabled)

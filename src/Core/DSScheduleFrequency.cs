@@ -57,16 +57,6 @@ namespace Core
 		internal abstract string Serialize();
 
 		/// <summary>
-		/// The kind of schedule, as shown in the schedule list.
-		/// </summary>
-		internal string abq() => GetPrefix();
-
-		/// <summary>
-		/// The days it runs on, as shown in the schedule list.
-		/// </summary>
-		internal string abk() => Describe();
-
-		/// <summary>
 		/// Gets an instance of us given a string
 		/// </summary>
 		/// <param name="s"></param>

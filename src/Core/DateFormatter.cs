@@ -22,15 +22,9 @@ namespace Core
 			return DateTimeFormatter.FormatDateOrEmpty(value);
 		}
 
-		internal static long eft(DateTime value) => ToTotalSeconds(value);
-
 		internal static string FriendlyString(DateTime value) => ToFriendlyString(value);
 
 		internal static string Format(DateTime value) => ToFriendlyString(value);
-
-		internal static string efu(DateTime value) => ToFriendlyString(value);
-
-		internal static string efv(DateTime value) => ToFriendlyString(value);
 
 		internal static string FormatFull(DateTime value) => ToDisplayString(value);
 

@@ -104,12 +104,5 @@ namespace Core
         {
             MethodStart(message);
         }
-
-        internal void abp() => StartProcess();
-        internal void abq() => TerminateProcess();
-        internal bool abo() => MustStopProcess();
-        internal void abk() => MethodEnd();
-        internal void abk(string message) => MethodEnd(message);
-        internal void vm(string message) => MethodError(message);
     }
 }

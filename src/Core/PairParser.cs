@@ -481,45 +481,13 @@ namespace Core
 			return Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(text));
 		}
 
-		internal static string een(string line, string key) => RemovePrefix(line, key);
-
-		internal static string een(TimeSpan value) => FormatTimeSpan(value);
-
-		internal static TimeSpan eeo(string text) => ParseTimeSpan(text);
-
 		internal static TimeSpan ParseTimeSpanFromConfigurationString(string text) => ParseTimeSpan(text);
 
 		internal static string SerializeTimeSpan(TimeSpan value) => FormatTimeSpan(value);
 
-		internal static TimeSpan eem(string text, string format) => TryParseTimeSpan(text, format);
-
-		internal static string eem(DateTime value) => FormatFileTime(value);
-
-		internal static DateTime ees(string text) => ParseFileTime(text);
-
-		internal static string eel(DateTime value) => FormatDateTime(value);
-
-		internal static DateTime eel(string text) => ParseDateTime(text);
-
-		internal static string eel(byte[] data) => FormatBase64(data);
-
-		internal static byte[] eev(string text) => ParseBase64(text);
-
-		internal static string eey(string text) => EncodeBase64(text);
-
-		internal static string eew(string text) => DecodeBase64(text);
-
-		internal static string eet(string key, string value) => AppendText(key, value);
-
-		internal static string eel(string key, long value) => AppendLong(key, value);
-
-		internal static string eel(string key, bool value) => AppendValue(key, value);
-
 		internal static T ParseEnumFromConfigurationString<T>(string text) => ParseEnum<T>(text);
 
 		internal static bool DestructureNameAndValue(string text, out string name, out string value) => SplitFirstWord(text, out name, out value);
-
-		internal static bool eel(string text, out string name, out string value) => SplitFirstWord(text, out name, out value);
 
 		internal static bool SplitPair(string text, out string name, out string value) => SplitFirstWord(text, out name, out value);
 

@@ -95,11 +95,6 @@ namespace Core
             }
         }
 
-        internal static IEnumerable<T> ehj<T>() where T : View
-        {
-            return GetInstances<T>();
-        }
-
         internal static void Deserialize(string text)
         {
             lock (states)

@@ -33,14 +33,6 @@ namespace Core
         }
 
         /// <summary>
-        ///     Queues a snapshot of the group
-        /// </summary>
-        internal static void duv(SnapGroup group)
-        {
-            Enqueue(group);
-        }
-
-        /// <summary>
         ///     Stops the timer and the jobs queue, so that no worker thread keeps the process alive.
         ///     Shutdown also runs after a start-up that failed before Start, so either may not exist.
         /// </summary>

@@ -150,8 +150,6 @@ namespace Core
 			return string.Format(CultureInfo.CurrentCulture, label, count);
 		}
 
-		internal static string efd(string label, int count) => FormatCount(label, count);
-
 		internal static string Format(string label, int count) => FormatCount(label, count);
 
 		internal static string Loc(string label, int count) => FormatCount(label, count);
