@@ -114,13 +114,13 @@ namespace Core
 		internal static TimeSpan ParseSignedTimeSpan(string text, string format)
 		{
 			TimeSpan timeSpan = TimeSpan.Zero;
-			bool flag = text.Length > 0 && text[0] == '-';
-			if (flag)
+			bool negative = text.Length > 0 && text[0] == '-';
+			if (negative)
 			{
 				text = text.Substring(1);
 			}
 			timeSpan = TimeSpan.ParseExact(text, format, CultureInfo.InvariantCulture);
-			if (flag)
+			if (negative)
 			{
 				timeSpan = -timeSpan;
 			}
@@ -132,15 +132,15 @@ namespace Core
 		/// </summary>
 		internal static float ParseFloat(string text)
 		{
-			float num = 0f;
+			float value = 0f;
 			try
 			{
-				num = float.Parse(text, CultureInfo.InvariantCulture);
+				value = float.Parse(text, CultureInfo.InvariantCulture);
 			}
 			catch (Exception)
 			{
 			}
-			return num;
+			return value;
 		}
 
 		internal static string FormatFloat(float value)
@@ -150,15 +150,15 @@ namespace Core
 
 		internal static int ParseInt(string text)
 		{
-			int num = 0;
+			int value = 0;
 			try
 			{
-				num = int.Parse(text, CultureInfo.InvariantCulture);
+				value = int.Parse(text, CultureInfo.InvariantCulture);
 			}
 			catch (Exception)
 			{
 			}
-			return num;
+			return value;
 		}
 
 		internal static string FormatInt(int value)
@@ -168,16 +168,16 @@ namespace Core
 
 		internal static long ParseLong(string text)
 		{
-			long num = 0L;
+			long value = 0L;
 			try
 			{
 				// NumberStyles.None accepts digits only, so "-5", " 5" or "1,000" all give 0.
-				num = long.Parse(text, NumberStyles.None, CultureInfo.InvariantCulture);
+				value = long.Parse(text, NumberStyles.None, CultureInfo.InvariantCulture);
 			}
 			catch (Exception)
 			{
 			}
-			return num;
+			return value;
 		}
 
 		internal static string FormatLong(long value)
@@ -191,10 +191,10 @@ namespace Core
 		/// </summary>
 		internal static DateTime ParseFileTime(string text)
 		{
-			DateTime minValue = DateTime.MinValue;
+			DateTime result = DateTime.MinValue;
 			try
 			{
-				minValue = DateTime.FromFileTimeUtc(long.Parse(text, NumberStyles.AllowHexSpecifier)).ToLocalTime();
+				result = DateTime.FromFileTimeUtc(long.Parse(text, NumberStyles.AllowHexSpecifier)).ToLocalTime();
 			}
 			catch (Exception ex)
 			{
@@ -203,7 +203,7 @@ namespace Core
 					CacheManager.LogMessage(UiText.has() + text + UiText.gzd() + ex.Message, false);
 				}
 			}
-			return minValue;
+			return result;
 		}
 
 		/// <summary>
@@ -230,11 +230,11 @@ namespace Core
 		{
 			text = text.Trim();
 			first = (rest = string.Empty);
-			int num = text.IndexOf(' ');
-			if (num >= 0)
+			int space = text.IndexOf(' ');
+			if (space >= 0)
 			{
-				first = text.Substring(0, num);
-				rest = text.Substring(num).Trim();
+				first = text.Substring(0, space);
+				rest = text.Substring(space).Trim();
 			}
 			else
 			{
@@ -338,15 +338,15 @@ namespace Core
 		{
 			// Needs exactly two comma-separated integers after the key, or ApplicationException is
 			// thrown.
-			string[] array = PairParser.RemovePrefix(line, key).Split(new char[]
+			string[] parts = PairParser.RemovePrefix(line, key).Split(new char[]
 			{
 				','
 			});
-			if (array.Length != 2)
+			if (parts.Length != 2)
 			{
 				throw new ApplicationException(string.Format(UiText.hav(), key));
 			}
-			return new Size(int.Parse(array[0]), int.Parse(array[1]));
+			return new Size(int.Parse(parts[0]), int.Parse(parts[1]));
 		}
 
 		internal static string AppendSize(string key, Size value)
@@ -365,15 +365,15 @@ namespace Core
 
 		internal static Point ParsePoint(string line, string key)
 		{
-			string[] array = PairParser.RemovePrefix(line, key).Split(new char[]
+			string[] parts = PairParser.RemovePrefix(line, key).Split(new char[]
 			{
 				','
 			});
-			if (array.Length != 2)
+			if (parts.Length != 2)
 			{
 				throw new ApplicationException(string.Format(UiText.haw(), key));
 			}
-			return new Point(int.Parse(array[0]), int.Parse(array[1]));
+			return new Point(int.Parse(parts[0]), int.Parse(parts[1]));
 		}
 
 		internal static string AppendPoint(string key, Point value)
@@ -424,7 +424,7 @@ namespace Core
 		internal static string JoinList(List<string> items, char separator, bool encode = false)
 		{
 			string text = UiText.epi();
-			foreach (string text2 in items)
+			foreach (string item in items)
 			{
 				// A separator is added only once the text differs from its starting value, so
 				// leading items equal to UiText.epi() add none.
@@ -432,7 +432,7 @@ namespace Core
 				{
 					text += separator.ToString();
 				}
-				text += (encode ? PairParser.EncodeBase64(text2) : text2);
+				text += (encode ? PairParser.EncodeBase64(item) : item);
 			}
 			return text;
 		}
