@@ -22,7 +22,7 @@ namespace Core
 
 		internal static string FormatDateTime(DateTime value)
 		{
-			return value.ToString(UiText.hap(), (IFormatProvider)CultureInfo.InvariantCulture);
+			return value.ToString(UiText.hap(), CultureInfo.InvariantCulture);
 		}
 
 		internal static DateTime ParseDateTime(string text)
@@ -73,7 +73,7 @@ namespace Core
 		{
 			// The sign is written as a separate prefix because custom TimeSpan format strings
 			// never emit one.
-			return ((value < TimeSpan.Zero) ? UiText.epk() : UiText.epi()) + value.ToString(format, (IFormatProvider)CultureInfo.InvariantCulture);
+			return ((value < TimeSpan.Zero) ? UiText.epk() : UiText.epi()) + value.ToString(format, CultureInfo.InvariantCulture);
 		}
 
 		internal static TimeSpan ParseTimeSpan(string text)
@@ -331,7 +331,7 @@ namespace Core
 		internal static T ParseEnum<T>(string text)
 		{
 			// Enum.Parse is case-sensitive and throws on unknown names.
-			return (T)((object)Enum.Parse(typeof(T), text));
+			return (T)Enum.Parse(typeof(T), text);
 		}
 
 		internal static Size ParseSize(string line, string key)
