@@ -32,23 +32,23 @@ namespace Core
 		{
 			// Only ever widens from the current DropDownWidth, and caps measured widths at
 			// MaxDropDownWidth.
-			int num = 0;
+			int widest = 0;
 			using (Graphics graphics = comboBox.CreateGraphics())
 			{
 				foreach (object obj in comboBox.Items)
 				{
-					int num2 = (int)graphics.MeasureString(obj.ToString(), comboBox.Font).Width;
-					if (num < num2)
+					int width = (int)graphics.MeasureString(obj.ToString(), comboBox.Font).Width;
+					if (widest < width)
 					{
-						num = ((num2 < MaxDropDownWidth) ? num2 : MaxDropDownWidth);
+						widest = ((width < MaxDropDownWidth) ? width : MaxDropDownWidth);
 					}
 				}
 			}
 			// Rows visible without scrolling. DropDownHeight 106 and ItemHeight 15 give 7, so more
 			// than 7 items scroll and get room for the scrollbar. The widest text with that room
 			// is compared with the current width, so a repeated call gives the same width.
-			int num3 = comboBox.DropDownHeight / comboBox.ItemHeight;
-			comboBox.DropDownWidth = Math.Max(comboBox.DropDownWidth, num + ((comboBox.Items.Count > num3) ? SystemInformation.VerticalScrollBarWidth : 0));
+			int visibleRows = comboBox.DropDownHeight / comboBox.ItemHeight;
+			comboBox.DropDownWidth = Math.Max(comboBox.DropDownWidth, widest + ((comboBox.Items.Count > visibleRows) ? SystemInformation.VerticalScrollBarWidth : 0));
 		}
 	}
 }

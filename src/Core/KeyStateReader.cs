@@ -14,10 +14,10 @@ namespace Core
 			// GetKeyState sets the high bit when the key is down and the low bit when toggled. On
 			// little-endian Windows, byte 1 is the high byte and byte 0 the low byte, whose 0x80
 			// also stands while the key is down, so only its bit 0 tells the toggle.
-			byte[] array = System.BitConverter.GetBytes(NativeKeyState.GetKeyState((int)key));
-			bool flag = (array[0] & 1) != 0;
-			bool flag2 = array[1] > 0;
-			return new KeyState(key, flag2, flag);
+			byte[] bytes = System.BitConverter.GetBytes(NativeKeyState.GetKeyState((int)key));
+			bool isToggled = (bytes[0] & 1) != 0;
+			bool isDown = bytes[1] > 0;
+			return new KeyState(key, isDown, isToggled);
 		}
 	}
 }

@@ -38,17 +38,17 @@ namespace Core
 				return text;
 			}
 			StringBuilder stringBuilder = new StringBuilder();
-			int num = 0;
-			int num2;
-			while ((num2 = text.IndexOf(oldValue, num, comparison)) > -1)
+			int start = 0;
+			int index;
+			while ((index = text.IndexOf(oldValue, start, comparison)) > -1)
 			{
-				stringBuilder.Append(text, num, num2 - num);
+				stringBuilder.Append(text, start, index - start);
 				stringBuilder.Append(newValue);
 				// The search resumes after each match, so matches never overlap. Replacing "aa"
 				// with "b" in "aaa" gives "ba".
-				num = num2 + oldValue.Length;
+				start = index + oldValue.Length;
 			}
-			stringBuilder.Append(text, num, text.Length - num);
+			stringBuilder.Append(text, start, text.Length - start);
 			return stringBuilder.ToString();
 		}
 
@@ -59,10 +59,10 @@ namespace Core
 		{
 			for (int i = 0; i < candidates.Length; i++)
 			{
-				char[] array = text.ToCharArray();
-				for (int j = 0; j < array.Length; j++)
+				char[] chars = text.ToCharArray();
+				for (int j = 0; j < chars.Length; j++)
 				{
-					char c = array[j];
+					char c = chars[j];
 					if (candidates[i] == c)
 					{
 						return true;
