@@ -205,9 +205,8 @@ namespace Core
                 return;
             }
             FileVariables variables = new FileVariables(snapshot, node);
-            int current = Progress;
             // Progress counts files examined, not matches.
-            Progress = current + 1;
+            Progress = Progress + 1;
             if (condition.Evaluate(variables))
             {
                 lock (matches)

@@ -15,10 +15,9 @@ namespace Core
 				this.count++;
 				return;
 			}
-			SuspendCounter counter = this;
-			int num = counter.count - 1;
-			counter.count = num;
-			if (num < 0)
+			int remaining = this.count - 1;
+			this.count = remaining;
+			if (remaining < 0)
 			{
 				this.count = 0;
 			}
