@@ -13,44 +13,44 @@ namespace Core
     /// </summary>
     class FileSearch : Job
     {
-        Snapshot root_;
-        FileSystemNode root;
-        bool wCase;
-        SnapSearchType type;
-        System.Text.RegularExpressions.Regex reo;
-        string str = string.Empty;
+        Snapshot searchDrive;
+        FileSystemNode searchRoot;
+        bool matchCase;
+        SnapSearchType searchType;
+        System.Text.RegularExpressions.Regex regex;
+        string searchText = string.Empty;
 
         internal System.Collections.Generic.List<FileSystemNode> matches = new System.Collections.Generic.List<FileSystemNode>();
-        internal FileSystemNode SearchRoot { get { return root; } private set { root = value; } }
-        internal Snapshot SearchDrive { get { return root_; } private set { root_ = value; } }
+        internal FileSystemNode SearchRoot { get { return searchRoot; } private set { searchRoot = value; } }
+        internal Snapshot SearchDrive { get { return searchDrive; } private set { searchDrive = value; } }
         /// <summary>
         /// ResetSearch runs before validation, so an invalid pattern or empty text still clears the
         /// previous results. The regex is built once here and reused for every name.
         /// </summary>
-        internal void StartSearch(Snapshot rs, FileSystemNode rm, string sr, bool wc, SnapSearchType ss)
+        internal void StartSearch(Snapshot drive, FileSystemNode root, string text, bool caseSensitive, SnapSearchType type)
         {
             ResetSearch();
-            System.Text.RegularExpressions.Regex cm = null;
-            if (ss == SnapSearchType.Regex)
+            System.Text.RegularExpressions.Regex pattern = null;
+            if (type == SnapSearchType.Regex)
             {
-                // Case-sensitive (wc) means no regex options. Otherwise IgnoreCase is used, even
+                // Case-sensitive (caseSensitive) means no regex options. Otherwise IgnoreCase is used, even
                 // though Run also lowercases the name.
-                try { cm = new System.Text.RegularExpressions.Regex(sr, (wc ? System.Text.RegularExpressions.RegexOptions.None : System.Text.RegularExpressions.RegexOptions.IgnoreCase)); } catch (System.Exception e)
+                try { pattern = new System.Text.RegularExpressions.Regex(text, (caseSensitive ? System.Text.RegularExpressions.RegexOptions.None : System.Text.RegularExpressions.RegexOptions.IgnoreCase)); } catch (System.Exception e)
                 {
                     MethodError(UiText.fjt() + Environment.NewLine + UiText.fju() + e.Message);
                     return;
                 }
             }
-            if (string.IsNullOrEmpty(sr))
+            if (string.IsNullOrEmpty(text))
             {
                 MethodError(UiText.fjs()); return;
             }
-            SearchDrive = (rs);
-            SearchRoot = (rm);
-            str = sr;
-            wCase = wc;
-            type = ss;
-            reo = cm;
+            SearchDrive = (drive);
+            SearchRoot = (root);
+            searchText = text;
+            matchCase = caseSensitive;
+            searchType = type;
+            regex = pattern;
             StartProcess();
         }
 
@@ -59,10 +59,10 @@ namespace Core
             TerminateProcess();
             SearchDrive = null;
             SearchRoot = null;
-            str = string.Empty;
-            wCase = false;
-            type = SnapSearchType.Normal;
-            reo = null;
+            searchText = string.Empty;
+            matchCase = false;
+            searchType = SnapSearchType.Normal;
+            regex = null;
             // matches is replaced with a new list, not cleared, so a list a caller already holds
             // keeps the old results.
             lock (this) { matches = new System.Collections.Generic.List<FileSystemNode>(); }
@@ -75,50 +75,50 @@ namespace Core
 
             if (SearchRoot.Children != null)
             {
-                foreach (var l in SearchRoot.Children)
+                foreach (var child in SearchRoot.Children)
                 {
-                    Run(l);
+                    Run(child);
                 }
             }
         }
-        void Run(FileSystemNode dr)
+        void Run(FileSystemNode node)
         {
             // Checked on every node, so a cancelled search stops between nodes.
             if (MustStopProcess()) { return; }
 
-            if (!dr.IsDirectory())
+            if (!node.IsDirectory())
             {
                 // The name and the search text are both lowercased unless the search is
                 // case-sensitive. This covers plain and wildcard matching.
-                string srn = wCase ? dr.Name : dr.Name.ToLower();
-                string sr = wCase ? str : str.ToLower();
-                bool isR = false;
+                string name = matchCase ? node.Name : node.Name.ToLower();
+                string text = matchCase ? searchText : searchText.ToLower();
+                bool isMatch = false;
 
-                if (type == SnapSearchType.Normal)
+                if (searchType == SnapSearchType.Normal)
                 {
-                    isR = (srn.Contains(sr));
+                    isMatch = (name.Contains(text));
                 }
-                else if (type == SnapSearchType.WildCards)
+                else if (searchType == SnapSearchType.WildCards)
                 {
-                    isR = WildcardMatcher.IsMatch(sr, srn);
+                    isMatch = WildcardMatcher.IsMatch(text, name);
                 }
-                else if (type == SnapSearchType.Regex)
+                else if (searchType == SnapSearchType.Regex)
                 {
-                    isR = (reo.IsMatch(srn));
+                    isMatch = (regex.IsMatch(name));
                 }
 
-                if (isR)
+                if (isMatch)
                 {
-                    lock (this) { matches.Add(dr); }
+                    lock (this) { matches.Add(node); }
                 }
             }
 
             // Directories are never matched themselves, but the search still descends into them.
-            if (dr.Children != null)
+            if (node.Children != null)
             {
-                foreach (var l in dr.Children)
+                foreach (var child in node.Children)
                 {
-                    Run(l);
+                    Run(child);
                 }
             }
         }
