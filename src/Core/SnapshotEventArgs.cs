@@ -10,22 +10,22 @@ namespace Core
     /// </summary>
     internal class ScheduleRuleEventArgs : EventArgs
     {
-        private ScheduleRule item;
+        private ScheduleRule rule;
 
-        internal ScheduleRuleEventArgs(ScheduleRule hardlink)
+        internal ScheduleRuleEventArgs(ScheduleRule rule)
         {
             // The item is set only at construction, so handlers all see the same value.
-            SetSnapshotItem(hardlink);
+            SetScheduleRule(rule);
         }
 
         internal ScheduleRule GetScheduleRule()
         {
-            return item;
+            return rule;
         }
 
-        private void SetSnapshotItem(ScheduleRule e)
+        private void SetScheduleRule(ScheduleRule rule)
         {
-            item = e;
+            this.rule = rule;
         }
     }
 	#endregion
