@@ -15,13 +15,13 @@ namespace Core
     /// </summary>
     internal class ExportJob : Job
     {
-        private List<StorageNode> tempItemDataList;
+        private List<StorageNode> checkedItems;
 
 
         internal void Start(List<StorageNode> itemDataList, string dirpath)
         {
-            this.tempItemDataList = itemDataList;
-            this.location = dirpath;
+            this.checkedItems = itemDataList;
+            this.archivePath = dirpath;
             base.StartProcess();
         }
 
@@ -29,11 +29,11 @@ namespace Core
         /// Entries are matched by reference on the wrapped object, so the copies built in GetData
         /// never match; only the original objects do.
         /// </summary>
-        bool isItemInList(StorageNode id)
+        bool isItemInList(StorageNode item)
         {
-            foreach (StorageNode temp in tempItemDataList)
+            foreach (StorageNode checkedItem in checkedItems)
             {
-                if (id.GetNode() == temp.GetNode())
+                if (item.GetNode() == checkedItem.GetNode())
                     return true;
             }
 
@@ -55,7 +55,7 @@ namespace Core
             ArchiveFile archive = null;
             try
             {
-                archive = new ArchiveFile(this.location, ArchiveFile.ArchiveMode.Export);
+                archive = new ArchiveFile(this.archivePath, ArchiveFile.ArchiveMode.Export);
                 archive.rootPath = CacheManager.DataFolder;
                 string filesFolder = CacheManager.GetFilesFolder();
                 // The same time-based name is used for the data record and every file, so all of
@@ -82,7 +82,7 @@ namespace Core
                 if (!cancelled)
                 {
                     MethodEnd(UiText.hep() + Environment.NewLine +
-                        UiText.fju() + this.location + UiText.fto() + Environment.NewLine +
+                        UiText.fju() + this.archivePath + UiText.fto() + Environment.NewLine +
                         UiText.heq() + TextFormatter.FormatCount(UiText.fut(), numCheckedDrives) + UiText.eqf() +
                         TextFormatter.FormatCount(UiText.fuu(), numCheckedDecks) + UiText.eqf() +
                         TextFormatter.FormatCount(UiText.flb(), numHashed) + UiText.ezp());
@@ -90,15 +90,15 @@ namespace Core
                 else
                 {
                     MethodError(UiText.her() + Environment.NewLine +
-                        UiText.fju() + this.location + UiText.fto() + Environment.NewLine +
+                        UiText.fju() + this.archivePath + UiText.fto() + Environment.NewLine +
                         UiText.hdw());
 
-                    FileUtil.DeleteFile(this.location, true);
+                    FileUtil.DeleteFile(this.archivePath, true);
                 }
             }
             catch (Exception ex)
             {
-                MethodError(UiText.hes() + this.location + UiText.gzd() + ex.Message);
+                MethodError(UiText.hes() + this.archivePath + UiText.gzd() + ex.Message);
                 // A file that could not be added leaves the archive open; it is closed all the same.
                 archive?.Close();
             }
@@ -123,31 +123,31 @@ namespace Core
 
             hashedFilePathList = new List<string>();
             numCheckedDrives = numCheckedDecks = numHashed = 0;
-            foreach (StorageNode id in tempItemDataList)
+            foreach (StorageNode item in checkedItems)
             {
-                LocationBase fileDrive;
-                if ((fileDrive = id.GetNode() as LocationBase) != null)
+                LocationBase location;
+                if ((location = item.GetNode() as LocationBase) != null)
                 {
                     numCheckedDrives++;
-                    LocationBase chunk = fileDrive.Reconstruct(true);
-                    chunk.Expanded = true;
-                    chunk.SnapGroups = new List<SnapGroup>();
-                    foreach (SnapGroup fr in fileDrive.SnapGroups)
+                    LocationBase locationCopy = location.Reconstruct(true);
+                    locationCopy.Expanded = true;
+                    locationCopy.SnapGroups = new List<SnapGroup>();
+                    foreach (SnapGroup group in location.SnapGroups)
                     {
-                        if (isItemInList(new StorageNode(fr)))
+                        if (isItemInList(new StorageNode(group)))
                         {
                             numCheckedDecks++;
-                            SnapGroup file = new SnapGroup(fr.Serialize(true));
-                            file.Expanded = true;
-                            chunk.SnapGroups.Add(file);
-                            file.Snapshots = new List<Snapshot>();
-                            foreach (Snapshot fi in fr.Snapshots)
+                            SnapGroup groupCopy = new SnapGroup(group.Serialize(true));
+                            groupCopy.Expanded = true;
+                            locationCopy.SnapGroups.Add(groupCopy);
+                            groupCopy.Snapshots = new List<Snapshot>();
+                            foreach (Snapshot snapshot in group.Snapshots)
                             {
-                                if (isItemInList(new StorageNode(fi)))
+                                if (isItemInList(new StorageNode(snapshot)))
                                 {
                                     numHashed++;
-                                    file.Snapshots.Add(fi);
-                                    hashedFilePathList.Add(fi.FileName());
+                                    groupCopy.Snapshots.Add(snapshot);
+                                    hashedFilePathList.Add(snapshot.FileName());
                                 }
                             } // end foreach
                         }
@@ -158,19 +158,19 @@ namespace Core
                     if (!String.IsNullOrEmpty(data))
                         data += Environment.NewLine;
 
-                    if (fileDrive is RemovableVolume)
+                    if (location is RemovableVolume)
                         data += UiText.fvh();
-                    else if (fileDrive is FolderLocation)
+                    else if (location is FolderLocation)
                         data += UiText.fvi();
-                    else if (fileDrive is FixedVolume)
+                    else if (location is FixedVolume)
                         data += UiText.fvj();
-                    data += chunk.Serialize(true);
+                    data += locationCopy.Serialize(true);
                 }
             } // end foreach
 
             return data;
         }
 
-        private string location = string.Empty;
+        private string archivePath = string.Empty;
     } // end class
 } // end namespace
