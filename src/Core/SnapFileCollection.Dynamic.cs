@@ -16,12 +16,12 @@ namespace Core
 	{
 		private List<SnapItem> snapItems;
 		private SnapFileEquality equalityCriteria;
-		private bool useTreeSizeArguments;
+		private bool useHashBlocks;
 
-		private List<int> changeIndexes = new List<int>();
+		private List<int> hashes = new List<int>();
 
-		private BlockIndex snapFilesTreeSizeCalc = new BlockIndex();
-		private HashSet<int> consecutiveIndexes = new HashSet<int>();
+		private BlockIndex hashBlocks = new BlockIndex();
+		private HashSet<int> repeatedHashes = new HashSet<int>();
 
 		/// <summary>
 		/// Each key is a hash, or after splitting a free key taken from int.MinValue upward. Each
@@ -76,7 +76,7 @@ namespace Core
 			// rather than held in one sorted list.
 			if(filesCount > GetBlockThreshold())
 			{
-				useTreeSizeArguments = true;
+				useHashBlocks = true;
 			}
 			StartProcess();
 		}
@@ -85,9 +85,9 @@ namespace Core
 		{
 			snapItems = new List<SnapItem>();
 			SetEquality(SnapFileEquality.None);
-			changeIndexes = new List<int>();
-			snapFilesTreeSizeCalc = new BlockIndex();
-			consecutiveIndexes = new HashSet<int>();
+			hashes = new List<int>();
+			hashBlocks = new BlockIndex();
+			repeatedHashes = new HashSet<int>();
 			candidatesByKey = new Dictionary<int, List<FileListItem>>();
 		}
 
@@ -101,22 +101,22 @@ namespace Core
 				// The first pass collects hashes, and the middle step marks those seen at least
 				// twice. The second pass then collects only files whose hash was marked.
 				TreeWalkThrough(new Action<Snapshot, FileSystemNode>(BeforeActionInvokation));
-				if(useTreeSizeArguments)
+				if(useHashBlocks)
 				{
-					int candidatesCount = CandidatesTreeSizeCount();
+					int candidatesCount = CountBlockCandidates();
 					MethodStart(string.Format(UiText.PreselectedIsSet(), candidatesCount));
-					snapFilesTreeSizeCalc.FlushAll();
+					hashBlocks.FlushAll();
 				}
 				else
 				{
-					MethodStart(string.Format(UiText.PreselectedIsSet(), changeIndexes.Count));
+					MethodStart(string.Format(UiText.PreselectedIsSet(), hashes.Count));
 					IndexSorting();
 				}
 				// In debug mode the flat list is also filled, and the marked set is rebuilt from
 				// it. This replaces the result from the blocks.
-				if(CacheManager.IsDebugMode() && useTreeSizeArguments)
+				if(CacheManager.IsDebugMode() && useHashBlocks)
 				{
-					consecutiveIndexes = new HashSet<int>();
+					repeatedHashes = new HashSet<int>();
 					IndexSorting();
 				}
 				TreeWalkThrough(new Action<Snapshot, FileSystemNode>(ActionInvokation));
@@ -133,9 +133,9 @@ namespace Core
 			{
 				item.Record.SetInUse(false);
 			}
-			changeIndexes = new List<int>();
-			snapFilesTreeSizeCalc = new BlockIndex();
-			consecutiveIndexes = new HashSet<int>();
+			hashes = new List<int>();
+			hashBlocks = new BlockIndex();
+			repeatedHashes = new HashSet<int>();
 			System.GC.Collect();	// because may be large amount of objects
 		}
 
@@ -212,29 +212,29 @@ namespace Core
 
 		private void BeforeAction(Snapshot snapshot, FileSystemNode fileFolder)
 		{
-			int indexGlobal = SubgroupSign(fileFolder).ComputeHash();
-			if(useTreeSizeArguments)
+			int hash = SubgroupSign(fileFolder).ComputeHash();
+			if(useHashBlocks)
 			{
-				snapFilesTreeSizeCalc.AddValue(indexGlobal);
+				hashBlocks.AddValue(hash);
 			}
-			if(!useTreeSizeArguments || CacheManager.IsDebugMode())
+			if(!useHashBlocks || CacheManager.IsDebugMode())
 			{
-				changeIndexes.Add(indexGlobal);
+				hashes.Add(hash);
 			}
 		}
 
 		private void Action(Snapshot snapshot, FileSystemNode fileFolder)
 		{
-			int indexGlobal = SubgroupSign(fileFolder).ComputeHash();
-			if(consecutiveIndexes.Contains(indexGlobal))
+			int hash = SubgroupSign(fileFolder).ComputeHash();
+			if(repeatedHashes.Contains(hash))
 			{
-				FileListItem sf = new FileListItem(snapshot, fileFolder);
-				if(!candidatesByKey.ContainsKey(indexGlobal))
+				FileListItem item = new FileListItem(snapshot, fileFolder);
+				if(!candidatesByKey.ContainsKey(hash))
 				{
-					candidatesByKey[indexGlobal] = new List<FileListItem> { sf };
+					candidatesByKey[hash] = new List<FileListItem> { item };
 					return;
 				}
-				candidatesByKey[indexGlobal].Add(sf);
+				candidatesByKey[hash].Add(item);
 			}
 		}
 
@@ -350,41 +350,41 @@ namespace Core
 
 		private void IndexSorting()
 		{
-			changeIndexes.Sort();
-			EstablishEqualities(changeIndexes);
+			hashes.Sort();
+			EstablishEqualities(hashes);
 		}
 
 		private void EstablishEqualities(List<int> references)
 		{
-			int tempo = 0;
-			int tempcounter = 0;
+			int previous = 0;
+			int runLength = 0;
 			for(int i = 0; i < references.Count; ++i)
 			{
 				if(MustStopProcess())
 				{
 					break;
 				}
-				int startReference = references[i];
+				int current = references[i];
 				// Only the second occurrence in a sorted run marks a hash, so a run like 5,5,5
 				// adds 5 once.
-				if(i == 0 || startReference != tempo)
+				if(i == 0 || current != previous)
 				{
-					tempcounter = 1;
+					runLength = 1;
 				}
-				else if(++tempcounter == 2)
+				else if(++runLength == 2)
 				{
-					consecutiveIndexes.Add(startReference);
+					repeatedHashes.Add(current);
 				}
-				tempo = startReference;
+				previous = current;
 			}
 		}
 
-		private int CandidatesTreeSizeCount()
+		private int CountBlockCandidates()
 		{
 			int candidatesCount = 0;
-			foreach(BlockIndex.IndexBlock driveInfo in snapFilesTreeSizeCalc.Blocks.Values.OrderBy(e => e.StartIndex))
+			foreach(BlockIndex.IndexBlock block in hashBlocks.Blocks.Values.OrderBy(e => e.StartIndex))
 			{
-				List<int> candidates = driveInfo.Candidates();
+				List<int> candidates = block.Candidates();
 				candidatesCount += candidates.Count;
 				EstablishEqualities(candidates);
 			}
