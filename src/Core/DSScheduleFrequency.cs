@@ -59,24 +59,24 @@ namespace Core
 		/// <summary>
 		/// Gets an instance of us given a string
 		/// </summary>
-		/// <param name="s"></param>
+		/// <param name="text"></param>
 		/// <returns></returns>
-		internal static Recurrence Parse(string s)
+		internal static Recurrence Parse(string text)
 		{
 			// What type do we instantiate?
 			Recurrence dssFreq = null;
 
 			// Daily schedule
-			if (s == UiText.DailyKeyword())
+			if (text == UiText.DailyKeyword())
 			{
 				// Daily must match the keyword exactly, while weekly and monthly only need to
 				// start with their keyword.
 				dssFreq = new DailyRecurrence();
 			}
-			else if (s.StartsWith(UiText.WeeklyKeyword()))
+			else if (text.StartsWith(UiText.WeeklyKeyword()))
 			{
 				// Remove prefix
-				s = s.Substring(UiText.WeeklyKeyword().Length).Trim();
+				text = text.Substring(UiText.WeeklyKeyword().Length).Trim();
 
 				// Save off the days
 				WeeklyRecurrence dssWeekly = new WeeklyRecurrence();
@@ -85,17 +85,17 @@ namespace Core
 				dssFreq = dssWeekly;
 
 				// Determine the values we run on
-				string[] strDays = s.Split(new char[] { ',' });
+				string[] strDays = text.Split(new char[] { ',' });
 
 				// Create our days 
 				foreach (string str in strDays)
 					if (!string.IsNullOrWhiteSpace(str))
 						dssWeekly.days.Add(PairParser.ParseEnumFromConfigurationString<DayOfWeek>(str));
 			}
-			else if (s.StartsWith(UiText.MonthlyKeyword()))
+			else if (text.StartsWith(UiText.MonthlyKeyword()))
 			{
 				// Remove prefix
-				s = s.Substring(UiText.MonthlyKeyword().Length).Trim();
+				text = text.Substring(UiText.MonthlyKeyword().Length).Trim();
 
 				// Save off the days
 				MonthlyRecurrence dssMonthly = new MonthlyRecurrence();
@@ -103,7 +103,7 @@ namespace Core
 				dssFreq = dssMonthly;
 
 				// Determine the values we run on
-				string[] strDays = s.Split(new char[] { ',' });
+				string[] strDays = text.Split(new char[] { ',' });
 
 				// Create our days 
 				foreach (string str in strDays)
@@ -113,7 +113,7 @@ namespace Core
 			else
 			{
 				// Unknown type
-				throw new System.ApplicationException(string.Format(UiText.ScheduleUnknownType(), s));
+				throw new System.ApplicationException(string.Format(UiText.ScheduleUnknownType(), text));
 			}
 
 			// Return our instance
