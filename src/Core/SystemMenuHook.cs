@@ -69,7 +69,7 @@ namespace Core
 
         private Form form;
         private IntPtr hmenu_sys;
-        private int cmdBaseID;
+        private int lastCommandId;
         private System.Collections.Generic.List<Action> actionMap =
               new System.Collections.Generic.List<Action>();
         private System.Collections.Generic.List<MenuItemEntry> additions;
@@ -92,7 +92,7 @@ namespace Core
         internal void AddMenuItem(string label, Action proc, bool separatorAboveID)
         {
             // Ids run 1, 2, 3 in order of adding, which lets actionMap be indexed by id minus one.
-            var id = ++cmdBaseID; //unique value
+            var id = ++lastCommandId; //unique value
             if (!form.IsHandleCreated)
             {
                 // Items added before the handle exists are queued and appended later by
@@ -140,10 +140,10 @@ namespace Core
             hmenu_sys = GetSystemMenu(form.Handle, false);
             if (additions != null)
             {
-                foreach (MenuItemEntry sma in additions)
+                foreach (MenuItemEntry entry in additions)
                 {
-                    if (sma.GetIsSeparator()) { AppendMenu(hmenu_sys, MF_SEPARATOR, 0, null); }
-                    AppendMenu(hmenu_sys, MF_STRING, sma.GetId(), sma.GetText());
+                    if (entry.GetIsSeparator()) { AppendMenu(hmenu_sys, MF_SEPARATOR, 0, null); }
+                    AppendMenu(hmenu_sys, MF_STRING, entry.GetId(), entry.GetText());
                 }
                 additions = null;
             }
@@ -153,7 +153,7 @@ namespace Core
         {
             long command = msg.WParam.ToInt64();
             // Only ids this hook handed out run an action; other system commands are ignored here.
-            if (command > 0 && command <= cmdBaseID)
+            if (command > 0 && command <= lastCommandId)
             {
                 actionMap[(int)command - 1].Invoke();
             }
