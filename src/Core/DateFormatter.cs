@@ -27,7 +27,5 @@ namespace Core
 		internal static string Format(DateTime value) => ToFriendlyString(value);
 
 		internal static string FormatFull(DateTime value) => ToDisplayString(value);
-
-		internal static string FriendlyStringFromISO8601(DateTime value) => ToDisplayString(value);
 	}
 }

@@ -490,7 +490,5 @@ namespace Core
 		internal static bool DestructureNameAndValue(string text, out string name, out string value) => SplitFirstWord(text, out name, out value);
 
 		internal static bool SplitPair(string text, out string name, out string value) => SplitFirstWord(text, out name, out value);
-
-		internal static bool toTuple(string text, out string name, out string value) => SplitFirstWord(text, out name, out value);
 	}
 }
