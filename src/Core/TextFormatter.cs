@@ -94,9 +94,9 @@ namespace Core
 			return TextFormatter.FindIndex((string suffix) => text.EndsWith(suffix, ignoreCase, CultureInfo.CurrentCulture), suffixes);
 		}
 
-		internal static bool EndsWithAny(this string text, params string[] prefixes)
+		internal static bool EndsWithAny(this string text, params string[] suffixes)
 		{
-			return TextFormatter.IndexOfSuffix(text, true, prefixes) >= 0;
+			return TextFormatter.IndexOfSuffix(text, true, suffixes) >= 0;
 		}
 
 		internal static int IndexOfEqual(this string text, bool ignoreCase, params string[] candidates)
