@@ -28,8 +28,6 @@ namespace DriveSnap
             {
                 return cellText;
             }
-
-            internal string bxp() => GetCellText();
         }
 
         internal SortParams sortParams = new SortParams();
@@ -37,8 +35,6 @@ namespace DriveSnap
         protected Color focusedSelectionBackColor = SystemColors.Highlight;
 
         protected Color textColor = SystemColors.WindowText;
-
-        protected Color bwr => textColor;
 
         private bool showSortGlyphs;
 
@@ -102,16 +98,6 @@ namespace DriveSnap
             return AddColumn(new DataGridViewImageColumn() { ImageLayout = layout }, header, width, string.Empty);
         }
 
-        internal int bxa(string header) => AddColumn(header);
-
-        internal int bxa(string header, int width, string toolTip) => AddColumn(header, width, toolTip);
-
-        internal int bxa(string header, int width, string toolTip, DataGridViewContentAlignment alignment) => AddColumn(header, width, toolTip, alignment);
-
-        internal int bxa(string header, int width, string toolTip, bool checkBox) => AddColumn(header, width, toolTip, checkBox);
-
-        internal int bxa(string header, int width, DataGridViewImageCellLayout layout) => AddColumn(header, width, layout);
-
         /// <summary>
         /// Shows the column header text as the header tooltip, or no header tooltip at all.
         /// </summary>
@@ -120,24 +106,16 @@ namespace DriveSnap
             Columns[column].ToolTipText = show ? Columns[column].HeaderText : string.Empty;
         }
 
-        internal void bxa(int column, bool show) => AddToolTip(column, show);
-
         internal void SetColumnHeaderText(int column, string text)
         {
             Columns[column].HeaderText = text;
         }
-
-        internal void bxb(int column, string text) => SetColumnHeaderText(column, text);
 
         internal void SelectCell(int rowIndex, int columnIndex, bool selected)
         {
             CurrentCell = Rows[rowIndex].Cells[columnIndex];
             CurrentCell.Selected = selected;
         }
-
-        internal void SetCellSelectionState(int rowIndex, int columnIndex, bool selected) => SelectCell(rowIndex, columnIndex, selected);
-
-        internal void bxa(int rowIndex, int columnIndex, bool selected) => SelectCell(rowIndex, columnIndex, selected);
 
         internal void SetCellValue(int rowIndex, int columnIndex, object value)
         {
@@ -157,23 +135,11 @@ namespace DriveSnap
             Columns[column].SortMode = DataGridViewColumnSortMode.Programmatic;
         }
 
-        internal void bxh(int column) => EnableColumnSorting(column);
-
-        internal void SetSortParams(int column) => EnableColumnSorting(column);
-
-        internal void DoSort_OnCol(int column) => EnableColumnSorting(column);
-
         internal void ShowSortGlyphs(bool show)
         {
             showSortGlyphs = show;
             ApplySortParams();
         }
-
-        internal void bxa(bool show) => ShowSortGlyphs(show);
-
-        internal void SortByColumn(bool show) => ShowSortGlyphs(show);
-
-        internal void ShowColumns_AdjustWidths(bool show) => ShowSortGlyphs(show);
 
         /// <summary>
         /// Shows sortParams as the header glyphs of the sortable columns and repaints the grid.
@@ -189,10 +155,6 @@ namespace DriveSnap
             }
             Invalidate();
         }
-
-        internal void bxg() => ApplySortParams();
-
-        internal void bxb() => ApplySortParams();
 
         internal void SetColumnSortParams(int column, bool ascending)
         {
@@ -232,8 +194,6 @@ namespace DriveSnap
             Columns[column].Width = Math.Max(width, Columns[column].MinimumWidth);
         }
 
-        internal void bxa(int column) => RecalculateColSize(column);
-
         /// <summary>
         /// In virtual mode the rows only set the row count; a negative count removes rows from
         /// the end.
@@ -254,8 +214,6 @@ namespace DriveSnap
         {
             filterText = text;
         }
-
-        internal void ClearTreeNodes(string text) => SetFilterText(text);
 
         /// <summary>
         /// Type-ahead: typed characters select the next row whose text in the current column
@@ -361,8 +319,6 @@ namespace DriveSnap
             }
         }
 
-        internal void bxa(StreamWriter writer, int[] excludedColumns) => ExportRows(writer, excludedColumns);
-
         internal void AddCellEventHandler(EventHandler<CellEventArgs> handler)
         {
             cellEvent += handler;
@@ -372,10 +328,6 @@ namespace DriveSnap
         {
             cellEvent -= handler;
         }
-
-        internal void bxa(EventHandler<CellEventArgs> handler) => AddCellEventHandler(handler);
-
-        internal void bxb(EventHandler<CellEventArgs> handler) => RemoveCellEventHandler(handler);
 
         protected override void OnCellMouseEnter(DataGridViewCellEventArgs e)
         {

@@ -885,7 +885,7 @@ namespace DriveSnap
 
 		private void SortBy<T>(Func<StorageNode, T> keySelector)
 		{
-			// SortWithSubdirectories takes a descending flag, hence the negation of Ascending.
+			// SortWithSubdirectories takes a descending flag, hence the negation of IsAscendingSort.
 			// Children stay grouped under their parent.
 			storageNodes = StorageNode.SortWithSubdirectories(rootGroups, keySelector, !sortParams.IsAscendingSort);
 		}

@@ -11,12 +11,6 @@ namespace DriveSnap
 
         internal bool IsAscendingSort = true;
 
-        internal bool Ascending => IsAscendingSort;
-
-        internal bool ascending => IsAscendingSort;
-
-        internal bool bxr => IsAscendingSort;
-
         internal SortParams()
         {
         }
