@@ -30,7 +30,7 @@ namespace DriveSnap
 			Snapshot
 		}
 
-		private int indexIndex;
+		private int columnIndexImage;
 		private int columnIndexCheck;
 		private int columnIndexPath;
 		private int columnIndexModificationDate;
@@ -236,9 +236,9 @@ namespace DriveSnap
 			columnIndexCheck = AddColumn(UiText.fgcgvcgCheck);
 			// A fixed-width, non-resizable icon column. Its images come from imageList by
 			// ImageListIndex position.
-			indexIndex = AddColumn(String.Empty, 24, DataGridViewImageCellLayout.Zoom);
-			AddToolTip(indexIndex, false);
-			Columns[indexIndex].Resizable = DataGridViewTriState.False;
+			columnIndexImage = AddColumn(String.Empty, 24, DataGridViewImageCellLayout.Zoom);
+			AddToolTip(columnIndexImage, false);
+			Columns[columnIndexImage].Resizable = DataGridViewTriState.False;
 			columnIndexPath = AddColumn(UiText.fgcgvcgPath, 200, UiText.fgcgvcgPathToolTip);
 			columnIndexModificationDate = AddColumn(UiText.fgcgvcgModificationDate, 100, UiText.fgcgvcgModificationDateToolTip);
 			SpareColumn spareColumn = new SpareColumn()
@@ -251,7 +251,7 @@ namespace DriveSnap
 				Visible = false
 			};
 			// The reference count column starts hidden and is shown only while active items exist,
-			// as set by UpdateSelection.
+			// as set by ShowReferenceCountColumn.
 			columnIndexReferenceCount = Columns.Add(spareColumn);
 			GridColumnExtensions.AddFirstNarrowColumn(this, ref columnIndexFilesChanged);
 			GridColumnExtensions.AddSecondNarrowColumn(this, ref columnIndexFoldersChanged);
@@ -402,9 +402,9 @@ namespace DriveSnap
 
 		internal void CheckAllRows(bool checkAll)
 		{
-			foreach (StorageNode cell in storageNodes)
+			foreach (StorageNode node in storageNodes)
 			{
-				cell.SetChildrenChecked(checkAll);
+				node.SetChildrenChecked(checkAll);
 			}
 			ReCalculateVisibleTreeNodes(true);
 			if (checkAll)
@@ -431,24 +431,24 @@ namespace DriveSnap
 		/// works as its expanded state. If the current row becomes hidden, the selection moves to
 		/// its nearest visible ancestor.
 		/// </summary>
-		private void ReCalculateVisibleTreeNodes(bool shift = true)
+		private void ReCalculateVisibleTreeNodes(bool repaint = true)
 		{
 			int currentRowIndex = CurrentCell != null ? CurrentCell.RowIndex : -1;
 			int currentColumnIndex = CurrentCell != null ? CurrentCell.ColumnIndex : -1;
 			foreach (DataGridViewRow dataGridViewRow in Rows)
 			{
-				StorageNode list = storageNodes[dataGridViewRow.Index];
-				bool visibile = true;
+				StorageNode node = storageNodes[dataGridViewRow.Index];
+				bool visible = true;
 				StorageNode walk = null;
-				for (walk = list.GetParent(); walk != null; walk = walk.GetParent())
+				for (walk = node.GetParent(); walk != null; walk = walk.GetParent())
 				{
 					if (!walk.IsChecked())
 					{
-						visibile = false;
+						visible = false;
 						break;
 					}
 				}
-				dataGridViewRow.Visible = visibile;
+				dataGridViewRow.Visible = visible;
 			}
 			if (currentRowIndex >= 0 && (!Rows[currentRowIndex].Visible))
 			{
@@ -468,7 +468,7 @@ namespace DriveSnap
 				if ((newCurrentIndex >= 0) && (newCurrentIndex != currentRowIndex))
 					SetCellSelectionState(newCurrentIndex, currentColumnIndex);
 			}
-			if (shift)
+			if (repaint)
 				ApplySortParams();
 			RefreshNameColumn();
 		}
@@ -512,7 +512,7 @@ namespace DriveSnap
 						return;
 					}
 				}
-				else if (e.ColumnIndex == indexIndex)
+				else if (e.ColumnIndex == columnIndexImage)
 				{
 					// When the node supplies no tooltip text, the check column caption is used
 					// instead.
@@ -561,7 +561,7 @@ namespace DriveSnap
 					{
 						RaiseSnapshotOpened(snapshot);
 					}
-					else if (e.ColumnIndex == columnIndexPath || e.ColumnIndex == indexIndex)
+					else if (e.ColumnIndex == columnIndexPath || e.ColumnIndex == columnIndexImage)
 					{
 						RaiseNodeSelected();
 					}
@@ -620,7 +620,7 @@ namespace DriveSnap
 						e.Value = string.Empty;
 					}
 				}
-				else if (e.ColumnIndex == indexIndex)
+				else if (e.ColumnIndex == columnIndexImage)
 				{
 					if (currentItem.GetNode() is RemovableVolume removableVolume)
 					{
@@ -696,17 +696,17 @@ namespace DriveSnap
 			}
 		}
 
-		private void UpdateSelection(bool value)
+		private void ShowReferenceCountColumn(bool show)
 		{
 			// A hidden column cannot hold the current cell, so the current cell is moved to the
 			// path column before the reference count column is hidden.
-			if (value == false && CurrentCell != null && CurrentCell.ColumnIndex == columnIndexReferenceCount)
+			if (show == false && CurrentCell != null && CurrentCell.ColumnIndex == columnIndexReferenceCount)
 			{
 				CurrentCell = Rows[CurrentCell.RowIndex].Cells[columnIndexPath];
 			}
 			// The repaint timer runs only while the reference count column is shown. Both are
 			// switched together.
-			updateTimer.Enabled = Columns[columnIndexReferenceCount].Visible = value;
+			updateTimer.Enabled = Columns[columnIndexReferenceCount].Visible = show;
 		}
 
 		internal void HighlightNode(SnapGroup group)
@@ -717,13 +717,13 @@ namespace DriveSnap
 			int referenceCount = CacheManager.CountActiveItems();
 			if (referenceCount > 0 && !updateTimer.Enabled)
 			{
-				UpdateSelection(true);
+				ShowReferenceCountColumn(true);
 				RefreshNameColumn();
 
 			}
 			else if (referenceCount == 0 && updateTimer.Enabled)
 			{
-				UpdateSelection(false);
+				ShowReferenceCountColumn(false);
 				RefreshNameColumn();
 			}
 
@@ -829,7 +829,7 @@ namespace DriveSnap
 			}
 			ReverseColumnSortParams(e.ColumnIndex);
 			bool success = true;
-			if (e.ColumnIndex == indexIndex)
+			if (e.ColumnIndex == columnIndexImage)
 			{
 				SortBy((node => node.GetPath() + UiText.SortKeySeparator + node.GetName()));
 			}
@@ -894,12 +894,12 @@ namespace DriveSnap
 		{
 			for (int rowIndex = 0; rowIndex < Rows.Count; rowIndex++)
 			{
-				UpdateVisibleMediaStatus(rowIndex);
+				InvalidateModificationDateCell(rowIndex);
 			}
 			RefreshNameColumn();
 		}
 
-		private void UpdateVisibleMediaStatus(int rowIndex)
+		private void InvalidateModificationDateCell(int rowIndex)
 		{
 
 			if (rowIndex >= 0)
@@ -933,31 +933,31 @@ namespace DriveSnap
 
 		/// <summary>
 		/// In virtual mode Rows.Clear plus AddRows only sets the row count; cell contents come from
-		/// OnCellValueNeeded. Unless resetColumnOrder is true, the list argument is ignored and the
+		/// OnCellValueNeeded. Unless resetState is true, the list argument is ignored and the
 		/// already sorted storageNodes is shown. SortBy must therefore run first.
 		/// </summary>
-		private void DisplayListSorted(List<StorageNode> list, bool selectFirstIndex = true, bool updateSortOrderIndex = true, bool resetColumnOrder = false)
+		private void DisplayListSorted(List<StorageNode> list, bool selectFirstIndex = true, bool refreshNameColumn = true, bool resetState = false)
 		{
 			SuspendDrawing();
 			SetFilterText(string.Empty);
 			this.selectionChangedFlagDisable = true;
 			Rows.Clear();
 
-			if (resetColumnOrder)
+			if (resetState)
 			{
 				storageNodes = list;
 				SetColumnSortParams(-1, true);
 			}
 			AddRows(storageNodes.Count);
 			RebuildTreeNodeSearchMap();
-			if (updateSortOrderIndex)
+			if (refreshNameColumn)
 			{
 				RefreshNameColumn();
 			}
 			selectionChangedFlagDisable = false;
 			if (selectFirstIndex && Rows.Count > 0)
 				SetCellSelectionState(0, -1);
-			if (resetColumnOrder)
+			if (resetState)
 				ReCalculateVisibleTreeNodes(false);
 			ResumeDrawing(false);
 		}
@@ -979,7 +979,7 @@ namespace DriveSnap
 
 		internal void SetRootGroups(List<LocationBase> groups, bool selectFirstIndex = true)
 		{
-			UpdateSelection(false);
+			ShowReferenceCountColumn(false);
 			rootGroups = groups;
 			SuspendDrawing();
 			// The scroll position and current node are captured before DisplayListSorted clears
@@ -1068,7 +1068,7 @@ namespace DriveSnap
 					{
 						contextMenuCheck.Show(Cursor.Position.X, Cursor.Position.Y);
 					}
-					else if (e.ColumnIndex == columnIndexPath || e.ColumnIndex == indexIndex)
+					else if (e.ColumnIndex == columnIndexPath || e.ColumnIndex == columnIndexImage)
 					{
 						StorageNode currentItem = GetCurrentNode();
 						if (currentItem != null)
@@ -1139,32 +1139,32 @@ namespace DriveSnap
 		/// is the first among its siblings, the parent is returned instead (null for a first root).
 		/// Returns null when nothing is current.
 		/// </summary>
-		internal StorageNode FindNextNode()
+		internal StorageNode FindPreviousNode()
 		{
-			StorageNode parentItem = null;
+			StorageNode previousItem = null;
 			StorageNode currentItem = GetCurrentNode();
 			if (currentItem != null)
 			{
-				foreach (StorageNode list in storageNodes)
+				foreach (StorageNode node in storageNodes)
 				{
 					// Two nodes are siblings when both are roots or when both parents wrap the
 					// same node object.
-					if (list.GetParent() == null && currentItem.GetParent() == null || list.GetParent() != null && currentItem.GetParent() != null && list.GetParent().GetNode() == currentItem.GetParent().GetNode())
+					if (node.GetParent() == null && currentItem.GetParent() == null || node.GetParent() != null && currentItem.GetParent() != null && node.GetParent().GetNode() == currentItem.GetParent().GetNode())
 					{
-						if (list.GetNode() == currentItem.GetNode())
+						if (node.GetNode() == currentItem.GetNode())
 						{
-							if (parentItem != null)
+							if (previousItem != null)
 							{
 								break;
 							}
-							parentItem = currentItem.GetParent();
+							previousItem = currentItem.GetParent();
 							break;
 						}
-						parentItem = list;
+						previousItem = node;
 					}
 				}
 			}
-			return parentItem;
+			return previousItem;
 		}
 
 		/// <summary>
