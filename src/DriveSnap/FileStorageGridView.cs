@@ -626,7 +626,7 @@ namespace DriveSnap
 					{
 						// These indices follow ImageListIndex: 2 is RemovableDrive and 1 is
 						// FixedDrive.
-						int index = removableVolume.Removable ? 2 : 1;
+						int index = removableVolume.Removable ? (int)ImageListIndex.RemovableDrive : (int)ImageListIndex.FixedDrive;
 						e.Value = imageList.Images[index];
 					}
 					else if (currentItem.GetNode() is FixedVolume)

@@ -250,17 +250,17 @@ namespace DriveSnap
                 {
                     // These indices follow ImageListIndex: 1 is FixedDrive and 2 is
                     // RemovableDrive, and the choice depends on the Removable flag.
-                    e.Value = imageList.Images[(removable.Removable ? 2 : 1)];
+                    e.Value = imageList.Images[(removable.Removable ? (int)ImageListIndex.RemovableDrive : (int)ImageListIndex.FixedDrive)];
                     return;
                 }
                 else if (location is FixedVolume)
                 {
-                    e.Value = imageList.Images[4];
+                    e.Value = imageList.Images[(int)ImageListIndex.RemovableDisk];
                     return;
                 }
                 else if (location is FolderLocation)
                 {
-                    e.Value = imageList.Images[3];
+                    e.Value = imageList.Images[(int)ImageListIndex.NetworkDrive];
                     return;
                 }
             }
