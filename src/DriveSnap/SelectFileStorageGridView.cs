@@ -72,7 +72,7 @@ namespace DriveSnap
                 UiText.hei(),
                 true);
 
-            columnIndexSelectedIcon = AddColumn(UiText.epi());
+            columnIndexExpander = AddColumn(UiText.epi());
 
             // Image column
             columnIndexImage = AddColumn(
@@ -166,7 +166,7 @@ namespace DriveSnap
 
             if (e.ColumnIndex == columnIndexToggle)
                 e.Value = IsItemSelected(id);
-            else if (e.ColumnIndex == columnIndexSelectedIcon)
+            else if (e.ColumnIndex == columnIndexExpander)
             {
                 // Only rows that have children show an expander glyph, and the glyph reflects the
                 // row's current expanded state.
@@ -232,7 +232,7 @@ namespace DriveSnap
                 DataGridViewCell cell = this.Rows[e.RowIndex].Cells[e.ColumnIndex];
 
                 // Change the color of the cell text but only if cell isn't the expander
-                if (e.ColumnIndex != columnIndexSelectedIcon)
+                if (e.ColumnIndex != columnIndexExpander)
                     cell.Style.ForeColor = textColor;
 
                 // Convert negative values to empty string
@@ -272,14 +272,14 @@ namespace DriveSnap
         /// </summary>
         internal List<StorageNode> GetCheckedItemData()
         {
-            List<StorageNode> decksToKeep = new List<StorageNode>();
+            List<StorageNode> checkedItems = new List<StorageNode>();
 
             foreach (StorageNode id in itemDataList)
             {
                 if (idDict[id.GetNode()].Selected)
-                    decksToKeep.Add(id);
+                    checkedItems.Add(id);
             }
-            return decksToKeep;
+            return checkedItems;
         }
 
         protected override void OnCellToolTipTextNeeded(DataGridViewCellToolTipTextNeededEventArgs e)
@@ -290,16 +290,16 @@ namespace DriveSnap
             StorageNode id = itemDataList[e.RowIndex];
             DataGridViewCell cell = this.Rows[e.RowIndex].Cells[e.ColumnIndex];
 
-            if (e.ColumnIndex == columnIndexSelectedIcon)
+            if (e.ColumnIndex == columnIndexExpander)
             {
-                int numHashed = id.GetChildrenCount();
+                int childrenCount = id.GetChildrenCount();
                 // The tooltip text depends on the item type; a count of zero or less clears it.
-                if (numHashed > 0)
+                if (childrenCount > 0)
                 {
                     if (id.GetNode() is LocationBase)
-                        e.ToolTipText = UiText.hen() + TextFormatter.FormatCount(UiText.fuu(), numHashed) + UiText.ezp();
+                        e.ToolTipText = UiText.hen() + TextFormatter.FormatCount(UiText.fuu(), childrenCount) + UiText.ezp();
                     else if (id.GetNode() is SnapGroup)
-                        e.ToolTipText = UiText.hen() + TextFormatter.FormatCount(UiText.fzy(), numHashed) + UiText.ezp();
+                        e.ToolTipText = UiText.hen() + TextFormatter.FormatCount(UiText.fzy(), childrenCount) + UiText.ezp();
                 }
                 else
                     e.ToolTipText = String.Empty;
@@ -335,7 +335,7 @@ namespace DriveSnap
             {
                 StorageNode id = this.GetCurrentEntry();
 
-                if (id != null && this.CurrentCell.ColumnIndex == columnIndexSelectedIcon)
+                if (id != null && this.CurrentCell.ColumnIndex == columnIndexExpander)
                 {
                     if (id.GetChildrenCount() > 0)
                         SetExpandedRecursive(id, !IsItemExpanded(id));
@@ -355,7 +355,7 @@ namespace DriveSnap
             {
                 StorageNode id = itemDataList[rowIndex];
 
-                if (e.ColumnIndex == columnIndexSelectedIcon)
+                if (e.ColumnIndex == columnIndexExpander)
                     ToggleExpanded(id);
                 else if (e.ColumnIndex == columnIndexToggle)
                     ToggleSelected(id);
@@ -405,17 +405,17 @@ namespace DriveSnap
 
             // Call specific sort function
             if (e.ColumnIndex == columnIndexToggle) // Selection state
-                ReverseSortItemDataList(pi => IsItemSelected(pi), desc);
+                SortItemDataList(pi => IsItemSelected(pi), desc);
             else if (e.ColumnIndex == columnIndexImage) // Location, then name
-                ReverseSortItemDataList(pi => pi.GetPath() + UiText.fgo() + pi.GetName(), desc);
+                SortItemDataList(pi => pi.GetPath() + UiText.fgo() + pi.GetName(), desc);
             else if (e.ColumnIndex == columnIndexFilename)
-                ReverseSortItemDataList(pi => pi.GetName(), desc);
+                SortItemDataList(pi => pi.GetName(), desc);
             else if (e.ColumnIndex == columnIndexNumFiles)
-                ReverseSortItemDataList(pi => pi.GetFileCount(), desc);
+                SortItemDataList(pi => pi.GetFileCount(), desc);
             else if (e.ColumnIndex == columnIndexNumHashed)
-                ReverseSortItemDataList(pi => pi.GetFolderCount(), desc);
+                SortItemDataList(pi => pi.GetFolderCount(), desc);
             else if (e.ColumnIndex == columnIndexTotalSize)
-                ReverseSortItemDataList(pi => pi.GetSize(), desc);
+                SortItemDataList(pi => pi.GetSize(), desc);
             else
                 return;
 
@@ -438,11 +438,11 @@ namespace DriveSnap
             this.UpdateUI(true);
         }
 
-        private void ReverseSortItemDataList<T>(Func<StorageNode, T> keySelector, bool desc)
+        private void SortItemDataList<T>(Func<StorageNode, T> keySelector, bool desc)
         {
-            // Sorting always starts from tempItemDataList, the location list passed to SetVolumes,
+            // Sorting always starts from locations, the location list passed to SetVolumes,
             // and not from the list currently on screen.
-            this.itemDataList = StorageNode.SortWithSubdirectories<T>(this.tempItemDataList, keySelector, desc);
+            this.itemDataList = StorageNode.SortWithSubdirectories<T>(this.locations, keySelector, desc);
         }
 
         #endregion
@@ -458,7 +458,7 @@ namespace DriveSnap
         internal void SetVolumes(List<LocationBase> locationList, bool selectFirstRow = true)
         {
             // The location list is kept so later column sorts can rebuild from it.
-            this.tempItemDataList = locationList;
+            this.locations = locationList;
             this.SuspendDrawing();
 
             // The scroll position is read before the rows are rebuilt so it can be restored when
@@ -466,7 +466,7 @@ namespace DriveSnap
             int firstDisplayedScrollingRowIndex = this.FirstDisplayedScrollingRowIndex;
 
             FillGridView(
-                StorageNode.SortWithSubdirectories<string>(tempItemDataList, pi => pi.GetPath() + UiText.fgo() + pi.GetName(), false),
+                StorageNode.SortWithSubdirectories<string>(locations, pi => pi.GetPath() + UiText.fgo() + pi.GetName(), false),
                 selectFirstRow,
                 true,
                 true);
@@ -498,7 +498,7 @@ namespace DriveSnap
             this.Rows.Clear();
 
             // Only a full reset replaces itemDataList; a sort has already assigned it in
-            // ReverseSortItemDataList before this call.
+            // SortItemDataList before this call.
             if (resetState)
             {
                 // Even though the list has become sorted, the column
@@ -592,7 +592,7 @@ namespace DriveSnap
         {
             // The lookup uses the wrapped object as the key, so a newly created wrapper finds the
             // existing row.
-            int rowIndex = IndexOfProcessInfo(id);
+            int rowIndex = IndexOfEntry(id);
             if (rowIndex >= 0)
             {
                 // Hidden rows have their ancestors expanded first, because a hidden row cannot
@@ -625,7 +625,7 @@ namespace DriveSnap
             return this.ShowEntry(new StorageNode(snapshot));
         }
 
-        private int IndexOfProcessInfo(StorageNode id)
+        private int IndexOfEntry(StorageNode id)
         {
             if (id != null && idDict.ContainsKey(id.GetNode()))
                 return idDict[id.GetNode()].RowIndex;
@@ -673,7 +673,7 @@ namespace DriveSnap
         private void SetExpanded(StorageNode id, bool bExpanded)
         {
             this.idDict[id.GetNode()].Expanded = bExpanded;
-            this.InvalidateCell(columnIndexSelectedIcon, this.idDict[id.GetNode()].RowIndex);
+            this.InvalidateCell(columnIndexExpander, this.idDict[id.GetNode()].RowIndex);
         }
 
         private void SetExpandedRecursive(StorageNode id, bool bExpanded)
@@ -737,7 +737,7 @@ namespace DriveSnap
                 // row being visible, because a top-level item has no parent to collapse it.
                 while (true)
                 {
-                    newSelectedRow = IndexOfProcessInfo(id);
+                    newSelectedRow = IndexOfEntry(id);
                     if (this.Rows[newSelectedRow].Visible)
                         break;
 
@@ -776,9 +776,9 @@ namespace DriveSnap
 
         private void SetSelectedAncestors(StorageNode id, bool bSelected)
         {
-            for (StorageNode i = id.GetParent(); i != null; i = i.GetParent())
+            for (StorageNode ancestor = id.GetParent(); ancestor != null; ancestor = ancestor.GetParent())
             {
-                SetSelected(i, bSelected);
+                SetSelected(ancestor, bSelected);
             }
         }
 
@@ -840,7 +840,7 @@ namespace DriveSnap
         ////////////////////////////////////////////////////////////////////////////////
         #region Members
 
-        private List<LocationBase> tempItemDataList = new List<LocationBase>();
+        private List<LocationBase> locations = new List<LocationBase>();
         private List<StorageNode> itemDataList = new List<StorageNode>();
         private Dictionary<object, RowState> idDict = new Dictionary<object, RowState>();
         /// <summary>
@@ -850,7 +850,7 @@ namespace DriveSnap
         private bool doingManualSetValue = false;
         #region Column indices
         private int columnIndexToggle = -1;         // Selection checkbox
-        private int columnIndexSelectedIcon = -1;   // Used to expand or collapse this row
+        private int columnIndexExpander = -1;   // Used to expand or collapse this row
         private int columnIndexImage = -1;      // Storage type
         private int columnIndexFilename = -1;   // filename
         private int columnIndexNumFiles = -1;   // num of files
