@@ -56,16 +56,16 @@ namespace DriveSnap.Providers
         {
             // Copy the delegate first so a handler unsubscribing between the null test and the
             // call cannot cause a null invocation.
-            EventHandler<ScheduleRuleEventArgs> r = RuleSelected;
-            if (r != null) r(this, e);
+            EventHandler<ScheduleRuleEventArgs> handler = RuleSelected;
+            if (handler != null) handler(this, e);
         }
 
         // Notify listeners of the given rule
-        private void RaiseRuleSelected(ScheduleRule e)
+        private void RaiseRuleSelected(ScheduleRule rule)
         {
             // A null rule is wrapped as well, so listeners receive args whose item is null when
             // nothing is selected.
-            RaiseRuleSelected(new ScheduleRuleEventArgs(e));
+            RaiseRuleSelected(new ScheduleRuleEventArgs(rule));
         }
 
         // Setup the GridView
@@ -161,21 +161,21 @@ namespace DriveSnap.Providers
 
         /// <summary>
         /// The rule goes into the Tag before UpdateRowCells runs, because UpdateRowCells reads the
-        /// rule back from the Tag; m picks whether the new row is also selected and announced.
+        /// rule back from the Tag; selectRow picks whether the new row is also selected and announced.
         /// </summary>
-        internal void AddItem(ScheduleRule e, bool m)
+        internal void AddItem(ScheduleRule rule, bool selectRow)
         {
             // Add the rule to the end of the grid
-            int i = Rows.Add();
-            Rows[i].Tag = e;
-            Rows[i].Height = 20;     // Default row height
+            int rowIndex = Rows.Add();
+            Rows[rowIndex].Tag = rule;
+            Rows[rowIndex].Height = 20;     // Default row height
 
             // Update the row
-            UpdateRowCells(i);
+            UpdateRowCells(rowIndex);
 
-            if (m)
+            if (selectRow)
             {
-                SelectRow(i);
+                SelectRow(rowIndex);
             }
         }
 
@@ -183,13 +183,13 @@ namespace DriveSnap.Providers
         /// Rows are matched by reference, so a different rule object with equal data is not found;
         /// returns true only when a row was removed.
         /// </summary>
-        internal bool RemoveItem(ScheduleRule hardlink)
+        internal bool RemoveItem(ScheduleRule rule)
         {
 
             bool result = false;
             foreach (DataGridViewRow row in Rows)
             {
-                if (row.Tag == hardlink)
+                if (row.Tag == rule)
                 {
                     // Flag
                     result = true;
@@ -223,10 +223,10 @@ namespace DriveSnap.Providers
             return result;
         }
 
-        internal void SelectItem(ScheduleRule hardlink)
+        internal void SelectItem(ScheduleRule rule)
         {
             // Find the grid row with this rule
-            DataGridViewRow row = FindRowFor(hardlink);
+            DataGridViewRow row = FindRowFor(rule);
             // If we found it, select it.
             if (row != null)
             {
@@ -244,9 +244,9 @@ namespace DriveSnap.Providers
             if (rowIndex >= 0)
             {
                 // Attempt to get the tag (object associated with grid row) as a rule
-                ScheduleRule hardlink = Rows[rowIndex].Tag as ScheduleRule;
+                ScheduleRule rule = Rows[rowIndex].Tag as ScheduleRule;
                 // If successful, send the information to the main form.
-                if (hardlink != null)
+                if (rule != null)
                 {
                     // The base selection call raises SelectionChanged, which is muted so listeners
                     // get exactly one event from the call below.
@@ -257,7 +257,7 @@ namespace DriveSnap.Providers
 
                     suppressSelectionEvents = false;
 
-                    RaiseRuleSelected(hardlink);
+                    RaiseRuleSelected(rule);
                 }
             }
         }
@@ -271,43 +271,43 @@ namespace DriveSnap.Providers
             if (rowIndex >= 0)
             {
                 // Attempt to get the tag object as a rule
-                ScheduleRule hardlink = Rows[rowIndex].Tag as ScheduleRule;
-                if (hardlink != null)
+                ScheduleRule rule = Rows[rowIndex].Tag as ScheduleRule;
+                if (rule != null)
                 {
                     // Every cell write below raises CellValueChanged, and without this flag each
                     // one would be written back to the rule and announced.
                     suppressValueEvents = true;
 
                     // Add grid items
-                    SetCellValue(rowIndex, FirstFlagColumn, hardlink.enabled);
-                    SetCellValue(rowIndex, SecondFlagColumn, hardlink.wakeToRun);
-                    SetCellValue(rowIndex, ValueColumn, hardlink.startTime.ToString(UiText.gzb()));
+                    SetCellValue(rowIndex, FirstFlagColumn, rule.enabled);
+                    SetCellValue(rowIndex, SecondFlagColumn, rule.wakeToRun);
+                    SetCellValue(rowIndex, ValueColumn, rule.startTime.ToString(UiText.gzb()));
 
                     // Describe the repeat settings in the tooltip
                     Rows[rowIndex].Cells[ValueColumn].ToolTipText =
-                        ((hardlink.repeatEnabled)
-                        ? UiText.hoj() + hardlink.repeatEveryInterval.ToString(UiText.gzb()) + UiText.hok() + hardlink.repeatUntil.ToString(UiText.gzb()) + UiText.ezp()
+                        ((rule.repeatEnabled)
+                        ? UiText.hoj() + rule.repeatEveryInterval.ToString(UiText.gzb()) + UiText.hok() + rule.repeatUntil.ToString(UiText.gzb()) + UiText.ezp()
                         : string.Empty);
 
                     // Description, with a suffix when repeating
-                    string fullpath = hardlink.frequency.GetPrefix();
+                    string description = rule.frequency.GetPrefix();
                     // The suffix marks repeating rules in the description; the repeat details
                     // appear only in the value column tooltip.
-                    if (hardlink.repeatEnabled)
-                        fullpath += UiText.hol();
-                    SetCellValue(rowIndex, DescriptionColumn, fullpath);
+                    if (rule.repeatEnabled)
+                        description += UiText.hol();
+                    SetCellValue(rowIndex, DescriptionColumn, description);
 
-                    SetCellValue(rowIndex, DetailColumn, hardlink.frequency.Describe());
+                    SetCellValue(rowIndex, DetailColumn, rule.frequency.Describe());
 
                     suppressValueEvents = false;
                 }
             }
         }
 
-        internal void UpdateItem(ScheduleRule hardlink)
+        internal void UpdateItem(ScheduleRule rule)
         {
             // Attempt to find the grid row that has this rule
-            DataGridViewRow row = FindRowFor(hardlink);
+            DataGridViewRow row = FindRowFor(rule);
 
             // If we find it, update it.
             if (row != null)
@@ -320,14 +320,14 @@ namespace DriveSnap.Providers
         /// An empty list still raises RuleSelected with a null rule, so listeners clear
         /// whatever they showed for the previous list.
         /// </summary>
-        internal void SetItems(List<ScheduleRule> hardlinks)
+        internal void SetItems(List<ScheduleRule> rules)
         {
             // AddItem is called with false so only the single SelectRow(0) below raises an event,
             // not one per row.
             Rows.Clear();
-            foreach (ScheduleRule hardlink in hardlinks)
+            foreach (ScheduleRule rule in rules)
             {
-                AddItem(hardlink, false);
+                AddItem(rule, false);
             }
             RedrawGrid();
 
@@ -373,14 +373,14 @@ namespace DriveSnap.Providers
         /// <summary>
         /// Returns the first row whose Tag is this same object, or null when there is none.
         /// </summary>
-        internal DataGridViewRow FindRowFor(ScheduleRule hardlink)
+        internal DataGridViewRow FindRowFor(ScheduleRule rule)
         {
             // Find the grid row associated with this object
             DataGridViewRow result = null;
             foreach (DataGridViewRow row in Rows)
             {
                 if (// This test compare indexes, not data, but that's what we want
-                    row.Tag == hardlink)
+                    row.Tag == rule)
                 {
                     result = row;
                     break;
@@ -402,31 +402,31 @@ namespace DriveSnap.Providers
                     // one, and a rule that changed in both fields raises two events.
                     if (CurrentRow != null)
                     {
-                        ScheduleRule hardlink = CurrentRow.Tag as ScheduleRule;
-                        if (hardlink != null)
+                        ScheduleRule rule = CurrentRow.Tag as ScheduleRule;
+                        if (rule != null)
                         {
-                            bool changed;
+                            bool isChecked;
 
                             // Get new value
-                            changed = base.IsCellChecked(CurrentRow, FirstFlagColumn);
+                            isChecked = base.IsCellChecked(CurrentRow, FirstFlagColumn);
                             // If new value is different from old value
-                            if (changed != hardlink.enabled)
+                            if (isChecked != rule.enabled)
                             {
                                 // Update underlying object
-                                hardlink.enabled = changed;
+                                rule.enabled = isChecked;
                                 // The rule object is edited in place, so everything else holding
                                 // the same rule sees the new value.
-                                RaiseRuleSelected(hardlink);
+                                RaiseRuleSelected(rule);
                             }
 
                             // Get new value
-                            changed = base.IsCellChecked(CurrentRow, SecondFlagColumn);
+                            isChecked = base.IsCellChecked(CurrentRow, SecondFlagColumn);
                             // If new value is different from old value
-                            if (changed != hardlink.wakeToRun)
+                            if (isChecked != rule.wakeToRun)
                             {
                                 // Update underlying object
-                                hardlink.wakeToRun = changed;
-                                RaiseRuleSelected(hardlink);
+                                rule.wakeToRun = isChecked;
+                                RaiseRuleSelected(rule);
                             }
                         }
                     }
