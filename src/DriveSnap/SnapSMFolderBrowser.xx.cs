@@ -16,7 +16,7 @@ namespace DriveSnap
     {
         private FileSearch fileSearch;
 
-        private Dictionary<FileSystemNode, int> rw_dictionary = new Dictionary<FileSystemNode, int>();
+        private Dictionary<FileSystemNode, int> rowIndexes = new Dictionary<FileSystemNode, int>();
 
         /// <summary>
         /// Every index is 0 until ConfigureColumns fills it in through ref, so the columns must be
@@ -53,14 +53,14 @@ namespace DriveSnap
             }
         }
 
-        internal void SelectFile(FileSystemNode e)
+        internal void SelectFile(FileSystemNode file)
         {
             lock (fileSearch)
             {
                 // Files not present in the current results are ignored.
-                if (e != null && rw_dictionary.ContainsKey(e))
+                if (file != null && rowIndexes.ContainsKey(file))
                 {
-                    SelectRow(rw_dictionary[e], -1);
+                    SelectRow(rowIndexes[file], -1);
                 }
             }
         }
@@ -199,33 +199,33 @@ namespace DriveSnap
             }
         }
 
-        internal override void ExportRows(StreamWriter sw, int[] colsToExport = null)
+        internal override void ExportRows(StreamWriter writer, int[] excludedColumns = null)
         {
             // The list names the columns left out of the export; the icon column, which has no
             // text, is always among them.
-            if (colsToExport == null)
+            if (excludedColumns == null)
             {
-                colsToExport = new int[] { COL_FILE_TYPE };
+                excludedColumns = new int[] { COL_FILE_TYPE };
             }
-            if (!colsToExport.Contains(COL_FILE_TYPE))
+            if (!excludedColumns.Contains(COL_FILE_TYPE))
             {
-                colsToExport = colsToExport.Concat(new int[] { COL_FILE_TYPE }).ToArray();
+                excludedColumns = excludedColumns.Concat(new int[] { COL_FILE_TYPE }).ToArray();
             }
             // Headers are written before the lock is taken; only the row loop reads Matches.
-            ExportColumnHeaders(sw, colsToExport);
+            ExportColumnHeaders(writer, excludedColumns);
 
             lock (fileSearch)
             {
                 foreach (FileSystemNode fileLine in Matches)
                 {
                     StringBuilder line = new StringBuilder(1024);
-                    AppendColumnValue(line, COL_FILE_RELATIVE_PATH, fileLine.Name, colsToExport, true);
-                    AppendColumnValue(line, COL_FILE_SIZE, FileUtil.FormatSize((double)fileLine.Length, 1), colsToExport, true);
-                    AppendColumnValue(line, COL_FILE_LAST_WRITE_TIME, DateFormatter.Format(fileLine.LastWriteTime), colsToExport, true);
-                    AppendColumnValue(line, COL_FILE_CREATION_TIME, DateFormatter.Format(fileLine.CreationTime), colsToExport, true);
-                    AppendColumnValue(line, COL_FILE_LAST_ACCESS_TIME, DateFormatter.Format(fileLine.LastAccessTime), colsToExport, true);
-                    AppendColumnValue(line, COL_FILE_FULL_PATH, fileLine.GetFolderFullPath(), colsToExport, false);
-                    sw.WriteLine(line.ToString());
+                    AppendColumnValue(line, COL_FILE_RELATIVE_PATH, fileLine.Name, excludedColumns, true);
+                    AppendColumnValue(line, COL_FILE_SIZE, FileUtil.FormatSize((double)fileLine.Length, 1), excludedColumns, true);
+                    AppendColumnValue(line, COL_FILE_LAST_WRITE_TIME, DateFormatter.Format(fileLine.LastWriteTime), excludedColumns, true);
+                    AppendColumnValue(line, COL_FILE_CREATION_TIME, DateFormatter.Format(fileLine.CreationTime), excludedColumns, true);
+                    AppendColumnValue(line, COL_FILE_LAST_ACCESS_TIME, DateFormatter.Format(fileLine.LastAccessTime), excludedColumns, true);
+                    AppendColumnValue(line, COL_FILE_FULL_PATH, fileLine.GetFolderFullPath(), excludedColumns, false);
+                    writer.WriteLine(line.ToString());
                 }
             }
         }
@@ -239,16 +239,16 @@ namespace DriveSnap
                 FileSystemNode fileLine = Matches[e.RowIndex];
                 if (e.ColumnIndex == COL_FILE_FULL_PATH)
                 {
-                    string forms = fileSearch.SearchDrive.SnapGroup.BasePath;
+                    string tooltipPath = fileSearch.SearchDrive.SnapGroup.BasePath;
                     // For example, base path "Archive" and folder "Docs" become the tooltip
                     // "\Archive\Docs". With an empty base path the result is "\Docs", and with
                     // both empty it is empty.
-                    if (!string.IsNullOrEmpty(forms)) forms = Path.DirectorySeparatorChar + forms;
+                    if (!string.IsNullOrEmpty(tooltipPath)) tooltipPath = Path.DirectorySeparatorChar + tooltipPath;
 
                     string folderPath = fileLine.Parent.GetFolderPath();
-                    if (!string.IsNullOrEmpty(folderPath)) forms += Path.DirectorySeparatorChar;
+                    if (!string.IsNullOrEmpty(folderPath)) tooltipPath += Path.DirectorySeparatorChar;
 
-                    e.ToolTipText = forms + folderPath;
+                    e.ToolTipText = tooltipPath + folderPath;
                 }
                 else if (e.ColumnIndex == COL_FILE_TYPE)
                 {
@@ -287,14 +287,14 @@ namespace DriveSnap
                 // The wait cursor stays on for the sort and refresh and ends only after the
                 // selection is restored.
                 BusyScope busyScope = WaitCursor(true);
-                FileSystemNode CurrentFileInfo = null;
-                int CurrentColumnIndex = -1;
+                FileSystemNode currentFile = null;
+                int currentColumnIndex = -1;
                 // The current file and column are captured before sorting, so the same file and
                 // column can be re-selected after the rows move.
                 if (CurrentRow != null && CurrentRow.Index >= 0 && CurrentRow.Index < Matches.Count)
                 {
-                    CurrentFileInfo = Matches[CurrentRow.Index];
-                    CurrentColumnIndex = CurrentCell.ColumnIndex;
+                    currentFile = Matches[CurrentRow.Index];
+                    currentColumnIndex = CurrentCell.ColumnIndex;
                 }
                 if (e.ColumnIndex == COL_FILE_FULL_PATH)
                 {
@@ -344,25 +344,25 @@ namespace DriveSnap
                         // equal keys also end up in reversed order.
                         Matches.Reverse();
                     }
-                    // RefreshRows rebuilds rw_dictionary from the new order, so the lookup below
+                    // RefreshRows rebuilds rowIndexes from the new order, so the lookup below
                     // returns the file's new row index after sorting.
                     RefreshRows(false, false);
-                    if (CurrentFileInfo != null && rw_dictionary.ContainsKey(CurrentFileInfo))
+                    if (currentFile != null && rowIndexes.ContainsKey(currentFile))
                     {
-                        int newCurrentRowIndex = rw_dictionary[CurrentFileInfo];
+                        int newCurrentRowIndex = rowIndexes[currentFile];
                         // The previous column is restored here so the selection does not jump back
                         // to the name column.
-                        SelectRow(newCurrentRowIndex, CurrentColumnIndex);
+                        SelectRow(newCurrentRowIndex, currentColumnIndex);
                     }
                 }
                 busyScope?.End();
             }
         }
-        private void ThenSortList<T0>(Func<FileSystemNode, T0> s1)
+        private void ThenSortList<TKey>(Func<FileSystemNode, TKey> keySelector)
         {
             // The sort replaces the list instead of sorting it in place, so Matches must keep
             // reading fileSearch.matches rather than a cached copy.
-            fileSearch.matches = fileSearch.matches.OrderBy(s1).ToList();
+            fileSearch.matches = fileSearch.matches.OrderBy(keySelector).ToList();
         }
 
         internal void ShowExtraDates(bool show)
@@ -396,13 +396,13 @@ namespace DriveSnap
             {
                 SetFilterText(string.Empty);
                 Rows.Clear();
-                rw_dictionary.Clear();
+                rowIndexes.Clear();
                 // Each node maps to its row index, and Dictionary.Add throws if the same node
                 // appears twice in Matches.
                 AddRows(Matches.Count);
                 for (int i = 0; i < Matches.Count; i++)
                 {
-                    rw_dictionary.Add(Matches[i], i);
+                    rowIndexes.Add(Matches[i], i);
                 }
                 if (fitColumns)
                 {
@@ -437,11 +437,11 @@ namespace DriveSnap
             base.OnCurrentCellChanged(e);
         }
 
-        internal void SetVisibleColumns(FileColumns fstarg)
+        internal void SetVisibleColumns(FileColumns columns)
         {
             // Only the width refit applies the new choice, so visibility changes take effect
             // through AutoFitColumnWidths.
-            isShownFileColumns = fstarg;
+            isShownFileColumns = columns;
             AutoFitColumnWidths();
         }
         private int SetColumnVisibility(int columnIndex, int minimumWidth, FileColumns columnCategory)
