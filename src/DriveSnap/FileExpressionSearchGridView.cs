@@ -555,41 +555,41 @@ namespace DriveSnap
 			}
 		}
 
-		internal override void ExportRows(StreamWriter writer, int[] columns = null)
+		internal override void ExportRows(StreamWriter writer, int[] excludedColumns = null)
 		{
-			if (columns == null)
+			if (excludedColumns == null)
 			{
 				// The icon column is always added to the excluded set. The parameter appears to
 				// list columns to leave out, since every other column is written.
-				columns = new int[1]
+				excludedColumns = new int[1]
 				{
 					iconColumn
 				};
 			}
-			if (!columns.Contains(iconColumn))
+			if (!excludedColumns.Contains(iconColumn))
 			{
-				columns = columns.Concat(new int[1]
+				excludedColumns = excludedColumns.Concat(new int[1]
 				{
 					iconColumn
 				}).ToArray();
 			}
-			ExportColumnHeaders(writer, columns);
+			ExportColumnHeaders(writer, excludedColumns);
 			lock (entries)
 			{
 				foreach (FileListItem item in entries.Items)
 				{
 					StringBuilder stringBuilder = new StringBuilder(1024);
-					AppendColumnValue(stringBuilder, snapshotPathColumn, item.GetSnapshotPath(), columns, true);
-					AppendColumnValue(stringBuilder, snapshotRootColumn, item.GetSnapshotRoot(), columns, true);
-					AppendColumnValue(stringBuilder, snapshotDateColumn, item.Snapshot.TimestampText(), columns, true);
-					AppendColumnValue(stringBuilder, directoryColumn, item.Directory, columns, true);
-					AppendColumnValue(stringBuilder, fileNameColumn, item.FileName, columns, true);
-					AppendColumnValue(stringBuilder, lengthColumn, FileUtil.FormatByteSize((double)item.Length, 1), columns, true);
-					AppendColumnValue(stringBuilder, lastWriteTimeColumn, DateFormatter.ToFriendlyString(item.LastWriteTime), columns, true);
-					AppendColumnValue(stringBuilder, creationTimeColumn, DateFormatter.ToFriendlyString(item.CreationTime), columns, true);
-					AppendColumnValue(stringBuilder, lastAccessTimeColumn, DateFormatter.ToFriendlyString(item.LastAccessTime), columns, true);
+					AppendColumnValue(stringBuilder, snapshotPathColumn, item.GetSnapshotPath(), excludedColumns, true);
+					AppendColumnValue(stringBuilder, snapshotRootColumn, item.GetSnapshotRoot(), excludedColumns, true);
+					AppendColumnValue(stringBuilder, snapshotDateColumn, item.Snapshot.TimestampText(), excludedColumns, true);
+					AppendColumnValue(stringBuilder, directoryColumn, item.Directory, excludedColumns, true);
+					AppendColumnValue(stringBuilder, fileNameColumn, item.FileName, excludedColumns, true);
+					AppendColumnValue(stringBuilder, lengthColumn, FileUtil.FormatByteSize((double)item.Length, 1), excludedColumns, true);
+					AppendColumnValue(stringBuilder, lastWriteTimeColumn, DateFormatter.ToFriendlyString(item.LastWriteTime), excludedColumns, true);
+					AppendColumnValue(stringBuilder, creationTimeColumn, DateFormatter.ToFriendlyString(item.CreationTime), excludedColumns, true);
+					AppendColumnValue(stringBuilder, lastAccessTimeColumn, DateFormatter.ToFriendlyString(item.LastAccessTime), excludedColumns, true);
 					// The last column passes false, apparently so no separator follows it.
-					AppendColumnValue(stringBuilder, attributesColumn, FileUtil.AttributeString(item.Attributes), columns, false);
+					AppendColumnValue(stringBuilder, attributesColumn, FileUtil.AttributeString(item.Attributes), excludedColumns, false);
 					writer.WriteLine(stringBuilder.ToString());
 				}
 			}

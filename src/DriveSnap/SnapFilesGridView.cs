@@ -97,31 +97,31 @@ namespace DriveSnap
         /// Writes the header, then one line per file. The list names the columns left out; the
         /// icon column is always among them.
         /// </summary>
-        internal override void ExportRows( StreamWriter writer, int[] columns = null )
+        internal override void ExportRows( StreamWriter writer, int[] excludedColumns = null )
         {
-            if ( columns == null )
+            if ( excludedColumns == null )
             {
-                columns = new int[] { cidx_IsDirFlag };
+                excludedColumns = new int[] { cidx_IsDirFlag };
             }
-            if ( !columns.Contains( cidx_IsDirFlag ) )
+            if ( !excludedColumns.Contains( cidx_IsDirFlag ) )
             {
-                columns = columns.Concat( new int[] { cidx_IsDirFlag } ).ToArray();
+                excludedColumns = excludedColumns.Concat( new int[] { cidx_IsDirFlag } ).ToArray();
             }
 
-            ExportColumnHeaders( writer, columns );
+            ExportColumnHeaders( writer, excludedColumns );
 
             foreach ( FileSystemNode fi in files )
             {
                 StringBuilder line = new StringBuilder( 1024 );
-                AppendColumnValue( line, cidx_Name, fi.Name, columns, true );
+                AppendColumnValue( line, cidx_Name, fi.Name, excludedColumns, true );
                 string size = FileUtil.SizeString( fi.Length, 1 );
-                AppendColumnValue( line, cidx_SizeInBytes, size, columns, true );
-                AppendColumnValue( line, cidx_DateModified, DateFormatter.FriendlyString( fi.LastWriteTime ), columns, true );
-                AppendColumnValue( line, cidx_DateCreated, DateFormatter.FriendlyString( fi.CreationTime ), columns, true );
-                AppendColumnValue( line, cidx_DateAccessed, DateFormatter.FriendlyString( fi.LastAccessTime ), columns, true );
+                AppendColumnValue( line, cidx_SizeInBytes, size, excludedColumns, true );
+                AppendColumnValue( line, cidx_DateModified, DateFormatter.FriendlyString( fi.LastWriteTime ), excludedColumns, true );
+                AppendColumnValue( line, cidx_DateCreated, DateFormatter.FriendlyString( fi.CreationTime ), excludedColumns, true );
+                AppendColumnValue( line, cidx_DateAccessed, DateFormatter.FriendlyString( fi.LastAccessTime ), excludedColumns, true );
                 // The last value passes false, which sets it apart from the other values. This is
                 // presumably the trailing separator.
-                AppendColumnValue( line, cidx_Attributes, FileUtil.AttributeString( fi.Attributes ), columns, false );
+                AppendColumnValue( line, cidx_Attributes, FileUtil.AttributeString( fi.Attributes ), excludedColumns, false );
                 writer.WriteLine( line.ToString() );
             }
         }
@@ -307,9 +307,9 @@ namespace DriveSnap
 
         internal string GetSelectedName()
         {
-            FileSystemNode e = GetSelectedFile();
-            if ( e != null )
-                return e.Name;
+            FileSystemNode file = GetSelectedFile();
+            if ( file != null )
+                return file.Name;
             return string.Empty;
         }
 
@@ -329,9 +329,9 @@ namespace DriveSnap
 
         internal string GetSelectedPath()
         {
-            FileSystemNode e = GetSelectedFile();
-            if ( e != null )
-                return e.RelativePath();
+            FileSystemNode file = GetSelectedFile();
+            if ( file != null )
+                return file.RelativePath();
             return string.Empty;
         }
 
@@ -349,12 +349,12 @@ namespace DriveSnap
 
         internal FileSystemNode GetSelectedFile()
         {
-            FileSystemNode e = null;
+            FileSystemNode file = null;
             if ( CurrentRow != null && CurrentRow.Index >= 0 && CurrentRow.Index < files.Count )
             {
-                e = files[CurrentRow.Index];
+                file = files[CurrentRow.Index];
             }
-            return e;
+            return file;
         }
 
         internal void SelectFile( FileSystemNode file )
