@@ -179,8 +179,7 @@ namespace DriveSnap
                 }
                 if (e.ColumnIndex == dateColumn)
                 {
-                    object obj = e.Value;
-                    if (obj is DateTime)
+                    if (e.Value is DateTime)
                     {
                         DateTime dateTime = (DateTime)e.Value;
                         e.Value = DateFormatter.ToFriendlyString(dateTime);
@@ -312,13 +311,11 @@ namespace DriveSnap
             {
                 while (enumerator.MoveNext())
                 {
-                    List<SnapItem> included = includedItems;
-                    List<SnapItem> all = items;
                     string current = enumerator.Current;
-                    SnapItem found = all.Find((SnapItem item) => item.GetDisplayKey() == current);
-                    if (found != null && !included.Contains(found))
+                    SnapItem found = items.Find((SnapItem item) => item.GetDisplayKey() == current);
+                    if (found != null && !includedItems.Contains(found))
                     {
-                        included.Add(found);
+                        includedItems.Add(found);
                     }
                 }
             }
@@ -577,7 +574,7 @@ namespace DriveSnap
             {
                 foreach (SnapItem other in new List<SnapItem>(includedItems))
                 {
-                    if ((object)other.GetSnapGroup() != (object)item.GetSnapGroup())
+                    if (other.GetSnapGroup() != item.GetSnapGroup())
                     {
                         continue;
                     }

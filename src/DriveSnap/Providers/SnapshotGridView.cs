@@ -90,7 +90,7 @@ namespace DriveSnap.Providers
             FirstFlagColumn = AddColumn(UiText.gpl(), 60, UiText.hoc(), true);
 
             SecondFlagColumn = AddColumn(UiText.ggl(), 60, UiText.hod(), true);
-            ValueColumn = AddColumn(UiText.grh(), 60, UiText.hoe(), DataGridViewContentAlignment.MiddleCenter); ;
+            ValueColumn = AddColumn(UiText.grh(), 60, UiText.hoe(), DataGridViewContentAlignment.MiddleCenter);
             DescriptionColumn = AddColumn(UiText.hof(), 200, UiText.hog(), DataGridViewContentAlignment.MiddleLeft);
             DetailColumn = AddColumn(UiText.hoh(), 200, UiText.hoi());
 
