@@ -91,7 +91,7 @@ namespace DriveSnap
                 UiText.hek());
 
             GridColumnExtensions.AddFirstNarrowColumn(this, ref columnIndexNumFiles);
-            GridColumnExtensions.AddSecondNarrowColumn(this, ref columnIndexNumHashed);
+            GridColumnExtensions.AddSecondNarrowColumn(this, ref columnIndexNumFolders);
             GridColumnExtensions.AddThirdNarrowColumn(this, ref columnIndexTotalSize);
 
             // The name column takes up the width left over by the other columns, which is why the
@@ -214,7 +214,7 @@ namespace DriveSnap
                 e.Value = indentString + id.GetName();
             else if (e.ColumnIndex == columnIndexNumFiles)
                 e.Value = id.GetFileCount();
-            else if (e.ColumnIndex == columnIndexNumHashed)
+            else if (e.ColumnIndex == columnIndexNumFolders)
                 e.Value = id.GetFolderCount();
             else if (e.ColumnIndex == columnIndexTotalSize)
                 e.Value = id.GetSize();
@@ -237,7 +237,7 @@ namespace DriveSnap
 
                 // Convert negative values to empty string
                 if (e.ColumnIndex == columnIndexNumFiles ||
-                    e.ColumnIndex == columnIndexNumHashed)
+                    e.ColumnIndex == columnIndexNumFolders)
                 {
                     if (e.Value is int)
                     {
@@ -412,7 +412,7 @@ namespace DriveSnap
                 SortItemDataList(pi => pi.GetName(), desc);
             else if (e.ColumnIndex == columnIndexNumFiles)
                 SortItemDataList(pi => pi.GetFileCount(), desc);
-            else if (e.ColumnIndex == columnIndexNumHashed)
+            else if (e.ColumnIndex == columnIndexNumFolders)
                 SortItemDataList(pi => pi.GetFolderCount(), desc);
             else if (e.ColumnIndex == columnIndexTotalSize)
                 SortItemDataList(pi => pi.GetSize(), desc);
@@ -854,7 +854,7 @@ namespace DriveSnap
         private int columnIndexImage = -1;      // Storage type
         private int columnIndexFilename = -1;   // filename
         private int columnIndexNumFiles = -1;   // num of files
-        private int columnIndexNumHashed = -1;  // num of hashed files
+        private int columnIndexNumFolders = -1;  // num of folders
         private int columnIndexTotalSize = -1;  // total file size
         #endregion
 
