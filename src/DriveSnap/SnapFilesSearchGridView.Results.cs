@@ -22,14 +22,14 @@ namespace DriveSnap
         /// Every index is 0 until ConfigureColumns fills it in through ref, so the columns must be
         /// configured before any cell or sort handler uses them.
         /// </summary>
-        private int COL_FILE_RELATIVE_PATH = 0;
+        private int COL_FILE_NAME = 0;
         private int COL_FILE_TYPE = 0;
         private int COL_FILE_SIZE = 0;
         private int COL_FILE_LAST_WRITE_TIME = 0;
         private int COL_FILE_CREATION_TIME = 0;
         private int COL_FILE_LAST_ACCESS_TIME = 0;
         private int COL_FILE_FULL_PATH = 0;
-        private bool isVisibleCreationTime = false;
+        private bool showExtraDates = false;
         private FileColumns isShownFileColumns = FileColumns.All;
 
         /// <summary>
@@ -38,7 +38,7 @@ namespace DriveSnap
         /// </summary>
         private List<FileSystemNode> Matches => fileSearch.matches;
 
-        private int NameColumnIndex => COL_FILE_RELATIVE_PATH;
+        private int NameColumnIndex => COL_FILE_NAME;
 
         internal FileSystemNode GetCurrentFile()
         {
@@ -115,17 +115,17 @@ namespace DriveSnap
             // The add helpers write each new column's index back through ref, so columns must be
             // added before those fields are used.
             GridColumnExtensions.AddIconColumn(this, ref COL_FILE_TYPE);
-            GridColumnExtensions.AddSeventhDataColumn(this, ref COL_FILE_RELATIVE_PATH);
+            GridColumnExtensions.AddSeventhDataColumn(this, ref COL_FILE_NAME);
             // A minimum width keeps the name column readable when the path column absorbs the
             // shrinking width.
-            Columns[COL_FILE_RELATIVE_PATH].MinimumWidth = 100;
+            Columns[COL_FILE_NAME].MinimumWidth = 100;
             GridColumnExtensions.AddFirstDataColumn(this, ref COL_FILE_SIZE);
             GridColumnExtensions.AddSecondDataColumn(this, ref COL_FILE_LAST_WRITE_TIME);
             GridColumnExtensions.AddThirdDataColumn(this, ref COL_FILE_CREATION_TIME);
             GridColumnExtensions.AddFourthDataColumn(this, ref COL_FILE_LAST_ACCESS_TIME);
             GridColumnExtensions.AddSixthDataColumn(this, ref COL_FILE_FULL_PATH);
             Columns[COL_FILE_FULL_PATH].MinimumWidth = 100;
-            EnableColumnSorting(COL_FILE_RELATIVE_PATH);
+            EnableColumnSorting(COL_FILE_NAME);
             EnableColumnSorting(COL_FILE_FULL_PATH);  
             ShowSortGlyphs(true);
             AutoFitColumnWidths();
@@ -176,7 +176,7 @@ namespace DriveSnap
                 {
                     e.Value = fileLine.GetIcon();
                 }
-                else if (e.ColumnIndex == COL_FILE_RELATIVE_PATH)
+                else if (e.ColumnIndex == COL_FILE_NAME)
                 {
                     e.Value = fileLine.Name;
                 }
@@ -219,7 +219,7 @@ namespace DriveSnap
                 foreach (FileSystemNode fileLine in Matches)
                 {
                     StringBuilder line = new StringBuilder(1024);
-                    AppendColumnValue(line, COL_FILE_RELATIVE_PATH, fileLine.Name, excludedColumns, true);
+                    AppendColumnValue(line, COL_FILE_NAME, fileLine.Name, excludedColumns, true);
                     AppendColumnValue(line, COL_FILE_SIZE, FileUtil.FormatSize((double)fileLine.Length, 1), excludedColumns, true);
                     AppendColumnValue(line, COL_FILE_LAST_WRITE_TIME, DateFormatter.Format(fileLine.LastWriteTime), excludedColumns, true);
                     AppendColumnValue(line, COL_FILE_CREATION_TIME, DateFormatter.Format(fileLine.CreationTime), excludedColumns, true);
@@ -307,7 +307,7 @@ namespace DriveSnap
                 {
                     ThenSortList(f => f.GetExtension());
                 }
-                else if (e.ColumnIndex == COL_FILE_RELATIVE_PATH)
+                else if (e.ColumnIndex == COL_FILE_NAME)
                 {
                     // Name is the primary key here, so files with the same name are grouped and
                     // ordered by their folder.
@@ -367,11 +367,11 @@ namespace DriveSnap
 
         internal void ShowExtraDates(bool show)
         {
-            isVisibleCreationTime = show;
+            showExtraDates = show;
             // The extra-date toggle and the column choice must both allow a column before it
             // shows.
-            Columns[COL_FILE_CREATION_TIME].Visible = isVisibleCreationTime && isShownFileColumns.HasFlag(FileColumns.FileCreationTime);
-            Columns[COL_FILE_LAST_ACCESS_TIME].Visible = isVisibleCreationTime && isShownFileColumns.HasFlag(FileColumns.FileLastAccessTime);
+            Columns[COL_FILE_CREATION_TIME].Visible = showExtraDates && isShownFileColumns.HasFlag(FileColumns.FileCreationTime);
+            Columns[COL_FILE_LAST_ACCESS_TIME].Visible = showExtraDates && isShownFileColumns.HasFlag(FileColumns.FileLastAccessTime);
             AutoFitColumnWidths();
         }
 
@@ -482,14 +482,14 @@ namespace DriveSnap
                     }
 
                     minTotalWidth += Columns[COL_FILE_TYPE].Width;
-                    minTotalWidth += Columns[COL_FILE_RELATIVE_PATH].Width;
+                    minTotalWidth += Columns[COL_FILE_NAME].Width;
 
                     minTotalWidth += SetColumnVisibility(COL_FILE_SIZE, sampleDecimal, FileColumns.FileSize);
                     minTotalWidth += SetColumnVisibility(COL_FILE_LAST_WRITE_TIME, sampleDate, FileColumns.FileLastWriteTime);
 
                     // While the extra dates are off, these two columns keep the visibility set by
                     // ShowExtraDates and add nothing to the fixed width.
-                    if (isVisibleCreationTime)
+                    if (showExtraDates)
                     {
                         minTotalWidth += SetColumnVisibility(COL_FILE_CREATION_TIME, sampleDate, FileColumns.FileCreationTime);
                         minTotalWidth += SetColumnVisibility(COL_FILE_LAST_ACCESS_TIME, sampleDate, FileColumns.FileLastAccessTime);
