@@ -11,7 +11,7 @@ namespace DriveSnap
     internal class SessionState
     {
         /// <summary>
-        /// Window bounds and state; ejb(view) applies them, ejb(view, visible) records them.
+        /// Window bounds and state; ApplyTo(view) applies them, RecordFrom(view, visible) records them.
         /// </summary>
         internal class WindowGeometry
         {

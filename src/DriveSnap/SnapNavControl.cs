@@ -512,8 +512,6 @@ namespace DriveSnap {
 		#region Add Session to Cache
 
 		internal void AddAddToCacheHandler(EventHandler<EventArgs> handler) {
-			// These overloads share one name across all four events. The handler's argument type
-			// decides which event it is attached to.
 			dcAddToCache += handler;
 		}
 
