@@ -431,19 +431,19 @@ namespace DriveSnap
         {
             int firstOnlyCount;
             int secondOnlyCount;
-            int impedingMatchCount;
-            int impedingMatchCount2;
+            int firstMovedCount;
+            int secondMovedCount;
             int differentCount;
             int identicalCount;
-            this.diffGridView.CountByState(out firstOnlyCount, out secondOnlyCount, out impedingMatchCount, out impedingMatchCount2, out differentCount, out identicalCount);
+            this.diffGridView.CountByState(out firstOnlyCount, out secondOnlyCount, out firstMovedCount, out secondMovedCount, out differentCount, out identicalCount);
             string text = string.Empty;
             SnapFileDiffFilter filter = this.GetDiffFilter();
             if ((filter & SnapFileDiffFilter.FirstOnly) != SnapFileDiffFilter.None)
             {
-                text += string.Format(a.UiText.ick(), firstOnlyCount + impedingMatchCount);
-                if (impedingMatchCount > 0)
+                text += string.Format(a.UiText.ick(), firstOnlyCount + firstMovedCount);
+                if (firstMovedCount > 0)
                 {
-                    text += string.Format(a.UiText.icl(), impedingMatchCount);
+                    text += string.Format(a.UiText.icl(), firstMovedCount);
                 }
             }
             if ((filter & SnapFileDiffFilter.SecondOnly) != SnapFileDiffFilter.None)
@@ -452,10 +452,10 @@ namespace DriveSnap
                 {
                     text += a.UiText.eqf();
                 }
-                text += string.Format(a.UiText.icm(), secondOnlyCount + impedingMatchCount2);
-                if (impedingMatchCount2 > 0)
+                text += string.Format(a.UiText.icm(), secondOnlyCount + secondMovedCount);
+                if (secondMovedCount > 0)
                 {
-                    text += string.Format(a.UiText.icl(), impedingMatchCount2);
+                    text += string.Format(a.UiText.icl(), secondMovedCount);
                 }
             }
             if ((filter & SnapFileDiffFilter.Different) != SnapFileDiffFilter.None)
@@ -492,10 +492,10 @@ namespace DriveSnap
 
         private void UpdateAllCheckBoxState()
         {
-            bool flag = this.filterCheckBoxes.All((CheckBox checkBox) => checkBox.Checked);
-            bool flag2 = this.filterCheckBoxes.All((CheckBox checkBox) => !checkBox.Checked);
+            bool allChecked = this.filterCheckBoxes.All((CheckBox checkBox) => checkBox.Checked);
+            bool noneChecked = this.filterCheckBoxes.All((CheckBox checkBox) => !checkBox.Checked);
             this.updatingAllCheckBox = true;
-            this.allCheckBox.CheckState = ((!flag) ? ((!flag2) ? CheckState.Indeterminate : CheckState.Unchecked) : CheckState.Checked);
+            this.allCheckBox.CheckState = ((!allChecked) ? ((!noneChecked) ? CheckState.Indeterminate : CheckState.Unchecked) : CheckState.Checked);
             this.updatingAllCheckBox = false;
         }
 
