@@ -49,12 +49,12 @@ namespace DriveSnap
 
         internal List<string> GetItemKeys()
         {
-            List<string> strs = new List<string>();
+            List<string> keys = new List<string>();
             foreach (SnapItem item in GetItems())
             {
-                strs.Add(item.GetDisplayKey());
+                keys.Add(item.GetDisplayKey());
             }
-            return strs;
+            return keys;
         }
 
         internal void SetItemKeys(List<string> value)
@@ -95,22 +95,22 @@ namespace DriveSnap
 
         private void UpdateSummary()
         {
-            int num = grid.GetIncludedTotal();
+            int includedCount = grid.GetIncludedTotal();
             // The box shows Checked only when every distinct volume has an included item. Since
             // only one snapshot per volume can be included, this means one per volume. Zero
             // included shows Unchecked, and anything else shows Indeterminate.
-            bool flag = (num <= 0 ? false : num == grid.GetVolumeCount());
-            bool flag1 = num == 0;
+            bool allIncluded = (includedCount <= 0 ? false : includedCount == grid.GetVolumeCount());
+            bool noneIncluded = includedCount == 0;
             updatingCheckState = true;
-            includeAllCheckBox.CheckState = (flag ? CheckState.Checked : (!flag1 ? CheckState.Indeterminate : CheckState.Unchecked));
+            includeAllCheckBox.CheckState = (allIncluded ? CheckState.Checked : (!noneIncluded ? CheckState.Indeterminate : CheckState.Unchecked));
             updatingCheckState = false;
-            if (num <= 0)
+            if (includedCount <= 0)
             {
                 summaryLabel.Text = string.Empty;
                 summaryLabel.Visible = false;
                 return;
             }
-            summaryLabel.Text = string.Concat(TextFormatter.FormatCount(UiText.flb(), num), UiText.flc());
+            summaryLabel.Text = string.Concat(TextFormatter.FormatCount(UiText.flb(), includedCount), UiText.flc());
             summaryLabel.Visible = true;
         }
 
@@ -167,8 +167,8 @@ namespace DriveSnap
 
         private void InitializeComponent()
         {
-            DataGridViewCellStyle dataGridViewCellStyle = new DataGridViewCellStyle();
-            DataGridViewCellStyle dataGridViewCellStyle1 = new DataGridViewCellStyle();
+            DataGridViewCellStyle headerCellStyle = new DataGridViewCellStyle();
+            DataGridViewCellStyle defaultCellStyle = new DataGridViewCellStyle();
             components = new Container();
             includeAllCheckBox = new CheckBox();
             toolTip = new ToolTip(components);
@@ -210,23 +210,23 @@ namespace DriveSnap
             grid.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
             grid.BackgroundColor = SystemColors.Control;
             grid.CellBorderStyle = DataGridViewCellBorderStyle.None;
-            dataGridViewCellStyle.Alignment = DataGridViewContentAlignment.MiddleLeft;
-            dataGridViewCellStyle.BackColor = SystemColors.Control;
-            dataGridViewCellStyle.Font = new Font(UiText.fbf(), 8.25f, FontStyle.Regular, GraphicsUnit.Point, 0);
-            dataGridViewCellStyle.ForeColor = SystemColors.WindowText;
-            dataGridViewCellStyle.SelectionBackColor = SystemColors.Highlight;
-            dataGridViewCellStyle.SelectionForeColor = SystemColors.HighlightText;
-            dataGridViewCellStyle.WrapMode = DataGridViewTriState.False;
-            grid.ColumnHeadersDefaultCellStyle = dataGridViewCellStyle;
+            headerCellStyle.Alignment = DataGridViewContentAlignment.MiddleLeft;
+            headerCellStyle.BackColor = SystemColors.Control;
+            headerCellStyle.Font = new Font(UiText.fbf(), 8.25f, FontStyle.Regular, GraphicsUnit.Point, 0);
+            headerCellStyle.ForeColor = SystemColors.WindowText;
+            headerCellStyle.SelectionBackColor = SystemColors.Highlight;
+            headerCellStyle.SelectionForeColor = SystemColors.HighlightText;
+            headerCellStyle.WrapMode = DataGridViewTriState.False;
+            grid.ColumnHeadersDefaultCellStyle = headerCellStyle;
             grid.ColumnHeadersHeightSizeMode = DataGridViewColumnHeadersHeightSizeMode.AutoSize;
-            dataGridViewCellStyle1.Alignment = DataGridViewContentAlignment.MiddleLeft;
-            dataGridViewCellStyle1.BackColor = SystemColors.Control;
-            dataGridViewCellStyle1.Font = new Font(UiText.fbf(), 8.25f, FontStyle.Regular, GraphicsUnit.Point, 0);
-            dataGridViewCellStyle1.ForeColor = SystemColors.ControlText;
-            dataGridViewCellStyle1.SelectionBackColor = SystemColors.Highlight;
-            dataGridViewCellStyle1.SelectionForeColor = SystemColors.HighlightText;
-            dataGridViewCellStyle1.WrapMode = DataGridViewTriState.False;
-            grid.DefaultCellStyle = dataGridViewCellStyle1;
+            defaultCellStyle.Alignment = DataGridViewContentAlignment.MiddleLeft;
+            defaultCellStyle.BackColor = SystemColors.Control;
+            defaultCellStyle.Font = new Font(UiText.fbf(), 8.25f, FontStyle.Regular, GraphicsUnit.Point, 0);
+            defaultCellStyle.ForeColor = SystemColors.ControlText;
+            defaultCellStyle.SelectionBackColor = SystemColors.Highlight;
+            defaultCellStyle.SelectionForeColor = SystemColors.HighlightText;
+            defaultCellStyle.WrapMode = DataGridViewTriState.False;
+            grid.DefaultCellStyle = defaultCellStyle;
             grid.Location = new Point(0, 26);
             grid.MultiSelect = false;
             grid.Name = UiText.flk();
