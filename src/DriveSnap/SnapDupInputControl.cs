@@ -149,11 +149,9 @@ namespace DriveSnap
 
         internal void ApplyToolTips()
         {
-            ToolTip currentToolTip = toolTip;
-            SnapDupInputGridView snapDupInputGridView = grid;
-            bool flag = CacheManager.Settings.ShowToolTips;
-            snapDupInputGridView.ShowCellToolTips = flag;
-            currentToolTip.Active = flag;
+            bool showToolTips = CacheManager.Settings.ShowToolTips;
+            grid.ShowCellToolTips = showToolTips;
+            toolTip.Active = showToolTips;
         }
 
         protected override void Dispose(bool disposing)
