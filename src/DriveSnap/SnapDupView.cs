@@ -68,7 +68,7 @@ namespace DriveSnap
     private Panel panelRow2;
     private Panel panelResultsHeader;
     private TextBox statusTextBox;
-    private Panel panel1;
+    private Panel inputPanel;
     private Splitter splitter;
     private Button btnClear;
     private Button btnSaveAsCsv;
@@ -277,9 +277,9 @@ namespace DriveSnap
     /// </summary>
     void OutputEntryCountOnCellSelectionClear()
     {
-      int dupes, size;
-      this.snapDupResultsGridView.GetNumGroupsAndDupes(out dupes, out size);
-      this.SetDefaultStatus(string.Format(UiText.DupDirCountFmt2(), dupes, size));
+      int numGroups, numDupes;
+      this.snapDupResultsGridView.GetNumGroupsAndDupes(out numGroups, out numDupes);
+      this.SetDefaultStatus(string.Format(UiText.DupDirCountFmt2(), numGroups, numDupes));
     }
 
 
@@ -760,7 +760,7 @@ namespace DriveSnap
       // step.
       if(!this.mIsResultsGridExpanded)
       {
-        this.panel1.Hide();
+        this.inputPanel.Hide();
         this.splitter.Hide();
         this.panelBottom.Hide();
         this.btnExpand.Text = UiText.BtnTextCollapseFilesList();
@@ -768,7 +768,7 @@ namespace DriveSnap
       }
       else
       {
-        this.panel1.Show();
+        this.inputPanel.Show();
         this.splitter.Show();
         this.panelBottom.Show();
         this.btnExpand.Text = UiText.BtnTextExpandFilesList();
@@ -838,7 +838,7 @@ namespace DriveSnap
       this.fileNameSearchControl = new DriveSnap.FileNameSearchControl();
       this.panelResultsHeader = new System.Windows.Forms.Panel();
       this.panelBottom = new System.Windows.Forms.Panel();
-      this.panel1 = new System.Windows.Forms.Panel();
+      this.inputPanel = new System.Windows.Forms.Panel();
       this.splitter = new System.Windows.Forms.Splitter();
       this.saveFileDialog = new System.Windows.Forms.SaveFileDialog();
       ((System.ComponentModel.ISupportInitialize)(this.snapDupResultsGridView)).BeginInit();
@@ -847,7 +847,7 @@ namespace DriveSnap
       this.panelSearch.SuspendLayout();
       this.panelResultsHeader.SuspendLayout();
       this.panelBottom.SuspendLayout();
-      this.panel1.SuspendLayout();
+      this.inputPanel.SuspendLayout();
       this.SuspendLayout();
 
       this.snapDupInputControl.Anchor = ((System.Windows.Forms.AnchorStyles)((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom)
@@ -1185,14 +1185,14 @@ namespace DriveSnap
       this.panelBottom.Size = new System.Drawing.Size(801, 31);
       this.panelBottom.TabIndex = 0;
 
-      this.panel1.Controls.Add(this.tfInfo);
-      this.panel1.Controls.Add(this.snapDupInputControl);
-      this.panel1.Controls.Add(this.btnOptions);
-      this.panel1.Dock = System.Windows.Forms.DockStyle.Top;
-      this.panel1.Location = new System.Drawing.Point(0, 0);
-      this.panel1.Name = UiText.NamePanel1();
-      this.panel1.Size = new System.Drawing.Size(801, 244);
-      this.panel1.TabIndex = 0;
+      this.inputPanel.Controls.Add(this.tfInfo);
+      this.inputPanel.Controls.Add(this.snapDupInputControl);
+      this.inputPanel.Controls.Add(this.btnOptions);
+      this.inputPanel.Dock = System.Windows.Forms.DockStyle.Top;
+      this.inputPanel.Location = new System.Drawing.Point(0, 0);
+      this.inputPanel.Name = UiText.NamePanel1();
+      this.inputPanel.Size = new System.Drawing.Size(801, 244);
+      this.inputPanel.TabIndex = 0;
 
       this.splitter.BackColor = System.Drawing.SystemColors.ControlLight;
       this.splitter.Dock = System.Windows.Forms.DockStyle.Top;
@@ -1209,7 +1209,7 @@ namespace DriveSnap
       this.ClientSize = new System.Drawing.Size(801, 565);
       this.Controls.Add(this.panelResultsHeader);
       this.Controls.Add(this.splitter);
-      this.Controls.Add(this.panel1);
+      this.Controls.Add(this.inputPanel);
       this.MinimumSize = new System.Drawing.Size(817, 550);
       this.Name = UiText.NameSnapDupView();
       this.Text = UiText.WindowNameDup();
@@ -1224,8 +1224,8 @@ namespace DriveSnap
       this.panelResultsHeader.ResumeLayout(false);
       this.panelResultsHeader.PerformLayout();
       this.panelBottom.ResumeLayout(false);
-      this.panel1.ResumeLayout(false);
-      this.panel1.PerformLayout();
+      this.inputPanel.ResumeLayout(false);
+      this.inputPanel.PerformLayout();
       this.ResumeLayout(false);
     }
     #endregion
