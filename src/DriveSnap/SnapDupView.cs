@@ -347,7 +347,7 @@ namespace DriveSnap
           bool validNodes = true;
           // The node check can be slow on large trees, so it runs under a busy scope. The break
           // still falls through to busy.End below.
-          BusyScope busy = new BusyScope((Form)this);
+          BusyScope busy = new BusyScope(this);
           foreach(SnapItem item in items)
           {
             // An input whose note no longer resolves to a node in its snapshot tree cancels the
@@ -473,7 +473,7 @@ namespace DriveSnap
       // either the stored history or the current results, depending on the new checked state.
       if (!this.mSuppressHistoryLoad)
       {
-        BusyScope busy = new BusyScope((Form)this);
+        BusyScope busy = new BusyScope(this);
         this.snapDupResultsGridView.LoadResults(this.chkShowHistory.Checked);
         busy.End();
       }
@@ -528,7 +528,7 @@ namespace DriveSnap
     /// <param name="text">Message text.</param>
     void ShowErrorMessage(string text)
     {
-      Messages.DialogService.ShowMessage((Form)this, text, MessageBoxIcon.Hand, false);
+      Messages.DialogService.ShowMessage(this, text, MessageBoxIcon.Hand, false);
     }
 
 
