@@ -442,17 +442,14 @@ namespace DriveSnap
     void UpdateRequisites()
     {
       bool disableAllButton = this.snapDupResultsGridView.IsBusy();
-      Button collapseBtn = this.btnCollapseAll;
-      Button expandBtn = this.btnExpandAll;
-      CheckBox sbCheckBox = this.chkShowHistory;
       bool bEnable, bEnable2, bEnable3;
 
       // The chained assignments give Locate, Save CSV, Show History, Expand All and Collapse All
       // one value: enabled exactly when the grid is not busy.
       this.btnLocate.Enabled = bEnable3 = this.btnSaveAsCsv.Enabled = !disableAllButton;
-      sbCheckBox.Enabled = bEnable2 = bEnable3;
-      expandBtn.Enabled = bEnable = bEnable2;
-      collapseBtn.Enabled = bEnable;
+      this.chkShowHistory.Enabled = bEnable2 = bEnable3;
+      this.btnExpandAll.Enabled = bEnable = bEnable2;
+      this.btnCollapseAll.Enabled = bEnable;
 
       this.fileNameSearchControl.SetControlsEnabled(!disableAllButton);
 
