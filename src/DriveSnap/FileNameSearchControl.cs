@@ -156,10 +156,10 @@ namespace DriveSnap
 				// The text before the caret and the text after the selection are kept, so the
 				// chosen token replaces the selection. For example, with "ab|cd" and "cd"
 				// selected, inserting "$" gives "ab$" with the caret after "$".
-				string chB = txBox.Text.Substring(0, txBox.SelectionStart);
-				string chA = txBox.Text.Substring(txBox.SelectionStart + txBox.SelectedText.Length);
-				txBox.Text = chB + item + chA;
-				txBox.SelectionStart = (chB + item).Length;
+				string textBefore = txBox.Text.Substring(0, txBox.SelectionStart);
+				string textAfter = txBox.Text.Substring(txBox.SelectionStart + txBox.SelectedText.Length);
+				txBox.Text = textBefore + item + textAfter;
+				txBox.SelectionStart = (textBefore + item).Length;
 				txBox.Focus();
 			}
 		}
@@ -269,9 +269,9 @@ namespace DriveSnap
 
 		private void UpdateCriterionButton()
 		{
-			// The name is inverted: the value is true when the box holds non-blank text.
-			bool isEmpty = !string.IsNullOrEmpty(cueTextBox_Search.Text.Trim());
-			FileUtil.SetButtonEnabled(button_Refresh, isEmpty, Color.Coral);
+			// The value is true when the box holds non-blank text.
+			bool hasText = !string.IsNullOrEmpty(cueTextBox_Search.Text.Trim());
+			FileUtil.SetButtonEnabled(button_Refresh, hasText, Color.Coral);
 		}
 
 		private void StoreSearch()
