@@ -179,21 +179,15 @@ namespace DriveSnap
 			cueTextBox_Search.CueText = promptCueText;
 		}
 
-		internal void SetControlsEnabled(bool onSearchControl)
+		internal void SetControlsEnabled(bool enabled)
 		{
-			CheckBox cbCase = checkBox_CaseSensitive;
-			CheckBox cbWild = checkBox_Wildcards;
-			CheckBox cbReg = checkBox_RegEx;
-			CueTextBox cbCue = cueTextBox_Search;
-			Button btClear = button_Clear;
-			bool boolSearch = onSearchControl;
 			// All search controls end up with the same enabled state. The chained assignments only
-			// copy boolSearch along.
-			button_Refresh.Enabled = menuButton_Refine.Enabled = boolSearch;
-			btClear.Enabled = cbCue.Enabled = boolSearch;
-			cbReg.Enabled = cbCue.Enabled = boolSearch;
-			cbWild.Enabled = cbReg.Enabled;
-			cbCase.Enabled = cbWild.Enabled;
+			// copy enabled along.
+			button_Refresh.Enabled = menuButton_Refine.Enabled = enabled;
+			button_Clear.Enabled = cueTextBox_Search.Enabled = enabled;
+			checkBox_RegEx.Enabled = cueTextBox_Search.Enabled = enabled;
+			checkBox_Wildcards.Enabled = checkBox_RegEx.Enabled;
+			checkBox_CaseSensitive.Enabled = checkBox_Wildcards.Enabled;
 		}
 		#endregion
 
