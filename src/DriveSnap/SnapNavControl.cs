@@ -92,7 +92,7 @@ namespace DriveSnap {
 			showApplyFilterPanel(true);
 			regularExpressionHelpPanel_init(false);
 			btnClear_refresh();
-			SetNavigationEnabled(false);
+			SetBusy(false);
 			btnClear_init();
 		}
 
@@ -213,9 +213,9 @@ namespace DriveSnap {
 
 			// Derives the parent folder shown in the up-button tooltip. It uses the same split
 			// rule as NavigateUp, so the tooltip matches where "up" goes.
-			string[] arr = searchedPath.Split(System.IO.Path.DirectorySeparatorChar);
-			if (arr.Length > 1) {
-				var lastFolder = arr[arr.Length - 1];
+			string[] parts = searchedPath.Split(System.IO.Path.DirectorySeparatorChar);
+			if (parts.Length > 1) {
+				var lastFolder = parts[parts.Length - 1];
 				var parentFolder = searchedPath.Substring(0, searchedPath.Length - lastFolder.Length - 1);
 				toolTip.SetToolTip(btnGoUp, UiText.gvv() + parentFolder + UiText.gvw());
 			} else {
@@ -238,10 +238,9 @@ namespace DriveSnap {
 		}
 
 
-		internal void SetNavigationEnabled(bool value) {
-			// Passing true turns off search and add-to-cache, so the flag means "busy" rather than
-			// "enabled".
-			btnSearch.Enabled = btnAddToCache.Enabled = !value;
+		internal void SetBusy(bool busy) {
+			// Passing true turns off search and add-to-cache.
+			btnSearch.Enabled = btnAddToCache.Enabled = !busy;
 		}
 
 
@@ -307,17 +306,17 @@ namespace DriveSnap {
 		}
 
 
-		void showApplyFilterPanel(bool flag) {
-			applyFilterPanel.Visible = flag;
-			applyFilterPanel.Dock = flag ? DockStyle.Right : DockStyle.None;
+		void showApplyFilterPanel(bool visible) {
+			applyFilterPanel.Visible = visible;
+			applyFilterPanel.Dock = visible ? DockStyle.Right : DockStyle.None;
 		}
 
 
-		void regularExpressionHelpPanel_init(bool flag) {
-			regexHelpPanel.Visible = flag;
-			if (flag)
+		void regularExpressionHelpPanel_init(bool visible) {
+			regexHelpPanel.Visible = visible;
+			if (visible)
 				regexHelpMenu_init();
-			regexHelpPanel.Dock = flag ? DockStyle.Right : DockStyle.None;
+			regexHelpPanel.Dock = visible ? DockStyle.Right : DockStyle.None;
 		}
 
 		#endregion
