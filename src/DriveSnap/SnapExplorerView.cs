@@ -37,7 +37,7 @@ namespace DriveSnap
         /// </summary>
         private void SetViewedSnapshot( Snapshot pSnapshot )
         {
-            BusyScope logger = new BusyScope( this );
+            BusyScope busy = new BusyScope( this );
             if ( this.SelectedSnapshot != pSnapshot )
             {
                 if ( this.SelectedSnapshot != null )
@@ -64,18 +64,18 @@ namespace DriveSnap
             // before the next one fills the grid.
             System.GC.Collect();
 
-            logger.Stop();
+            busy.Stop();
         }
 
         private void UpdateStatus()
         {
             if ( SelectedSnapshot != null )
             {
-                DateTime t = SelectedSnapshot.Timestamp;
-                var ss = SelectedSnapshot.SnapGroup.Location;
+                DateTime timestamp = SelectedSnapshot.Timestamp;
+                var location = SelectedSnapshot.SnapGroup.Location;
                 // The title reads device name, then the time. Location must be non-null whenever a
                 // snapshot is selected.
-                this.Text = UiText.fDeviceName + ss.DisplayName() + UiText.fAt + DateTimeFormatter.FormatDate( t );
+                this.Text = UiText.fDeviceName + location.DisplayName() + UiText.fAt + DateTimeFormatter.FormatDate( timestamp );
             }
             else
             {
@@ -119,16 +119,16 @@ namespace DriveSnap
 
             this.selectSnapshotControl1.AddSnapshotSelected( this.f_SnapshotSelected );
 
-            BusyScope logger = null;
+            BusyScope busy = null;
             // The busy indicator is shown only for large snapshots, above 10000 files, where the
             // initial selection is slow.
             if ( SelectedSnapshot != null && SelectedSnapshot.Stats.FileCount > 10000 )
-                logger = new BusyScope( Messages.DialogService );
+                busy = new BusyScope( Messages.DialogService );
 
             this.selectSnapshotControl1.SetSelectedSnapshot( this.SelectedSnapshot );
 
-            if ( logger != null )
-                logger.Stop();
+            if ( busy != null )
+                busy.Stop();
 
             this.UpdateToolTipState();
 
@@ -197,16 +197,16 @@ namespace DriveSnap
         /// </summary>
         internal void InvokeAndCollect( MethodInvoker p_Action )
         {
-            BusyScope logger = null;
+            BusyScope busy = null;
             ScanStatistics stats = SelectedSnapshot.Stats;
             if ( stats.FileCount > 1000 || stats.FolderCount > 1000 )
             {
-                logger = new BusyScope( this );
+                busy = new BusyScope( this );
             }
 
             p_Action.Invoke();
 
-            logger?.Stop();
+            busy?.Stop();
         }
 
         internal override void RefreshView()
