@@ -32,11 +32,11 @@ namespace DriveSnap
             this.toolTip1 = new System.Windows.Forms.ToolTip(this.components);
             this.button_RebuildCatalog = new System.Windows.Forms.Button();
             this.button_Refresh = new System.Windows.Forms.Button();
-            this.panel1 = new System.Windows.Forms.Panel();
-            this.statusStrip1 = new Core.StatusLabel();
+            this.statusPanel = new System.Windows.Forms.Panel();
+            this.statusLabel = new Core.StatusLabel();
             this.snapshotControl1 = new DriveSnap.SnapshotControl();
             this.selectSnapshotControl1 = new DriveSnap.SelectSnapshotControl();
-            this.panel1.SuspendLayout();
+            this.statusPanel.SuspendLayout();
             this.SuspendLayout();
             // 
             // button_RebuildCatalog
@@ -66,25 +66,25 @@ namespace DriveSnap
             this.button_Refresh.UseVisualStyleBackColor = true;
             this.button_Refresh.Click += new System.EventHandler(this.button_Refresh_Click);
             // 
-            // panel1
+            // statusPanel
             // 
-            this.panel1.Controls.Add(this.statusStrip1);
-            this.panel1.Dock = System.Windows.Forms.DockStyle.Bottom;
-            this.panel1.Location = new System.Drawing.Point(0, 418);
-            this.panel1.Name = "panel1";
-            this.panel1.Size = new System.Drawing.Size(597, 27);
-            this.panel1.TabIndex = 4;
+            this.statusPanel.Controls.Add(this.statusLabel);
+            this.statusPanel.Dock = System.Windows.Forms.DockStyle.Bottom;
+            this.statusPanel.Location = new System.Drawing.Point(0, 418);
+            this.statusPanel.Name = "panel1";
+            this.statusPanel.Size = new System.Drawing.Size(597, 27);
+            this.statusPanel.TabIndex = 4;
             // 
-            // statusStrip1
+            // statusLabel
             // 
-            this.statusStrip1.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
+            this.statusLabel.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
             | System.Windows.Forms.AnchorStyles.Right)));
-            this.statusStrip1.AutoEllipsis = true;
-            this.statusStrip1.Location = new System.Drawing.Point(7, 3);
-            this.statusStrip1.Name = "statusStrip1";
-            this.statusStrip1.Size = new System.Drawing.Size(584, 21);
-            this.statusStrip1.TabIndex = 0;
-            this.statusStrip1.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
+            this.statusLabel.AutoEllipsis = true;
+            this.statusLabel.Location = new System.Drawing.Point(7, 3);
+            this.statusLabel.Name = "statusStrip1";
+            this.statusLabel.Size = new System.Drawing.Size(584, 21);
+            this.statusLabel.TabIndex = 0;
+            this.statusLabel.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
             // 
             // snapshotControl1
             // 
@@ -110,7 +110,7 @@ namespace DriveSnap
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.ClientSize = new System.Drawing.Size(597, 445);
-            this.Controls.Add(this.panel1);
+            this.Controls.Add(this.statusPanel);
             this.Controls.Add(this.snapshotControl1);
             this.Controls.Add(this.button_Refresh);
             this.Controls.Add(this.selectSnapshotControl1);
@@ -120,7 +120,7 @@ namespace DriveSnap
             this.Text = "Drive Snap Explorer";
             this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.SnapExplorerForm_FormClosed);
             this.Load += new System.EventHandler(this.SnapExplorerForm_Load);
-            this.panel1.ResumeLayout(false);
+            this.statusPanel.ResumeLayout(false);
             this.ResumeLayout(false);
             this.PerformLayout();
 
@@ -133,7 +133,7 @@ namespace DriveSnap
         private DriveSnap.SelectSnapshotControl selectSnapshotControl1;
         private System.Windows.Forms.Button button_Refresh;
         private DriveSnap.SnapshotControl snapshotControl1;
-        private System.Windows.Forms.Panel panel1;
-        private Core.StatusLabel statusStrip1;
+        private System.Windows.Forms.Panel statusPanel;
+        private Core.StatusLabel statusLabel;
     }
 }

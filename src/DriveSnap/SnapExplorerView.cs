@@ -144,7 +144,7 @@ namespace DriveSnap
 
         internal void SetStatusText( string text )
         {
-            this.statusStrip1.Text = text;
+            this.statusLabel.Text = text;
         }
 
         /// <summary>
