@@ -18,7 +18,7 @@ namespace DriveSnap
     public class SnapExplorerTree : BetterTreeView
     {
         // designer variables
-        ContextMenuStrip cm;
+        ContextMenuStrip contextMenu;
         IContainer components;
         ToolStripMenuItem mi_ExpandAll;
         ToolStripMenuItem mi_CollapseAll;
@@ -45,22 +45,22 @@ namespace DriveSnap
         {
             components = new System.ComponentModel.Container();
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(SnapExplorerTree));
-            cm = new System.Windows.Forms.ContextMenuStrip(components);
+            contextMenu = new System.Windows.Forms.ContextMenuStrip(components);
             mi_ExpandAll = new System.Windows.Forms.ToolStripMenuItem();
             mi_CollapseAll = new System.Windows.Forms.ToolStripMenuItem();
             il_TreeImages = new System.Windows.Forms.ImageList(components);
-            cm.SuspendLayout();
+            contextMenu.SuspendLayout();
             this.SuspendLayout();
 
             // 
-            // cm
+            // contextMenu
             // 
-            cm.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
+            contextMenu.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.mi_ExpandAll,
             this.mi_CollapseAll});
-            cm.Name = UiText.fcz();
-            cm.ShowImageMargin = false;
-            cm.Size = new System.Drawing.Size(110, 48);
+            contextMenu.Name = UiText.fcz();
+            contextMenu.ShowImageMargin = false;
+            contextMenu.Size = new System.Drawing.Size(110, 48);
             // 
             // mi_ExpandAll
             // 
@@ -93,7 +93,7 @@ namespace DriveSnap
             this.ItemHeight = 20;
             this.LineColor = System.Drawing.Color.Black;
             this.SelectedImageIndex = 0;
-            cm.ResumeLayout(false);
+            contextMenu.ResumeLayout(false);
             this.ResumeLayout(false);
         }
 
@@ -140,7 +140,7 @@ namespace DriveSnap
                     // only if it has children, including a placeholder.
                     foreach (TreeNode n in Nodes)
                     {
-                        AddContext(n, cm);
+                        AddContext(n, contextMenu);
                     }
 
                     // expand the first node
@@ -180,21 +180,21 @@ namespace DriveSnap
         static void ExploreAutoComplete(AutoCompleteStringCollection list, TreeNode n)
         {
             // build up string
-            string str = UiText.ezp();
+            string entry = UiText.ezp();
 
             // get full path
             string path = GetNodeSearchPath(n);
             if (!string.IsNullOrEmpty(path))
             {
-                str += UiText.fal() + path;
+                entry += UiText.fal() + path;
             }
 
-            list.Add(str);
+            list.Add(entry);
 
             // recursive
-            foreach (TreeNode nn in n.Nodes)
+            foreach (TreeNode child in n.Nodes)
             {
-                ExploreAutoComplete(list, nn);
+                ExploreAutoComplete(list, child);
             }
         }
 
@@ -210,19 +210,19 @@ namespace DriveSnap
 
                 if (SelectedNode != null)
                 {
-                    TreeNode tn = SelectedNode;
+                    TreeNode selected = SelectedNode;
 
                     // root_ is dereferenced without a check, so a selected node is expected to
                     // imply a loaded snapshot.
-                    LocationBase r = root_.SnapGroup.Location;
-                    SnapGroup rr = root_.SnapGroup;
+                    LocationBase location = root_.SnapGroup.Location;
+                    SnapGroup group = root_.SnapGroup;
 
-                    if (r.WaitUntilAvailable(false, false))
+                    if (location.WaitUntilAvailable(false, false))
                     {
                         // assemble path
-                        string s = GetNodeSearchPath(tn);
+                        string relativePath = GetNodeSearchPath(selected);
 
-                        path = Path.Combine(rr.FullPath(), s);
+                        path = Path.Combine(group.FullPath(), relativePath);
                     }
                 }
                 return path;
@@ -232,27 +232,27 @@ namespace DriveSnap
         // get standard search path
         static string GetNodeSearchPath(TreeNode node)
         {
-            string str = string.Empty;
+            string path = string.Empty;
             // The root node has no parent and gives an empty path, so paths are relative to the
             // snapshot base. A node whose Tag is not a directory also gives an empty string and
             // cuts off the whole path.
             if (node != null && node.Parent != null)
             {
-                FileSystemNode d = node.Tag as FileSystemNode;
-                if (d != null && d.IsDirectory())
+                FileSystemNode folder = node.Tag as FileSystemNode;
+                if (folder != null && folder.IsDirectory())
                 {
-                    str = GetNodeSearchPath(node.Parent);
+                    path = GetNodeSearchPath(node.Parent);
                     // A separator is added only between segments. For example, a node "b" under
                     // "a" under the root gives "a\b", with no leading separator.
-                    if (!string.IsNullOrEmpty(str))
+                    if (!string.IsNullOrEmpty(path))
                     {
-                        str += Path.DirectorySeparatorChar;
+                        path += Path.DirectorySeparatorChar;
                     }
 
-                    str += d.Name;
+                    path += folder.Name;
                 }
             }
-            return str;
+            return path;
         }
 
         internal string SelectedRelativePath
@@ -261,10 +261,10 @@ namespace DriveSnap
             {
                 string loc = string.Empty;
 
-                TreeNode t = SelectedNode;
-                if (t != null)
+                TreeNode selected = SelectedNode;
+                if (selected != null)
                 {
-                    loc = GetNodeSearchPath(t);
+                    loc = GetNodeSearchPath(selected);
                 }
 
                 return loc;
@@ -296,16 +296,16 @@ namespace DriveSnap
         /// <summary>
         /// For a null snapshot the tree is cleared and NodeSelected is raised with a null node.
         /// </summary>
-        void Setup(Snapshot r)
+        void Setup(Snapshot snapshot)
         {
             Nodes.Clear();
-            if (r != null)
+            if (snapshot != null)
             {
                 // The root node shows the base path after a fixed prefix and is tagged with the
                 // snapshot's top node.
-                TreeNode tn = Explorer_CreateNode(Nodes, UiText.fal() + root_.SnapGroup.BasePath, root_.Tree());
-                Explorer_CreateNodes(tn, root_.Tree());
-                SelectedNode = tn;
+                TreeNode rootNode = Explorer_CreateNode(Nodes, UiText.fal() + root_.SnapGroup.BasePath, root_.Tree());
+                Explorer_CreateNodes(rootNode, root_.Tree());
+                SelectedNode = rootNode;
             }
             else
             {
@@ -314,10 +314,10 @@ namespace DriveSnap
             }
         }
 
-        TreeNode Explorer_CreateNode(TreeNodeCollection root, string text, FileSystemNode r)
+        TreeNode Explorer_CreateNode(TreeNodeCollection nodes, string text, FileSystemNode folder)
         {
-            TreeNode n = root.Add(text);
-            n.Tag = r;
+            TreeNode n = nodes.Add(text);
+            n.Tag = folder;
             n.ImageIndex = n.SelectedImageIndex = 0;
             return n;
         }
@@ -325,15 +325,15 @@ namespace DriveSnap
         /// Adds at most one untagged placeholder, and only if some child is a directory, so the
         /// expand button appears without loading the whole subtree.
         /// </summary>
-        void Explorer_CreateNodes(TreeNode root, FileSystemNode r)
+        void Explorer_CreateNodes(TreeNode node, FileSystemNode folder)
         {
-            if (r.Children != null)
+            if (folder.Children != null)
             {
-                foreach (var l in r.Children)
+                foreach (var child in folder.Children)
                 {
-                    if (l.IsDirectory())
+                    if (child.IsDirectory())
                     {
-                        root.Nodes.Add(UiText.hix());
+                        node.Nodes.Add(UiText.hix());
                         break;
                     }
                 }
@@ -356,36 +356,36 @@ namespace DriveSnap
         /// With false, the next level is loaded fully and its children get placeholders, so the
         /// tree is two levels deep.
         /// </summary>
-        void AppendChildren(FileSystemNode rec, TreeNode node, bool fromActivation = true)
+        void AppendChildren(FileSystemNode folder, TreeNode node, bool fromActivation = true)
         {
-            if (rec != null && rec.Children != null)
+            if (folder != null && folder.Children != null)
             {
-                foreach (FileSystemNode layer in rec.Children)
+                foreach (FileSystemNode child in folder.Children)
                 {
-                    if (layer.IsDirectory())
+                    if (child.IsDirectory())
                     {
-                        TreeNode n = Explorer_CreateNode(node.Nodes, layer.Name, layer);
+                        TreeNode n = Explorer_CreateNode(node.Nodes, child.Name, child);
                         if (fromActivation)
                         {
-                            Explorer_CreateNodes(n, layer);
+                            Explorer_CreateNodes(n, child);
                         }
                         else
                         {
-                            AppendChildren(layer, n, true);
+                            AppendChildren(child, n, true);
                         }
 
-                        AddContext(n, cm);
+                        AddContext(n, contextMenu);
                     }
                 }
             }
         }
 
         // from search, select up to specified node
-        internal void SelectItem(FileSystemNode lr)
+        internal void SelectItem(FileSystemNode folder)
         {
             // Only direct children of the current selection are searched, after expanding it. A
             // directory deeper down is not selected, and the selection is left unchanged.
-            if (lr.IsDirectory())
+            if (folder.IsDirectory())
             {
                 TreeNode root = SelectedNode;
                 if (root != null)
@@ -396,7 +396,7 @@ namespace DriveSnap
 
                     foreach (TreeNode node in root.Nodes)
                     {
-                        if ((node.Tag as FileSystemNode) == lr)
+                        if ((node.Tag as FileSystemNode) == folder)
                         {
                             SelectedNode = node;
                         }
@@ -428,39 +428,39 @@ namespace DriveSnap
             // split string
             path = path.TrimEnd(new char[] { '\\' });
 
-            string[] t = path.Split(new string[] { "" + Path.DirectorySeparatorChar }, StringSplitOptions.RemoveEmptyEntries);
+            string[] segments = path.Split(new string[] { "" + Path.DirectorySeparatorChar }, StringSplitOptions.RemoveEmptyEntries);
 
             if (Nodes.Count > 0)
             {
-                TreeNode ni = Nodes[0];
+                TreeNode current = Nodes[0];
                 // Matching is exact and case-sensitive against node text. On the first segment
                 // with no match, the walk stops and selects the deepest folder found so far.
-                foreach (string dirn in t)
+                foreach (string segment in segments)
                 {
-                    TreeNode fn = null;
-                    foreach (TreeNode n in ni.Nodes)
+                    TreeNode found = null;
+                    foreach (TreeNode n in current.Nodes)
                     {
-                        if (n.Text == dirn)
+                        if (n.Text == segment)
                         {
-                            fn = n;
+                            found = n;
                             break;
                         }
                     }
 
-                    if (fn == null)
+                    if (found == null)
                     {
                         break;
                     }
                     else
                     {
-                        ni = fn;
+                        current = found;
                         // Expanding loads the placeholder's children, so the next segment can be
                         // found.
-                        ni.Expand();
+                        current.Expand();
                     }
                 }
 
-                SelectedNode = ni;
+                SelectedNode = current;
             }
         }
 
