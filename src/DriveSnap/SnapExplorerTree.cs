@@ -310,7 +310,7 @@ namespace DriveSnap
             else
             {
                 SelectedNode = null;
-                Setup((FileSystemNode)null);
+                NotifyNodeSelected((FileSystemNode)null);
             }
         }
 
@@ -407,7 +407,7 @@ namespace DriveSnap
             }
         }
         // notify the current selection again
-        internal void RaiseSelectionChanged() { Setup(SelectedItem); }
+        internal void RaiseSelectionChanged() { NotifyNodeSelected(SelectedItem); }
         // select specific node
         internal void SelectPath(string path)
         {
@@ -470,7 +470,7 @@ namespace DriveSnap
             // folder selected.
             if (e.Node.Tag is FileSystemNode sr)
             {
-                Setup(sr);
+                NotifyNodeSelected(sr);
                 lastSelected = sr;
             }
         }
@@ -478,7 +478,7 @@ namespace DriveSnap
         // recall a node
         internal event EventHandler<FileEventArgs> NodeSelected;
         void DispatchState(FileEventArgs o) { NodeSelected?.Invoke(this, o); }
-        void Setup(FileSystemNode sr) { DispatchState(new FileEventArgs(sr)); }
+        void NotifyNodeSelected(FileSystemNode sr) { DispatchState(new FileEventArgs(sr)); }
 
         protected override void OnAfterExpand(TreeViewEventArgs e)
         {
