@@ -310,7 +310,7 @@ namespace DriveSnap
             else
             {
                 SelectedNode = null;
-                NotifyNodeSelected((FileSystemNode)null);
+                NotifyNodeSelected(null);
             }
         }
 
