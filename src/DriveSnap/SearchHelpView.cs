@@ -10,7 +10,7 @@ using System.Drawing;
 
 namespace DriveSnap {
 	public class SearchHelpView : View {
-		SystemMenuHook dd;
+		SystemMenuHook systemMenu;
 		bool showSearch;
 		IContainer components;
 		RichTextBox richText;
@@ -34,7 +34,7 @@ namespace DriveSnap {
 		void SearchHelpView_Load(object sender, EventArgs e) {
 			this.Text = UiText.HelpTitle();
 			UpdateToolTipState();
-			SetupDDK();
+			SetupSystemMenu();
 			richText.Font = new Font(richText.Font, FontStyle.Regular);
 			FileUtil.LoadRichText(richText, UiText.HelpText());
 			// The zoom is the saved size divided by 8.25, so a setting of 16.5 gives a zoom of 2.
@@ -55,11 +55,11 @@ namespace DriveSnap {
 			richText.ZoomFactor = CacheManager.Settings.HelpFontSize / 8.25f;
 		}
 
-		void SetupDDK() {
-			dd = new SystemMenuHook(this);
-			dd.AddMenuItem(UiText.DDKToggleSearch(), Messages.DialogService.ToggleHelpSearch, true);
-			dd.AddMenuItem(UiText.DDKToggleSearchEx(), DDKToggleSearch, false);
-			dd.InstallMenuItems();
+		void SetupSystemMenu() {
+			systemMenu = new SystemMenuHook(this);
+			systemMenu.AddMenuItem(UiText.DDKToggleSearch(), Messages.DialogService.ToggleHelpSearch, true);
+			systemMenu.AddMenuItem(UiText.DDKToggleSearchEx(), ShowSearch, false);
+			systemMenu.InstallMenuItems();
 		}
 
 		/// <summary>
@@ -87,7 +87,7 @@ namespace DriveSnap {
 			// The base handling runs first, and then the system menu hook gets to see the same
 			// message, which lets it react to its added entries.
 			base.WndProc(ref m);
-			dd?.HandleMessage(ref m);
+			systemMenu?.HandleMessage(ref m);
 		}
 
 		void richText_LinkClicked(object sender, LinkClickedEventArgs e) {
@@ -324,7 +324,7 @@ namespace DriveSnap {
 			this.ResumeLayout(false);
 		}
 
-		void DDKToggleSearch() {
+		void ShowSearch() {
 			Search(true);
 		}
 
