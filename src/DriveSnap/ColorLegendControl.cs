@@ -102,9 +102,9 @@ namespace DriveSnap
 		/// Entry is dereferenced for the tooltip before the null check below, so a null entry
 		/// throws here; the text argument overrides the entry's text only when non-empty.
 		/// </summary>
-		internal void BindEntry(LegendEntry l, bool showNameOnly = false, string text = "")
+		internal void BindEntry(LegendEntry entry, bool showNameOnly = false, string text = "")
 		{
-			this.Entry = l;
+			this.Entry = entry;
 			this.showNameOnly = showNameOnly;
 			string toolTip = Entry.toolTipText;
 			if (!String.IsNullOrWhiteSpace(toolTip))
@@ -139,14 +139,14 @@ namespace DriveSnap
 		}
 		void selectColorToolStripMenuItem_Click()
 		{
-			NamedColorDialog cd = new NamedColorDialog();
-			cd.Color = LegendColor;
-			if (cd.ShowDialog(this.FindForm()) == DialogResult.OK)
+			NamedColorDialog dialog = new NamedColorDialog();
+			dialog.Color = LegendColor;
+			if (dialog.ShowDialog(this.FindForm()) == DialogResult.OK)
 			{
-				LegendColor = cd.Color;
+				LegendColor = dialog.Color;
 				StoreColor();
 			}
-			cd.Dispose();
+			dialog.Dispose();
 		}
 		/// <summary>
 		/// Writes back and saves settings, and tells the listeners, only in showNameOnly mode;
