@@ -134,7 +134,7 @@ namespace DriveSnap
                 {
                     // Setup reads root_ directly, so root_ must already hold the new value when it
                     // runs.
-                    Setup(root_ = (root_ = value));
+                    Setup(root_ = value);
 
                     // The context menu is attached only after Setup, because a node gets the menu
                     // only if it has children, including a placeholder.
