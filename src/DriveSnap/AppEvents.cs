@@ -79,8 +79,6 @@ namespace DriveSnap
         internal bool ShowTooltips => ShowToolTips;
         internal bool showToolTip => ShowToolTips;
         internal bool AreToolTipsEnabled => ShowToolTips;
-        internal bool dde => ShowToolTips;
-        internal long ddm => MemoryLimit;
 
         internal AppEvents()
         {

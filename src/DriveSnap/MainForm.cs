@@ -162,11 +162,6 @@ namespace DriveSnap
 			this.Activate();
 		}
 
-		internal void cwi()
-		{
-			this.HideActiveView();
-		}
-
 		/// <summary>
 		/// Selects a location, folder or snapshot in the catalogue.
 		/// </summary>
@@ -174,11 +169,6 @@ namespace DriveSnap
 		{
 			this.storageGrid.EnsureNodeVisible(node);
 			this.Activate();
-		}
-
-		internal void AskYesNo(StorageNode node)
-		{
-			this.ShowView(node);
 		}
 
 		/// <summary>
