@@ -155,15 +155,5 @@ namespace DriveSnap
         {
             colorsChanged -= handler;
         }
-
-        internal static void dff(EventHandler<EventArgs> handler)
-        {
-            AddColorsChangedListener(handler);
-        }
-
-        internal static void Serialize(EventHandler<EventArgs> handler)
-        {
-            RemoveColorsChangedListener(handler);
-        }
     }
 }

@@ -144,11 +144,6 @@ namespace DriveSnap
 			this.ShowMessage(owner, text, icon, unused);
 		}
 
-		internal void AskYesNo(IWin32Window owner, string text, MessageBoxIcon icon, bool unused)
-		{
-			this.ShowMessage(owner, text, icon, unused);
-		}
-
 		/// <summary>
 		/// Hides the active view and brings the catalogue forward.
 		/// </summary>
