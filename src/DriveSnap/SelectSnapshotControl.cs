@@ -35,9 +35,9 @@ namespace DriveSnap
         }
 
         // Set the selected snapshot to the specified one
-        internal void SetSelectedSnapshot(Snapshot e)
+        internal void SetSelectedSnapshot(Snapshot snapshot)
         {
-            SelectedSnapshot = e;
+            SelectedSnapshot = snapshot;
             RestoreSnapshotSelection();
         }
 
@@ -138,17 +138,17 @@ namespace DriveSnap
         }
 
         // Update the volume combo for the given drive.
-        private void PopulateVolumes(LocationBase e)
+        private void PopulateVolumes(LocationBase location)
         {
             // Stop the processing of events while updating
             volumeCombo.Items.Clear();
             int selectedIndex = -1;
 
             // First use case
-            if (e != null)
+            if (location != null)
             {
                 // Iterate over volumes and add each one to the volume combo
-                foreach (SnapGroup host in e.SnapGroups.OrderBy(h => h.BasePath))
+                foreach (SnapGroup host in location.SnapGroups.OrderBy(h => h.BasePath))
                 {
                     // Add the volume to the combo and if it is the selected one, remember its index
                     int i = volumeCombo.Items.Add(new VolumeComboItem() { Volume = host });
@@ -200,7 +200,7 @@ namespace DriveSnap
             }
         }
 
-        private void PopulateSnapshots(SnapGroup e)
+        private void PopulateSnapshots(SnapGroup group)
         {
             // Update the snapshot combo for the new volume
 
@@ -209,10 +209,10 @@ namespace DriveSnap
             int selectedIndex = -1;
 
             // First use case
-            if (e != null)
+            if (group != null)
             {
                 // Iterate over snapshots and add each name to snapshots combo
-                foreach (Snapshot snapshot in e.GetSnapshots().OrderByDescending(s => s.Timestamp))
+                foreach (Snapshot snapshot in group.GetSnapshots().OrderByDescending(s => s.Timestamp))
                 {
                     // Save the time to the combo and if it is the selected one, remember its index
                     int i = snapshotCombo.Items.Add(new SnapshotComboItem() { Snapshot = snapshot });
@@ -229,7 +229,7 @@ namespace DriveSnap
                 {
                     // With no match the newest snapshot becomes SelectedSnapshot, so it is picked
                     // even when no event is raised.
-                    SelectedSnapshot = e.GetSnapshots().OrderByDescending(s => s.Timestamp).First();
+                    SelectedSnapshot = group.GetSnapshots().OrderByDescending(s => s.Timestamp).First();
                     selectedIndex = 0;
                 }
 
@@ -276,15 +276,15 @@ namespace DriveSnap
 
         private void RaiseSnapshotSelected(SnapshotEventArgs e)
         {
-            EventHandler<SnapshotEventArgs> r = SnapshotSelected;
-            if (r != null) r(this, e);
+            EventHandler<SnapshotEventArgs> handler = SnapshotSelected;
+            if (handler != null) handler(this, e);
         }
         /// <summary>
         /// Wraps the snapshot, or null, in the event args and raises SnapshotSelected.
         /// </summary>
-        private void NotifySnapshotSelected(Snapshot e)
+        private void NotifySnapshotSelected(Snapshot snapshot)
         {
-            RaiseSnapshotSelected(new SnapshotEventArgs(e));
+            RaiseSnapshotSelected(new SnapshotEventArgs(snapshot));
         }
 
         protected override void Dispose(bool disposing)
