@@ -201,7 +201,7 @@ namespace DriveSnap
 			// menuButton
 			// 
 			this.menuButton.BackColor = Color.LemonChiffon;
-			this.menuButton.BackgroundImage = (Image)ButtonImages.MenuArrow();
+			this.menuButton.BackgroundImage = ButtonImages.MenuArrow();
 			this.menuButton.BackgroundImageLayout = ImageLayout.Center;
 			this.menuButton.FlatStyle = FlatStyle.Flat;
 			this.menuButton.ImageAlign = ContentAlignment.MiddleRight;

@@ -121,7 +121,7 @@ namespace DriveSnap
             {
                 // With no drives the cascade is started by hand, so the volume and snapshot lists
                 // still get cleared.
-                PopulateVolumes(null as LocationBase);
+                PopulateVolumes(null);
             }
         }
 
@@ -176,14 +176,14 @@ namespace DriveSnap
                 {
                     // Edge case - No more volumes are available.
                     // Cascade changes to dependent widgets
-                    PopulateSnapshots(null as SnapGroup);
+                    PopulateSnapshots(null);
                 }
             }
             else
             {
                 // Second use case
                 // Cascade changes to dependent widgets
-                PopulateSnapshots(null as SnapGroup);
+                PopulateSnapshots(null);
             }
         }
 
@@ -258,7 +258,7 @@ namespace DriveSnap
             // Listeners are told about the null selection even while suppressEvents is set, as
             // this path does not check the flag.
             SelectedSnapshot = null;
-            NotifySnapshotSelected(null as Snapshot);
+            NotifySnapshotSelected(null);
         }
 
         // An event to notify the main panel whenever we change snapshots.
