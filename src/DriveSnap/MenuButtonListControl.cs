@@ -104,18 +104,18 @@ namespace DriveSnap
 			// it.
 			dropDownMenu.PerformLayout();
 			// One pixel up so the menu overlaps the button's bottom border.
-			Point p = new System.Drawing.Point(0, menuButton.Size.Height - 1);
+			Point location = new System.Drawing.Point(0, menuButton.Size.Height - 1);
 			if (dropDownAlignment == DropDownAlignment.Left)
 			{
-				p.X = 1;
+				location.X = 1;
 			}
 			else if (dropDownAlignment == DropDownAlignment.Right)
 			{
 				// Right edge of the menu lines up with the button's right edge: for a 20-wide
 				// button and 100-wide menu, X = -81.
-				p.X = -dropDownMenu.Width + menuButton.Size.Width - 1;
+				location.X = -dropDownMenu.Width + menuButton.Size.Width - 1;
 			}
-			dropDownMenu.Show(menuButton, p);
+			dropDownMenu.Show(menuButton, location);
 		}
 		#endregion
 		#region Even thrower
@@ -152,9 +152,9 @@ namespace DriveSnap
 		{
 			if (ListNeeded != null) ListNeeded(null, new EventArgs());
 		}
-		internal void SetButtonToolTip(ToolTip tooltip, string p)
+		internal void SetButtonToolTip(ToolTip tooltip, string text)
 		{
-			tooltip.SetToolTip(menuButton, p);
+			tooltip.SetToolTip(menuButton, text);
 		}
 		/// <summary>
 		/// Carries the clicked item's index into menuItems.
@@ -240,7 +240,7 @@ namespace DriveSnap
 						// Get initial TextRectangle
 						Rectangle r = e.TextRectangle;
 						// Shift the TextRectangle past the widest item text
-						int shift = GetMinStringWidth(menuItem, e.Graphics, e.TextFont);
+						int shift = GetMaxStringWidth(menuItem, e.Graphics, e.TextFont);
 						// Shortcut starts after the widest item text, and the rectangle narrows by
 						// the same shift to stay inside the item.
 						e.TextRectangle = new Rectangle(r.X + shift, r.Y, r.Width - shift, r.Height);
@@ -253,10 +253,10 @@ namespace DriveSnap
 			/// Returns the widest text among all menu items on the owning strip, measured in the
 			/// given font and truncated to whole pixels.
 			/// </summary>
-			private int GetMinStringWidth(ToolStripMenuItem dropDownMenu, Graphics g, Font font)
+			private int GetMaxStringWidth(ToolStripMenuItem menuItem, Graphics g, Font font)
 			{
 				int width = 0;
-				foreach (object itm in dropDownMenu.Owner.Items)
+				foreach (object itm in menuItem.Owner.Items)
 				{
 					ToolStripMenuItem mnuItem = itm as ToolStripMenuItem;
 					if (mnuItem != null)
