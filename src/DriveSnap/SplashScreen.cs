@@ -186,14 +186,14 @@ namespace DriveSnap
 
         private void ComputeBenchMarks()
         {
-            double da;
+            double interval;
             // Falls back to 0.0015 per tick when no interval was stored.
-            reach = double.TryParse(sInterval, NumberStyles.Float, NumberFormatInfo.InvariantInfo, out da) ? da : 0.0015;
+            reach = double.TryParse(sInterval, NumberStyles.Float, NumberFormatInfo.InvariantInfo, out interval) ? interval : 0.0015;
             string[] sa = sPercents.Split();
             foreach (string s in sa)
             {
-                bool p = double.TryParse(s, NumberStyles.Float, NumberFormatInfo.InvariantInfo, out double d);
-                this.benchmarks.Add(p ? d : 1.0);
+                bool parsed = double.TryParse(s, NumberStyles.Float, NumberFormatInfo.InvariantInfo, out double fraction);
+                this.benchmarks.Add(parsed ? fraction : 1.0);
             }
         }
 
@@ -256,7 +256,7 @@ namespace DriveSnap
                 return;
             }
             // Moves the bar by reach toward the current target.
-            if (!CombinedEstimatesExist() && shiftAmount < position)
+            if (!NoProgressRecord() && shiftAmount < position)
             {
                 shiftAmount += reach;
                 SlidePlank(shiftAmount);
@@ -318,13 +318,13 @@ namespace DriveSnap
 
             this.Label_Version.Text = DriveSnap.Generic.Name_Product + " " + Assembly.GetExecutingAssembly().GetName().Version.ToString();
 
-            Label_ETA.Visible = !CombinedEstimatesExist();
+            Label_ETA.Visible = !NoProgressRecord();
         }
 
         /// <summary>
         /// True when no progress record is stored.
         /// </summary>
-        private static bool CombinedEstimatesExist()
+        private static bool NoProgressRecord()
         {
             return string.IsNullOrWhiteSpace(sPercents);
         }
