@@ -189,8 +189,7 @@ namespace DriveSnap
             double interval;
             // Falls back to 0.0015 per tick when no interval was stored.
             reach = double.TryParse(sInterval, NumberStyles.Float, NumberFormatInfo.InvariantInfo, out interval) ? interval : 0.0015;
-            string[] sa = sPercents.Split();
-            foreach (string s in sa)
+            foreach (string s in sPercents.Split())
             {
                 bool parsed = double.TryParse(s, NumberStyles.Float, NumberFormatInfo.InvariantInfo, out double fraction);
                 this.benchmarks.Add(parsed ? fraction : 1.0);
