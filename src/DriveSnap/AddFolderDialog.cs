@@ -20,7 +20,7 @@ namespace DriveSnap
 		private Button btnOk;
 		private Button btnCancel;
 		private ToolTip tttActionTips;
-		private CheckBox _CheckFolderAsBrowsShare;
+		private CheckBox chkFolderAsShare;
 
 		#region Constructor
 
@@ -40,7 +40,7 @@ namespace DriveSnap
 			Text = UiText.AddFolderCaption() + Target.DisplayName();
 			txbxServerAnsicherheit.Text = Target.LocationPath();
 			// The share option is only offered, and preset, when the location has a path.
-			_CheckFolderAsBrowsShare.Checked = _CheckFolderAsBrowsShare.Enabled = !String.IsNullOrEmpty(Target.LocationPath());
+			chkFolderAsShare.Checked = chkFolderAsShare.Enabled = !String.IsNullOrEmpty(Target.LocationPath());
 			txbxServerAnsicherheit.Select();
 			// Caret at the end so the user can type the subfolder after the prefilled location
 			// path.
@@ -126,7 +126,7 @@ namespace DriveSnap
 			}
 		}
 
-		private void FixServerAnsicherheit(object sender, EventArgs e)
+		private void FixFolderPath(object sender, EventArgs e)
 		{
 			string correctedPath;
 			// Runs on Leave with a 5000 ms limit, so a slow path lookup can delay leaving the box.
@@ -144,7 +144,7 @@ namespace DriveSnap
 				// Strips the location prefix so the group is stored relative to Target; e.g.
 				// "D:\Data\Pics" under "D:\" gives "Data\Pics".
 				string nameWithoutTemplate = itemName.Substring(Target.LocationPath().Length);
-				LastResult = Target.AddSnapGroup(nameWithoutTemplate, _CheckFolderAsBrowsShare.Checked);
+				LastResult = Target.AddSnapGroup(nameWithoutTemplate, chkFolderAsShare.Checked);
 			}
 		}
 
@@ -170,7 +170,7 @@ namespace DriveSnap
 			btnOk = new Button();
 			btnCancel = new Button();
 			tttActionTips = new ToolTip(components);
-			_CheckFolderAsBrowsShare = new CheckBox();
+			chkFolderAsShare = new CheckBox();
 			SuspendLayout();
 			// 
 			// txbxServerAnsicherheit
@@ -182,7 +182,7 @@ namespace DriveSnap
 			txbxServerAnsicherheit.Name = UiText.FolderTextBoxName();
 			txbxServerAnsicherheit.Size = new System.Drawing.Size(311, 20);
 			txbxServerAnsicherheit.TabIndex = 2;
-			txbxServerAnsicherheit.Leave += new EventHandler(FixServerAnsicherheit);
+			txbxServerAnsicherheit.Leave += new EventHandler(FixFolderPath);
 			// 
 			// btnPickFolder
 			// 
@@ -227,18 +227,18 @@ namespace DriveSnap
 			btnCancel.Text = UiText.CancelButtonText();
 			btnCancel.UseVisualStyleBackColor = true;
 			// 
-			// _CheckFolderAsBrowsShare
+			// chkFolderAsShare
 			// 
-			_CheckFolderAsBrowsShare.AutoSize = true;
-			_CheckFolderAsBrowsShare.Checked = true;
-			_CheckFolderAsBrowsShare.CheckState = CheckState.Checked;
-			_CheckFolderAsBrowsShare.Location = new System.Drawing.Point(134, 12);
-			_CheckFolderAsBrowsShare.Name = UiText.FolderAsShareCheckName();
-			_CheckFolderAsBrowsShare.Size = new System.Drawing.Size(74, 17);
-			_CheckFolderAsBrowsShare.TabIndex = 1;
-			_CheckFolderAsBrowsShare.Text = UiText.FolderAsShareCheckText();
-			tttActionTips.SetToolTip(_CheckFolderAsBrowsShare, UiText.FolderAsShareCheckTip());
-			_CheckFolderAsBrowsShare.UseVisualStyleBackColor = true;
+			chkFolderAsShare.AutoSize = true;
+			chkFolderAsShare.Checked = true;
+			chkFolderAsShare.CheckState = CheckState.Checked;
+			chkFolderAsShare.Location = new System.Drawing.Point(134, 12);
+			chkFolderAsShare.Name = UiText.FolderAsShareCheckName();
+			chkFolderAsShare.Size = new System.Drawing.Size(74, 17);
+			chkFolderAsShare.TabIndex = 1;
+			chkFolderAsShare.Text = UiText.FolderAsShareCheckText();
+			tttActionTips.SetToolTip(chkFolderAsShare, UiText.FolderAsShareCheckTip());
+			chkFolderAsShare.UseVisualStyleBackColor = true;
 			// 
 			// AddFolderDialog
 			// 
@@ -247,7 +247,7 @@ namespace DriveSnap
 			AutoScaleMode = AutoScaleMode.Font;
 			CancelButton = btnCancel;
 			ClientSize = new System.Drawing.Size(387, 103);
-			Controls.Add(_CheckFolderAsBrowsShare);
+			Controls.Add(chkFolderAsShare);
 			Controls.Add(txbxServerAnsicherheit);
 			Controls.Add(btnPickFolder);
 			Controls.Add(lblFolder);

@@ -29,7 +29,7 @@ namespace DriveSnap
 		private TextBox txbHiddenName;
 		private Label lblHiddenName;
 		private Label lblHint;
-		private CheckBox chkExposePreUNC;
+		private CheckBox chkPromptToMount;
 		private ResourceCredentialControl cctResCredentialControl;
 		private Button btnManageCredentials;
 		private CheckBox chkParentFolderAsShare;
@@ -189,7 +189,7 @@ namespace DriveSnap
 				catch (Exception) { }
 				Share.TimeAdded = DateTime.Now;
 				Share.UseResourceCredentials = cctResCredentialControl.UsesCredentials();
-				Share.PromptToMount = chkExposePreUNC.Checked;
+				Share.PromptToMount = chkPromptToMount.Checked;
 				// add the root element to the sources before adding its sub folder
 				lock (CacheManager.Sources)
 				{
@@ -257,7 +257,7 @@ namespace DriveSnap
 			btnCancel = new Button();
 			tttActionTips = new ToolTip(components);
 			txbHiddenName = new TextBox();
-			chkExposePreUNC = new CheckBox();
+			chkPromptToMount = new CheckBox();
 			cctResCredentialControl = new ResourceCredentialControl();
 			btnManageCredentials = new Button();
 			chkParentFolderAsShare = new CheckBox();
@@ -333,18 +333,18 @@ namespace DriveSnap
 			txbHiddenName.TabIndex = 12;
 			tttActionTips.SetToolTip(txbHiddenName, UiText.HiddenNameTip());
 			// 
-			// chkExposePreUNC
+			// chkPromptToMount
 			// 
-			chkExposePreUNC.AutoSize = true;
-			chkExposePreUNC.Checked = true;
-			chkExposePreUNC.CheckState = CheckState.Checked;
-			chkExposePreUNC.Location = new System.Drawing.Point(98, 211);
-			chkExposePreUNC.Name = UiText.MountCheckName();
-			chkExposePreUNC.Size = new System.Drawing.Size(103, 17);
-			chkExposePreUNC.TabIndex = 8;
-			chkExposePreUNC.Text = UiText.MountCheckText();
-			tttActionTips.SetToolTip(chkExposePreUNC, UiText.MountCheckTip());
-			chkExposePreUNC.UseVisualStyleBackColor = true;
+			chkPromptToMount.AutoSize = true;
+			chkPromptToMount.Checked = true;
+			chkPromptToMount.CheckState = CheckState.Checked;
+			chkPromptToMount.Location = new System.Drawing.Point(98, 211);
+			chkPromptToMount.Name = UiText.MountCheckName();
+			chkPromptToMount.Size = new System.Drawing.Size(103, 17);
+			chkPromptToMount.TabIndex = 8;
+			chkPromptToMount.Text = UiText.MountCheckText();
+			tttActionTips.SetToolTip(chkPromptToMount, UiText.MountCheckTip());
+			chkPromptToMount.UseVisualStyleBackColor = true;
 			// 
 			// cctResCredentialControl
 			// 
@@ -445,7 +445,7 @@ namespace DriveSnap
 			Controls.Add(chkParentFolderAsShare);
 			Controls.Add(btnManageCredentials);
 			Controls.Add(cctResCredentialControl);
-			Controls.Add(chkExposePreUNC);
+			Controls.Add(chkPromptToMount);
 			Controls.Add(lblHint);
 			Controls.Add(lblHiddenName);
 			Controls.Add(txbHiddenName);

@@ -14,7 +14,7 @@ namespace DriveSnap
         private Label volumeLabelLabel;
         private Label newVolumeLabelLabel;
         private TextBox newVolumeLabelTextBox;
-        private Label volumeLabelTextBox;
+        private Label volumeLabelValue;
 
         public RenameDialog()
         {
@@ -31,11 +31,11 @@ namespace DriveSnap
         {
             get
             {
-                return volumeLabelTextBox.Text;
+                return volumeLabelValue.Text;
             }
             set
             {
-                newVolumeLabelTextBox.Text = volumeLabelTextBox.Text = value;
+                newVolumeLabelTextBox.Text = volumeLabelValue.Text = value;
             }
         }
 
@@ -78,7 +78,7 @@ namespace DriveSnap
             volumeLabelLabel = new Label();
             newVolumeLabelLabel = new Label();
             newVolumeLabelTextBox = new TextBox();
-            volumeLabelTextBox = new Label();
+            volumeLabelValue = new Label();
             SuspendLayout();
             // okButton
             // 
@@ -126,14 +126,14 @@ namespace DriveSnap
             newVolumeLabelTextBox.Size = new Size(187, 20);
             newVolumeLabelTextBox.TabIndex = 5;
             // 
-            // volumeLabelTextBox
+            // volumeLabelValue
             // 
-            volumeLabelTextBox.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
-            volumeLabelTextBox.Location = new Point(97, 11);
-            volumeLabelTextBox.Name = a.UiText.fii();
-            volumeLabelTextBox.Size = new Size(187, 21);
-            volumeLabelTextBox.TabIndex = 7;
-            volumeLabelTextBox.TextAlign = ContentAlignment.MiddleLeft;
+            volumeLabelValue.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
+            volumeLabelValue.Location = new Point(97, 11);
+            volumeLabelValue.Name = a.UiText.fii();
+            volumeLabelValue.Size = new Size(187, 21);
+            volumeLabelValue.TabIndex = 7;
+            volumeLabelValue.TextAlign = ContentAlignment.MiddleLeft;
             // 
             // RenameDialog
             // 
@@ -143,7 +143,7 @@ namespace DriveSnap
             CancelButton = cancelButton;
             ClientSize = new Size(297, 112);
             ControlBox = false;
-            Controls.Add(volumeLabelTextBox);
+            Controls.Add(volumeLabelValue);
             Controls.Add(newVolumeLabelTextBox);
             Controls.Add(newVolumeLabelLabel);
             Controls.Add(volumeLabelLabel);
