@@ -133,7 +133,7 @@ namespace DriveSnap
 			return rootFolder.TrimEnd('\\');
 		}
 
-		private string IsCustomRootValid(string customRoot)
+		private string ValidateCustomRoot(string customRoot)
 		{
 			string rootFolder = string.Empty;
 			if (string.IsNullOrEmpty(customRoot))
@@ -160,14 +160,14 @@ namespace DriveSnap
 		private void HandleOk_Click(object sender, EventArgs e)
 		{
 			string customRoot = txbParentFolder.Text;
-			string rootFolder = IsCustomRootValid(customRoot);
+			string rootFolder = ValidateCustomRoot(customRoot);
 			// Relies on MessageBoxError resetting DialogResult; btnOk sets OK before this handler
 			// runs, so OK here means validation passed.
 			if (DialogResult == DialogResult.OK)
 			{
 				// The part below the share root becomes the group name; e.g. "\\srv\share\a\b"
 				// with root "\\srv\share" gives "a\b", and the root itself gives an empty name.
-				string autoLevels = customRoot.Substring(rootFolder.Length).Trim('\\');
+				string subfolder = customRoot.Substring(rootFolder.Length).Trim('\\');
 				// Only one location per share root; a second subfolder on the same root is refused
 				// here.
 				if (CacheManager.FindFolderByPath(rootFolder) != null)
@@ -195,7 +195,7 @@ namespace DriveSnap
 				{
 					CacheManager.Sources.Add(Share);
 				}
-				Share.AddSnapGroup(autoLevels, chkParentFolderAsShare.Checked);
+				Share.AddSnapGroup(subfolder, chkParentFolderAsShare.Checked);
 			}
 		}
 

@@ -43,9 +43,9 @@ namespace DriveSnap
 		/// </summary>
 		void popup_SetValues(object sender, EventArgs e)
 		{
-			FileColumnsPopup ctl = sender as FileColumnsPopup;
-			selectedColumns = ctl.selectedColumns;
-			FileColumnsChanged_Invoke(ctl.selectedColumns);
+			FileColumnsPopup popup = sender as FileColumnsPopup;
+			selectedColumns = popup.selectedColumns;
+			FileColumnsChanged_Invoke(popup.selectedColumns);
 		}
 
 		/// <summary>

@@ -15,7 +15,7 @@ namespace DriveSnap
 	public class FileColumnsPopup : Form
 	{
 		#region private fields
-		private bool loadingCtl;
+		private bool loaded;
 		private IContainer components;
 		private CheckedListBox checkedListBox1;
 		#endregion
@@ -38,7 +38,7 @@ namespace DriveSnap
 			AddItem(FileColumns.FileAttributes, Resources.columnAttributes);
 			// Set only after the items are added, so their initial checked states do not raise
 			// change events.
-			loadingCtl = true;
+			loaded = true;
 		}
 
 		private void AddItem(FileColumns flag, string name)
@@ -52,12 +52,12 @@ namespace DriveSnap
 
 		private void checkedListBox1_ItemCheck(object sender, ItemCheckEventArgs e)
 		{
-			if (loadingCtl)
+			if (loaded)
 			{
-				CheckedListBox ctl = sender as CheckedListBox;
+				CheckedListBox list = sender as CheckedListBox;
 				// Uses the selected item, relying on CheckOnClick making the clicked item the
 				// selected one.
-				FileColumnOption item = ctl.SelectedItem as FileColumnOption;
+				FileColumnOption item = list.SelectedItem as FileColumnOption;
 				if(e.NewValue == CheckState.Checked)
 				{
 					// ItemCheck fires before the check state changes, so e.NewValue is used rather

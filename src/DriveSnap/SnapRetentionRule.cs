@@ -22,17 +22,17 @@ namespace DriveSnap {
 			return FIELD_RULE_TYPE + KeyValueIO.keyValueBridge + GetType().Name;
 		}
 
-		internal static SnapRetentionRule Parse(string key) {
+		internal static SnapRetentionRule Parse(string text) {
 			SnapRetentionRule rule = null;
 			// Only the first field decides the type. Everything after the first '$' is handed to
 			// the subclass constructor.
-			string[] keyValues = key.Split(FIELD_SEP);
+			string[] keyValues = text.Split(FIELD_SEP);
 			if (keyValues.Length > 0) {
-				string v, w;
+				string name, value;
 				// Input without a ruleType first field yields null, not an exception.
-				if (Core.PairParser.SplitFirstWord(keyValues[0], out v, out w) && v == FIELD_RULE_TYPE) {
-					string ruleType = w;
-					string ruleString = key.Contains(FIELD_SEP) ? key.Substring(key.IndexOf(FIELD_SEP) + 1) : string.Empty;
+				if (Core.PairParser.SplitFirstWord(keyValues[0], out name, out value) && name == FIELD_RULE_TYPE) {
+					string ruleType = value;
+					string ruleString = text.Contains(FIELD_SEP) ? text.Substring(text.IndexOf(FIELD_SEP) + 1) : string.Empty;
 
 					if (ruleType == typeof(AllSnapRetentionRule).Name)
 						rule = new AllSnapRetentionRule();
@@ -82,10 +82,10 @@ namespace DriveSnap {
 		/// </summary>
 		internal CountSnapRetentionRule(string countRule) {
             foreach (string s in countRule.Split(FIELD_SEP)) {
-				string v, w;
-				if (Core.PairParser.SplitFirstWord(s, out v, out w)) {
-					if (v == FIELD_SNAP_FILES_COUNT)
-						MaxCount = int.Parse(w);
+				string name, value;
+				if (Core.PairParser.SplitFirstWord(s, out name, out value)) {
+					if (name == FIELD_SNAP_FILES_COUNT)
+						MaxCount = int.Parse(value);
 				}
 			}
 		}
@@ -120,10 +120,10 @@ namespace DriveSnap {
 		internal TimeSnapRetentionRule() { }
 		internal TimeSnapRetentionRule(string rule) {
             foreach (string s in rule.Split(FIELD_SEP)) {
-				string v, w;
-				if (Core.PairParser.SplitFirstWord(s, out v, out w)) {
-					if (v == FIELD_DAYS_OLD)
-						MaxDays = int.Parse(w);
+				string name, value;
+				if (Core.PairParser.SplitFirstWord(s, out name, out value)) {
+					if (name == FIELD_DAYS_OLD)
+						MaxDays = int.Parse(value);
 				}
 			}
 		}
@@ -153,11 +153,11 @@ namespace DriveSnap {
 		/// Example: Amount 2 with GB gives 2048. The long multiply cannot overflow for int amounts.
 		/// </summary>
 		internal long ToMegabytes() {
-			long q = Amount;
+			long megabytes = Amount;
 			if (Unit == SpaceUnit.GB)
-				q *= 1024;
+				megabytes *= 1024;
 
-			return q;
+			return megabytes;
 		}
 
 		internal SpaceLimit() { }
@@ -170,12 +170,12 @@ namespace DriveSnap {
 		/// </summary>
 		internal SpaceLimit(string rule) {
             foreach (string s in rule.Split(SPACE_RULE_SEP)) {
-				string v, w;
-				if (Core.PairParser.SplitFirstWord(s, out v, out w)) {
-					if (v == FIELD_SPACE_UNIT_COUNT)
-						Amount = int.Parse(w);
-					else if (v == FIELD_SPACE_UNIT)
-						Unit = (SpaceUnit)Enum.Parse(typeof(SpaceUnit), w);
+				string name, value;
+				if (Core.PairParser.SplitFirstWord(s, out name, out value)) {
+					if (name == FIELD_SPACE_UNIT_COUNT)
+						Amount = int.Parse(value);
+					else if (name == FIELD_SPACE_UNIT)
+						Unit = (SpaceUnit)Enum.Parse(typeof(SpaceUnit), value);
 				}
 			}
 		}
@@ -211,10 +211,10 @@ namespace DriveSnap {
 		internal SpaceSnapRetentionRule() { }
 		internal SpaceSnapRetentionRule(string rule) {
             foreach (string s in rule.Split(FIELD_SEP)) {
-				string v, w;
-				if (Core.PairParser.SplitFirstWord(s, out v, out w)) {
-					if (v == FIELD_SPACE_LIMIT)
-						Limit = new SpaceLimit(w);
+				string name, value;
+				if (Core.PairParser.SplitFirstWord(s, out name, out value)) {
+					if (name == FIELD_SPACE_LIMIT)
+						Limit = new SpaceLimit(value);
 				}
 			}
 		}

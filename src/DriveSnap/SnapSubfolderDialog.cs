@@ -94,24 +94,24 @@ namespace DriveSnap
         }
                 
         /// <summary>
-        /// Returns true on a case-insensitive match and rewrites sf to the suggestion's own casing;
-        /// sf is left unchanged when nothing matches.
+        /// Returns true on a case-insensitive match and rewrites subfolder to the suggestion's own casing;
+        /// subfolder is left unchanged when nothing matches.
         /// </summary>
-        private bool CorrectSubfolder(ref string sf)
+        private bool CorrectSubfolder(ref string subfolder)
         {
             bool found = false;
-            if (sf == k.StarterOrange)
+            if (subfolder == k.StarterOrange)
             {
                 found = true;
             }
             else
             {
-                string lc = sf.ToLower();
+                string lowered = subfolder.ToLower();
                 foreach (string s in TB_Subfolder_Name.AutoCompleteCustomSource)
                 {
-                    if (s.ToLower() == lc)
+                    if (s.ToLower() == lowered)
                     {
-                        sf = s;
+                        subfolder = s;
                         found = true;
                         break;
                     }
