@@ -288,7 +288,7 @@ namespace DriveSnap
                 }
                 // Remaining ticks times 50 ms, in whole seconds plus one; e.g. half the bar with
                 // reach 0.025 gives 20 ticks, 1000 ms, so 2 seconds.
-                var eta = 1 + (int)(50.0 * ((1.0 - percent) / reach)) / 1000;
+                var eta = 1 + (int)(fadeInterval * ((1.0 - percent) / reach)) / 1000;
                 Label_ETA.Text = TextFormatter.QuantLabel(Strings.PCD_Generic.Quant_Sec_Label, eta) + Strings.PCD_SplashScreen.FormETA;
             }
         }
