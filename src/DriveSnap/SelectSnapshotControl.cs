@@ -94,10 +94,10 @@ namespace DriveSnap
             int selectedIndex = -1;
             // Drives are listed by display name, and the drive that owns SelectedSnapshot's group
             // is chosen when present.
-            foreach (LocationBase volume in CacheManager.Sources.OrderBy(v => v.DisplayName()))
+            foreach (LocationBase location in CacheManager.Sources.OrderBy(v => v.DisplayName()))
             {
-                int i = driveCombo.Items.Add(new DriveComboItem() { Drive = volume });
-                if (SelectedSnapshot != null && SelectedSnapshot.SnapGroup.Location == volume)
+                int i = driveCombo.Items.Add(new DriveComboItem() { Drive = location });
+                if (SelectedSnapshot != null && SelectedSnapshot.SnapGroup.Location == location)
                 {
                     selectedIndex = i;
                 }
@@ -148,13 +148,13 @@ namespace DriveSnap
             if (location != null)
             {
                 // Iterate over volumes and add each one to the volume combo
-                foreach (SnapGroup host in location.SnapGroups.OrderBy(h => h.BasePath))
+                foreach (SnapGroup group in location.SnapGroups.OrderBy(h => h.BasePath))
                 {
                     // Add the volume to the combo and if it is the selected one, remember its index
-                    int i = volumeCombo.Items.Add(new VolumeComboItem() { Volume = host });
+                    int i = volumeCombo.Items.Add(new VolumeComboItem() { Volume = group });
                     // When the preferred volume is missing, index 0 is used below, so the snapshot
                     // list then comes from another group.
-                    if (SelectedSnapshot != null && SelectedSnapshot.SnapGroup == host)
+                    if (SelectedSnapshot != null && SelectedSnapshot.SnapGroup == group)
                     {
                         selectedIndex = i;
                     }
