@@ -34,10 +34,10 @@ namespace DriveSnap
 		private int columnIndexCheck;
 		private int columnIndexPath;
 		private int columnIndexModificationDate;
-		private int columnIndexFoldersChanged;
+		private int columnIndexFolderCount;
 		private int columnIndexReferenceCount;
-		private int columnIndexFilesChanged;
-		private int columnIndexFilesChangedSize;
+		private int columnIndexFileCount;
+		private int columnIndexSize;
 		private int columnIndexDuration;
 
 		private ImageList imageList;
@@ -253,9 +253,9 @@ namespace DriveSnap
 			// The reference count column starts hidden and is shown only while active items exist,
 			// as set by ShowReferenceCountColumn.
 			columnIndexReferenceCount = Columns.Add(spareColumn);
-			GridColumnExtensions.AddFirstNarrowColumn(this, ref columnIndexFilesChanged);
-			GridColumnExtensions.AddSecondNarrowColumn(this, ref columnIndexFoldersChanged);
-			GridColumnExtensions.AddThirdNarrowColumn(this, ref columnIndexFilesChangedSize);
+			GridColumnExtensions.AddFirstNarrowColumn(this, ref columnIndexFileCount);
+			GridColumnExtensions.AddSecondNarrowColumn(this, ref columnIndexFolderCount);
+			GridColumnExtensions.AddThirdNarrowColumn(this, ref columnIndexSize);
 			columnIndexDuration = AddColumn(UiText.fgcgvcgDuration, 200, UiText.fgcgvcgDurationToolTip, DataGridViewContentAlignment.MiddleCenter);
 			// The initial sort is ascending by the path column.
 			EnableColumnSorting(columnIndexPath);
@@ -676,15 +676,15 @@ namespace DriveSnap
 						cell.Style.BackColor = location.IsAvailable ? BackgroundColor : CacheManager.AppOptions.ColorScheme.UnavailableBackColor;
 					}
 				}
-				else if (e.ColumnIndex == columnIndexFilesChanged)
+				else if (e.ColumnIndex == columnIndexFileCount)
 				{
 					e.Value = currentItem.GetFileChangedCount();
 				}
-				else if (e.ColumnIndex == columnIndexFoldersChanged)
+				else if (e.ColumnIndex == columnIndexFolderCount)
 				{
 					e.Value = currentItem.GetFolderChangedCount();
 				}
-				else if (e.ColumnIndex == columnIndexFilesChangedSize)
+				else if (e.ColumnIndex == columnIndexSize)
 				{
 					e.Value = currentItem.GetFilesChangedSize();
 				}
@@ -778,7 +778,7 @@ namespace DriveSnap
 				{
 					dataGridViewCell.Style.ForeColor = textColor;
 				}
-				if ((e.ColumnIndex == columnIndexFilesChanged) || (e.ColumnIndex == columnIndexFoldersChanged))
+				if ((e.ColumnIndex == columnIndexFileCount) || (e.ColumnIndex == columnIndexFolderCount))
 				{
 					// Negative counts mean there is no value and are shown blank.
 					if (e.Value is int && (int)e.Value < 0)
@@ -787,7 +787,7 @@ namespace DriveSnap
 						e.FormattingApplied = true;
 					}
 				}
-				else if (e.ColumnIndex == columnIndexFilesChangedSize)
+				else if (e.ColumnIndex == columnIndexSize)
 				{
 					// Negative sizes, or a value that is not a long, are shown blank. Formatting
 					// is marked as applied either way.
@@ -845,15 +845,15 @@ namespace DriveSnap
 			{
 				SortBy((node => node.GetReferenceCount()));
 			}
-			else if (e.ColumnIndex == columnIndexFilesChanged)
+			else if (e.ColumnIndex == columnIndexFileCount)
 			{
 				SortBy((node => node.GetFileCount()));
 			}
-			else if (e.ColumnIndex == columnIndexFoldersChanged)
+			else if (e.ColumnIndex == columnIndexFolderCount)
 			{
 				SortBy((node => node.GetFolderCount()));
 			}
-			else if (e.ColumnIndex == columnIndexFilesChangedSize)
+			else if (e.ColumnIndex == columnIndexSize)
 			{
 				SortBy((node => node.GetSize()));
 			}
