@@ -678,15 +678,15 @@ namespace DriveSnap
 				}
 				else if (e.ColumnIndex == columnIndexFileCount)
 				{
-					e.Value = currentItem.GetFileChangedCount();
+					e.Value = currentItem.GetFileCount();
 				}
 				else if (e.ColumnIndex == columnIndexFolderCount)
 				{
-					e.Value = currentItem.GetFolderChangedCount();
+					e.Value = currentItem.GetFolderCount();
 				}
 				else if (e.ColumnIndex == columnIndexSize)
 				{
-					e.Value = currentItem.GetFilesChangedSize();
+					e.Value = currentItem.GetSize();
 				}
 				else if (e.ColumnIndex == columnIndexDuration)
 				{

@@ -166,21 +166,15 @@ namespace App.Archiving
             return GetStats()?.FileCount ?? -1;
         }
 
-        internal int GetFileChangedCount() => GetFileCount();
-
         internal int GetFolderCount()
         {
             return GetStats()?.FolderCount ?? -1;
         }
 
-        internal int GetFolderChangedCount() => GetFolderCount();
-
         internal long GetSize()
         {
             return GetStats()?.TotalLength ?? -1L;
         }
-
-        internal long GetFilesChangedSize() => GetSize();
 
         /// <summary>
         /// The time a snapshot took; TimeSpan.MinValue for anything else.
