@@ -20,7 +20,7 @@ namespace DriveSnap
         internal SnapSearchType FileNameSearchType;
         internal bool FileNameSearchMatchCase;
         internal bool PrefsShowFileNameSearch;
-        internal FileColumns PrefsHiddenGridColumns = FileColumns.All;
+        internal FileColumns PrefsShownGridColumns = FileColumns.All;
 
         internal List<string> InputDriveKeys
         {
@@ -41,12 +41,12 @@ namespace DriveSnap
             this.FileNameSearchType = PairParser.ParseEnum<SnapSearchType>(f[3]);
             this.FileNameSearchMatchCase = bool.Parse(f[4]);
             this.PrefsShowFileNameSearch = bool.Parse(f[5]);
-            this.PrefsHiddenGridColumns = PairParser.ParseEnum<FileColumns>(f[6]);
+            this.PrefsShownGridColumns = PairParser.ParseEnum<FileColumns>(f[6]);
         }
 
         public override string ToString()
         {
-            return SearchOptions.JoinFields(this.LatestOnly, PairParser.JoinList(this.InputDrives, true), this.PrefsCurrentEquality, this.FileNameSearchType, this.FileNameSearchMatchCase, this.PrefsShowFileNameSearch, this.PrefsHiddenGridColumns);
+            return SearchOptions.JoinFields(this.LatestOnly, PairParser.JoinList(this.InputDrives, true), this.PrefsCurrentEquality, this.FileNameSearchType, this.FileNameSearchMatchCase, this.PrefsShowFileNameSearch, this.PrefsShownGridColumns);
         }
     }
 }

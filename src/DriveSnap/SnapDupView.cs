@@ -119,7 +119,7 @@ namespace DriveSnap
       this.snapDupResultsGridView.Initialize();
       // The hidden columns are applied right after Initialize so the grid never shows the stored
       // hidden columns, even briefly.
-      this.snapDupResultsGridView.SetVisibleColumns(this.GetDocument().PrefsHiddenGridColumns);
+      this.snapDupResultsGridView.SetVisibleColumns(this.GetDocument().PrefsShownGridColumns);
       this.snapDupResultsGridView.AddChangedHandler(new EventHandler<EventArgs>(this.OnGridChanged));
       this.snapDupResultsGridView.AddCellEventHandler(new EventHandler<BetterGridView.CellEventArgs>(this.OnCellEvent));
       this.snapDupResultsGridView.AddStatusTextHandler(new EventHandler<StringValue>(this.OnShowStatusText));
@@ -727,8 +727,8 @@ namespace DriveSnap
     {
       // The hidden columns are stored in the document first and then applied to the grid from
       // there, so the preference and the grid show the same set.
-      this.GetDocument().PrefsHiddenGridColumns = this.fileColumnsButton.selectedColumns;
-      this.snapDupResultsGridView.SetVisibleColumns(this.GetDocument().PrefsHiddenGridColumns);
+      this.GetDocument().PrefsShownGridColumns = this.fileColumnsButton.selectedColumns;
+      this.snapDupResultsGridView.SetVisibleColumns(this.GetDocument().PrefsShownGridColumns);
     }
 
 
@@ -741,7 +741,7 @@ namespace DriveSnap
     {
       // The button asks for its state before it displays. It receives the stored hidden columns,
       // not a value of its own.
-      this.fileColumnsButton.selectedColumns = this.GetDocument().PrefsHiddenGridColumns;
+      this.fileColumnsButton.selectedColumns = this.GetDocument().PrefsShownGridColumns;
     }
     #endregion
 
