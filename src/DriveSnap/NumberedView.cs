@@ -17,11 +17,6 @@ namespace DriveSnap
             this.UpdateToolTipState();
         }
 
-        internal void abq()
-        {
-            this.ApplyViewSettings();
-        }
-
         internal void OutputMessageModalDialog(string text)
         {
             this.ShowError(text);

@@ -111,7 +111,7 @@ namespace DriveSnap
             this.diffGridView.AddComparisonCompletedHandler(new EventHandler<EventArgs>(this.DiffGridView_ComparisonCompleted));
             base.Visible = true;
             this.UpdateSummary();
-            this.abq();
+            this.ApplyViewSettings();
             this.UpdateButtons();
         }
 
@@ -623,7 +623,7 @@ namespace DriveSnap
         {
             foreach (SnapDiffView view in PreferenceStore.GetInstances<SnapDiffView>())
             {
-                view.abq();
+                view.ApplyViewSettings();
             }
         }
 
